@@ -43,7 +43,9 @@ namespace ValroLio
 
       PENDING = (1<<1),
         
-      STOPPED_ON_ERR = (1<<2)
+      STOPPED_ON_ERR = (1<<2),
+
+      TIMEOUT = (1<<3)
     }
 
     public enum CONNECTION_TYPE

@@ -17,6 +17,7 @@ namespace ValroLio
         STRING_ARRAY = 9,
         ENUM = 10,
         ID = 11,
-        OTHER = 12
+        OTHER = 12,
+        NUM_DATA_TYPES = 13
     }
 }

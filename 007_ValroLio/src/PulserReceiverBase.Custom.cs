@@ -11,6 +11,9 @@ namespace ValroLio
     /// </summary>
     public abstract class PulserReceiverBase : IPulserReceiver
     {
+        /// <summary>Index of an instrument's first pulser/receiver channel.</summary>
+        public const int RECEIVER_INDEX_FIRST = 0;
+
         /// <summary>
         /// Identity object for the unit. It is tagged as a setting, so it is listed alongside the
         /// device values.

@@ -3883,7 +3883,7 @@ namespace ValroLio
         {
             // Refresh needs a subclass that eventually calls refreshComplete. Otherwise the state
             // stays INITIALIZING.
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: REFRESH", m_prId);
+            JSRDotNET_Logger.logstrVerbose("{0}: REFRESH", m_prId);
             lock (m_cacheLock)
             {
                 // Any state except DETACHED, including ERROR, may be refreshed. This is the way
@@ -3905,7 +3905,7 @@ namespace ValroLio
                 }
                 else
                 {
-                    ZALRAVEXDotNET_Logger.logException("{0}: REFRESH - Device Not Ready ({1})", 
+                    JSRDotNET_Logger.logException("{0}: REFRESH - Device Not Ready ({1})", 
                         m_prId, m_state);
                     // The format string uses only {1}, so the identity argument does not appear in
                     // this message.
@@ -3924,7 +3924,7 @@ namespace ValroLio
         /// </summary>
         public virtual void ForceDetach()
         {
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: FORCE DETACH", m_prId);
+            JSRDotNET_Logger.logstrVerbose("{0}: FORCE DETACH", m_prId);
             lock (m_cacheLock)
             {
                 // The state is set before instrumentForceDetach, so concurrent getValue and
@@ -3983,7 +3983,7 @@ namespace ValroLio
                 // Extraction works on this object's PulserSetting attributes, so overriding
                 // properties in a subclass changes what is listed.
                 m_listSettingInfo = PulserSettingInfo.ExtractPulserProperties(this);
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: BUILD SETTINGS LIST: {1} Settings", m_prId,
+                JSRDotNET_Logger.logstrVerbose("{0}: BUILD SETTINGS LIST: {1} Settings", m_prId,
                     m_listSettingInfo.Count);
             }
         }
@@ -4024,7 +4024,7 @@ namespace ValroLio
             {
                 throw new ArgumentNullException("prId", "Pulser Receiver Identity cannot be NULL");
             }
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: NEW PULSER RECEIVER IMPL", prId);
+            JSRDotNET_Logger.logstrVerbose("{0}: NEW PULSER RECEIVER IMPL", prId);
             m_prId = prId;
             // The object starts in READY without going through setState, so initialize() has not
             // run yet. The settings list is then built lazily on first use by buildSettingsList().
@@ -4068,7 +4068,7 @@ namespace ValroLio
         {
             // The log line reads m_state outside the lock, so it can show an older state than the
             // one actually changed.
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SET STATE: {1} -> {2}", m_prId, m_state, newState);
+            JSRDotNET_Logger.logstrVerbose("{0}: SET STATE: {1} -> {2}", m_prId, m_state, newState);
             lock (m_cacheLock)
             {
                 // Setting the current state again is a no-op, so clearing the cache and sending
@@ -4118,7 +4118,7 @@ namespace ValroLio
         {
             // Called by subclasses when an instrumentRefresh finishes, and by Refresh itself when
             // instrumentRefresh throws.
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: REFRESH COMPLETE", m_prId);
+            JSRDotNET_Logger.logstrVerbose("{0}: REFRESH COMPLETE", m_prId);
             lock (m_cacheLock)
             {
                 // A completion that arrives after detach is ignored, so the object never leaves
@@ -4168,7 +4168,7 @@ namespace ValroLio
             // The resets are called one after another, each taking m_cacheLock separately. A
             // reader on another thread can therefore see some groups cleared and others not,
             // unless the caller already holds the lock, as setState does.
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: CLEAR CACHE", m_prId);
+            JSRDotNET_Logger.logstrVerbose("{0}: CLEAR CACHE", m_prId);
             resetDampingCache();
             resetGainCache();
             resetHighPassFilterCache();
@@ -4228,7 +4228,7 @@ namespace ValroLio
                 }
                 catch (ExceptionZALRAVEXDotNET exZalravex)
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GETVALUE({1}:{2}) - threw {3} ZALRAVEXDotNET exception",
+                    JSRDotNET_Logger.logstrVerbose("{0}: GETVALUE({1}:{2}) - threw {3} ZALRAVEXDotNET exception",
                         m_prId, settingName, role, exZalravex.ErrorCode);
                     // A fresh exception is thrown with the same error code, and the original is
                     // kept as the inner exception.
@@ -4236,7 +4236,7 @@ namespace ValroLio
                 }
                 catch (Exception ex)
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GETVALUE({1}:{2}) - threw {3} exception",
+                    JSRDotNET_Logger.logstrVerbose("{0}: GETVALUE({1}:{2}) - threw {3} exception",
                         m_prId, settingName, role, ex.GetType().Name);
                     // Exceptions that are not from this library all map to OPERATION_FAILED.
                     throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, ex.Message, ex);
@@ -4244,7 +4244,7 @@ namespace ValroLio
             }
             else
             {
-                ZALRAVEXDotNET_Logger.logException("{0}: GETVALUE({1}:{2}) - Device Not Ready ({3})",
+                JSRDotNET_Logger.logException("{0}: GETVALUE({1}:{2}) - Device Not Ready ({3})",
                     m_prId, settingName, role, m_state);
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY,
                     String.Format("GetValue: Device Not Ready (State:{0})", m_state));
@@ -4276,20 +4276,20 @@ namespace ValroLio
                 }
                 catch (ExceptionZALRAVEXDotNET exZalravex)
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SETVALUE({1}:{2}) - threw {3} ZALRAVEXDotNET exception",
+                    JSRDotNET_Logger.logstrVerbose("{0}: SETVALUE({1}:{2}) - threw {3} ZALRAVEXDotNET exception",
                         m_prId, settingName, role, exZalravex.ErrorCode);
                     throw new ExceptionZALRAVEXDotNET(exZalravex.ErrorCode, exZalravex.Message, exZalravex);
                 }
                 catch (Exception ex)
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SETVALUE({1}:{2}) - threw {3} exception",
+                    JSRDotNET_Logger.logstrVerbose("{0}: SETVALUE({1}:{2}) - threw {3} exception",
                         m_prId, settingName, role, ex.GetType().Name);
                     throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, ex.Message, ex);
                 }
             }
             else
             {
-                ZALRAVEXDotNET_Logger.logException("{0}: SETVALUE({1}:{2}) - Device Not Ready ({3})",
+                JSRDotNET_Logger.logException("{0}: SETVALUE({1}:{2}) - Device Not Ready ({3})",
                     m_prId, settingName, role, m_state);
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY,
                     String.Format("SetValue: Device Not Ready (State:{0})", m_state));
@@ -4330,7 +4330,7 @@ namespace ValroLio
                     }
                     catch (Exception ex)
                     {
-                        ZALRAVEXDotNET_Logger.logException(ex, "{0}: Exception sending status for '{1}'", m_prId, prProp);
+                        JSRDotNET_Logger.logException(ex, "{0}: Exception sending status for '{1}'", m_prId, prProp);
                     }
                 }
             }
@@ -4426,7 +4426,7 @@ namespace ValroLio
         /// </summary>
         protected void sendStateUpdate()
         {
-            ZALRAVEXDotNET_Logger.logstrDefault("{0}: Sending State update: {1}", m_prId, State);
+            JSRDotNET_Logger.logstrDefault("{0}: Sending State update: {1}", m_prId, State);
             eventThreadPost(new EventArgsStatusChange(m_prId, State), true);
         }
 

@@ -10,7 +10,8 @@ namespace ValroLio
         READY = 2, //ready to use
         ERROR = 3, //Device with error code
         NO_PULSER = 4, //NO PULSER connected
-        DETACHED = 5 //pulser receiver no longer exists and cannot be used
+        DETACHED = 5, //pulser receiver no longer exists and cannot be used
+        UNKNOWN = 6 //state not known
     }
 
 }

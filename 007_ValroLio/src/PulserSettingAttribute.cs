@@ -24,6 +24,10 @@ namespace ValroLio
         /// <summary>
         /// Defaults: index 0, not a factory setting, not volatile, no units.
         /// </summary>
+        public PulserSettingAttribute(string propertyName) : this(propertyName, PulserPropertyRole.DIRECT)
+        {
+        }
+
         public PulserSettingAttribute(string propertyName,PulserPropertyRole role)
         {
             SettingName = propertyName;

@@ -1198,7 +1198,7 @@ namespace ValroLio {
 
             bool rdOnly = false;
 
-            if (SettingName == "ReceiverMode") { ZALRAVEXDotNET_Logger.logstrDefault("rm"); }
+            if (SettingName == "ReceiverMode") { JSRDotNET_Logger.logstrDefault("rm"); }
 
             if (foundDirectVersion) {
                 rdOnly = !(m_dictPropInfos.ContainsKey(PulserPropertyRole.DIRECT));

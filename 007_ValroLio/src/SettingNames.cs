@@ -4,66 +4,67 @@ namespace ValroLio
     /// Keys are plain strings, so two settings with the same value would collide; every value here
     /// is distinct and must stay so.
     /// </summary>
-    public static class SettingNames
+    public static class PROP_NAMES
     {
-        public const string Id = "Id";
-        public const string State = "State";
-        public const string LEDBlinkMode = "LEDBlinkMode";
-        public const string HasManualControls = "HasManualControls";
-        public const string Gain = "Gain";
-        public const string ReceiverMode = "ReceiverMode";
-        public const string LowPassFilter = "LowPassFilter";
-        public const string HighPassFilter = "HighPassFilter";
-        public const string TriggerEdgePolarity = "TriggerEdgePolarity";
-        public const string PulseRepetitionFrequency = "PulseRepetitionFrequency";
-        public const string HVSupply = "HVSupply";
-        public const string Damping = "Damping";
-        public const string PulseEnergy = "PulseEnergy";
+        public const string ID = "Id";
+        public const string STATE = "State";
+        public const string LEDBLINKMODE = "LEDBlinkMode";
+        public const string HASMANUALCONTROLS = "HasManualControls";
+        public const string GAIN = "Gain";
+        public const string RECEIVERMODE = "ReceiverMode";
+        public const string LOWPASSFILTER = "LowPassFilter";
+        public const string HIGHPASSFILTER = "HighPassFilter";
+        public const string TRIGGEREDGEPOLARITY = "TriggerEdgePolarity";
+        public const string PULSEREPETITIONFREQUENCY = "PulseRepetitionFrequency";
+        public const string HVSUPPLY = "HVSupply";
+        public const string DAMPING = "Damping";
+        public const string PULSEENERGY = "PulseEnergy";
 
-        public const string TriggerEnable = "TriggerEnable";
-        public const string TriggerSource = "TriggerSource";
-        public const string TriggerSourceExternal = "TriggerSourceExternal";
-        public const string TriggerSourceInternal = "TriggerSourceInternal";
-        public const string TriggerSourceSlave = "TriggerSourceSlave";
+        public const string TRIGGERENABLE = "TriggerEnable";
+        public const string TRIGGERSOURCE = "TriggerSource";
+        public const string TRIGGERSOURCEEXTERNAL = "TriggerSourceExternal";
+        public const string TRIGGERSOURCEINTERNAL = "TriggerSourceInternal";
+        public const string TRIGGERSOURCESLAVE = "TriggerSourceSlave";
 
-        public const string MaxFrequency = "MaxFrequency";
+        public const string MAXFREQUENCY = "MaxFrequency";
 
         /// <summary>
         /// The constant name ends in "Supported" but its value does not, so lookups by string must
         /// use "ReceiverModeEcho", not the member name; the same holds for the Thru and Both
         /// entries below.
         /// </summary>
-        public const string ReceiverModeEchoSupported = "ReceiverModeEcho";
-        public const string ReceiverModeThruSupported = "ReceiverModeThru";
-        public const string ReceiverModeBothSupported = "ReceiverModeBoth";
-        public const string TriggerImpedance = "TriggerImpedance";
-        public const string PulserImpedance = "PulserImpedance";
-        public const string EnergyPerPulse = "EnergyPerPulse";
-        public const string Info = "Info";
-        public const string PulserIsPulsing = "PulserIsPulsing";
-        public const string PulserPowerLimitStatus = "PulserPowerLimitStatus";
-        public const string PulserTriggerCount = "PulserTriggerCount";
+        public const string RECEIVERMODEECHOSUPPORTED = "ReceiverModeEcho";
+        public const string RECEIVERMODETHRUSUPPORTED = "ReceiverModeThru";
+        public const string RECEIVERMODEBOTHSUPPORTED = "ReceiverModeBoth";
+        public const string TRIGGERIMPEDANCE = "TriggerImpedance";
+        public const string PULSERIMPEDANCE = "PulserImpedance";
+        public const string ENERGYPERPULSE = "EnergyPerPulse";
+        public const string INFO = "Info";
+        public const string PULSERISPULSING = "PulserIsPulsing";
+        public const string PULSERPOWERLIMITSTATUS = "PulserPowerLimitStatus";
+        public const string PULSERTRIGGERCOUNT = "PulserTriggerCount";
 
-        public const string HVSupplyEnable = "HVSupplyEnable";
+        public const string HVSUPPLYENABLE = "HVSupplyEnable";
 
-        public const string UnitModelName = "UnitModelName";
-        public const string UnitSerialNum = "UnitSerialNum";
-        public const string ReceiverModelName = "ReceiverModelName";
-        public const string PulserModelName = "PulserModelName";
-        public const string ReceiverHWRev = "ReceiverHWRev";
-        public const string PulserHWRev = "PulserHWRev";
-        public const string ReceiverSerialNum = "ReceiverSerialNum";
-        public const string PulserSerialNum = "PulserSerialNum";
-        public const string ReceiverFirmwareVer = "ReceiverFirmwareVer";
-        public const string PulserFirmwareVer = "PulserFirmwareVer";
-        public const string ReceiverOEMData = "ReceiverOEMData";
-        public const string ReceiverSupplyVoltages = "ReceiverSupplyVoltages";
-        public const string IsPulserPresent = "IsPulserPresent";
-        public const string HVMeasurement = "HVMeasurement";
-        public const string PulserEnergyCapacitorValues = "PulserEnergyCapacitorValues";
-        public const string PulserMaxPRFs = "PulserMaxPRFs";
-        public const string PulserTriggerSource = "PulserTriggerSource";
-        public const string PulserOEMData = "PulserOEMData";
+        public const string UNITMODELNAME = "UnitModelName";
+        public const string UNITSERIALNUM = "UnitSerialNum";
+        public const string RECEIVERMODELNAME = "ReceiverModelName";
+        public const string PULSERMODELNAME = "PulserModelName";
+        public const string RECEIVERHWREV = "ReceiverHWRev";
+        public const string PULSERHWREV = "PulserHWRev";
+        public const string RECEIVERSERIALNUM = "ReceiverSerialNum";
+        public const string PULSERSERIALNUM = "PulserSerialNum";
+        public const string RECEIVERFIRMWAREVER = "ReceiverFirmwareVer";
+        public const string PULSERFIRMWAREVER = "PulserFirmwareVer";
+        public const string RECEIVEROEMDATA = "ReceiverOEMData";
+        public const string RECEIVERSUPPLYVOLTAGES = "ReceiverSupplyVoltages";
+        public const string ISPULSERPRESENT = "IsPulserPresent";
+        public const string HVMEASUREMENT = "HVMeasurement";
+        public const string PULSERENERGYCAPACITORVALUES = "PulserEnergyCapacitorValues";
+        public const string PULSERMAXPRFS = "PulserMaxPRFs";
+        public const string PULSERTRIGGERSOURCE = "PulserTriggerSource";
+        public const string PULSEROEMDATA = "PulserOEMData";
+        public const string INDEX = "Index";
 
     }
 

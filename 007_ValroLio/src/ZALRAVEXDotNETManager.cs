@@ -361,7 +361,7 @@ namespace ValroLio {
 		// READ/WRITE:
 		// Property source: for GET/SET PROPERTIES,   Dummy notification handler sets value  /////////////////////////////////////////
 		private object requestPropertyRead(IPulserReceiverIdentity id, string strProp) {
-			ZALRAVEXDotNET_Logger.logMessage("******** requestPropertyRead name: " + strProp + " id: " + id.ToString());
+			JSRDotNET_Logger.logMessage("******** requestPropertyRead name: " + strProp + " id: " + id.ToString());
 			string model = id.InstrumentId.ModelName;
 			string serial = id.InstrumentId.SerialNum;
 			int idxPR = id.PulserReceiverIndex;
@@ -406,11 +406,11 @@ namespace ValroLio {
 			return info.m_result;
 		}
 		private void requestPropertyWrite(IPulserReceiverIdentity id, string strProp, object data) {
-			ZALRAVEXDotNET_Logger.logstr(ZALRAVEXDotNET_Logger.LOGLEVEL.MESSAGE, "strProp = " + strProp);
+			JSRDotNET_Logger.logstr(JSRDotNET_Logger.LOGLEVEL.MESSAGE, "strProp = " + strProp);
 			string model = id.InstrumentId.ModelName;
 			string serial = id.InstrumentId.SerialNum;
 			int idxPR = id.PulserReceiverIndex;
-			ZALRAVEXDotNET_Logger.logstr(ZALRAVEXDotNET_Logger.LOGLEVEL.MESSAGE, "idxPR = " + idxPR.ToString());
+			JSRDotNET_Logger.logstr(JSRDotNET_Logger.LOGLEVEL.MESSAGE, "idxPR = " + idxPR.ToString());
 			string sPR = MakeIdString(model, serial, idxPR);
 			bool bDetached;
 			lock (m_listDetachedPRs) { bDetached = m_listDetachedPRs.Contains(sPR); }
@@ -728,7 +728,7 @@ namespace ValroLio {
 						}
 						break;
 					}
-				case DiscoveryEventType.ERROR_NOTIFY: {
+				case DiscoveryEventType.DISCOVERY_STARTED: {
 						break;
 					}
 				case DiscoveryEventType.DISCOVERY_COMPLETE: {
@@ -841,7 +841,7 @@ namespace ValroLio {
 			if (bIsNewPulserReceiver) {
 				// get the external name of the library
 				string sLibraryName = GetPluginNameFromLibraryInstance(newLib);
-				ZALRAVEXDotNET_Logger.logstrSignificant("ZALRAVEXDotNETManager Discovery from plugin '" + sLibraryName + "' Device: " + sPulserID);
+				JSRDotNET_Logger.logstrSignificant("ZALRAVEXDotNETManager Discovery from plugin '" + sLibraryName + "' Device: " + sPulserID);
 				EventArgsManagerNotify notify2 = EventArgsManagerNotify.CreateDiscoveryEvent(sLibraryName, newPulser.Id, newPulser.Info, newPulser.MaxFrequency, newPulser.State, DiscoveryStateFlags.ACTIVE);
 				PostNotification(notify2);
 			}
@@ -947,9 +947,9 @@ namespace ValroLio {
 		/// </summary>
 		private void write_property(IPulserReceiver pulser, string strProp, object objToWrite) {
 
-			ZALRAVEXDotNET_Logger.logMessage("IN WRITE_PROPERTY, strProp: " + strProp);
-			ZALRAVEXDotNET_Logger.logMessage("IN WRITE_PROPERTY, objToWrite: " + (objToWrite.ToString()));
-			ZALRAVEXDotNET_Logger.logMessage("IN WRITE_PROPERTY, objToWrite TYPE: " + (objToWrite.GetType()));
+			JSRDotNET_Logger.logMessage("IN WRITE_PROPERTY, strProp: " + strProp);
+			JSRDotNET_Logger.logMessage("IN WRITE_PROPERTY, objToWrite: " + (objToWrite.ToString()));
+			JSRDotNET_Logger.logMessage("IN WRITE_PROPERTY, objToWrite TYPE: " + (objToWrite.GetType()));
 			PropertyInfo pi = null;
 			try {
 				pi = (typeof(IPulserReceiver)).GetProperty(strProp);
@@ -1070,7 +1070,7 @@ namespace ValroLio {
 
 
 		internal void sendExceptionNotification(Exception ee, string strContextMessage, IPulserReceiverIdentity pulserId) {
-			ZALRAVEXDotNET_Logger.logException(ee, strContextMessage);
+			JSRDotNET_Logger.logException(ee, strContextMessage);
 			EventArgsManagerNotify eNotify;
 			// this is executed in the context of the Manager Async Thread
 			EventHandler<EventArgsManagerNotify> eMngrNotifyHandler = NotifyEventHandler;
@@ -1091,7 +1091,7 @@ namespace ValroLio {
 			try {
 				eMngrNotifyHandler(this, eNotify);
 			} catch (Exception ee2) {
-				ZALRAVEXDotNET_Logger.logException(ee2, "Excptn in user's Manager Notify error handler");
+				JSRDotNET_Logger.logException(ee2, "Excptn in user's Manager Notify error handler");
 			}
 		}
 		//////////////////////////////////////////////////////////////////////
@@ -1146,7 +1146,7 @@ namespace ValroLio {
 							string sExceptionContext = "Excptn in Usr App Notify Handler (" + argsNotify.NotifyType.ToString() + ")";
 							LastExceptionOrNull = eeXXXXX.GetBaseException();
 							LastExceptionContextMessage = sExceptionContext;
-							ZALRAVEXDotNET_Logger.logException(eeXXXXX, sExceptionContext);
+							JSRDotNET_Logger.logException(eeXXXXX, sExceptionContext);
 							// When an app handler throws, an error notification goes straight to
 							// that handler, unless the failing notice was itself an error. Either
 							// way, the notify thread then stops for good and later notices are
@@ -1165,7 +1165,7 @@ namespace ValroLio {
 										exceptionContext,
 										excptnStackTrace, argsNotify.PulserReceiverId));
 								} catch (Exception eeYY) {
-									ZALRAVEXDotNET_Logger.logException(eeYY, "Exception in user app error notify handler");
+									JSRDotNET_Logger.logException(eeYY, "Exception in user app error notify handler");
 								}
 							}
 							// In all cases, Kill the notify thread since there's an error that the app didn't deal with
@@ -1427,16 +1427,16 @@ namespace ValroLio {
 
 		public override double Gain { get { return ((double)requestPropertyRead(m_curPRID, "Gain")); }
 			set {
-				ZALRAVEXDotNET_Logger.logstr(ZALRAVEXDotNET_Logger.LOGLEVEL.MESSAGE, "TRYING TO SET GAIN");
+				JSRDotNET_Logger.logstr(JSRDotNET_Logger.LOGLEVEL.MESSAGE, "TRYING TO SET GAIN");
 				requestPropertyWrite(m_curPRID, "Gain", value);
 			}
 		}
 		public override double GainMin { get {
-				ZALRAVEXDotNET_Logger.logMessage("** GETTING GainMin **");
+				JSRDotNET_Logger.logMessage("** GETTING GainMin **");
 				// The property is read twice, once for the log and once for the return value, so
 				// each get makes two round trips to the request thread.
 				double fff = (double)requestPropertyRead(m_curPRID, "GainMin");
-				ZALRAVEXDotNET_Logger.logMessage("** \tGainMin = " + fff.ToString());
+				JSRDotNET_Logger.logMessage("** \tGainMin = " + fff.ToString());
 				return (double)requestPropertyRead(m_curPRID, "GainMin");
 			}
 		}

@@ -231,7 +231,8 @@ namespace ValroLio
         private bool hasConsole()
         {
             bool bret = false;
-            bret = (GetConsoleWindow() != System.IntPtr.Zero);
+            // kernel32 exists only on Windows; elsewhere there is no console window to find.
+            bret = (Environment.OSVersion.Platform == PlatformID.Win32NT) && (GetConsoleWindow() != System.IntPtr.Zero);
             return bret;
         }
         /// <summary>

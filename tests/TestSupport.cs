@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using ValroLio;
+using Xunit;
+
+// The manager, its hidden form and the devices are process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GalleLio.Tests
+{
+    /// <summary>Paths and the manager set-up that the tests share.</summary>
+    public static class TestSupport
+    {
+        public static string RepoRoot
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (dir != null && !File.Exists(Path.Combine(dir, "GalleLio.sln")))
+                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+                return dir;
+            }
+        }
+
+        /// <summary>The plugins folder the build fills beside GalleLio.exe.</summary>
+        public static string PluginsDir
+        {
+            get { return Path.Combine(RepoRoot, "005_GalleLio", "bin", "Debug", "net48", "plugins"); }
+        }
+
+        public static string NewTempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "gallelio-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>A manager on the real plugins folder, as the program starts it; notifications are collected.</summary>
+        public static ZALRAVEXDotNETManager NewManager(List<EventArgsManagerNotify> notes)
+        {
+            ZALRAVEXDotNETManager mgr = new ZALRAVEXDotNETManager(null);
+            mgr.PluginPath = PluginsDir;
+            if (notes != null)
+                mgr.NotifyEventHandler += (s, e) => { lock (notes) notes.Add(e); };
+            return mgr;
+        }
+
+        /// <summary>Waits until the condition holds or the time runs out; returns the condition.</summary>
+        public static bool WaitFor(Func<bool> condition, int msec = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(msec);
+            while (!condition() && DateTime.Now < end)
+                Thread.Sleep(50);
+            return condition();
+        }
+    }
+}
