@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ValroLio;
 using Xunit;
 
@@ -10,9 +11,21 @@ namespace GalleLio.Tests
     /// <summary>The core library's own jobs: plugin folders, setting descriptions, identities and open options.</summary>
     public class ValroLioTests
     {
-        [Fact]
-        public void LoadPlugins_EmptyFolderGivesNoNames_MissingFolderRaises()
+        /// <summary>A plugin with nothing to discover: only its open criteria are used.</summary>
+        private class SpecLib : JSRDotNET
         {
+            public override IPulserReceiver GetPulserReceiver(IPulserReceiverIdentity id) { return null; }
+            public override IInstrumentIdentity[] InstrumentIdentities { get { return new IInstrumentIdentity[0]; } }
+            public override IPulserReceiver[] GetPulserReceivers(IInstrumentIdentity instId) { return new IPulserReceiver[0]; }
+            public override IPulserReceiver[] GetPulserReceivers(string modelName, string serialNum) { return new IPulserReceiver[0]; }
+            protected override void doShutdown() { }
+            protected override void enableInstrumentDiscovery(bool enable, InstrumentOpenCriteria ioc, bool validated) { }
+        }
+
+        [Fact]
+        public void LoadPlugins_EmptyFolderGivesNoNames_MissingFolderRaises_ShutdownEndsThreads()
+        {
+            int threadsBefore = System.Diagnostics.Process.GetCurrentProcess().Threads.Count;
             ZALRAVEXDotNETManager mgr = new ZALRAVEXDotNETManager(null);
             mgr.PluginPath = TestSupport.NewTempDir();
             mgr.LoadPlugins(null);
@@ -21,8 +34,45 @@ namespace GalleLio.Tests
 
             ZALRAVEXDotNETManager mgr2 = new ZALRAVEXDotNETManager(null);
             mgr2.PluginPath = Path.Combine(TestSupport.NewTempDir(), "none");
-            Assert.ThrowsAny<Exception>(() => mgr2.LoadPlugins(null));
+            ExceptionZALRAVEXDotNET e = Assert.Throws<ExceptionZALRAVEXDotNET>(() => mgr2.LoadPlugins(null));
+            Assert.Equal(ERROR_CODE.PLUGIN_LOAD_ERROR, e.ErrorCode);
             mgr2.Shutdown();
+            Assert.True(TestSupport.WaitFor(() => System.Diagnostics.Process.GetCurrentProcess().Threads.Count <= threadsBefore + 1));
+        }
+
+        [Fact]
+        public void IdStrings_RoundTripAndRefuseMalformed()
+        {
+            string id = ZALRAVEXDotNETManager.MakeIdString(" DPR500 ", "1234", 1);
+            ZALRAVEXDotNETManager.ParseIdString(id, out string model, out string serial, out int idx);
+            Assert.Equal(("DPR500", "1234", 1), (model, serial, idx));
+            Assert.Equal("", ZALRAVEXDotNETManager.MakeIdString("DPR500", " ", 0));
+            Assert.Equal(ERROR_CODE.INVALID_ARGUMENT, Assert.Throws<ExceptionZALRAVEXDotNET>(() => ZALRAVEXDotNETManager.ParseIdString("", out model, out serial, out idx)).ErrorCode);
+            Assert.Equal(ERROR_CODE.VALUE_OUT_RANGE, Assert.Throws<ExceptionZALRAVEXDotNET>(() => ZALRAVEXDotNETManager.ParseIdString("A, B", out model, out serial, out idx)).ErrorCode);
+            Assert.Equal(ERROR_CODE.VALUE_OUT_RANGE, Assert.Throws<ExceptionZALRAVEXDotNET>(() => ZALRAVEXDotNETManager.ParseIdString("A, B, x", out model, out serial, out idx)).ErrorCode);
+        }
+
+        [Fact]
+        public void OpenCriteria_AcceptOnlyWhatTheMergedSpecAllows()
+        {
+            SpecLib lib = new SpecLib();
+            Assert.False(lib.InstrumentOpenCriteria.Validate());
+            // Configured twice, as a plugin constructor and the loader do: the specs merge.
+            lib.Configure("", new Dictionary<string, List<string>> { { "MODE", new List<string> { "ON", "OFF" } } });
+            lib.Configure("guid-1", new Dictionary<string, List<string>> { { "COUNT", new List<string> { "int|1|4" } } });
+            InstrumentOpenCriteria ioc = lib.InstrumentOpenCriteria;
+            Assert.Equal("GUID-1", ioc.GetOpenOption(InstrumentOpenCriteria.GUID));
+            Assert.True(ioc.AddOpenOption("mode", "off"));
+            Assert.False(ioc.AddOpenOption("MODE", "MAYBE"));
+            Assert.True(ioc.AddOpenOption("MODE", "ON"));
+            Assert.True(ioc.AddOpenOption("COUNT", "4"));
+            Assert.False(ioc.AddOpenOption("COUNT", "5"));
+            Assert.False(ioc.AddOpenOption("COUNT", "0"));
+            Assert.False(ioc.AddOpenOption("OTHER", "1"));
+            Assert.False(ioc.Validate());
+            ioc.RemoveOpenOption("OTHER");
+            ioc.AddOpenOption("COUNT", "2");
+            Assert.True(ioc.Validate());
         }
     }
 }
