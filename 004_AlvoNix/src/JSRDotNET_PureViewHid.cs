@@ -8,9 +8,9 @@ namespace AlvoNix
     /// The OpenOptions strings use the form "NAME:STATE,STATE" and should agree with the names and
     /// states passed to Configure in the constructor.
     /// </summary>
-    [ExportJSRDotNETLib(typeof(JSRDotNET_PureViewHid),
+    [ExportZALRAVEXDotNETLib(typeof(JSRDotNET_PureViewHid),
         /* Descriptive Name That Appears On GUI */ "PureView USB Pulser Receiver",
-        /* ConnectionTypes That Are Supported */ new CONNECTION_TYPE[] { CONNECTION_TYPE.CONNECTIONTYPE_HID },
+        /* ConnectionTypes That Are Supported */ new CONNECTION_TYPE[] { CONNECTION_TYPE.USB },
         /* USB bus_type Previously Used And Expected */ new String[] { "PureViewHid" },
         "",
         OpenOptions = new string[] { "ALLOW_HWID_MISMATCH:ENABLE,DISABLE", "ALLOW_HARDCODED_JSON:ENABLE,DISABLE" }

@@ -1157,7 +1157,7 @@ namespace AlvoNix
                     threadDiscoveryComplete.Name = "JSR.NET_USB_DiscComplete";
                     threadDiscoveryComplete.Priority = System.Threading.ThreadPriority.BelowNormal;
                     // The timer gives up to this many milliseconds for discovery to complete
-                    // before firing UP_TO_DATE itself.
+                    // before firing ACTIVE itself.
                     threadDiscoveryComplete.Start(m_iDiscoveryCompleteTimeout);
 
                 }
@@ -1205,7 +1205,7 @@ namespace AlvoNix
             {
 
                 JSRDotNET_Logger.logstrSignificant("JSRHidLibrary disc timer expired- Firing complete event. ");
-                fireDiscoveryCompleteEvent(DiscoveryStateFlags.UP_TO_DATE);
+                fireDiscoveryCompleteEvent(DiscoveryStateFlags.ACTIVE);
             }
             else
             {
@@ -1225,6 +1225,7 @@ namespace AlvoNix
             this.close();
             lock (m_instruments)
             {
+                 m_instruments.ForEach(device => device.close());
                  m_instruments.Clear();
 
             }
@@ -1241,7 +1242,7 @@ namespace AlvoNix
             //
             string exceptionMessage = String.Format("{0} Exception occurred in JSRHidLibrary handle Attach/Detach", ee.GetType().Name);
             JSRDotNET_Logger.logstrSignificant(exceptionMessage);
-            fireExceptionDiscoveryEvent(new ExceptionJSRDotNET((ERROR_CODE)(-980), exceptionMessage, (Exception)ee), true);
+            fireExceptionDiscoveryEvent(new ExceptionZALRAVEXDotNET((ERROR_CODE)(-980), exceptionMessage, (Exception)ee), true);
         }
 
 

@@ -66,6 +66,16 @@ namespace AlvoNix
         /// </summary>
         public const byte PACKETTYPE_GET_SERIALNUM = 0x08;        
 
+        /// <summary>
+        /// The packet types above under the names the EEPROM and query transactions use.
+        /// </summary>
+        public enum PACKET_TYPE : byte
+        {
+            CMD_WRITE_EEPROM = PACKETTYPE_EEPROM_WRITE,
+            CMD_READ_EEPROM = PACKETTYPE_EEPROM_READ,
+            CMD_QUERY = PACKETTYPE_QUERY
+        }
+
         // sub packet type for PACKETTYPE_QUERY
 
         public const byte PACKETSUBTYPE_GET_COUNTER = 0x00;

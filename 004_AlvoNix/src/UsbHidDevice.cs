@@ -18,7 +18,7 @@ namespace AlvoNix
         private object m_transactionLock = new object();
         private ValroLio.InstrumentIdentity m_instrumentId;
         private String m_strLastError;
-        private PulserReceiverState m_state = PulserReceiverState.STATE_CLOSED;
+        private PulserReceiverState m_state = PulserReceiverState.DETACHED;
         private bool m_bKillUsbNotifyThread = false;
         private Thread m_threadUsbNotify;
 
@@ -33,7 +33,7 @@ namespace AlvoNix
         internal UsbHidDevice(JSRHidLibrary lib, SimpleHID.HIDInfoSet hidInfo)
         {
             m_strLastError = "";
-            m_state = PulserReceiverState.STATE_CLOSED;
+            m_state = PulserReceiverState.DETACHED;
 
             m_hidInfo = hidInfo;
             m_instrumentId = new InstrumentIdentity(hidInfo.ProductString, hidInfo.SerialNumberString, "", "");
@@ -63,7 +63,7 @@ namespace AlvoNix
 
         /// <summary>
         /// open() replaces m_hidDevice without disposing the handle made in the constructor. If
-        /// Init fails, the state becomes STATE_FAILED and ExceptionJSRDotNET is thrown before any
+        /// Init fails, the state becomes ERROR and ExceptionZALRAVEXDotNET is thrown before any
         /// notify thread starts.
         /// </summary>
         private void open()
@@ -72,13 +72,13 @@ namespace AlvoNix
             {
                 m_hidDevice = new HIDDevice();
                 m_hidDevice.Init(m_hidInfo.DevicePath);
-                m_state = PulserReceiverState.STATE_OPEN;
+                m_state = PulserReceiverState.READY;
             }
             catch (Exception)
             {
                 m_strLastError = "Could not open device: " + m_hidInfo.ProductString + " serial num: " + m_hidInfo.SerialNumberString;
-                m_state = PulserReceiverState.STATE_FAILED;
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERR_DEVICE_COMMFAIL_BASE, m_strLastError);
+                m_state = PulserReceiverState.ERROR;
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, m_strLastError);
             }
 
             this.m_bKillUsbNotifyThread = false;
@@ -90,9 +90,9 @@ namespace AlvoNix
 
         /// <summary>
         /// Order matters here: the notify thread is stopped before the handle is disposed. Any
-        /// exception is swallowed so that the state always ends as STATE_CLOSED.
+        /// exception is swallowed so that the state always ends as DETACHED.
         /// </summary>
-        private void close()
+        internal void close()
         {
             try
             {
@@ -107,7 +107,7 @@ namespace AlvoNix
             {
             }
 
-            m_state = PulserReceiverState.STATE_CLOSED;
+            m_state = PulserReceiverState.DETACHED;
         }
 
         /// <summary>
