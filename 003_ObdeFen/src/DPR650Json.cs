@@ -135,7 +135,7 @@ namespace ObdeFen
                 // must already be filled in from fromBytes before this is called.
                 if (hdr.m_len == 0) 
                 {
-                    throw new ValroLio.ExceptionJSRDotNET(ValroLio.ERROR_CODE.JSRDOTNET_ERROR_INTERNAL, "JSON Header Not Initialized");
+                    throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.JSRDOTNET_ERROR_INTERNAL, "JSON Header Not Initialized");
                 }
                 blkSize = 45;
                 // Ceiling division so a partial final block still counts. Example: m_len 100 with
@@ -407,7 +407,7 @@ namespace ObdeFen
             // Caps the size of the generated product ID table.
             if (nIds > 1024)
             {
-                throw new ValroLio.ExceptionJSRDotNET(ValroLio.ERROR_CODE.JSRDOTNET_ERROR_INTERNAL, "More than 1024 product IDS not allowed.");
+                throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.JSRDOTNET_ERROR_INTERNAL, "More than 1024 product IDS not allowed.");
             }
             m_arrVendorIds = new int[1] { DEFAULT_VENDOR_ID };
             m_arrProductIds = new int[nIds];

@@ -1,6 +1,6 @@
 using System;
 using ValroLio;
-using JSRDotNET_Dpr650;
+using static ObdeFen.ZALRAVEXDotNET_Dpr650;
 
 namespace ObdeFen
 {
@@ -43,19 +43,19 @@ namespace ObdeFen
       }
 
       #region TriggerEdgePolarity
-      [PulserSetting("TriggerEdgePolarity", PulserPropertyRole.IsSupported)]
+      [PulserSetting("TriggerEdgePolarity", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool TriggerEdgePolaritySupported
       {
          // True: support for TriggerEdgePolarity exists.  False: it does not
          get { return m_TriggerEdgePolaritySupported; }
       }
 
-      [PulserSetting("TriggerEdgePolarity", PulserPropertyRole.Value)]
+      [PulserSetting("TriggerEdgePolarity", PulserPropertyRole.DIRECT)]
       public override TRIGGER_POLARITY TriggerEdgePolarity
       {
          // The polarity always reads as POSITIVE. The setter only validates the value and never
          // writes to the hardware.
-         get { return TRIGGER_POLARITY.POSITIVE; }
+         get { return TRIGGER_POLARITY.RISING; }
          set
          {
             string strPropName = "TriggerEdgePolarity";
@@ -64,15 +64,15 @@ namespace ObdeFen
       }
       #endregion
       #region Pulse Repetition Frequency
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.IsSupported)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool PulseRepetitionFrequencySupported
       {
          // True: support for PulseRepetitionFrequency exists.  False: it does not
          get { return m_PulseRepetitionFrequencySupported; }
       }
 
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.Value,
-         Units = PROPERTY_UNITS.Hertz)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.DIRECT,
+         Units = PROPERTY_UNITS.UNIT_HERTZ)]
       public override double PulseRepetitionFrequency
       {
          get
@@ -87,7 +87,7 @@ namespace ObdeFen
 
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + val.ToString() + " failure: " + txRes.ToString());
             }
 
@@ -110,7 +110,7 @@ namespace ObdeFen
 
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + resval.ToString() + " failure: " + txRes.ToString());
             }
 
@@ -138,8 +138,8 @@ namespace ObdeFen
          return intFirmwareVer;
       }
 
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.Max,
-         Units = PROPERTY_UNITS.Hertz)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.MAX,
+         Units = PROPERTY_UNITS.UNIT_HERTZ)]
       public override double PulseRepetitionFrequencyMax
       {
          get
@@ -152,8 +152,8 @@ namespace ObdeFen
          }
       }
 
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.Min,
-         Units = PROPERTY_UNITS.Hertz)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.MIN,
+         Units = PROPERTY_UNITS.UNIT_HERTZ)]
       public override double PulseRepetitionFrequencyMin
       {
          get
@@ -162,12 +162,12 @@ namespace ObdeFen
          }
       }
 
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.IndexIsSupported)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.INDEXSUPPORTED)]
       public override bool PulseRepetitionFrequencyIndexSupported
       {
          get { return m_PulseRepetitionFrequencyIndexSupported; }
       }
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.IndexValue)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.INDEX)]
       public override int PulseRepetitionFrequencyIndex
       {
          // The index always reads as 0. Its setter only validates and never writes, so the
@@ -179,7 +179,7 @@ namespace ObdeFen
             testNewValueForIndexSetting(strPropName, value);
          }
       }
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.IndexMax)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.INDEXMAX)]
       public override int PulseRepetitionFrequencyIndexMax
       {
          get
@@ -188,7 +188,7 @@ namespace ObdeFen
          }
       }
       [PulserSetting("PulseRepetitionFrequency",
-         PulserPropertyRole.Values, Units = PROPERTY_UNITS.Hertz)]
+         PulserPropertyRole.INDEXVALUES, Units = PROPERTY_UNITS.UNIT_HERTZ)]
       public override double[] PulseRepetitionFrequencyValues
       {
          get
@@ -196,7 +196,7 @@ namespace ObdeFen
             return m_PulseRepetitionFrequencyValues;
          }
       }
-      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.Numerator)]
+      [PulserSetting("PulseRepetitionFrequency", PulserPropertyRole.NUMERATOR)]
       public override int PulseRepetitionFrequencyNumerator
       {
          get { return m_PulseRepetitionFrequencyNumerator; }
@@ -204,13 +204,13 @@ namespace ObdeFen
       #endregion
 
       #region HV Supply
-      [PulserSetting("HVSupply", PulserPropertyRole.IsSupported)]
+      [PulserSetting("HVSupply", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool HVSupplySupported
       {
          // True: support for HVSupply exists.  False: it does not
          get { return m_HVSupplySupported; }
       }
-      [PulserSetting("HVSupply", PulserPropertyRole.Value, Units = PROPERTY_UNITS.Volts)]
+      [PulserSetting("HVSupply", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_VOLTS)]
       public override double HVSupply
       {
          get
@@ -225,7 +225,7 @@ namespace ObdeFen
                true, 0, out val, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + val.ToString() + " failure: " + txRes.ToString());
             }
             m_HVSupply = (double)val;
@@ -245,7 +245,7 @@ namespace ObdeFen
                false, val, out resval, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + resval.ToString() + " failure: " + txRes.ToString());
             }
             // The requested value is cached, not the value returned by the device.
@@ -270,7 +270,7 @@ namespace ObdeFen
          }
       }
 
-      [PulserSetting("HVSupply", PulserPropertyRole.Max, Units = PROPERTY_UNITS.Volts)]
+      [PulserSetting("HVSupply", PulserPropertyRole.MAX, Units = PROPERTY_UNITS.UNIT_VOLTS)]
       public override double HVSupplyMax
       {
          get
@@ -285,7 +285,7 @@ namespace ObdeFen
          }
       }
 
-      [PulserSetting("HVSupply", PulserPropertyRole.Min, Units = PROPERTY_UNITS.Volts)]
+      [PulserSetting("HVSupply", PulserPropertyRole.MIN, Units = PROPERTY_UNITS.UNIT_VOLTS)]
       public override double HVSupplyMin
       {
          get
@@ -293,12 +293,12 @@ namespace ObdeFen
             return m_HVSupplyMin;
          }
       }
-      [PulserSetting("HVSupply", PulserPropertyRole.IndexIsSupported)]
+      [PulserSetting("HVSupply", PulserPropertyRole.INDEXSUPPORTED)]
       public override bool HVSupplyIndexSupported
       {
          get { return m_HVSupplyIndexSupported; }
       }
-      [PulserSetting("HVSupply", PulserPropertyRole.IndexValue)]
+      [PulserSetting("HVSupply", PulserPropertyRole.INDEX)]
       public override int HVSupplyIndex
       {
          // The index always reads as 0, and the setter only validates and never writes.
@@ -309,7 +309,7 @@ namespace ObdeFen
             testNewValueForIndexSetting(strPropName, value);
          }
       }
-      [PulserSetting("HVSupply", PulserPropertyRole.IndexMax)]
+      [PulserSetting("HVSupply", PulserPropertyRole.INDEXMAX)]
       public override int HVSupplyIndexMax
       {
          get
@@ -317,7 +317,7 @@ namespace ObdeFen
             return m_HVSupplyIndexMax;
          }
       }
-      [PulserSetting("HVSupply", PulserPropertyRole.Values, Units = PROPERTY_UNITS.Volts)]
+      [PulserSetting("HVSupply", PulserPropertyRole.INDEXVALUES, Units = PROPERTY_UNITS.UNIT_VOLTS)]
       public override double[] HVSupplyValues
       {
          get
@@ -328,13 +328,13 @@ namespace ObdeFen
       #endregion
 
       #region Damping
-      [PulserSetting("Damping", PulserPropertyRole.IndexIsSupported)]
+      [PulserSetting("Damping", PulserPropertyRole.INDEXSUPPORTED)]
       public override bool DampingIndexSupported
       {
          get { return m_DampingIndexSupported; }
       }
 
-      [PulserSetting("Damping", PulserPropertyRole.IndexValue)]
+      [PulserSetting("Damping", PulserPropertyRole.INDEX)]
       public override int DampingIndex
       {
          get
@@ -374,23 +374,23 @@ namespace ObdeFen
                if (txRes == TRANSACTIONRESULT.SUCCESS)
                {
                   JSRDotNET_Logger.logstrSignificant("set " + strPropName + " succeeded.  uint32: " + resval);
-                  this.sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INT);
+                  this.sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INTEGER);
                }
             }
 
          }
       }
-      [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.IsSupported)]
+      [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool PulserEnergyCapacitorValuesSupported
       {
          get { return true; }
       }
-      [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.Value)]
+      [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.DIRECT)]
       public override double[] PulserEnergyCapacitorValues
       {
          get { return m_pulserEnergyCapacitorValues; }
       }
-      [PulserSetting("MaximumPowerDissipation", PulserPropertyRole.Value, Units = PROPERTY_UNITS.Watts)]
+      [PulserSetting("MaximumPowerDissipation", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_WATTS)]
       public double PulserMaximumPowerDissipation
       {
          get { return m_pulserMaximumPowerDissipation; }
@@ -400,17 +400,17 @@ namespace ObdeFen
          {
          }
       }
-      [PulserSetting("PulserMaxPRFs", PulserPropertyRole.IsSupported)]
+      [PulserSetting("PulserMaxPRFs", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool PulserMaxPRFsSupported
       {
          get { return true; }
       }
-      [PulserSetting("PulserMaxPRFs", PulserPropertyRole.Value, Units = PROPERTY_UNITS.Hertz)]
+      [PulserSetting("PulserMaxPRFs", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_HERTZ)]
       public override double[] PulserMaxPRFs
       {
          get { return m_pulserMaxPRFs; }
       }
-      [PulserSetting("Damping", PulserPropertyRole.IndexMax)]
+      [PulserSetting("Damping", PulserPropertyRole.INDEXMAX)]
       public override int DampingIndexMax
       {
          get
@@ -418,7 +418,7 @@ namespace ObdeFen
             return m_DampingIndexMax;
          }
       }
-      [PulserSetting("Damping", PulserPropertyRole.Values, Units = PROPERTY_UNITS.Ohms)]
+      [PulserSetting("Damping", PulserPropertyRole.INDEXVALUES, Units = PROPERTY_UNITS.UNIT_OHMS)]
       public override double[] DampingValues
       {
          get
@@ -429,13 +429,13 @@ namespace ObdeFen
       #endregion
 
       #region Pulse Energy
-      [PulserSetting("PulseEnergy", PulserPropertyRole.IndexIsSupported)]
+      [PulserSetting("PulseEnergy", PulserPropertyRole.INDEXSUPPORTED)]
       public override bool PulseEnergyIndexSupported
       {
          get { return m_PulseEnergyIndexSupported; }
       }
 
-      [PulserSetting("PulseEnergy", PulserPropertyRole.IndexValue)]
+      [PulserSetting("PulseEnergy", PulserPropertyRole.INDEX)]
       public override int PulseEnergyIndex
       {
          get
@@ -498,7 +498,7 @@ namespace ObdeFen
                   JSRDotNET_Logger.logstrSignificant("set " + strPropName + " succeeded.  uint32: " + resval);
                   // Reading PulseEnergyIndex here reads back from the device and itself repeats
                   // the max-PRF check, so the limit may be handled twice in one set.
-                  this.sendStatusChange("PulseEnergyIndex", PulseEnergyIndex, PulserPropertyDataType.INT);
+                  this.sendStatusChange("PulseEnergyIndex", PulseEnergyIndex, PulserPropertyDataType.INTEGER);
                   double lnumiprf = recalculateMaxPRF();
                   if (m_PulseRepetitionFrequencyMax != lnumiprf)
                   {
@@ -517,7 +517,7 @@ namespace ObdeFen
          }
       }
 
-      [PulserSetting("PulseEnergy", PulserPropertyRole.IndexMax)]
+      [PulserSetting("PulseEnergy", PulserPropertyRole.INDEXMAX)]
       public override int PulseEnergyIndexMax
       {
          get
@@ -525,7 +525,7 @@ namespace ObdeFen
             return m_PulseEnergyIndexMax;
          }
       }
-      [PulserSetting("PulseEnergy", PulserPropertyRole.Values)]
+      [PulserSetting("PulseEnergy", PulserPropertyRole.INDEXVALUES)]
       public override string[] PulseEnergyValueNames
       {
          get
@@ -538,7 +538,7 @@ namespace ObdeFen
 
       #region TriggerEnable
 
-      [PulserSetting("TriggerEnable", PulserPropertyRole.Value, IsVolatile = true)]
+      [PulserSetting("TriggerEnable", PulserPropertyRole.DIRECT, IsVolatile = true)]
       public override bool TriggerEnable
       {
          //if true, triggered pulses should be produced when the trigger occurs.
@@ -552,7 +552,7 @@ namespace ObdeFen
 
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
@@ -574,7 +574,7 @@ namespace ObdeFen
                   false, triggerenable, out resttriggerenable, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
@@ -584,23 +584,23 @@ namespace ObdeFen
       }
       #endregion
       #region TriggerSource
-      [PulserSetting("TriggerSource", PulserPropertyRole.EnumValueIsSupported, IndexValue = (int)TRIGGER_SOURCE.EXTERNAL)]
+      [PulserSetting("TriggerSource", PulserPropertyRole.SPECIFICVALUESUPPORTED, IndexValue = (int)TRIGGER_SOURCE.EXTERNAL)]
       public override bool TriggerSourceExternalSupported
       {
          get { return m_TriggerSourceExternalSupported; }
       }
-      [PulserSetting("TriggerSource", PulserPropertyRole.EnumValueIsSupported, IndexValue = (int)TRIGGER_SOURCE.INTERNAL)]
+      [PulserSetting("TriggerSource", PulserPropertyRole.SPECIFICVALUESUPPORTED, IndexValue = (int)TRIGGER_SOURCE.INTERNAL)]
       public override bool TriggerSourceInternalSupported
       {
          get { return m_TriggerSourceInternalSupported; }
       }
-      [PulserSetting("TriggerSource", PulserPropertyRole.EnumValueIsSupported, IndexValue = (int)TRIGGER_SOURCE.SLAVE)]
+      [PulserSetting("TriggerSource", PulserPropertyRole.SPECIFICVALUESUPPORTED, IndexValue = (int)TRIGGER_SOURCE.SLAVE)]
       public override bool TriggerSourceSlaveSupported
       {
          get { return m_TriggerSourceSlaveSupported; }
       }
 
-      [PulserSetting("PulserTriggerSource", PulserPropertyRole.IndexValue)]
+      [PulserSetting("PulserTriggerSource", PulserPropertyRole.INDEX)]
       public override int PulserTriggerSourceIndex
       {
          get
@@ -615,7 +615,7 @@ namespace ObdeFen
                         true, 0, out devicetriggersrc, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
             // The raw device code is cast straight to TRIGGER_SOURCE, so this getter returns the
@@ -663,16 +663,16 @@ namespace ObdeFen
                   false, triggerenable, out resttriggerenable, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
             JSRDotNET_Logger.logstrSignificant("set " + strPropName + " succeeded.  (unmapped) oldvalue: " + resttriggerenable + " newval: " + triggerenable);
-            this.sendStatusChange("PulserTriggerSourceIndex", value, PulserPropertyDataType.INT);
-            this.sendStatusChange("TriggerSource", TriggerSource, PulserPropertyDataType.ENUM_TRIGGER_SOURCE);
+            this.sendStatusChange("PulserTriggerSourceIndex", value, PulserPropertyDataType.INTEGER);
+            this.sendStatusChange("TriggerSource", TriggerSource, PulserPropertyDataType.ENUM);
          }
       }
-      [PulserSetting("PulserTriggerSource", PulserPropertyRole.IndexMax)]
+      [PulserSetting("PulserTriggerSource", PulserPropertyRole.INDEXMAX)]
       public override int PulserTriggerSourceIndexMax
       {
          get
@@ -686,7 +686,7 @@ namespace ObdeFen
                return 1;
          }
       }
-      [PulserSetting("PulserTriggerSource", PulserPropertyRole.Values)]
+      [PulserSetting("PulserTriggerSource", PulserPropertyRole.INDEXVALUES)]
       public override string[] PulserTriggerSourceValueNames
       {
          get
@@ -705,7 +705,7 @@ namespace ObdeFen
          }
       }
 
-      [PulserSetting("TriggerSource", PulserPropertyRole.Value)]
+      [PulserSetting("TriggerSource", PulserPropertyRole.DIRECT)]
       public override TRIGGER_SOURCE TriggerSource
       {
          // gets and returns the trigger state (TRIGGER_SOURCE)
@@ -720,7 +720,7 @@ namespace ObdeFen
                true, 0, out devicetriggersrc, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
             triggerstate = (TRIGGER_SOURCE)(int)devicetriggersrc;
@@ -744,19 +744,19 @@ namespace ObdeFen
                   false, devicetriggersrc, out resttriggerenable, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
             JSRDotNET_Logger.logstrSignificant("set " + strPropName + " succeeded.  oldvalue: " + resttriggerenable + " newval: " + devicetriggersrc);
-            this.sendStatusChange("TriggerSource", TriggerSource, PulserPropertyDataType.ENUM_TRIGGER_SOURCE);
+            this.sendStatusChange("TriggerSource", TriggerSource, PulserPropertyDataType.ENUM);
          }
       }
       #endregion
 
       #region MaxFrequency
 
-      [PulserSetting("MaxFrequency", PulserPropertyRole.Value, Units = PROPERTY_UNITS.MegaHertz)]
+      [PulserSetting("MaxFrequency", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_MEGAHERTZ)]
       public override double MaxFrequency
       {
          get
@@ -768,13 +768,13 @@ namespace ObdeFen
 
       #region TriggerImpedance
 
-      [PulserSetting("TriggerImpedance", PulserPropertyRole.Value, Units = PROPERTY_UNITS.Ohms)]
+      [PulserSetting("TriggerImpedance", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_OHMS)]
       public override TRIGGER_IMPEDANCE TriggerImpedance
       {
          get
          {
             uint stateSetting;
-            TRIGGER_IMPEDANCE triggerimpedance = TRIGGER_IMPEDANCE.HIGH;
+            TRIGGER_IMPEDANCE triggerimpedance = TRIGGER_IMPEDANCE.HIGH_Z;
             string strPropName = "TriggerImpedance";
             TRANSACTIONRESULT txRes;
 
@@ -783,7 +783,7 @@ namespace ObdeFen
 
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
@@ -792,11 +792,11 @@ namespace ObdeFen
             // one, reads as LOW.
             if (stateSetting == (uint)BULK_GETSET_COMMAND.TRIGGER_IMP_100K_VALUE)
             {
-               triggerimpedance = TRIGGER_IMPEDANCE.HIGH;
+               triggerimpedance = TRIGGER_IMPEDANCE.HIGH_Z;
             }
             else
             {
-               triggerimpedance = TRIGGER_IMPEDANCE.LOW;
+               triggerimpedance = TRIGGER_IMPEDANCE.LOW_Z;
             }
             return triggerimpedance;
          }
@@ -804,7 +804,7 @@ namespace ObdeFen
          set
          {
             // LOW is written as the 50 code. Any other enum value is written as the 100K code.
-            uint newVal = (uint)(value == TRIGGER_IMPEDANCE.LOW ? (byte)BULK_GETSET_COMMAND.TRIGGER_IMP_50_VALUE : (byte)BULK_GETSET_COMMAND.TRIGGER_IMP_100K_VALUE);
+            uint newVal = (uint)(value == TRIGGER_IMPEDANCE.LOW_Z ? (byte)BULK_GETSET_COMMAND.TRIGGER_IMP_50_VALUE : (byte)BULK_GETSET_COMMAND.TRIGGER_IMP_100K_VALUE);
             uint returnVal;
             string strPropName = "TriggerImpedance";
             TRANSACTIONRESULT txRes;
@@ -815,17 +815,17 @@ namespace ObdeFen
                   false, newVal, out returnVal, null);
             if (txRes != TRANSACTIONRESULT.SUCCESS)
             {
-               throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
+               throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
             JSRDotNET_Logger.logstrSignificant("set " + strPropName + " succeeded.  uint32: " + returnVal);
             // The change is reported with the trigger-source data type.
-            this.sendStatusChange("TriggerImpedance", TriggerImpedance, PulserPropertyDataType.ENUM_TRIGGER_SOURCE);
+            this.sendStatusChange("TriggerImpedance", TriggerImpedance, PulserPropertyDataType.ENUM);
          }
       }
 
-      [PulserSetting("TriggerImpedance", PulserPropertyRole.IsSupported)]
+      [PulserSetting("TriggerImpedance", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool TriggerImpedanceSupported
       {
          get { return m_TriggerImpedanceSupported; }
@@ -834,14 +834,14 @@ namespace ObdeFen
 
       #region PulserImpedance
 
-      [PulserSetting("PulserImpedance", PulserPropertyRole.Value)]
+      [PulserSetting("PulserImpedance", PulserPropertyRole.DIRECT)]
       public override PULSER_IMPEDANCE PulserImpedance
       {
-         get { throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSUPPORTED_FEATURE, "Error, setting 'PulserImpedance' is not supported for this product."); }
+         get { throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSUPPORTED_FEATURE, "Error, setting 'PulserImpedance' is not supported for this product."); }
 
-         set { throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSUPPORTED_FEATURE, "Error, setting 'PulserImpedance' is not supported for this product."); }
+         set { throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSUPPORTED_FEATURE, "Error, setting 'PulserImpedance' is not supported for this product."); }
       }
-      [PulserSetting("PulserImpedance", PulserPropertyRole.IsSupported)]
+      [PulserSetting("PulserImpedance", PulserPropertyRole.DIRECTSUPPORTED)]
       public override bool PulserImpedanceSupported
       {
          get { return m_PulserImpedanceSupported; }
@@ -850,7 +850,7 @@ namespace ObdeFen
 
       #region EnergyPerPulse
 
-      [PulserSetting("EnergyPerPulse", PulserPropertyRole.Value, IsVolatile = true, Units = PROPERTY_UNITS.Joules)]
+      [PulserSetting("EnergyPerPulse", PulserPropertyRole.DIRECT, IsVolatile = true, Units = PROPERTY_UNITS.UNIT_JOULES)]
       public override double EnergyPerPulse
       {
          get

@@ -51,7 +51,7 @@ namespace ObdeFen
         /// Returns whether the pulser is pulsing. 
         /// 0=No, 1=Yes.
         /// </summary>
-        [PulserSetting("PulserIsPulsing", PulserPropertyRole.Value, IsVolatile = true)]
+        [PulserSetting("PulserIsPulsing", PulserPropertyRole.DIRECT, IsVolatile = true)]
         public override IS_PULSING PulserIsPulsing
         {
             get
@@ -60,11 +60,11 @@ namespace ObdeFen
                 // fresh as the last state update.
                 if (m_rcvrState.rcvr_Trig_Active == (uint)0)
                 {
-                    return IS_PULSING.NO;
+                    return IS_PULSING.INACTIVE;
                 }
                 else
                 {
-                    return IS_PULSING.YES;
+                    return IS_PULSING.ACTIVE;
                 }
             }
         }
@@ -74,12 +74,12 @@ namespace ObdeFen
         /// <summary>
         /// Returns whether the pulser is in a power limit state
         /// </summary>
-        [PulserSetting("PulserPowerLimitStatus", PulserPropertyRole.Value, IsVolatile = true)]
+        [PulserSetting("PulserPowerLimitStatus", PulserPropertyRole.DIRECT, IsVolatile = true)]
         public override POWER_LIMIT PulserPowerLimitStatus
         {
             get
             {
-                POWER_LIMIT ret = POWER_LIMIT.NOT_RELEVANT;
+                POWER_LIMIT ret = POWER_LIMIT.UNKNOWN;
 
                 // With HV disabled, droop means nothing, so NOT_RELEVANT is returned and
                 // HVMeasurement is not read.
@@ -91,14 +91,14 @@ namespace ObdeFen
                     double programmedHV = m_rcvrState.hv_LoByte + ((m_rcvrState.hv_HiByte) * 256);
                     // Power limit is ON when the measured HV sags below the programmed HV by at
                     // least PULSERPOWERLIMIT_DROOPTHRESHOLD. A smaller droop reports OFF.
-                    ret = ((programmedHV - actualHV) < PULSERPOWERLIMIT_DROOPTHRESHOLD) ? POWER_LIMIT.OFF : POWER_LIMIT.ON;
+                    ret = ((programmedHV - actualHV) < PULSERPOWERLIMIT_DROOPTHRESHOLD) ? POWER_LIMIT.WITHIN_LIMIT : POWER_LIMIT.OVER_LIMIT;
                 }
 
                 return ret;
             }
         }
 
-        [PulserSetting("PulserTriggerCount", PulserPropertyRole.Value, IsVolatile = true)]
+        [PulserSetting("PulserTriggerCount", PulserPropertyRole.DIRECT, IsVolatile = true)]
         public override int PulserTriggerCount
         {
             get 
@@ -115,7 +115,7 @@ namespace ObdeFen
         /// <summary>
         /// Gathers whether or not supports the pulser internal trigger counter.
         /// </summary>
-        [PulserSetting("PulserTriggerCount", PulserPropertyRole.Supported)]
+        [PulserSetting("PulserTriggerCount", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserTriggerCountSupported
         {
              get {   return m_PulserTriggerCountSupported; }
@@ -139,7 +139,7 @@ namespace ObdeFen
                 string settingName = "HVSupplyEnable";
                 // The first argument is true only for PulserReceiverIndex 0. It selects which unit
                 // the transaction targets.
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     (byte)17,   // JSR_CMD17_HV_ENABLE
                     true,
@@ -147,9 +147,9 @@ namespace ObdeFen
                     out value,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName +" failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName +" failure: " + res.ToString());
                 }
                 else
                 {
@@ -174,7 +174,7 @@ namespace ObdeFen
 
                 JSRDotNET_Logger.logstrSignificant(((System.String)settingName) + " getting set to " + value);
 
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     17,         // JSR_CMD17_HV_ENABLE
                     false,
@@ -182,9 +182,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -208,7 +208,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("HVSupplyEnable", PulserPropertyRole.Supported)]
+        [PulserSetting("HVSupplyEnable", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool HVSupplyEnableSupported
         {
             get { return m_HVSupplyEnableSupported; }
@@ -247,7 +247,7 @@ namespace ObdeFen
         /// <summary>
         /// Minimum value of TriggerSenseLevel
         /// </summary>
-        [PulserSetting(CustomSettingName_TriggerSenseLevel, PulserPropertyRole.Minimum, Units = PROPERTY_UNITS.NOT_RELEVANT)]
+        [PulserSetting(CustomSettingName_TriggerSenseLevel, PulserPropertyRole.MIN, Units = PROPERTY_UNITS.UNIT_NONE)]
         public int TriggerSenseLevelMin
         {
             // Min and max are both 127, so 127 is the only value validation can accept.
@@ -258,7 +258,7 @@ namespace ObdeFen
         /// <summary>
         /// Maximum value of TriggerSenseLevel
         /// </summary>
-        [PulserSetting(CustomSettingName_TriggerSenseLevel, PulserPropertyRole.Maximum, Units = PROPERTY_UNITS.NOT_RELEVANT)]
+        [PulserSetting(CustomSettingName_TriggerSenseLevel, PulserPropertyRole.MAX, Units = PROPERTY_UNITS.UNIT_NONE)]
         public int TriggerSenseLevelMax
         {
             get { return 127; }
@@ -311,7 +311,7 @@ namespace ObdeFen
         /// <summary>
         /// Min bridge pulse width
         /// </summary>
-        [PulserSetting(CustomSettingName_BridgePulseWidth, PulserPropertyRole.Minimum, IsFactoryProperty = true )]
+        [PulserSetting(CustomSettingName_BridgePulseWidth, PulserPropertyRole.MIN, IsFactoryProperty = true )]
         public int BridgePulseWidthMin
         {
             // Min equals max (15), so the only value that passes validation is 15.
@@ -321,7 +321,7 @@ namespace ObdeFen
         /// <summary>
         /// Max bridge pulse width
         /// </summary>
-        [PulserSetting(CustomSettingName_BridgePulseWidth, PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_BridgePulseWidth, PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int BridgePulseWidthMax
         {
             get { return 15; }
@@ -330,14 +330,14 @@ namespace ObdeFen
         /// <summary>
         /// Allows user to set the bridge pulse width (negative pulse) level in nanoseconds.
         /// </summary>
-        [PulserSetting(CustomSettingName_BridgePulseWidth, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_BridgePulseWidth, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int BridgePulseWidth
         {
             get
             {        //JSR_CMD_BRIDGEPULSEWIDTH            26
                 uint propVal;
                 string settingName = CustomSettingName_BridgePulseWidth;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     26,
                     true,
@@ -345,9 +345,9 @@ namespace ObdeFen
                     out propVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -367,11 +367,11 @@ namespace ObdeFen
                 {
                     // The '{0}' placeholder is never formatted, so the message carries the literal
                     // braces.
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                 }
 
                 testNewValueForSetting(settingName, value);
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     26/*write*/,
                     false,
@@ -379,9 +379,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -396,7 +396,7 @@ namespace ObdeFen
         /// <summary>
         /// Min gain boost
         /// </summary>
-        [PulserSetting(CustomSettingName_GainBoost, PulserPropertyRole.Minimum)]
+        [PulserSetting(CustomSettingName_GainBoost, PulserPropertyRole.MIN)]
         public int GainBoostMin
         {
             get { return 0; }
@@ -405,7 +405,7 @@ namespace ObdeFen
         /// <summary>
         /// Max gain boost
         /// </summary>
-        [PulserSetting(CustomSettingName_GainBoost, PulserPropertyRole.Maximum)]
+        [PulserSetting(CustomSettingName_GainBoost, PulserPropertyRole.MAX)]
         public int GainBoostMax
         {
             // GainBoost is an on/off flag stored as an int: 0 off, 1 on.
@@ -423,7 +423,7 @@ namespace ObdeFen
             {
                 uint propVal;
                 string settingName = CustomSettingName_GainBoost;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     28, // JSR_CMD_GAINBOOST
                     true,
@@ -431,9 +431,9 @@ namespace ObdeFen
                     out propVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -450,7 +450,7 @@ namespace ObdeFen
                 // This is not a factory property, so only the 0..1 range check guards the write.
                 testNewValueForSetting(settingName, value);
 
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     28, // JSR_CMD_GAINBOOST
                     false,
@@ -458,9 +458,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -473,7 +473,7 @@ namespace ObdeFen
         /// <summary>
         /// Min recv switch width
         /// </summary>
-        [PulserSetting(CustomSettingName_RecvSwitchWidth, PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RecvSwitchWidth, PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int RecvSwitchWidthMin
         {
             // Min equals max (33), so 33 is the only value validation accepts.
@@ -482,7 +482,7 @@ namespace ObdeFen
         /// <summary>
         /// Max recv switch width
         /// </summary>
-        [PulserSetting(CustomSettingName_RecvSwitchWidth, PulserPropertyRole.Maximum, IsFactoryProperty = true )]
+        [PulserSetting(CustomSettingName_RecvSwitchWidth, PulserPropertyRole.MAX, IsFactoryProperty = true )]
         public int RecvSwitchWidthMax
         {
             get { return 33; }
@@ -492,14 +492,14 @@ namespace ObdeFen
         /// Controls the recovery time that the receiver electronics are disabled after 
         /// the ultrasonic pulse is transmitted, in nanoseconds.
         /// </summary>
-        [PulserSetting(CustomSettingName_RecvSwitchWidth, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RecvSwitchWidth, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int RecvSwitchWidth
         {
             get
             {        //JSR_CMD_RESWITCHWIDTH            27
                 uint propVal;
                 string settingName = CustomSettingName_RecvSwitchWidth;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     27 /* read grd_RESWIDTH*/,
                     true,
@@ -507,9 +507,9 @@ namespace ObdeFen
                     out propVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -525,12 +525,12 @@ namespace ObdeFen
 
                 if (!m_bFactoryMode)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                 }
 
                 testNewValueForSetting(settingName, value);
 
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     27,
                     false,
@@ -538,9 +538,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -553,7 +553,7 @@ namespace ObdeFen
         /// <summary>
         /// Min calibration mode
         /// </summary>
-        [PulserSetting(CustomSettingName_CalModeEnable, PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_CalModeEnable, PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int CalModeEnableMin 
         {
             get { return 0; }
@@ -562,7 +562,7 @@ namespace ObdeFen
         /// <summary>
         /// Max calibration mode
         /// </summary>
-        [PulserSetting(CustomSettingName_CalModeEnable, PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_CalModeEnable, PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int CalModeEnableMax
         {
             // Calibration modes range 0..6 inclusive.
@@ -572,14 +572,14 @@ namespace ObdeFen
         /// <summary>
         /// CalModeEnable: For calibration of accurate extraction of RF amplitude. 
         /// </summary>
-        [PulserSetting(CustomSettingName_CalModeEnable, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_CalModeEnable, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int CalModeEnable
         {
             get
             {
                 uint propVal;
                 string settingName = CustomSettingName_CalModeEnable;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     29, // JSR_CMD29_CALMODE_ENABLE 
                     true,
@@ -587,9 +587,9 @@ namespace ObdeFen
                     out propVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -605,11 +605,11 @@ namespace ObdeFen
 
                 if (!m_bFactoryMode)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                 }
 
                 testNewValueForSetting(settingName, value);
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     29,   // JSR_CMD29_CALMODE_ENABLE
                     false,
@@ -617,9 +617,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -631,7 +631,7 @@ namespace ObdeFen
         /// <summary>
         /// Min PulserDiagMode
         /// </summary>
-        [PulserSetting(CustomSettingName_PulserDiagMode, PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_PulserDiagMode, PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int PulserDiagModeMin
         {
             get { return 0; }
@@ -640,7 +640,7 @@ namespace ObdeFen
         /// <summary>
         /// Max PulserDiagMode
         /// </summary>
-        [PulserSetting(CustomSettingName_PulserDiagMode, PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_PulserDiagMode, PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int PulserDiagModeMax
         {
             // Diagnostic modes range 0..4 inclusive.
@@ -650,7 +650,7 @@ namespace ObdeFen
         /// <summary>
         /// Pulser diagnostic mode. Reads 0 when no pulser is present.
         /// </summary>
-        [PulserSetting(CustomSettingName_PulserDiagMode, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_PulserDiagMode, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int PulserDiagMode
         {
             get
@@ -665,7 +665,7 @@ namespace ObdeFen
                 if (IsPulserPresent) //need to check this because we might be connected with old rcvr config
                 {
                     string settingName = CustomSettingName_PulserDiagMode;
-                    JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                    ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                         m_prId.PulserReceiverIndex == (int)0,
                         42, // JSR_CMD_PulserDiagMode
                         true,
@@ -673,9 +673,9 @@ namespace ObdeFen
                         out propVal,
                         null);
 
-                    if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                    if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                     }
                     else
                     {
@@ -696,12 +696,12 @@ namespace ObdeFen
 
                     if (!m_bFactoryMode)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                     }
 
                     // Unlike the other factory setters, there is no testNewValueForSetting call
                     // here, so the 0..4 range is not enforced before sending.
-                    JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                    ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                         m_prId.PulserReceiverIndex == (int)0,
                         42,   // JSR_CMD_PulserDiagMode
                         false,
@@ -709,9 +709,9 @@ namespace ObdeFen
                         out oldPropVal,
                         null);
 
-                    if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                    if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                     }
                     else
                     {
@@ -725,7 +725,7 @@ namespace ObdeFen
         /// <summary>
         /// Min FACTORYCODE
         /// </summary>
-        [PulserSetting("FactoryCode", PulserPropertyRole.Minimum)]
+        [PulserSetting("FactoryCode", PulserPropertyRole.MIN)]
         public int FactoryCodeMin
         {
             // The full int range is published, so validation places no limit on the response
@@ -736,7 +736,7 @@ namespace ObdeFen
         /// <summary>
         /// Max FACTORYCODE
         /// </summary>
-        [PulserSetting("FactoryCode", PulserPropertyRole.Maximum)]
+        [PulserSetting("FactoryCode", PulserPropertyRole.MAX)]
         public int FactoryCodeMax
         {
             get { return int.MaxValue; }
@@ -746,7 +746,7 @@ namespace ObdeFen
         /// FactoryCode: Reading returns the current challenge code. Writing the matching response enables
         /// factory mode (see FactoryModeEnabled); any write issues a new challenge code.
         /// </summary>
-        [PulserSetting("FactoryCode", PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting("FactoryCode", PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int FactoryCode
         {
             get
@@ -806,7 +806,7 @@ namespace ObdeFen
         /// <summary>
         /// Min gain offset
         /// </summary>
-        [PulserSetting(CustomSettingName_RPGainCal, PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RPGainCal, PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int GainOffsetMin
         {
             get { return 0; }
@@ -815,7 +815,7 @@ namespace ObdeFen
         /// <summary>
         /// Max gain offset
         /// </summary>
-        [PulserSetting(CustomSettingName_RPGainCal, PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RPGainCal, PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int GainOffsetMax
         {
             // Gain offset range is 0..30.
@@ -826,7 +826,7 @@ namespace ObdeFen
         /// <summary>
         /// GainOffset: For calibration of accurate extraction of RF amplitude. 
         /// </summary>
-        [PulserSetting(CustomSettingName_RPGainCal, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RPGainCal, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int GainOffset
         {
             get
@@ -834,7 +834,7 @@ namespace ObdeFen
                 //JSR_CMD_RPGAINCAL            30
                 uint GainOffsetValue;
                 string settingName = CustomSettingName_RPGainCal;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     30, // JSR_CMD_RPGAINCAL
                     true,
@@ -842,9 +842,9 @@ namespace ObdeFen
                     out GainOffsetValue,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -860,11 +860,11 @@ namespace ObdeFen
 
                 if (!m_bFactoryMode)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                 }
 
                 testNewValueForSetting(settingName, value);
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     30,   //JSR_CMD_RPGAINCAL
                     false,
@@ -872,9 +872,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -889,7 +889,7 @@ namespace ObdeFen
         /// <summary>
         /// Allow querry for whether or not we support the IsPulserPresent property
         /// </summary>
-        [PulserSetting("IsPulserPresent", PulserPropertyRole.Supported, IsFactoryProperty = false)]
+        [PulserSetting("IsPulserPresent", PulserPropertyRole.DIRECTSUPPORTED, IsFactoryProperty = false)]
         public override bool IsPulserPresentSupported
         {
             get
@@ -901,7 +901,7 @@ namespace ObdeFen
         /// <summary>
         /// Returns whether a pulser is attached to the receiver.
         /// </summary>
-        [PulserSetting("IsPulserPresent", PulserPropertyRole.Value, IsFactoryProperty = false)]
+        [PulserSetting("IsPulserPresent", PulserPropertyRole.DIRECT, IsFactoryProperty = false)]
         public override bool IsPulserPresent
         {
             get
@@ -922,14 +922,14 @@ namespace ObdeFen
         /// <summary>
         /// Min MaxtrailingAtten
         /// </summary>
-        [PulserSetting("MaxTrailingAtten", PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting("MaxTrailingAtten", PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int MaxTrailingAttenMin
         {
             // MaxTrailingAtten range is 32..52. Only the bounds are declared here.
             get { return 32; }
         }
 
-        [PulserSetting("MaxTrailingAtten", PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting("MaxTrailingAtten", PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int MaxTrailingAttenMax
         {
             get { return 52; }
@@ -940,7 +940,7 @@ namespace ObdeFen
         /// <summary>
         /// Min hv supply HV_Supply_Cutoff
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVCutoff, PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVCutoff, PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int HV_Supply_CutoffMin
         {
             get { return  0; } 
@@ -949,7 +949,7 @@ namespace ObdeFen
         /// <summary>
         /// Max hv supply HV_Supply_Cutoff
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVCutoff, PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVCutoff, PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int HV_Supply_CutoffMax
         {
             // 0xFFFF is 65,535 volts, the top of the documented range. A value of 0 disables the
@@ -962,7 +962,7 @@ namespace ObdeFen
         /// Value set from 0 to 65,535.  This functionality is external from the machine’s overload detection.
         /// The cutoff property has nothing to do with Power Limit detection (which has a fixed droop internal calculation).
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVCutoff, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVCutoff, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int HV_Supply_Cutoff
         {
             get
@@ -970,7 +970,7 @@ namespace ObdeFen
                 //JSR_CMD_RCVR_RSET_HV_CUTOFF 61
                 uint propVal;
                 string settingName = CustomSettingName_RcvrHVCutoff;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     61, // JSR_CMD_RCVR_RSET_HV_CUTOFF 
                     true,
@@ -978,9 +978,9 @@ namespace ObdeFen
                     out propVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -996,13 +996,13 @@ namespace ObdeFen
 
                 if (!m_bFactoryMode)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                 }
 
                 // Negative values are rejected by the 0..0xFFFF range check before the cast to
                 // uint could wrap them.
                 testNewValueForSetting(settingName, value);
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     61,   // JSR_CMD_RCVR_RSET_HV_CUTOFF
                     false,
@@ -1010,9 +1010,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -1025,7 +1025,7 @@ namespace ObdeFen
         /// <summary>
         /// Min hv supply HV_Supply_Amps_Cutoff
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVAmpsCutoff, PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVAmpsCutoff, PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int HV_Supply_Amps_CutoffMin
         {
             get { return 0; }
@@ -1034,7 +1034,7 @@ namespace ObdeFen
         /// <summary>
         /// Max hv supply HV_Supply_Amps_Cutoff
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVAmpsCutoff, PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVAmpsCutoff, PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int HV_Supply_Amps_CutoffMax
         {
             // 0xFFFF is 65,535 mA, the top of the documented range. A value of 0 disables the
@@ -1046,7 +1046,7 @@ namespace ObdeFen
         /// HV power turns off when Amperage[not the same as power] > HV_Supply_Amps_Cutoff in mA. Inactive if 0. The default value is 0. 
         /// Value set from 0 to 65,535.  
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVAmpsCutoff, PulserPropertyRole.Value, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVAmpsCutoff, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int HV_Supply_Amps_Cutoff
         {
             get
@@ -1054,7 +1054,7 @@ namespace ObdeFen
                 //JSR_CMD_RCVR_RSET_HV_AMP_CUTOFF 62
                 uint propVal;
                 string settingName = CustomSettingName_RcvrHVAmpsCutoff;
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     62, // JSR_CMD_RCVR_RSET_HV_AMP_CUTOFF 
                     true,
@@ -1062,9 +1062,9 @@ namespace ObdeFen
                     out propVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error reading " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -1079,11 +1079,11 @@ namespace ObdeFen
                 string settingName = CustomSettingName_RcvrHVAmpsCutoff;
                 if (!m_bFactoryMode)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_INVALID_VALUE_ERROR, "Error, the property '{0}',  can only be written when in Factory mode.");
                 }
 
                 testNewValueForSetting(settingName, value);
-                JSRDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
+                ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
                     62,   // JSR_CMD_RCVR_RSET_HV_AMP_CUTOFF
                     false,
@@ -1091,9 +1091,9 @@ namespace ObdeFen
                     out oldPropVal,
                     null);
 
-                if (res != JSRDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                 }
                 else
                 {
@@ -1106,7 +1106,7 @@ namespace ObdeFen
         /// <summary>
         /// Min HV_Supply_Cutoff_CountCount
         /// </summary>
-        [PulserSetting("RcvrHVCutoffCount", PulserPropertyRole.Minimum, IsFactoryProperty = true)]
+        [PulserSetting("RcvrHVCutoffCount", PulserPropertyRole.MIN, IsFactoryProperty = true)]
         public int HV_Supply_Cutoff_DelayMin
         {
             // These bounds are published under the setting name RcvrHVCutoffCount even though the
@@ -1117,7 +1117,7 @@ namespace ObdeFen
         /// <summary>
         /// Max HV_Supply_Cutoff_CountCount
         /// </summary>
-        [PulserSetting("RcvrHVCutoffCount", PulserPropertyRole.Maximum, IsFactoryProperty = true)]
+        [PulserSetting("RcvrHVCutoffCount", PulserPropertyRole.MAX, IsFactoryProperty = true)]
         public int HV_Supply_Cutoff_DelayMax
         {
             // 0x7FFF is 32,767, the upper bound for RcvrHVCutoffCount.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ValroLio;
-using JSRDotNET_Dpr650;
+using static ObdeFen.ZALRAVEXDotNET_Dpr650;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO.Compression;
@@ -10,13 +10,13 @@ namespace ObdeFen
 {
     public partial class DPR650_JSRHidPulserReceiver : PulserReceiverBase
     {
-        [PulserSetting("UnitModelName", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("UnitModelName", PulserPropertyRole.DIRECT)]
         public override string UnitModelName {
             get { 
                 // Only the primary receiver holds the model name, so a secondary receiver raises
                 // an error instead of reading EEPROM.
                 if (m_bIsPrimary == false)
-                    throw new ExceptionJSRDotNET(ERROR_CODE.PR_ERROR, "Unit Model Name not supported on secondary receivers!");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PR_ERROR, "Unit Model Name not supported on secondary receivers!");
                 string strRval = String.Empty;
                 byte[] bytes1 = new byte[NUM_HV_CAL_VOLTAGES];
                 byte[] bytes2 = new byte[NUM_HV_CAL_VOLTAGES];
@@ -41,7 +41,7 @@ namespace ObdeFen
                 if (m_bFactoryMode)
                 {
                     if (m_bIsPrimary == false)
-                        throw new ExceptionJSRDotNET(ERROR_CODE.PR_ERROR, "Unit Model Name not supported on secondary receivers!");
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PR_ERROR, "Unit Model Name not supported on secondary receivers!");
                     m_strUnitModelNum = value;
 
                     // The string is packed into 32 bytes and then split at the same offsets that
@@ -64,14 +64,14 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("AutoClearStats", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("AutoClearStats", PulserPropertyRole.DIRECT)]
         public bool AutoClearStats
         {
             get { return m_bAutoClearStats; }
             set { m_bAutoClearStats = value; }
         }
 
-        [PulserSetting("DiagnosticVoltages", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("DiagnosticVoltages", PulserPropertyRole.DIRECT)]
         public double[] DiagnosticVoltages
         {
             get
@@ -88,7 +88,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -142,7 +142,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("xferStats", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("xferStats", PulserPropertyRole.DIRECT)]
 	
         public int[] XferStats
         {
@@ -166,7 +166,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -180,7 +180,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("RPxferStats", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("RPxferStats", PulserPropertyRole.DIRECT)]
 
         public int[] RPXferStats
         {
@@ -199,7 +199,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -213,7 +213,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("RcvrAttenValues", PulserPropertyRole.UnitCharacteristics, IsFactoryProperty = true)]
+        [PulserSetting("RcvrAttenValues", PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int[] ReceiverAttens
         {
             get
@@ -232,7 +232,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -260,7 +260,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -269,7 +269,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("RPDieTemp", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("RPDieTemp", PulserPropertyRole.DIRECT)]
         public int DieTempRP
         {
             get
@@ -292,14 +292,14 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                     }
                 }
                 return (int)rvalue;
             }
         }
         
-        [PulserSetting("RcvrDieTemp", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("RcvrDieTemp", PulserPropertyRole.DIRECT)]
         public int DieTemp
         {
             get
@@ -318,7 +318,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -328,7 +328,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("RcvrHVSupplyTemp", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("RcvrHVSupplyTemp", PulserPropertyRole.DIRECT)]
         public int HVSupplyTemp
         {
             get
@@ -349,7 +349,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -359,7 +359,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("RcvrPlsrConnDiag", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("RcvrPlsrConnDiag", PulserPropertyRole.DIRECT)]
         public int PlsrConnDiag
         {
             get
@@ -378,7 +378,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -415,7 +415,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -433,7 +433,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("FineAttenMidpointCorrection", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("FineAttenMidpointCorrection", PulserPropertyRole.DIRECT)]
         public double FineAttenMidpointCorrection
         {
             get
@@ -445,7 +445,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("FineAttenuationMaxDB", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("FineAttenuationMaxDB", PulserPropertyRole.DIRECT)]
         public double FineAttenuationMaxDB
         {
             get
@@ -457,7 +457,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("FineAttenuation", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("FineAttenuation", PulserPropertyRole.DIRECT)]
         public byte FineAttenuation
         {
             get
@@ -486,7 +486,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("Rcvr_FINEGAINVDACS", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("Rcvr_FINEGAINVDACS", PulserPropertyRole.DIRECT)]
         public int Rcvr_FINEGAINVDACS
         {
             get
@@ -505,7 +505,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 return (int)rvalue;
             }
@@ -524,7 +524,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
                 }
                 else
                 {
@@ -533,7 +533,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("Rcvr_N_PC_Captures", PulserPropertyRole.UnitCharacteristics, IsFactoryProperty = true)]
+        [PulserSetting("Rcvr_N_PC_Captures", PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int Rcvr_N_PC_Captures
         {
             get
@@ -552,7 +552,7 @@ namespace ObdeFen
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                 }
                 return (int)rvalue;
             }
@@ -574,7 +574,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -584,7 +584,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("RPSetAtten", PulserPropertyRole.UnitCharacteristics, IsFactoryProperty = true)]
+        [PulserSetting("RPSetAtten", PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int PulserAtten
         {
             get
@@ -610,7 +610,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -639,7 +639,7 @@ namespace ObdeFen
 
                         if (result != TRANSACTIONRESULT.SUCCESS)
                         {
-                            throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
+                            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
                         }
                         else
                         {
@@ -649,7 +649,7 @@ namespace ObdeFen
                             if (rvalue != (uint)value)
                             {
                                 m_pulserAtten = value;
-                                this.sendStatusChange(valueName, value, PulserPropertyDataType.Integer);
+                                this.sendStatusChange(valueName, value, PulserPropertyDataType.INTEGER);
 
                             }
                         }
@@ -658,7 +658,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("PulserLEDOverride", PulserPropertyRole.UnitCharacteristics)]
+        [PulserSetting("PulserLEDOverride", PulserPropertyRole.DIRECT)]
         public int PulserLEDOverride
         {
             get
@@ -680,7 +680,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error reading " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -706,7 +706,7 @@ namespace ObdeFen
 
                     if (result != TRANSACTIONRESULT.SUCCESS)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_UNSPECIFIED, "Error writing " + valueName + " failure: " + result.ToString());
                     }
                     else
                     {
@@ -748,7 +748,7 @@ namespace ObdeFen
 
         public override PROPERTY_UNITS GetPulserPropertyUnits(string settingName)
         {
-            PROPERTY_UNITS rval = PROPERTY_UNITS.NONE;
+            PROPERTY_UNITS rval = PROPERTY_UNITS.UNIT_NONE;
 
             PulserSettingInfo psi = this.GetPulserSettingInfo(settingName);
             if (psi != null)

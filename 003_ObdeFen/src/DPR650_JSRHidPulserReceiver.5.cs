@@ -305,7 +305,7 @@ namespace ObdeFen
                     if (TriggerImpedanceSupported)
                         o = TriggerImpedance;
                     else
-                        o = TRIGGER_IMPEDANCE.IMPEDANCE_50_OHMS;
+                        o = TRIGGER_IMPEDANCE.LOW_Z;
                     break;
                 case "TriggerImpedanceSupported":
                     o = TriggerImpedanceSupported;
@@ -320,7 +320,7 @@ namespace ObdeFen
                     if (PulserImpedanceSupported)
                         o = PulserImpedance;
                     else
-                        o = PULSER_IMPEDANCE.IMPEDANCE_34_OHMS;
+                        o = PULSER_IMPEDANCE.LOW_Z;
                     break;
                 case "Info":
                     o = Info;
@@ -517,8 +517,7 @@ namespace ObdeFen
                 case CustomSettingName_Temperature:
                     o = Temperature;
                     break;
-                // Same source as CustomSettingName_RcvrAttenValues. Only that other name has a
-                // setter case.
+                // Same source as CustomSettingName_RcvrAttenValues.
                 case CustomSettingName_AttenValues:
                     o = AttenValues;
                     break;
@@ -586,7 +585,7 @@ namespace ObdeFen
                         // The message names the requested property so the failing name shows up in
                         // logs.
                         string strErr = string.Format("PulserReceiver_USB.GetPulserProperty('{0}') did not have an entry for this prop.", strProp);
-                        throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, strErr);
+                        throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, strErr);
                     }
             }
             return o;
@@ -598,7 +597,7 @@ namespace ObdeFen
         private void throwCannotSetException(string strProp)
         {
             string str = "Cannot set property '" + strProp + "' because is a read-only property";
-            throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, str);
+            throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, str);
         }
 
         /// <summary>
@@ -619,7 +618,7 @@ namespace ObdeFen
                 case "":
                     {
                         string strErr = "Cannot set a property with an empty string";
-                        throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, strErr);
+                        throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, strErr);
                     }
                 case CustomSettingName_RcvrHVDac:
                     RcvrHVDac = (int)value;
@@ -695,6 +694,7 @@ namespace ObdeFen
                 // Writes ReceiverAttens, while the getter for this same name returns AttenValues.
                 // A value written here is not necessarily what a later read of the same name
                 // returns.
+                case CustomSettingName_AttenValues:
                 case CustomSettingName_RcvrAttenValues:
                     // The array is cast, not copied, here. A null value passes the cast and
                     // reaches ReceiverAttens as null.
@@ -810,9 +810,8 @@ namespace ObdeFen
                 case "DampingValues":
                     throwCannotSetException(strPropertyName);
                     break;
-                // PulseEnergyIndex can be read but not written through this method.
                 case "PulseEnergyIndex":
-                    throwCannotSetException(strPropertyName);
+                    PulseEnergyIndex = (int)value;
                     break;
                 case "PulseEnergyIndexMax":
                     throwCannotSetException(strPropertyName);
@@ -977,7 +976,7 @@ namespace ObdeFen
                 {
                     // Includes the rejected name so callers can see which string failed to match.
                     string strErr = "PulserReceiverDPR.GetProperty(): Property not supported: " + strPropertyName;
-                    throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, strErr);
+                    throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_CODE_NOTIMPL, strErr);
                 }
             }
         }
@@ -1029,14 +1028,14 @@ namespace ObdeFen
         {
             // Every change is logged, even when there are no subscribers.
             string strSig = "PulserReceiver sendStatusChange: " + strProp;
-            ValroLio.JSRDotNET_Logger.LOGLEVEL logLevel = ValroLio.JSRDotNET_Logger.LOGLEVEL.LOGLEVEL_DEBUG;
+            ValroLio.JSRDotNET_Logger.LOGLEVEL logLevel = ValroLio.JSRDotNET_Logger.LOGLEVEL.VERBOSE;
             switch (strProp)
             {
                 // HV readings are logged at the significant level. All other names use the debug
                 // level.
                 case CustomSettingName_RcvrHVAdc:
                 case "HVMeasurement":
-                    logLevel = ValroLio.JSRDotNET_Logger.LOGLEVEL.LOGLEVEL_SIGNIFICANT;
+                    logLevel = ValroLio.JSRDotNET_Logger.LOGLEVEL.SIGNIFICANT;
                     break;
                 default:
                     break;
@@ -1073,7 +1072,7 @@ namespace ObdeFen
         {
             // The state is set before subscribers are told, so a handler that queries the state
             // already sees UNATTACHED.
-            m_State = ValroLio.PulserReceiverState.JSR_APP_STATE_UNATTACHED;
+            m_State = ValroLio.PulserReceiverState.DETACHED;
             // Tell the StatusChangeEventHandler that we will shortly be ourselves
             // released in the future.
             EventHandler<EventArgsStatusChange> eh = StatusChangeEventHandler;

@@ -76,7 +76,7 @@ namespace ObdeFen
             {
                 unchecked
                 {
-                    throw new ExceptionJSRDotNET((ERROR_CODE)(-988), "writeRpEEPromRow requires Factory Mode");
+                    throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-988), "writeRpEEPromRow requires Factory Mode");
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace ObdeFen
                             readRcvrEEPromBytes(addr, jsonTemp);
                         }
                     }
-                    catch(ExceptionJSRDotNET e)
+                    catch(ExceptionZALRAVEXDotNET e)
                     {
                         retval = EEPROM_RESULT.EEPROM_READ_FAILURE;
                         strErrMsg = e.Message;
@@ -486,18 +486,18 @@ namespace ObdeFen
                 || (rcvrStateCopy.rcvr_Atten_4_Data != m_oldRcvrState.rcvr_Atten_4_Data)
                 || (m_pulserAtten != m_oldPulserAtten))
             {
-                sendStatusChange(nameof(Gain), Gain, PulserPropertyDataType.Double);
+                sendStatusChange(nameof(Gain), Gain, PulserPropertyDataType.DOUBLE);
                 if (m_pulserAtten != m_oldPulserAtten)
                 {
                     m_oldPulserAtten = m_pulserAtten;
                 }
                 if (FactoryModeEnabled)
                 {
-                    sendStatusChange(@"atten1", rcvrStateCopy.rcvr_Atten_1_Data, PulserPropertyDataType.UInt32);
-                    sendStatusChange(@"atten2", rcvrStateCopy.rcvr_Atten_2_Data, PulserPropertyDataType.UInt32);
-                    sendStatusChange(@"atten3", rcvrStateCopy.rcvr_Atten_3_Data, PulserPropertyDataType.UInt32);
-                    sendStatusChange(@"atten4", rcvrStateCopy.rcvr_Atten_4_Data, PulserPropertyDataType.UInt32);
-                    sendStatusChange(@"pulserGainAtten", PulserAtten, PulserPropertyDataType.UInt32);
+                    sendStatusChange(@"atten1", rcvrStateCopy.rcvr_Atten_1_Data, PulserPropertyDataType.INTEGER);
+                    sendStatusChange(@"atten2", rcvrStateCopy.rcvr_Atten_2_Data, PulserPropertyDataType.INTEGER);
+                    sendStatusChange(@"atten3", rcvrStateCopy.rcvr_Atten_3_Data, PulserPropertyDataType.INTEGER);
+                    sendStatusChange(@"atten4", rcvrStateCopy.rcvr_Atten_4_Data, PulserPropertyDataType.INTEGER);
+                    sendStatusChange(@"pulserGainAtten", PulserAtten, PulserPropertyDataType.INTEGER);
                 }
             }
 
@@ -511,20 +511,20 @@ namespace ObdeFen
                     {
                         sendStatusChange(nameof(HVMeasurement),
                             (rcvrStateCopy.rcvr_HV_LoByte + (rcvrStateCopy.rcvr_HV_HiByte << 8)) * 1.0 / 10,
-                            PulserPropertyDataType.Double);
+                            PulserPropertyDataType.DOUBLE);
                     }
                     else
                     {
                         sendStatusChange(nameof(HVMeasurement),
                             (rcvrStateCopy.rcvr_HV_LoByte + (rcvrStateCopy.rcvr_HV_HiByte << 8)) * 1.0 / 32,
-                            PulserPropertyDataType.Double);
+                            PulserPropertyDataType.DOUBLE);
                     }
                 }
             }
 
             if (rcvrStateCopy.rcvr_Trig_Active != m_oldRcvrState.rcvr_Trig_Active)
             {
-                sendStatusChange(nameof(PulserIsPulsing), (rcvrStateCopy.rcvr_Trig_Active != 0), PulserPropertyDataType.Boolean);
+                sendStatusChange(nameof(PulserIsPulsing), (rcvrStateCopy.rcvr_Trig_Active != 0), PulserPropertyDataType.BOOLEAN);
             }
 
             // This fires only on the change from no error flags to some error flags, so the fault
@@ -540,12 +540,12 @@ namespace ObdeFen
                     && (0 != rcvrStateCopy.rcvr_Error_Flags)
                     && (0 == rcvrStateCopy.hv_enabled)))
             {
-                sendStatusChange(nameof(HVSupplyEnable), (rcvrStateCopy.hv_enabled != 0), PulserPropertyDataType.Boolean);
+                sendStatusChange(nameof(HVSupplyEnable), (rcvrStateCopy.hv_enabled != 0), PulserPropertyDataType.BOOLEAN);
             }
 
             if (rcvrStateCopy.led_blink != m_oldRcvrState.led_blink)
             {
-                sendStatusChange(nameof(LEDBlinkModeIndex), rcvrStateCopy.led_blink, PulserPropertyDataType.UInt32);
+                sendStatusChange(nameof(LEDBlinkModeIndex), rcvrStateCopy.led_blink, PulserPropertyDataType.INTEGER);
             }
 
             // Pulser Attached or Removed State
@@ -570,7 +570,7 @@ namespace ObdeFen
                     if (true == HVSupplyEnable)
                     {
                         HVSupplyEnable = false;
-                        sendStatusChange(nameof(HVSupplyEnable), false, PulserPropertyDataType.Boolean);
+                        sendStatusChange(nameof(HVSupplyEnable), false, PulserPropertyDataType.BOOLEAN);
                     }
 
                     m_strPulserModel = string.Empty;
@@ -594,32 +594,32 @@ namespace ObdeFen
                         HVSupply = m_HVSupplyMin;
                     }
 
-                    sendStatusChange(CustomSettingName_IsPulserPresent, false, PulserPropertyDataType.Boolean);
-                    sendStatusChange("PulserModel", m_strPulserModel, PulserPropertyDataType.String);
+                    sendStatusChange(CustomSettingName_IsPulserPresent, false, PulserPropertyDataType.BOOLEAN);
+                    sendStatusChange("PulserModel", m_strPulserModel, PulserPropertyDataType.STRING);
 
                     // All other Pulser Details become zero when a pulser gets removed
-                    sendStatusChange(nameof(DampingIndex), 0, PulserPropertyDataType.UInt32);
-                    sendStatusChange(nameof(PulseEnergyIndex), 0, PulserPropertyDataType.UInt32);
-                    sendStatusChange(nameof(ReceiverMode), default(RECEIVER_MODE), PulserPropertyDataType.ReceiverMode);
+                    sendStatusChange(nameof(DampingIndex), 0, PulserPropertyDataType.INTEGER);
+                    sendStatusChange(nameof(PulseEnergyIndex), 0, PulserPropertyDataType.INTEGER);
+                    sendStatusChange(nameof(ReceiverMode), default(RECEIVER_MODE), PulserPropertyDataType.ENUM);
 
-                    sendStatusChange(nameof(PulserHWRev), string.Empty, PulserPropertyDataType.String);
-                    sendStatusChange(nameof(PulserSerialNum), string.Empty, PulserPropertyDataType.String);
-                    sendStatusChange(nameof(PulserFirmwareVer), string.Empty, PulserPropertyDataType.String);
+                    sendStatusChange(nameof(PulserHWRev), string.Empty, PulserPropertyDataType.STRING);
+                    sendStatusChange(nameof(PulserSerialNum), string.Empty, PulserPropertyDataType.STRING);
+                    sendStatusChange(nameof(PulserFirmwareVer), string.Empty, PulserPropertyDataType.STRING);
 
-                    sendStatusChange(nameof(HVSupplyMax), m_HVSupplyMax, PulserPropertyDataType.Double);
-                    sendStatusChange(nameof(HVSupplyMin), m_HVSupplyMin, PulserPropertyDataType.Double);
+                    sendStatusChange(nameof(HVSupplyMax), m_HVSupplyMax, PulserPropertyDataType.DOUBLE);
+                    sendStatusChange(nameof(HVSupplyMin), m_HVSupplyMin, PulserPropertyDataType.DOUBLE);
 
-                    sendStatusChange(nameof(Gain), Gain, PulserPropertyDataType.Double);
-                    sendStatusChange(nameof(GainMin), GainMin, PulserPropertyDataType.Double);
-                    sendStatusChange(nameof(GainMax), GainMax, PulserPropertyDataType.Double);
+                    sendStatusChange(nameof(Gain), Gain, PulserPropertyDataType.DOUBLE);
+                    sendStatusChange(nameof(GainMin), GainMin, PulserPropertyDataType.DOUBLE);
+                    sendStatusChange(nameof(GainMax), GainMax, PulserPropertyDataType.DOUBLE);
 
                     // -1 is sent as the value for pulserGainAtten when the pulser is removed.
-                    sendStatusChange("pulserGainAtten", -1, PulserPropertyDataType.UInt32);
+                    sendStatusChange("pulserGainAtten", -1, PulserPropertyDataType.INTEGER);
 
                     if (m_PulseRepetitionFrequencyMax != m_RcvrPulseRepetitionFrequencyMax)
                     {
                         m_PulseRepetitionFrequencyMax = m_RcvrPulseRepetitionFrequencyMax;
-                        sendStatusChange(nameof(PulseRepetitionFrequencyMax), m_PulseRepetitionFrequencyMax, PulserPropertyDataType.Double);
+                        sendStatusChange(nameof(PulseRepetitionFrequencyMax), m_PulseRepetitionFrequencyMax, PulserPropertyDataType.DOUBLE);
                     }
                 }
             }

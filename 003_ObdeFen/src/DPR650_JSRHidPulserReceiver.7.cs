@@ -65,10 +65,10 @@ namespace ObdeFen
 										sendStatusChange("PulserHWRev", PulserHWRev, PulserPropertyDataType.STRING);
 										sendStatusChange("PulserSerialNum", PulserSerialNum, PulserPropertyDataType.STRING);
 										sendStatusChange("PulserFirmwareVer", PulserFirmwareVer, PulserPropertyDataType.STRING);
-										sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INT);
-										sendStatusChange("PulseEnergyIndex", PulseEnergyIndex, PulserPropertyDataType.INT);
-										sendStatusChange("ReceiverMode", ReceiverMode, PulserPropertyDataType.RECEIVER_MODE);
-										sendStatusChange("Info", Info, PulserPropertyDataType.STRINGARR);
+										sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INTEGER);
+										sendStatusChange("PulseEnergyIndex", PulseEnergyIndex, PulserPropertyDataType.INTEGER);
+										sendStatusChange("ReceiverMode", ReceiverMode, PulserPropertyDataType.ENUM);
+										sendStatusChange("Info", Info, PulserPropertyDataType.STRING_ARRAY);
 
 										// HV limits come from the m_rpEepromValues already in
 										// memory, because this path skips readRpEEPromBytes.
@@ -81,7 +81,7 @@ namespace ObdeFen
 										sendStatusChange("GainMin", GainMin, PulserPropertyDataType.DOUBLE);
 										sendStatusChange("GainMax", GainMax, PulserPropertyDataType.DOUBLE);
 										sendStatusChange("PulseRepetitionFrequencyMax", m_PulseRepetitionFrequencyMax, PulserPropertyDataType.DOUBLE);
-										sendStatusChange("pulserGainAtten", PulserAtten, PulserPropertyDataType.INT);
+										sendStatusChange("pulserGainAtten", PulserAtten, PulserPropertyDataType.INTEGER);
 										break;
 									case 3:
 										PulserState = PulserInitState.OVERHEATED;
@@ -162,7 +162,7 @@ namespace ObdeFen
 								// AllowCorruptedEEProm is set, in which case it goes on to the
 								// normal apply path.
 								if ((m_eeResultRPJson != EEPROM_RESULT.EEPROM_CONTENT_ERROR) &&							// not an error where we can proceed
-									(m_eeResultRPJson != EEPROM_RESULT.EEPROM_JSON_OK) &&								// not an error where we can proceed
+									(m_eeResultRPJson != EEPROM_RESULT.SUCCESS) &&								// not an error where we can proceed
 									(m_lib.AllowCorruptedEEProm == false))												// user hasn't forced us to ignore error
 								{
 									JSRDotNET_Logger.logException(string.Format("Channel {0} error: Missing or corrupted JSON data on remote pulser", strReceiver));
@@ -232,8 +232,8 @@ namespace ObdeFen
 										sendStatusChange("PulserHWRev", PulserHWRev, PulserPropertyDataType.STRING);
 										sendStatusChange("PulserFirmwareVer", PulserFirmwareVer, PulserPropertyDataType.STRING);
 										sendStatusChange("PulserSerialNum", PulserSerialNum, PulserPropertyDataType.STRING);
-										sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INT);
-										sendStatusChange("Info", Info, PulserPropertyDataType.STRINGARR);
+										sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INTEGER);
+										sendStatusChange("Info", Info, PulserPropertyDataType.STRING_ARRAY);
 
 										sendStatusChange("HVSupplyMax", m_HVSupplyMax, PulserPropertyDataType.DOUBLE);
 										sendStatusChange("HVSupplyMin", m_HVSupplyMin, PulserPropertyDataType.DOUBLE);
@@ -241,7 +241,7 @@ namespace ObdeFen
 										sendStatusChange("GainMin", GainMin, PulserPropertyDataType.DOUBLE);
 										sendStatusChange("GainMax", GainMax, PulserPropertyDataType.DOUBLE);
 										sendStatusChange("PulseRepetitionFrequencyMax", m_PulseRepetitionFrequencyMax, PulserPropertyDataType.DOUBLE);
-										sendStatusChange("pulserGainAtten", PulserAtten, PulserPropertyDataType.INT);
+										sendStatusChange("pulserGainAtten", PulserAtten, PulserPropertyDataType.INTEGER);
 									}
 								}
 							}
@@ -274,7 +274,7 @@ namespace ObdeFen
 				string strReceiver = (Id.PulserReceiverIndex == 0) ? "Primary" : "Secondary";
 				JSRDotNET_Logger.logstrSignificant(string.Format("{0} is attempting to read Remote Pulser JSON data.", strReceiver));
 				m_eeResultRPJson = readEEPromJsonData(true, out strErrMsg);
-				if (m_eeResultRPJson != EEPROM_RESULT.EEPROM_JSON_OK)
+				if (m_eeResultRPJson != EEPROM_RESULT.SUCCESS)
 				{
 					JSRDotNET_Logger.logException("refreshJsonData() failed: " + strErrMsg);
 				}
@@ -300,7 +300,7 @@ namespace ObdeFen
 			}
 			else
 			{
-				throw new ExceptionJSRDotNET(ERROR_CODE.NO_FACTORY_MODE, "Factory Operation Failed");
+				throw new ExceptionZALRAVEXDotNET(ERROR_CODE.NO_FACTORY_MODE, "Factory Operation Failed");
 			}
 		}
 
@@ -366,9 +366,9 @@ namespace ObdeFen
 			{
 				string strErrMsg = string.Empty;
 				EEPROM_RESULT result = readEEPromJsonData(bIsRP, out strErrMsg, funcUpdateLog);
-				if (result != EEPROM_RESULT.EEPROM_JSON_OK)
+				if (result != EEPROM_RESULT.SUCCESS)
 				{
-					throw new ExceptionJSRDotNET(
+					throw new ExceptionZALRAVEXDotNET(
 						ERROR_CODE.NO_FACTORY_MODE,
 						string.Format("Error reading json. Result: {0}, err msg: {1}", result.ToString(), strErrMsg));
 				}
@@ -382,9 +382,9 @@ namespace ObdeFen
 			{
 				string strErrMsg = string.Empty;
 				EEPROM_RESULT result = writeEEPromJsonData(bIsRP, out strErrMsg, funcUpdateLog);
-				if (result != EEPROM_RESULT.EEPROM_JSON_OK)
+				if (result != EEPROM_RESULT.SUCCESS)
 				{
-					throw new ExceptionJSRDotNET(
+					throw new ExceptionZALRAVEXDotNET(
 						ERROR_CODE.NO_FACTORY_MODE, 
 						string.Format("Error writing json. Result: {0}, err msg: {1}", result.ToString(), strErrMsg));
 				}
@@ -615,7 +615,7 @@ namespace ObdeFen
 					{
 						string strErrMsg = "JSRHidPulserReceiver.writeEEPromJsonData timed over 50 times (20 msec each) waiting for EEPROM (Json Header) write row to finish.";
 						JSRDotNET_Logger.logException(strErrMsg);
-						ExceptionJSRDotNET e = new ExceptionJSRDotNET(ERROR_CODE.EEPROM_CONTENT_ERROR, strErrMsg);
+						ExceptionZALRAVEXDotNET e = new ExceptionZALRAVEXDotNET(ERROR_CODE.EEPROM_CONTENT_ERROR, strErrMsg);
 						throw e;
 					}
 				}
@@ -638,7 +638,7 @@ namespace ObdeFen
 					{
 						string strErrMsg = "JSRHidPulserReceiver.writeEEPromJsonData timed over 50 times (20 msec each) waiting for EEPROM (Json Header) write row to finish.";
 						JSRDotNET_Logger.logException(strErrMsg);
-						ExceptionJSRDotNET e = new ExceptionJSRDotNET(ERROR_CODE.EEPROM_CONTENT_ERROR, strErrMsg);
+						ExceptionZALRAVEXDotNET e = new ExceptionZALRAVEXDotNET(ERROR_CODE.EEPROM_CONTENT_ERROR, strErrMsg);
 						throw e;
 					}
 				}
@@ -647,7 +647,7 @@ namespace ObdeFen
 			}
 			else
 			{
-				throw new ExceptionJSRDotNET(ERROR_CODE.BAD_DATA,
+				throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_DATA,
 					"rawWriteEEPromSettings() Expecting a settings length of 0x18, instead was: " + iLen.ToString());
 			}
 		}
@@ -768,7 +768,7 @@ namespace ObdeFen
 				{
 					if ((value < 0.0) || (value > 0.2f))
 					{
-						throw new ExceptionJSRDotNET(ERROR_CODE.BAD_PARAMETER_VALUE,
+						throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_PARAMETER_VALUE,
 							string.Format("Cannot set FineAttenMidptCorrection to '{0}' Must be a value <0 or > 0.2.", value));
 					}
 					fineGainMidpointCorrect = (byte)(value * 255 / 0.2f);

@@ -11,6 +11,7 @@ namespace ObdeFen
     public partial class DPR650_JSRHidPulserReceiver : PulserReceiverBase
     {
         #region Custom Settings
+        public const string CustomSettingName_CustomGetRelay = "CustomGetRelay";
         public const string CustomSettingName_RcvrJsonStatus = "RcvrJsonStatus";
         public const string CustomSettingName_RPJsonStatus = "RPJsonStatus";
 
@@ -200,7 +201,7 @@ namespace ObdeFen
         public EEPROM_RESULT m_eeResultRcvrJson = EEPROM_RESULT.UNKNOWN;
         public EEPROM_RESULT m_eeResultRPJson = EEPROM_RESULT.UNKNOWN;
 
-        PulserReceiverState m_State = PulserReceiverState.NotConnectedOrBusy;
+        PulserReceiverState m_State = PulserReceiverState.INITIALIZING;
         bool m_LEDBlinkModeIndexSupported = true;
         int m_LEDBlinkModeIndexMax = 1;
         string[] m_LEDBlinkModeValues = new string[] { "On", "Blink" };
@@ -315,7 +316,7 @@ namespace ObdeFen
                 m_dpr650Json = new DPR650Json();
 
                 m_bAutoClearStats = false;
-                m_State = PulserReceiverState.Ok;
+                m_State = PulserReceiverState.READY;
                 m_receiverModels = new string[] { };
                 m_pulserModels = new string[] { };
 
@@ -399,7 +400,7 @@ namespace ObdeFen
                 
                 // Read EEPROM JSON section from EEPROM
                 m_eeResultRcvrJson = readEEPromJsonData(false, out strJsonErrorMsg, null);
-                if (EEPROM_RESULT.GOOD != m_eeResultRcvrJson)
+                if (EEPROM_RESULT.SUCCESS != m_eeResultRcvrJson)
                 {
                     JSRDotNET_Logger.logstrSignificant(string.Format("!!!!!ERROR: JSON Err on Rcvr. type {0}  msg: {1}", m_eeResultRcvrJson.ToString(), strJsonErrorMsg));
                 }
@@ -409,11 +410,11 @@ namespace ObdeFen
                 // handled by the next block instead.
                 if ( (EEPROM_RESULT.EEPROM_CONTENT_ERROR != m_eeResultRcvrJson) &&
                      (EEPROM_RESULT.PARSE_FAILURE != m_eeResultRcvrJson) &&
-                     (EEPROM_RESULT.GOOD != m_eeResultRcvrJson) &&
+                     (EEPROM_RESULT.SUCCESS != m_eeResultRcvrJson) &&
                      (false == m_lib.AllowCorruptedEEProm))
                 {
-                    m_State = PulserReceiverState.Error;
-                    throw new ExceptionJSRDotNET(ERROR_CODE.RECEIVER_FAILED_TO_READ_EEPROM, "Error in JSRHidPulserReceiver Constructor: Could not read EEPROM data: " + m_eeResultRcvrJson.ToString());
+                    m_State = PulserReceiverState.ERROR;
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RECEIVER_FAILED_TO_READ_EEPROM, "Error in JSRHidPulserReceiver Constructor: Could not read EEPROM data: " + m_eeResultRcvrJson.ToString());
                 }
 
                 // With missing or unparsable JSON, the hard-coded field defaults stay in effect
@@ -423,8 +424,8 @@ namespace ObdeFen
                 {
                     if (false == m_lib.AllowHardcodedJson)
                     {
-                        m_State = PulserReceiverState.Error;
-                        throw new ExceptionJSRDotNET(ERROR_CODE.RECEIVER_HAD_MISSING_INVALID_JSON, "Error in JSRHidPulserReceiver Constructor: JSON Data missing from EEProm." + m_eeResultRcvrJson.ToString());
+                        m_State = PulserReceiverState.ERROR;
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RECEIVER_HAD_MISSING_INVALID_JSON, "Error in JSRHidPulserReceiver Constructor: JSON Data missing from EEProm." + m_eeResultRcvrJson.ToString());
                     }
                     else
                     {
@@ -453,7 +454,7 @@ namespace ObdeFen
             }
         }
 
-        internal DPR650_JSRHidPulserReceiver(JSRDotNET_Dpr650 library, UsbHidDevice parentDevice, IPulserReceiverIdentity prId)
+        internal DPR650_JSRHidPulserReceiver(ZALRAVEXDotNET_Dpr650 library, UsbHidDevice parentDevice, IPulserReceiverIdentity prId)
         {
             // Cleared first so initializeReceiver treats this as the constructor pass and does its
             // full EEPROM and JSON load.
@@ -657,7 +658,7 @@ namespace ObdeFen
             m_Info = listInfo.ToArray();
         }
 
-        [PulserSetting("Id", PulserPropertyRole.Value)]
+        [PulserSetting("Id", PulserPropertyRole.DIRECT)]
         public override IPulserReceiverIdentity Id
         {
             get
@@ -674,7 +675,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("State", PulserPropertyRole.Value)]
+        [PulserSetting("State", PulserPropertyRole.DIRECT)]
         public override PulserReceiverState State
         {
             get
@@ -683,7 +684,7 @@ namespace ObdeFen
             }
         }
 
-        [PulserSetting("LEDBlinkMode", PulserPropertyRole.IndexSupported)]
+        [PulserSetting("LEDBlinkMode", PulserPropertyRole.INDEXSUPPORTED)]
         public override bool LEDBlinkModeIndexSupported
         {
             get
@@ -700,7 +701,7 @@ namespace ObdeFen
         protected string m_strChannelUniqueName;
 
         private UsbHidDevice m_parentUsbDevice;
-        private JSRDotNET_Dpr650 m_lib;
+        private ZALRAVEXDotNET_Dpr650 m_lib;
         private DPR650Json m_dpr650Json;
         private DPR650Json m_rpJson;
 

@@ -204,7 +204,8 @@ namespace ObdeFen
       EEPROM_READ_FAILURE = 2,
       EEPROM_WRITE_FAILURE = 3,
       PARSE_FAILURE = 4,
-      UNKNOWN = 5
+      UNKNOWN = 5,
+      CRC_ERROR = 6
     }
 
     internal enum PulserInitState

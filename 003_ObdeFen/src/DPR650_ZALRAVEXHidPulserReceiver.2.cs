@@ -1,18 +1,18 @@
 using System;
 using ValroLio;
-using ZALRAVEXDotNET_Dpr650;
+using static ObdeFen.ZALRAVEXDotNET_Dpr650;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 
 namespace ObdeFen {
 
-    public partial class DPR650_ZALRAVEXHidPulserReceiver : PulserReceiverBase {
+    public partial class DPR650_JSRHidPulserReceiver : PulserReceiverBase {
 
         /// <summary>
         /// Reads and writes the HV supply cutoff delay on the device. The setter checks the value
         /// with testNewValueForSetting but does not require factory mode.
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVCutoffDelay, PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVCutoffDelay, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int HV_Supply_Cutoff_Delay
         {
             get
@@ -32,7 +32,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 // The device returns a uint32. Values above int.MaxValue wrap to negative numbers
@@ -59,7 +59,7 @@ namespace ObdeFen {
                         "Error writing " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                     returnedValue);
             }
         }
@@ -68,13 +68,13 @@ namespace ObdeFen {
         /// Maximum trailing attenuation. Writing it needs factory mode, which is checked through
         /// m_bFactoryMode directly.
         /// </summary>
-        [PulserSetting(CustomSettingName_MaxTrailingAtten, PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_MaxTrailingAtten, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int MaxTrailingAtten
         {
             get
             {
                 uint returnedValue;
-                const string PropName = DPR650_ZALRAVEXHidPulserReceiver.CustomSettingName_MaxTrailingAtten;
+                const string PropName = DPR650_JSRHidPulserReceiver.CustomSettingName_MaxTrailingAtten;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0,
                     (byte)USB_RW_COMMANDS.MAX_TRAILING_ATTEN, true/*get*/,
@@ -86,7 +86,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 return (int)returnedValue;
@@ -95,7 +95,7 @@ namespace ObdeFen {
             {
                 uint returnedValue;
                 uint valToSet = (uint)value;
-                const string PropName = DPR650_ZALRAVEXHidPulserReceiver.CustomSettingName_MaxTrailingAtten;
+                const string PropName = DPR650_JSRHidPulserReceiver.CustomSettingName_MaxTrailingAtten;
 
                 // The factory-mode check runs before the range check. Outside factory mode the
                 // caller gets ERR_VALID_RANGE even if the value itself would pass.
@@ -117,12 +117,12 @@ namespace ObdeFen {
                         "Error writing " + PropName +" failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                     returnedValue);
             }
         }
 
-        [PulserSetting("Temperature", PulserPropertyRole.Get)]
+        [PulserSetting("Temperature", PulserPropertyRole.DIRECT)]
         public int Temperature
         {
             get
@@ -135,7 +135,7 @@ namespace ObdeFen {
         /// IsVolatile marks this setting so it is not read back from firmware. The getter always
         /// reports true.
         /// </summary>
-        [PulserSetting(CustomSettingName_PulserTriggerOutputEnable, PulserPropertyRole.Get, IsVolatile = true/*Do not attempt to readback from firmware*/)]
+        [PulserSetting(CustomSettingName_PulserTriggerOutputEnable, PulserPropertyRole.DIRECT, IsVolatile = true/*Do not attempt to readback from firmware*/)]
         public bool PulserTriggerOutputEnable
         {
             get { return true; }
@@ -181,7 +181,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 return (int)returnedValue;
@@ -201,7 +201,7 @@ namespace ObdeFen {
                         "Error writing " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                     returnedValue);
             }
         }
@@ -227,7 +227,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 return (int)returnedValue;
@@ -247,7 +247,7 @@ namespace ObdeFen {
                         "Error writing " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                     returnedValue);
             }
         }
@@ -273,7 +273,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 return (int)returnedValue;
@@ -293,7 +293,7 @@ namespace ObdeFen {
                         "Error writing " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                     returnedValue);
             }
         }
@@ -302,13 +302,13 @@ namespace ObdeFen {
         /// The receiver EEPROM checksum is read and written through the same RCVR_EEPROM_READCKSUM
         /// command. Only the get/set flag tells the two apart.
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrEepromCksum, PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrEepromCksum, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int RcvrEepromCksum
         {
             get
             {
                 uint returnedValue;
-                const string PropName = DPR650_ZALRAVEXHidPulserReceiver.CustomSettingName_RcvrEepromCksum;
+                const string PropName = DPR650_JSRHidPulserReceiver.CustomSettingName_RcvrEepromCksum;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0,
                     (byte)USB_RW_COMMANDS.RCVR_EEPROM_READCKSUM, true/*get*/,
@@ -320,7 +320,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 return (int)returnedValue;
@@ -348,7 +348,7 @@ namespace ObdeFen {
                         "Error writing " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                     returnedValue);
             }
         }
@@ -378,7 +378,7 @@ namespace ObdeFen {
                     "Error writing " + PropName + " failure: " + result.ToString());
             }
 
-            ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+            JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                 returnedValue);
         }
 
@@ -405,7 +405,7 @@ namespace ObdeFen {
                     "Error writing " + PropName + " failure: " + result.ToString());
             }
 
-            ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
+            JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  uint32: " +
                 returnedValue);
         }
 
@@ -430,11 +430,11 @@ namespace ObdeFen {
 
             if (result != TRANSACTIONRESULT.SUCCESS)
             {
-                ZALRAVEXDotNET_Logger.logException("CosineTest usb transaction failed!");
+                JSRDotNET_Logger.logException("CosineTest usb transaction failed!");
             }
             else
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("CosineTest.  Arg: {0} Result: {1}",
+                JSRDotNET_Logger.logstrSignificant(string.Format("CosineTest.  Arg: {0} Result: {1}",
                     iRadians, retval));
             }
            
@@ -459,7 +459,7 @@ namespace ObdeFen {
 
             retval = (int)retvaltemp;
            
-            ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("HVLutCheck.  Arg: {0} Result: {1}",
+            JSRDotNET_Logger.logstrSignificant(string.Format("HVLutCheck.  Arg: {0} Result: {1}",
                 index, retval));
 
             return retval;
@@ -469,7 +469,7 @@ namespace ObdeFen {
         /// Read-only. Uses the SET_HV_SUPPLY_DAC command in get mode with argument 1, while
         /// RcvrHVDac sends 0. The argument selects the correction value instead of the DAC setting.
         /// </summary>
-        [PulserSetting("HVDAC_Correction", PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting("HVDAC_Correction", PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int HVDAC_Correction
         {
             get
@@ -488,7 +488,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrVerbose("get " + PropName +
+                JSRDotNET_Logger.logstrVerbose("get " + PropName +
                     " succeeded.  uint32: " + returnedVal);
 
                 retval = (int)returnedVal;
@@ -506,7 +506,7 @@ namespace ObdeFen {
         /// <summary>
         /// Raw HV supply DAC value. Reading is open to all callers. Writing needs factory mode.
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVDac, PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVDac, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int RcvrHVDac
         {
             get
@@ -524,7 +524,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrVerbose("get " + PropName +
+                JSRDotNET_Logger.logstrVerbose("get " + PropName +
                     " succeeded.  uint32: " + returnedValue);
 
                 return (int)returnedValue;
@@ -555,7 +555,7 @@ namespace ObdeFen {
            
                 // returnedValue from a set transaction is logged as the old value, so the device
                 // replies with the previous setting.
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded. New val: " + newvalue + " old value: " + returnedValue);
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded. New val: " + newvalue + " old value: " + returnedValue);
             }
         }
 
@@ -563,13 +563,13 @@ namespace ObdeFen {
         /// Read-only HV ADC reading. A failure throws every time, but success is logged only while
         /// the local HV supply enable copy is true.
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVAdc , PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVAdc , PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int RcvrHVAdc
         {
            get
            {
                uint returnedValue;
-               const string PropName = DPR650_ZALRAVEXHidPulserReceiver.CustomSettingName_RcvrHVAdc;
+               const string PropName = DPR650_JSRHidPulserReceiver.CustomSettingName_RcvrHVAdc;
 
                TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0,
                    (byte)USB_RW_COMMANDS.READ_HV_ADC, true/*get*/,
@@ -583,7 +583,7 @@ namespace ObdeFen {
 
                if (m_bLocalCopyOfHVSupplyEnable)
                {
-                   ZALRAVEXDotNET_Logger.logstr(ZALRAVEXDotNET_Logger.LOGLEVEL.VERBOSE, "get " + PropName + " succeeded.  uint32: " +
+                   JSRDotNET_Logger.logstr(JSRDotNET_Logger.LOGLEVEL.VERBOSE, "get " + PropName + " succeeded.  uint32: " +
                        returnedValue);
                }
 
@@ -595,13 +595,13 @@ namespace ObdeFen {
         /// Anti-droop enable uses the READ_HV_ANTIDROOP_ENABLE command for both get and set. Any
         /// nonzero reply reads as true.
         /// </summary>
-        [PulserSetting(CustomSettingName_RcvrHVAntiDroopEnable, PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting(CustomSettingName_RcvrHVAntiDroopEnable, PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public bool HVAntiDroopEnable
         {
             get
             {
                 uint returnedValue;
-                const string PropName = DPR650_ZALRAVEXHidPulserReceiver.CustomSettingName_RcvrHVAntiDroopEnable;
+                const string PropName = DPR650_JSRHidPulserReceiver.CustomSettingName_RcvrHVAntiDroopEnable;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0,
                     (byte)USB_RW_COMMANDS.READ_HV_ANTIDROOP_ENABLE, true/*get*/,
@@ -613,7 +613,7 @@ namespace ObdeFen {
                         "Error reading " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
+                JSRDotNET_Logger.logstrSignificant("get " + PropName + " succeeded.  uint32: " +
                     returnedValue);
 
                 // Any nonzero value counts as enabled, not just 1.
@@ -634,12 +634,12 @@ namespace ObdeFen {
                         "Error writing " + PropName + " failure: " + result.ToString());
                 }
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  oldvalue: " +
+                JSRDotNET_Logger.logstrSignificant("set " + PropName + " succeeded.  oldvalue: " +
                     returnedValue + " NewValue: " + (value ? 1 : 0).ToString());
             }
         }
 
-       [PulserSetting("HVMeasurement", PulserPropertyRole.IsSupported, IsFactoryProperty = false)]
+       [PulserSetting("HVMeasurement", PulserPropertyRole.DIRECTSUPPORTED, IsFactoryProperty = false)]
         public override bool HVMeasurementSupported
         {
             get { return true; }
@@ -649,13 +649,13 @@ namespace ObdeFen {
         /// Builds the HV readback from the cached receiver state bytes, not a new USB transaction,
         /// so it is only as current as m_rcvrState.
         /// </summary>
-        [PulserSetting("HVMeasurement", PulserPropertyRole.Get, IsFactoryProperty = false)]
+        [PulserSetting("HVMeasurement", PulserPropertyRole.DIRECT, IsFactoryProperty = false)]
         public override double HVMeasurement
         {
             get
             {
                 // Check if Firmware supports the new format for HV Supply readback
-                uint fwVersion = (uint)DPR650_ZALRAVEXHidPulserReceiver.FirmwareVerToInt(ReceiverFirmwareVer);
+                uint fwVersion = (uint)DPR650_JSRHidPulserReceiver.FirmwareVerToInt(ReceiverFirmwareVer);
                 // Firmware before version 145 reports tenths of a volt. Version 145 and later use
                 // 1/32 units. For example, lo=0x40 and hi=0x01 give 320, which reads as 32.0 on
                 // old firmware and 10.0 on new.
@@ -673,13 +673,13 @@ namespace ObdeFen {
         /// <summary>
         /// Reported as unsupported. The getter returns an empty array, never null.
         /// </summary>
-        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.IsSupported)]
+        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverSupplyVoltagesSupported
         {
             get { return false; }
         }
 
-        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.Get)]
+        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.DIRECT)]
         public override string[] ReceiverSupplyVoltages
         {
             get
@@ -694,7 +694,7 @@ namespace ObdeFen {
         /// Returns four attenuator values. Slot 0 is the dynamic pulse power attenuator, and slots
         /// 1 to 3 come from the cached receiver state.
         /// </summary>
-        [PulserSetting("AttenValues", PulserPropertyRole.Get, IsFactoryProperty = true)]
+        [PulserSetting("AttenValues", PulserPropertyRole.DIRECT, IsFactoryProperty = true)]
         public int[] AttenValues
         {
             get
@@ -718,7 +718,7 @@ namespace ObdeFen {
             }
         }
 
-        [PulserSetting("Model", PulserPropertyRole.Get)]
+        [PulserSetting("Model", PulserPropertyRole.DIRECT)]
         public string Model
         {
             get { return m_strModel; }
@@ -727,7 +727,7 @@ namespace ObdeFen {
         /// <summary>
         /// The OEM data is the 8 bytes at offset 2000 of the remote pulser EEPROM.
         /// </summary>
-        [PulserSetting("PulserOEMData", PulserPropertyRole.Get)]
+        [PulserSetting("PulserOEMData", PulserPropertyRole.DIRECT)]
         public override byte[] PulserOEMData
         {
             get
@@ -742,16 +742,16 @@ namespace ObdeFen {
                 {
                     readRpEEPromBytes(2000, eepromRowArr);
                     Array.Copy(eepromRowArr, retVal, retVal.Length);
-                    ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("Read OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
+                    JSRDotNET_Logger.logstrSignificant(string.Format("Read OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
                         retVal[0], retVal[1], retVal[2], retVal[3]));
-                    ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("Read OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
+                    JSRDotNET_Logger.logstrSignificant(string.Format("Read OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
                         retVal[4], retVal[5], retVal[6], retVal[7]));
                 }
                 else
                 {
                     // With no pulser present the getter does not throw. It logs the problem and
                     // returns 8 zero bytes.
-                    ZALRAVEXDotNET_Logger.logException("Error: PulserOEMData cannot be read when no pulser is attached!  Returning all zeros.");
+                    JSRDotNET_Logger.logException("Error: PulserOEMData cannot be read when no pulser is attached!  Returning all zeros.");
                     for (int index = 0; index < retVal.Length; index++)
                     {
                         retVal[index] = 0;
@@ -768,9 +768,9 @@ namespace ObdeFen {
                     // value must hold at least 8 bytes. A shorter array throws
                     // IndexOutOfRangeException here, before any byte is written. Extra bytes are
                     // ignored.
-                    ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("Write OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
+                    JSRDotNET_Logger.logstrSignificant(string.Format("Write OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
                         value[0], value[1], value[2], value[3]));
-                    ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("Write OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
+                    JSRDotNET_Logger.logstrSignificant(string.Format("Write OEM Bytes: 0x{0:x2}, 0x{1:x2}, 0x{2:x2}, 0x{3:x2}",
                         value[4], value[5], value[6], value[7]));
                     for (int index = 0; index < 8; index++)
                     {
@@ -788,13 +788,13 @@ namespace ObdeFen {
             }
         }
 
-        [PulserSetting("PulserOEMData", PulserPropertyRole.IsSupported)]
+        [PulserSetting("PulserOEMData", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserOEMDataSupported
         {
             get { return true; }
         }
 
-        [PulserSetting("UnitSerialNum", PulserPropertyRole.IsSupported)]
+        [PulserSetting("UnitSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool UnitSerialNumSupported
         {
             // Only the primary receiver holds a unit serial number. Secondaries report unsupported
@@ -802,7 +802,7 @@ namespace ObdeFen {
             get { return m_bIsPrimary; }
         }
 
-        [PulserSetting("UnitSerialNum", PulserPropertyRole.Get)]
+        [PulserSetting("UnitSerialNum", PulserPropertyRole.DIRECT)]
         public override string UnitSerialNum
         {
             // The serial number is stored in the receiver EEPROM row at offset 1968. The getter
@@ -815,14 +815,14 @@ namespace ObdeFen {
                     throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_NOT_APPLICABLE,
                         "Unit Serial Number not supported on Secondary Receivers!");
                 }
-                if (string.Empty != m_strUnitSerialNum)
+                if (string.Empty == m_strUnitSerialNum)
                 {
                     byte[] eepromRowArr = new byte[NUM_HV_CAL_VOLTAGES];
                     readRcvrEEPromBytes(1968, eepromRowArr);
 
                     m_strUnitSerialNum = EEPROM_Values.BytesToString(eepromRowArr);
 
-                    ZALRAVEXDotNET_Logger.logstrSignificant("get UnitSerialNum succeeded.  Unit Serial Num: " +
+                    JSRDotNET_Logger.logstrSignificant("get UnitSerialNum succeeded.  Unit Serial Num: " +
                         m_strUnitSerialNum);
                 }
                 return m_strUnitSerialNum;
@@ -848,7 +848,7 @@ namespace ObdeFen {
                     // limited to NUM_HV_CAL_VOLTAGES bytes in whatever form StringToBytes uses.
                     bRow12 = EEPROM_Values.StringToBytes(m_strUnitSerialNum, new byte[NUM_HV_CAL_VOLTAGES]);
 
-                    ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("Writing new Unit Serial Number {0} to EEPROM",
+                    JSRDotNET_Logger.logstrSignificant(string.Format("Writing new Unit Serial Number {0} to EEPROM",
                         value));
 
                     writeRcvrEEPromRow(1968, bRow12);
@@ -857,20 +857,20 @@ namespace ObdeFen {
                     // read right after this sees the new row.
                     waitForRcvrEEPromWriteToFinish("UnitSerialNumber Write");
 
-                    ZALRAVEXDotNET_Logger.logstrSignificant("set UnitSerialNum succeeded.  Unit Serial Num: " +
+                    JSRDotNET_Logger.logstrSignificant("set UnitSerialNum succeeded.  Unit Serial Num: " +
                         value);
                 }
 
             }
         }
 
-        [PulserSetting("UnitModelName", PulserPropertyRole.IsSupported)]
+        [PulserSetting("UnitModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool UnitModelNameSupported
         {
             get { return m_bIsPrimary; }
         }
 
-        [PulserSetting("ReceiverOEMData", PulserPropertyRole.IsSupported)]
+        [PulserSetting("ReceiverOEMData", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverOEMDataSupported
         {
             get { return true; }
@@ -880,7 +880,7 @@ namespace ObdeFen {
         /// Receiver OEM data is the 8 bytes at receiver EEPROM offset 1960. The setter writes them
         /// as part of the row that starts at 1952.
         /// </summary>
-        [PulserSetting("ReceiverOEMData", PulserPropertyRole.Get)]
+        [PulserSetting("ReceiverOEMData", PulserPropertyRole.DIRECT)]
         public override byte[] ReceiverOEMData
         {
             get
@@ -890,8 +890,8 @@ namespace ObdeFen {
 
                 readRcvrEEPromBytes(1960, retVal);
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("Getting Property " + PropName + " from Receiver");
-                ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("0x{0:X2}, 0x{1:X2}, 0x{2:X2}, 0x{3:X2}, 0x{4:X2}, 0x{5:X2}, " +
+                JSRDotNET_Logger.logstrSignificant("Getting Property " + PropName + " from Receiver");
+                JSRDotNET_Logger.logstrSignificant(string.Format("0x{0:X2}, 0x{1:X2}, 0x{2:X2}, 0x{3:X2}, 0x{4:X2}, 0x{5:X2}, " +
                     "0x{6:X2}, 0x{7:X2}", retVal[0], retVal[1], retVal[2], retVal[3], retVal[4], retVal[5], retVal[6], retVal[7])); 
                 
                 return retVal;
@@ -921,8 +921,8 @@ namespace ObdeFen {
                 // returns the new bytes.
                 waitForRcvrEEPromWriteToFinish("OEMData Write Page 1");
 
-                ZALRAVEXDotNET_Logger.logstrSignificant("Setting Property " + PropName + " to Receiver");
-                ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("0x{0:X2}, 0x{1:X2}, 0x{2:X2}, 0x{3:X2}, 0x{4:X2}, 0x{5:X2}, " +
+                JSRDotNET_Logger.logstrSignificant("Setting Property " + PropName + " to Receiver");
+                JSRDotNET_Logger.logstrSignificant(string.Format("0x{0:X2}, 0x{1:X2}, 0x{2:X2}, 0x{3:X2}, 0x{4:X2}, 0x{5:X2}, " +
                     "0x{6:X2}, 0x{7:X2}", eepromRowArr[0], eepromRowArr[1], eepromRowArr[2], eepromRowArr[3], eepromRowArr[4],
                     eepromRowArr[5], eepromRowArr[6], eepromRowArr[7]));
             }

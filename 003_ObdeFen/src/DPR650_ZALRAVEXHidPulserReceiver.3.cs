@@ -13,7 +13,7 @@ using ValroLio;
 
 namespace ObdeFen
 {
-    public class DPR650_ZALRAVEXHidPulserReceiver: PulserReceiverBase
+    public partial class DPR650_JSRHidPulserReceiver: PulserReceiverBase
     {
         /// <summary>
         /// The table is built on first access from CreateListOfPulserProperties and cached. A
@@ -110,13 +110,13 @@ namespace ObdeFen
         private void testNewValueForSetting(String settingName, int value)
         {
             PulserSettingInfo psInfo = GetPulserSettingInfo(settingName);
-            if (psInfo.DataType != PulserPropertyDataType.INT && psInfo.DataType != PulserPropertyDataType.ENUM)
+            if (psInfo.DataType != PulserPropertyDataType.INTEGER && psInfo.DataType != PulserPropertyDataType.ENUM)
             {
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_TYPE, 
                     string.Format("Error: setting '{0}' is not of integer type.  Instead it is a '{1}'", settingName, psInfo.DataType.ToString())
                     ); //Unexpected type
             }
-            if (psInfo.DataType == PulserPropertyDataType.INT )
+            if (psInfo.DataType == PulserPropertyDataType.INTEGER )
             {
                 // The bounds are cast to int, which truncates a fractional limit, so 10.9 becomes
                 // 10.
@@ -190,7 +190,7 @@ namespace ObdeFen
         private void testNewValueForBooleanSetting(String settingName, UInt32 value)
         {
             PulserSettingInfo psInfo = GetPulserSettingInfo(settingName);
-            if (psInfo.DataType != PulserPropertyDataType.BOOL)
+            if (psInfo.DataType != PulserPropertyDataType.BOOLEAN)
             {
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_TYPE, 
                     string.Format("Error: setting '{0}' is not of boolean type.  Instead it is a '{1}'", settingName, psInfo.DataType.ToString())
@@ -326,12 +326,12 @@ namespace ObdeFen
             bool success = true;
             if (propName == "Comment")
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("JSON File Comment '{0}'", propValue));
+                JSRDotNET_Logger.logstrSignificant(string.Format("JSON File Comment '{0}'", propValue));
             }
 
             else if (propName == "Version")
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("JSON File Version '{0}'", propValue));
+                JSRDotNET_Logger.logstrSignificant(string.Format("JSON File Version '{0}'", propValue));
             }
             else if (propName == CustomSettingName_MaxRcvrGain)
             {
@@ -578,7 +578,7 @@ namespace ObdeFen
                 if (new_int_val != m_DampingIndexMax)
                 {
                     m_DampingIndexMax = new_int_val;
-                    sendStatusChange(propName, new_int_val, PulserPropertyDataType.INT);
+                    sendStatusChange(propName, new_int_val, PulserPropertyDataType.INTEGER);
                 }
             }
             else if (propName == "DampingValues")
@@ -591,8 +591,8 @@ namespace ObdeFen
                     // The array is parsed again from the same text. DampingIndex is re-sent after
                     // the array because its meaning depends on the new table.
                     m_DampingValues = getDoubleArray(propName, propValue);
-                    sendStatusChange(propName, new_double_array, PulserPropertyDataType.DOUBLEARRAY);
-                    sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INT);
+                    sendStatusChange(propName, new_double_array, PulserPropertyDataType.DOUBLE_ARRAY);
+                    sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INTEGER);
                 }
             }
             else if (propName == "PulseEnergyIndexSupported")
@@ -601,7 +601,7 @@ namespace ObdeFen
                 if (new_bool_val != m_PulseEnergyIndexSupported)
                 {
                     m_PulseEnergyIndexSupported = getBool(propName, propValue);
-                    sendStatusChange(propName, new_bool_val, PulserPropertyDataType.BOOL);
+                    sendStatusChange(propName, new_bool_val, PulserPropertyDataType.BOOLEAN);
                 }
             }
             else if (propName == "PulseEnergyIndexMax")
@@ -610,7 +610,7 @@ namespace ObdeFen
                 if (new_int_val != m_PulseEnergyIndexMax)
                 {
                     m_PulseEnergyIndexMax = getInt(propName, propValue);
-                    sendStatusChange(propName, new_int_val, PulserPropertyDataType.INT);
+                    sendStatusChange(propName, new_int_val, PulserPropertyDataType.INTEGER);
                 }
             }
             else if (propName == "PulseEnergyValueNames")
@@ -623,8 +623,8 @@ namespace ObdeFen
                     // PulseEnergyIndex is reported after the name table changes, so listeners see
                     // the index against the new names.
                     m_PulseEnergyValueNames = getStringArray(propName, propValue);
-                    sendStatusChange(propName, new_string_array, PulserPropertyDataType.STRINGARRAY);
-                    sendStatusChange("PulseEnergyIndex", PulseEnergyIndex, PulserPropertyDataType.INT);
+                    sendStatusChange(propName, new_string_array, PulserPropertyDataType.STRING_ARRAY);
+                    sendStatusChange("PulseEnergyIndex", PulseEnergyIndex, PulserPropertyDataType.INTEGER);
                 }
             }
             else if (propName == "TriggerSourceExternalSupported")
@@ -756,7 +756,7 @@ namespace ObdeFen
             else
             {
                 success = false;
-                ZALRAVEXDotNET_Logger.logstrSignificant("Warning: unidentified propname '" + propName + "' in json");
+                JSRDotNET_Logger.logstrSignificant("Warning: unidentified propname '" + propName + "' in json");
             }
             
             if (success)
@@ -914,7 +914,7 @@ namespace ObdeFen
                     // DONT WANT TO THROW EXCEPTION FOR THIS.  ItS TOOO NOISY FOR USER GIVEN HV that is unsupported
                     if (result == ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                     {
-                        ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("writeRcvrHVLutCompressedBytes success. Offset: {0}", iOffset));                    
+                        JSRDotNET_Logger.logstrSignificant(string.Format("writeRcvrHVLutCompressedBytes success. Offset: {0}", iOffset));                    
                     }
                 }
                 else
@@ -944,7 +944,7 @@ namespace ObdeFen
                 m_parentUsbDevice.do_GetSetInt_transaction(m_bIsPrimary, (byte)44, true, 0u, out status, null);
                 if (maxTries++ > maxLoops) {
                     String errMsg = string.Format("({0}) ZALRAVEXHidPulserReceiver.writeEEPromJsonData timeout waiting for EEPROM (Json Header) write row to finish.", errMsgOnFailure);
-                    ZALRAVEXDotNET_Logger.logException(errMsg);
+                    JSRDotNET_Logger.logException(errMsg);
                     break;
                 }
             } while (status == 0);

@@ -5,11 +5,11 @@ namespace ObdeFen
     /// <summary>
     /// Defines a interface class that presents a generic unified interface to control HID pulser-receivers.
     /// </summary>
-    public partial class DPR650_ZALRAVEXHidPulserReceiver : ValroLio.PulserReceiverBase
+    public partial class DPR650_JSRHidPulserReceiver : ValroLio.PulserReceiverBase
     {
         #region Gain
 
-        [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.IndexValue)]
+        [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.INDEX)]
         public override int LEDBlinkModeIndex
         {
             get
@@ -25,12 +25,12 @@ namespace ObdeFen
                 {
                     throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.READ_FAILED, "Error reading " + funcName + " failure: " + result.ToString());
                 }
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("get " + funcName + " succeeded.  uint32: " + dwValue);
+                ValroLio.JSRDotNET_Logger.logstrSignificant("get " + funcName + " succeeded.  uint32: " + dwValue);
 
                 return (int)dwValue;
             }
 
-            [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.IndexValue)]
+            [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.INDEX)]
             set
             {
                 uint dwValue = (uint)value;
@@ -48,12 +48,12 @@ namespace ObdeFen
                 {
                     throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.READ_FAILED, "Error reading " + funcName + " failure: " + result.ToString());
                 }
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  uint32: " + prevVal);
+                ValroLio.JSRDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  uint32: " + prevVal);
             }
 
         }
 
-        [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.IndexMax)]
+        [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.INDEXMAX)]
         public override int LEDBlinkModeIndexMax
         {
             get
@@ -62,7 +62,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.IndexValues)]
+        [ValroLio.PulserSettingAttribute("LEDBlinkMode", ValroLio.PulserPropertyRole.INDEXVALUES)]
         public override string[] LEDBlinkModeValues
         {
             get
@@ -76,7 +76,7 @@ namespace ObdeFen
         //
         // IsManualControlsSupported
         //
-        [ValroLio.PulserSettingAttribute("HasManualControls", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("HasManualControls", ValroLio.PulserPropertyRole.DIRECT)]
         public override bool HasManualControls
         {
             get
@@ -88,7 +88,7 @@ namespace ObdeFen
 
         #region gainPropSet
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool GainSupported
         {
             get
@@ -98,7 +98,7 @@ namespace ObdeFen
         }
 
 
-        [ValroLio.PulserSettingAttribute("MinRcvrGain", ValroLio.PulserPropertyRole.Value, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("MinRcvrGain", ValroLio.PulserPropertyRole.DIRECT, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public double MinRcvrGain
         {
             get
@@ -111,7 +111,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("MaxRcvrGain", ValroLio.PulserPropertyRole.Value, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("MaxRcvrGain", ValroLio.PulserPropertyRole.DIRECT, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public double MaxRcvrGain
         {
             get
@@ -124,7 +124,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("MinPulserGain", ValroLio.PulserPropertyRole.Value, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("MinPulserGain", ValroLio.PulserPropertyRole.DIRECT, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public double MinPulserGain
         {
             get
@@ -137,7 +137,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("MaxPulserGain", ValroLio.PulserPropertyRole.Value, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("MaxPulserGain", ValroLio.PulserPropertyRole.DIRECT, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public double MaxPulserGain
         {
             get
@@ -192,7 +192,7 @@ namespace ObdeFen
         /// attenuation is summed as an integer count of half-dB steps, and the result is divided by
         /// 2 only at the end.
         /// </summary>
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.Value, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.DIRECT, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public override double Gain
         {
             /** getter *must* return the total gain, thus summing the attenuation to match gain **/
@@ -243,20 +243,20 @@ namespace ObdeFen
                     }
                     else
                     {
-                        ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("WARNING!!!!! Unknown pulser gain type: " + m_rpEepromValues.gainType.ToString());
+                        ValroLio.JSRDotNET_Logger.logstrSignificant("WARNING!!!!! Unknown pulser gain type: " + m_rpEepromValues.gainType.ToString());
                     }
                 }
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ | IntCal stage1: {0}, stage2: {1}, stage3: {2}, stage4: {3}", stage1, (int)m_eepromValues.GainCalStage2and3, (int)m_eepromValues.GainCalStage2and3, (int)m_eepromValues.GainCalStage4));
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ | Attens stage1: {0}, stage2: {1}, stage3: {2}, stage4: {3}", vMinusVmax, iAttens[0], iAttens[1], iAttens[2]));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ | IntCal stage1: {0}, stage2: {1}, stage3: {2}, stage4: {3}", stage1, (int)m_eepromValues.GainCalStage2and3, (int)m_eepromValues.GainCalStage2and3, (int)m_eepromValues.GainCalStage4));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ | Attens stage1: {0}, stage2: {1}, stage3: {2}, stage4: {3}", vMinusVmax, iAttens[0], iAttens[1], iAttens[2]));
 
                 int iGainSum = iGainStage1;
                 iGainSum += (int)m_eepromValues.GainCalStage2and3 - ((int)iAttens[0]);
                 iGainSum += (int)m_eepromValues.GainCalStage2and3 - ((int)iAttens[1]);
                 iGainSum += (int)m_eepromValues.GainCalStage4 - ((int)iAttens[2]);
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ | (cal gains minus attens) iGainStage1: {0}, stage2: {1}, stage3: {2} stage4: {3}", iGainStage1, (int)m_eepromValues.GainCalStage2and3 - ((int)iAttens[0]), (int)m_eepromValues.GainCalStage2and3 - ((int)iAttens[1]), (int)m_eepromValues.GainCalStage4 - ((int)iAttens[2])));
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ | Sum of integer part of gains iGainSum: {0}", iGainSum));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ | (cal gains minus attens) iGainStage1: {0}, stage2: {1}, stage3: {2} stage4: {3}", iGainStage1, (int)m_eepromValues.GainCalStage2and3 - ((int)iAttens[0]), (int)m_eepromValues.GainCalStage2and3 - ((int)iAttens[1]), (int)m_eepromValues.GainCalStage4 - ((int)iAttens[2])));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ | Sum of integer part of gains iGainSum: {0}", iGainSum));
 
                 // Stages 2 and 3 share one calibration value, so its fractional part counts twice.
                 // A value of 40.25 contributes 0.5 here.
@@ -266,8 +266,8 @@ namespace ObdeFen
                 // Some arithmetic gymnastics to normalize everyting to one decimal place, then sum that with the integer sum and finall average
                 dExcessFracGain = excessFracGain1 + excessFracGain2and3 + excessFracGain4;
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ | excsFracGain1: {0}, excsFracGain2&&3: {1}, excsFragGain4: {2}", excessFracGain1, excessFracGain2and3, excessFracGain4));
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ | Sum of excessFractionalGain {0}, and integer of that is: {1}", dExcessFracGain, (int)(dExcessFracGain + 0.5)));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ | excsFracGain1: {0}, excsFracGain2&&3: {1}, excsFragGain4: {2}", excessFracGain1, excessFracGain2and3, excessFracGain4));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ | Sum of excessFractionalGain {0}, and integer of that is: {1}", dExcessFracGain, (int)(dExcessFracGain + 0.5)));
 
                 // Math.Round uses round-half-to-even by default, so a half-step sum of 102.5
                 // becomes 102 (51.0 dB), not 103. For example, with pulser cal 16.5,
@@ -275,7 +275,7 @@ namespace ObdeFen
                 // 16+30+30+25 = 101 and the fractions add to 0.5+0.5+0.5 = 1.5.
                 currentGain = Math.Round(dExcessFracGain + iGainSum) / 2.0;
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN READ |  dRet: {0}", currentGain));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN READ |  dRet: {0}", currentGain));
                 return (currentGain);
             }
             /** setter *must* set the attenuation to achieve the requested gain, thus subtracting via the attens **/
@@ -310,8 +310,8 @@ namespace ObdeFen
                 // sum of 1.5 rounds to 2.
                 int excessGainRounded = (int)(excessFracGains + 0.5f);
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN SET | Before Pulser Check excsFracGain1: {0}, excsFracGain2&&3: {1}, excsFragGain4: {2}", excessFracGain1, excessFracGain2and3, excessFracGain4));
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN SET | Before Sum of excessFractionalGain {0}, and integer of that is: {1}", excessFracGains, (int)(excessFracGains + 0.5f)));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN SET | Before Pulser Check excsFracGain1: {0}, excsFracGain2&&3: {1}, excsFragGain4: {2}", excessFracGain1, excessFracGain2and3, excessFracGain4));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN SET | Before Sum of excessFractionalGain {0}, and integer of that is: {1}", excessFracGains, (int)(excessFracGains + 0.5f)));
 
                 // excessGainRounded must be recomputed after the pulser fraction is known, because
                 // every attenuator delta below depends on it.
@@ -323,8 +323,8 @@ namespace ObdeFen
                     excessFracGains = excessFracGain1 + excessFracGain2and3 + excessFracGain4;
                     excessGainRounded = (int)(excessFracGains + 0.5f);
 
-                    ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN SET | After Pulser Check excsFracGain1: {0}, excsFracGain2&&3: {1}, excsFragGain4: {2}", excessFracGain1, excessFracGain2and3, excessFracGain4));
-                    ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN SET | After Sum of excessFractionalGain {0}, and integer of that is: {1}", excessFracGains, (int)(excessFracGains + 0.5f)));
+                    ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN SET | After Pulser Check excsFracGain1: {0}, excsFracGain2&&3: {1}, excsFragGain4: {2}", excessFracGain1, excessFracGain2and3, excessFracGain4));
+                    ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN SET | After Sum of excessFractionalGain {0}, and integer of that is: {1}", excessFracGains, (int)(excessFracGains + 0.5f)));
 
                     // make sure we have a valid gain value
                     if (pulserStage1 == 0 || pulserStage1 > 63)
@@ -337,7 +337,7 @@ namespace ObdeFen
                     if (m_rpEepromValues.gainType == 1)
                     {
                         iGainStage1 = pulserStage1;
-                        ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN | PulserGainType: {0}, Cal Gain(x2) from EEPROM 0x7f5: {1} excessFracGain: {2}",
+                        ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN | PulserGainType: {0}, Cal Gain(x2) from EEPROM 0x7f5: {1} excessFracGain: {2}",
                                     this.m_rpEepromValues.gainType, m_rpEepromValues.gainCal, excessFracGain1));
                     }
                     else if (m_rpEepromValues.gainType == 2)
@@ -364,7 +364,7 @@ namespace ObdeFen
 
                         newAtten = tmpAtten;
 
-                        ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN | PulserGainType: {0}, Cal Gain from EEPROM 0x7f5: {1} newAtten: {2} excessFracGain {3} iStageExcess: {4}", this.m_rpEepromValues.gainType, (float)m_rpEepromValues.gainCal / ((int)(1 << 8)), newAtten, excessFracGain1, iGainToleranceIndex));
+                        ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN | PulserGainType: {0}, Cal Gain from EEPROM 0x7f5: {1} newAtten: {2} excessFracGain {3} iStageExcess: {4}", this.m_rpEepromValues.gainType, (float)m_rpEepromValues.gainCal / ((int)(1 << 8)), newAtten, excessFracGain1, iGainToleranceIndex));
                         // After clamping, pulserGain holds the gain this stage actually provides
                         // (calibration minus the new attenuation), so any clamped shortfall is
                         // passed on to the receiver stages.
@@ -380,13 +380,13 @@ namespace ObdeFen
                     }
                     else
                     {
-                        ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("WARNING!!!!! Unknown pulser gain type: " + m_rpEepromValues.gainType.ToString());
+                        ValroLio.JSRDotNET_Logger.logstrSignificant("WARNING!!!!! Unknown pulser gain type: " + m_rpEepromValues.gainType.ToString());
                     }
                 }
                 else
                 {
                     // no pulser was detected
-                    ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN | NoPulserPresent so iGainStage1 = 0, excessFracGain= 0.0"));
+                    ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN | NoPulserPresent so iGainStage1 = 0, excessFracGain= 0.0"));
                     iGainStage1 = 0;
                 }
 
@@ -486,15 +486,15 @@ namespace ObdeFen
 
                 // The gain reported is recomputed from the attens actually set. After clamping, it
                 // can differ from the requested value.
-                sendStatusChange("Gain", calcGainFromAttens(iGainStage1, theAttens), ValroLio.PulserPropertyDataType.Double);
+                sendStatusChange("Gain", calcGainFromAttens(iGainStage1, theAttens), ValroLio.PulserPropertyDataType.DOUBLE);
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("GAIN Property results. PulserGainType: {0}, PulserAtten: {1}, Atten2: {2}, Atten3: {3}, Atten4: {4}", m_rpEepromValues.gainType, pulserAttenStage, stage1, stage2, stage3));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("GAIN Property results. PulserGainType: {0}, PulserAtten: {1}, Atten2: {2}, Atten3: {3}, Atten4: {4}", m_rpEepromValues.gainType, pulserAttenStage, stage1, stage2, stage3));
 
 
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.Min, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.MIN, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public override double GainMin
         {
             get
@@ -506,7 +506,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.Max, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.MAX, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public override double GainMax
         {
             get
@@ -516,7 +516,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.IndexStepSize, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.STEPSIZE, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public override double GainStepSize
         {
             get
@@ -525,7 +525,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.IndexStepSizeSupported)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.STEPSIZESUPPORTED)]
         public override bool GainStepSizeSupported
         {
             get
@@ -534,7 +534,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.IndexSupported)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.INDEXSUPPORTED)]
         public override bool GainIndexSupported
         {
             get
@@ -543,7 +543,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.IndexValue)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.INDEX)]
         public override int GainIndex
         {
             // There is no discrete gain index on this device. The getter always returns 0, and the
@@ -558,7 +558,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.IndexMax)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.INDEXMAX)]
         public override int GainIndexMax
         {
             get
@@ -567,7 +567,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.IndexValues, Units = ValroLio.PROPERTY_UNITS.DECIBELS)]
+        [ValroLio.PulserSettingAttribute("Gain", ValroLio.PulserPropertyRole.INDEXVALUES, Units = ValroLio.PROPERTY_UNITS.UNIT_DB)]
         public override double[] GainValues
         {
             get
@@ -580,7 +580,7 @@ namespace ObdeFen
 
         #region receiverModeImpl
 
-        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.IndexValueToBeUsedAsChecksForValueSupported, IndexValue = (int)ValroLio.RECEIVER_MODE.ECHO)]
+        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.SPECIFICVALUESUPPORTED, IndexValue = (int)ValroLio.RECEIVER_MODE.ECHO)]
         public override bool ReceiverModeEchoSupported
         {
             get
@@ -589,7 +589,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.IndexValueToBeUsedAsChecksForValueSupported, IndexValue = (int)ValroLio.RECEIVER_MODE.THROUGH)]
+        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.SPECIFICVALUESUPPORTED, IndexValue = (int)ValroLio.RECEIVER_MODE.THRU)]
         public override bool ReceiverModeThruSupported
         {
             get
@@ -599,7 +599,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverModelName", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("ReceiverModelName", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverModelNameSupported
         {
             get
@@ -608,7 +608,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverModelName", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("ReceiverModelName", ValroLio.PulserPropertyRole.DIRECT)]
         public override string ReceiverModelName
         {
             get
@@ -621,7 +621,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserModelName", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("PulserModelName", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserModelNameSupported
         {
             get
@@ -629,7 +629,7 @@ namespace ObdeFen
                 return (true);
             }
         }
-        [ValroLio.PulserSettingAttribute("PulserModelName", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("PulserModelName", ValroLio.PulserPropertyRole.DIRECT)]
         public override string PulserModelName
         {
             get
@@ -642,7 +642,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverSerialNum", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("ReceiverSerialNum", ValroLio.PulserPropertyRole.DIRECT)]
         public override string ReceiverSerialNum
         {
             get
@@ -659,7 +659,7 @@ namespace ObdeFen
                 // Length is read.
                 if (value.Length > 7) // Serial numbers are seven characters
                 {
-                    throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.OUT_OF_BOUNDS, string.Format("DPR650_ZALRAVEXHidPulserReceiver.ReceiverSerialNum.Set: SN '{0}' has {1} chars but can only hold {2} chars", value, value.Length, 7));
+                    throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.OUT_OF_BOUNDS, string.Format("DPR650_JSRHidPulserReceiver.ReceiverSerialNum.Set: SN '{0}' has {1} chars but can only hold {2} chars", value, value.Length, 7));
                 }
 
                 // Outside factory mode, the assignment is silently dropped.
@@ -670,7 +670,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverSerialNum", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("ReceiverSerialNum", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverSerialNumSupported
         {
             get
@@ -679,7 +679,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserSerialNum", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("PulserSerialNum", ValroLio.PulserPropertyRole.DIRECT)]
         public override string PulserSerialNum
         {
             get
@@ -698,7 +698,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserSerialNum", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("PulserSerialNum", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserSerialNumSupported
         {
             get
@@ -707,7 +707,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverHWRev", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("ReceiverHWRev", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverHWRevSupported
         {
             get
@@ -716,7 +716,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverHWRev", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("ReceiverHWRev", ValroLio.PulserPropertyRole.DIRECT)]
         public override string ReceiverHWRev
         {
             get
@@ -732,7 +732,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserHWRev", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("PulserHWRev", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserHWRevSupported
         {
             get
@@ -741,7 +741,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserHWRev", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("PulserHWRev", ValroLio.PulserPropertyRole.DIRECT)]
         public override string PulserHWRev
         {
             get
@@ -764,7 +764,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverFirmwareVer", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("ReceiverFirmwareVer", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverFirmwareVerSupported
         {
             get
@@ -773,7 +773,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverFirmwareVer", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("ReceiverFirmwareVer", ValroLio.PulserPropertyRole.DIRECT)]
         public override string ReceiverFirmwareVer
         {
             get
@@ -792,7 +792,7 @@ namespace ObdeFen
                     {
                         throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.READ_FAILED, "Error reading " + funcName + " failure: " + result.ToString());
                     }
-                    ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  version:{1}.{2} ", funcName, ((dwValue) >> ((int)8)), ((dwValue) & 0xff)));
+                    ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  version:{1}.{2} ", funcName, ((dwValue) >> ((int)8)), ((dwValue) & 0xff)));
                     // The high byte is the major version and the low byte the minor. For example,
                     // 0x0203 is formatted as "2.3".
                     m_receiverFirmwareVersion = string.Format("{0}.{1}", ((dwValue) >> ((int)8)), ((dwValue) & 0xff));
@@ -801,7 +801,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserFirmwareVer", ValroLio.PulserPropertyRole.Supported)]
+        [ValroLio.PulserSettingAttribute("PulserFirmwareVer", ValroLio.PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserFirmwareVerSupported
         {
             get
@@ -810,7 +810,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("PulserFirmwareVer", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("PulserFirmwareVer", ValroLio.PulserPropertyRole.DIRECT)]
         public override string PulserFirmwareVer
         {
             get
@@ -829,7 +829,7 @@ namespace ObdeFen
                     {
                         throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.READ_FAILED, "Error reading " + funcName + " failure: " + result.ToString());
                     }
-                    ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  version:{1}.{2} ", funcName, ((dwValue) >> 8), ((dwValue) & 0xff)));
+                    ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  version:{1}.{2} ", funcName, ((dwValue) >> 8), ((dwValue) & 0xff)));
                 }
 
                 return (string.Format("{0}.{1}", ((dwValue) >> ((int)8)), ((dwValue) & 0xff)));
@@ -840,7 +840,7 @@ namespace ObdeFen
 
         #region receiverPropsSet
 
-        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.IndexValueToBeUsedAsChecksForValueSupported, IndexValue = (int)ValroLio.RECEIVER_MODE.BOTH)]
+        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.SPECIFICVALUESUPPORTED, IndexValue = (int)ValroLio.RECEIVER_MODE.BOTH)]
         public override bool ReceiverModeBothSupported
         {
             get
@@ -849,7 +849,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.Value)]
+        [ValroLio.PulserSettingAttribute("ReceiverMode", ValroLio.PulserPropertyRole.DIRECT)]
         public override ValroLio.RECEIVER_MODE ReceiverMode
         {
             get
@@ -866,7 +866,7 @@ namespace ObdeFen
 
                     if (result == ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                     {
-                        ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("get " + funcName + " succeeded.  uint32: " + dwValue);
+                        ValroLio.JSRDotNET_Logger.logstrSignificant("get " + funcName + " succeeded.  uint32: " + dwValue);
                     }
                 }
 
@@ -892,10 +892,10 @@ namespace ObdeFen
                         return;
                     }
 
-                    ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  uint32: " + prevValue);
+                    ValroLio.JSRDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  uint32: " + prevValue);
                     // The mode is read back from the device, not echoed from value, so listeners
                     // see the state the device actually holds.
-                    sendStatusChange("ReceiverMode", ReceiverMode, ValroLio.PulserPropertyDataType.Enum);
+                    sendStatusChange("ReceiverMode", ReceiverMode, ValroLio.PulserPropertyDataType.ENUM);
                 }
             }
         }
@@ -905,7 +905,7 @@ namespace ObdeFen
         //
         // LowPassFilter
         //
-        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.IndexSupported)]
+        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.INDEXSUPPORTED)]
         public override bool LowPassFilterIndexSupported
         {
             get
@@ -914,7 +914,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.IndexValue)]
+        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.INDEX)]
         public override int LowPassFilterIndex
         {
             get
@@ -934,7 +934,7 @@ namespace ObdeFen
                 // Device order and display order differ. arrIndexOf maps the raw device index back
                 // to the display index, and returns -1 if the raw value is not in the remap table.
                 returnMe = arrIndexOf(m_arrLPFIndexRemap, (int)dwValue);
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  Unmapped raw idx: {1}   Returning idx: {2}", funcName, dwValue, returnMe));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  Unmapped raw idx: {1}   Returning idx: {2}", funcName, dwValue, returnMe));
 
                 return (returnMe);
             }
@@ -942,13 +942,13 @@ namespace ObdeFen
             set
             {
                 // Convert the human index to the embedded select index before sending it
-                uint dwValue = (uint)m_arrLPFIndexRemap[value];
+                testNewValueForIndexSetting("LowPassFilter", value);
                 uint prevValue;
 
                 string funcName = "LowPassFilter";
 
-                testNewValueForIndexSetting(funcName, value);
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("setting " + funcName + " to index: " + value + " Remapped to raw index: " + dwValue);
+                uint dwValue = (uint)m_arrLPFIndexRemap[value];
+                ValroLio.JSRDotNET_Logger.logstrSignificant("setting " + funcName + " to index: " + value + " Remapped to raw index: " + dwValue);
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, 4, false, dwValue, out prevValue);
 
@@ -957,14 +957,14 @@ namespace ObdeFen
                     throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.READ_FAILED, "Error reading " + funcName + " failure: " + result.ToString());
                 }
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  prev raw idx: " + prevValue);
+                ValroLio.JSRDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  prev raw idx: " + prevValue);
                 // The new index is read back from the device in display order before it is
                 // announced.
-                sendStatusChange("LowPassFilterIndex", LowPassFilterIndex, ValroLio.PulserPropertyDataType.Integer);
+                sendStatusChange("LowPassFilterIndex", LowPassFilterIndex, ValroLio.PulserPropertyDataType.INTEGER);
             }
         }
 
-        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.IndexMax)]
+        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.INDEXMAX)]
         public override int LowPassFilterIndexMax
         {
             get
@@ -973,7 +973,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.IndexValues, Units = ValroLio.PROPERTY_UNITS.MEGAHERTZ)]
+        [ValroLio.PulserSettingAttribute("LowPassFilter", ValroLio.PulserPropertyRole.INDEXVALUES, Units = ValroLio.PROPERTY_UNITS.UNIT_MEGAHERTZ)]
         public override double[] LowPassFilterValues
         {
             get
@@ -995,7 +995,7 @@ namespace ObdeFen
         //
         // HighPassFilter
         //
-        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.IndexSupported)]
+        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.INDEXSUPPORTED)]
         public override bool HighPassFilterIndexSupported
         {
             get
@@ -1004,7 +1004,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.IndexValue)]
+        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.INDEX)]
         public override int HighPassFilterIndex
         {
             get
@@ -1025,35 +1025,35 @@ namespace ObdeFen
                 // This uses the same remapping as the low-pass filter, with its own table. An
                 // unknown raw value gives -1.
                 returnMe = arrIndexOf(m_arrHPFIndexRemap, (int)dwValue);
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  Unmapped raw idx: {1}   Returning idx: {2}", funcName, dwValue, returnMe));
+                ValroLio.JSRDotNET_Logger.logstrSignificant(string.Format("get {0} succeeded.  Unmapped raw idx: {1}   Returning idx: {2}", funcName, dwValue, returnMe));
 
                 return (returnMe);
             }
 
             set
             {
-                uint dwValue = (uint)m_arrHPFIndexRemap[value];
+                testNewValueForIndexSetting("HighPassFilter", value);
                 uint prevValue;
 
                 string funcName = "HighPassFilter";
 
-                testNewValueForIndexSetting(funcName, value);
+                uint dwValue = (uint)m_arrHPFIndexRemap[value];
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, 3, false, dwValue, out prevValue);
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("setting " + funcName + " to index: " + value + " Remapped to raw index: " + dwValue);
+                ValroLio.JSRDotNET_Logger.logstrSignificant("setting " + funcName + " to index: " + value + " Remapped to raw index: " + dwValue);
 
                 if (result != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                 {
                     throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.READ_FAILED, "Error reading " + funcName + " failure: " + result.ToString());
                 }
 
-                ValroLio.ZALRAVEXDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  prev Raw idx: " + prevValue);
+                ValroLio.JSRDotNET_Logger.logstrSignificant("set " + funcName + " succeeded.  prev Raw idx: " + prevValue);
 
-                sendStatusChange("HighPassFilterIndex", HighPassFilterIndex, ValroLio.PulserPropertyDataType.Integer);
+                sendStatusChange("HighPassFilterIndex", HighPassFilterIndex, ValroLio.PulserPropertyDataType.INTEGER);
             }
         }
 
-        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.IndexMax)]
+        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.INDEXMAX)]
         public override int HighPassFilterIndexMax
         {
             get
@@ -1062,7 +1062,7 @@ namespace ObdeFen
             }
         }
 
-        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.IndexValues, Units = ValroLio.PROPERTY_UNITS.MEGAHERTZ)]
+        [ValroLio.PulserSettingAttribute("HighPassFilter", ValroLio.PulserPropertyRole.INDEXVALUES, Units = ValroLio.PROPERTY_UNITS.UNIT_MEGAHERTZ)]
         public override double[] HighPassFilterValues
         {
             get

@@ -3,6 +3,7 @@ using System.Threading;
 using Microsoft.Win32.SafeHandles;
 using System.IO;
 using ValroLio;
+using SimpleHID;
 
 namespace ObdeFen
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using ValroLio;
+using SimpleHID;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -11,12 +12,12 @@ using System.Reflection;
 
 namespace ObdeFen
 {
-    [ExportJSRDotNETLib(typeof(JSRDotNET_Dpr650), "DPR Series",
+    [ExportZALRAVEXDotNETLib(typeof(ZALRAVEXDotNET_Dpr650), "DPR Series",
         new CONNECTION_TYPE[]{CONNECTION_TYPE.USB }, 
         new string[]{"DPR650"},
         "",
         OpenOptions = new string[]{"DPR650_POLL:ENABLE,DISABLE"})]
-    public class JSRDotNET_Dpr650 : JSRDotNET
+    public class ZALRAVEXDotNET_Dpr650 : JSRDotNET
     {
         public static int DEFAULT_DISCOVER_TIMER_PERIOD_MSEC = 1000;
         public static int DEFAULT_TRANSACTION_TIMEOUT_MSEC = 1000;
@@ -189,11 +190,11 @@ namespace ObdeFen
             }
         }
 
-        public JSRDotNET_Dpr650()
+        public ZALRAVEXDotNET_Dpr650()
             : base()
         {
             JSRDotNET_Logger.logstrSignificant("DPR650Lib() constructor.");
-            JSRDotNET_Logger.logstrSignificant(string.Format("DPR650 Plugin Version: {0}", Assembly.GetAssembly(typeof(JSRDotNET_Dpr650)).GetName().Version));
+            JSRDotNET_Logger.logstrSignificant(string.Format("DPR650 Plugin Version: {0}", Assembly.GetAssembly(typeof(ZALRAVEXDotNET_Dpr650)).GetName().Version));
 
             Dictionary<string, List<string>> openOptions = new Dictionary<string, List<string>>();
             List<string> options = new List<string>()
@@ -694,7 +695,7 @@ namespace ObdeFen
 
             // This is reported as a JSR_BAD_IO error that keeps the original exception as its
             // inner cause.
-            fireExceptionDiscoveryEvent(new ExceptionJSRDotNET(ERROR_CODE.JSR_BAD_IO, msg, ee), true);
+            fireExceptionDiscoveryEvent(new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_BAD_IO, msg, ee), true);
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using ValroLio;
+using SimpleHID;
 
 namespace ObdeFen
 {
@@ -22,8 +23,8 @@ namespace ObdeFen
         public const int NUM_USB_RETRIES = 5;
         public const int NUM_USB_READS = 100;
 
-        private List<DPR650_ZALRAVEXHidPulserReceiver> m_listPulserReceivers;
-        private DPR650_ZALRAVEXHidPulserReceiver m_primaryPulserReceiver;
+        private List<DPR650_JSRHidPulserReceiver> m_listPulserReceivers;
+        private DPR650_JSRHidPulserReceiver m_primaryPulserReceiver;
         private InstrumentIdentity m_instrumentId;
         private string m_strLastError;
         private PulserReceiverState m_state;
@@ -67,11 +68,11 @@ namespace ObdeFen
         internal byte[] ReadRawInputReport(byte[] barray)
         {
             int index = 0;
-            int count = USBPACKET.HID_DATA_LEN;
-            if (barray == null) barray = new byte[USBPACKET.HID_DATA_LEN];
-            // Reports are fixed at HID_DATA_LEN bytes. Any other size is rejected rather than
+            int count = USBPACKET.NBYTES;
+            if (barray == null) barray = new byte[USBPACKET.NBYTES];
+            // Reports are fixed at NBYTES bytes. Any other size is rejected rather than
             // padded.
-            if (barray.Length != USBPACKET.HID_DATA_LEN)
+            if (barray.Length != USBPACKET.NBYTES)
             {
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PLUGIN_ERROR, "UsbHidDevice.ReadRawInput( BUFFER SIZE NOT 64)");
             }
@@ -85,9 +86,9 @@ namespace ObdeFen
         }
         internal void WriteRawOutputReport(byte[] data)
         {
-            // Output reports must be exactly HID_DATA_LEN bytes long. A null array throws here
+            // Output reports must be exactly NBYTES bytes long. A null array throws here
             // when its Length is read.
-            if (data.Length != USBPACKET.HID_DATA_LEN)
+            if (data.Length != USBPACKET.NBYTES)
             {
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PLUGIN_ERROR, "UsbHidDevice.WriteOutputReport( ILLEGAL BUFFER SIZE )");
             }
@@ -97,8 +98,8 @@ namespace ObdeFen
         {
             // Temp vars local to this function.
             uint nDualStatus = 0;
-            byte[] outBytes = new byte[USBPACKET.HID_DATA_LEN];
-            byte[] inBytes = new byte[USBPACKET.HID_DATA_LEN];
+            byte[] outBytes = new byte[USBPACKET.NBYTES];
+            byte[] inBytes = new byte[USBPACKET.NBYTES];
             int iStartTime = Environment.TickCount;
             bool bTimedOut = false;
 
@@ -111,7 +112,7 @@ namespace ObdeFen
             outBytes[1] = 0;
             outBytes[2] = 0; // special value so we ignore Sequence number.
 
-            ZALRAVEXDotNET_Logger.logstrSignificant("UsbHidDevice.determineRcvrBoardType() called.");
+            JSRDotNET_Logger.logstrSignificant("UsbHidDevice.determineRcvrBoardType() called.");
 
             do
             {
@@ -140,7 +141,7 @@ namespace ObdeFen
                     if (nDualStatus == 3u ||
                         nDualStatus == 1u)
                     {
-                        ZALRAVEXDotNET_Logger.logstrSignificant(String.Format("Found Recv Board type: {0} after {1} msec",
+                        JSRDotNET_Logger.logstrSignificant(String.Format("Found Recv Board type: {0} after {1} msec",
                                                                          nDualStatus.ToString(),
                                                                          iElapsedTime));
                         // Despite its name, this flag is set only when a valid board type has been
@@ -163,17 +164,17 @@ namespace ObdeFen
         internal UsbHidDevice(ZALRAVEXDotNET_Dpr650 lib, HIDInfoSet hidInfo )
         {
             g_listInstances.Add(this);
-            ZALRAVEXDotNET_Logger.logstrSignificant("UsbHidDevice.open() called. hidInfo: " + hidInfo.SerialNumberString);
+            JSRDotNET_Logger.logstrSignificant("UsbHidDevice.open() called. hidInfo: " + hidInfo.SerialNumberString);
 
             m_strLastError = "";
-            m_state = PulserReceiverState.Closed;
+            m_state = PulserReceiverState.DETACHED;
             m_hidInfo = hidInfo;
 
             m_instrumentId = new InstrumentIdentity(hidInfo.ProductString, hidInfo.SerialNumberString,
                                                         "", "");
 
             m_hidDevice = null;
-            m_listPulserReceivers = new List<DPR650_ZALRAVEXHidPulserReceiver>();
+            m_listPulserReceivers = new List<DPR650_JSRHidPulserReceiver>();
             m_bKillUsbNotifyThread = false;
 
             // This is the default until the probe overwrites it. The probe either sets the value
@@ -190,16 +191,16 @@ namespace ObdeFen
 
             IPulserReceiverIdentity idPri = new DPR650_PulserReceiverIdentity(instId, PulserIndex.E_PRIMARY);
 
-            DPR650_ZALRAVEXHidPulserReceiver pulserPri = new DPR650_ZALRAVEXHidPulserReceiver(lib, this, idPri);
+            DPR650_JSRHidPulserReceiver pulserPri = new DPR650_JSRHidPulserReceiver(lib, this, idPri);
             m_primaryPulserReceiver = pulserPri;
             m_listPulserReceivers.Add(pulserPri);
 
             if (!m_bIsSingle)
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant("UsbHidDevice constructor is creating a Secondary Pulser");
+                JSRDotNET_Logger.logstrSignificant("UsbHidDevice constructor is creating a Secondary Pulser");
 
                 idPri = new DPR650_PulserReceiverIdentity(instId, PulserIndex.E_SECONDARY);
-                DPR650_ZALRAVEXHidPulserReceiver pulserSec = new DPR650_ZALRAVEXHidPulserReceiver(lib, this, idPri);
+                DPR650_JSRHidPulserReceiver pulserSec = new DPR650_JSRHidPulserReceiver(lib, this, idPri);
                 m_listPulserReceivers.Add(pulserSec);
             }
             m_bKillPollingThread = false;
@@ -301,16 +302,16 @@ namespace ObdeFen
                 catch (Exception exc)
                 {
                     strMsg = string.Format("ThreadProcPolling Exception calling do_RECVSTATE_transaction");
-                    ZALRAVEXDotNET_Logger.IncludeThreadIds = true;
-                    ZALRAVEXDotNET_Logger.IncludeTimestamps = true;
-                    ZALRAVEXDotNET_Logger.logException(exc, strMsg);
+                    JSRDotNET_Logger.IncludeThreadIds = true;
+                    JSRDotNET_Logger.IncludeTimestamps = true;
+                    JSRDotNET_Logger.logException(exc, strMsg);
 
-                    // An exception ends polling if the error counter is already above zero.
-                    // Otherwise the loop goes straight round again without sleeping.
-                    if (0 < nloopErrorCount) break;
+                    // A second exception in a row ends polling. After the first the loop goes
+                    // straight round again without sleeping.
+                    if (0 < nloopErrorCount++) break;
                     continue; // give it one more try.
                 }
-                ++nloopErrorCount;
+                nloopErrorCount = 0;
 
                 try
                 {
@@ -322,9 +323,9 @@ namespace ObdeFen
                 catch (Exception exc)
                 {
                     strMsg = string.Format("ThreadProcPolling Exception calling sendNotificationsFromRcvrStateChange()");
-                    ZALRAVEXDotNET_Logger.IncludeThreadIds = true;
-                    ZALRAVEXDotNET_Logger.IncludeTimestamps = true;
-                    ZALRAVEXDotNET_Logger.logException(exc, strMsg);
+                    JSRDotNET_Logger.IncludeThreadIds = true;
+                    JSRDotNET_Logger.IncludeTimestamps = true;
+                    JSRDotNET_Logger.logException(exc, strMsg);
                     break;
                 }
 
@@ -334,7 +335,7 @@ namespace ObdeFen
                 {
                     m_listPulserReceivers[0].sendStatusChange("PulserPowerLimitStatus",
                         m_listPulserReceivers[0].PulserPowerLimitStatus,
-                        PulserPropertyDataType.E_INTEGER
+                        PulserPropertyDataType.INTEGER
                         );
                 }
                 if (m_listPulserReceivers.Count > 1
@@ -342,19 +343,19 @@ namespace ObdeFen
                 {
                     m_listPulserReceivers[1].sendStatusChange("PulserPowerLimitStatus",
                         m_listPulserReceivers[1].PulserPowerLimitStatus,
-                        PulserPropertyDataType.E_INTEGER
+                        PulserPropertyDataType.INTEGER
                         );
                 }
                 Thread.Sleep(NMSEC_POLLING_INTERVAL);
             }
         }
 
-        internal DPR650_ZALRAVEXHidPulserReceiver PrimaryPulserReceiver
+        internal DPR650_JSRHidPulserReceiver PrimaryPulserReceiver
         {
             get { return m_primaryPulserReceiver; }
         }
 
-        internal List<DPR650_ZALRAVEXHidPulserReceiver> ListOfPulserReceivers
+        internal List<DPR650_JSRHidPulserReceiver> ListOfPulserReceivers
         {
             get { return m_listPulserReceivers; }
         }
@@ -389,14 +390,14 @@ namespace ObdeFen
                 m_hidDevice = new HIDDevice();
                 m_hidDevice.Init(m_hidInfo.DevicePath);
 
-                m_state = PulserReceiverState.Open;
+                m_state = PulserReceiverState.READY;
             }
             catch (Exception)
             {
                 m_strLastError = "Could not open device: " + m_hidInfo.ProductString +
                                  " serial num: " + m_hidInfo.SerialNumberString;
 
-                m_state = PulserReceiverState.Error;
+                m_state = PulserReceiverState.ERROR;
 
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COULDNT_OPEN_INSTRUMENT, m_strLastError);
             }
@@ -429,7 +430,7 @@ namespace ObdeFen
             {
             }
 
-            m_state = PulserReceiverState.Closed;
+            m_state = PulserReceiverState.DETACHED;
         }
 
         void
@@ -481,23 +482,23 @@ namespace ObdeFen
             byte[] bytesReply = null;
             bool bTimedOut = false;
             string strMsg;
-            bool bOldThreadIds = ZALRAVEXDotNET_Logger.IncludeThreadIds;
-            bool bOldTimestamps = ZALRAVEXDotNET_Logger.IncludeTimestamps;
+            bool bOldThreadIds = JSRDotNET_Logger.IncludeThreadIds;
+            bool bOldTimestamps = JSRDotNET_Logger.IncludeTimestamps;
             HIDDevice.MyAsyncInfo asyncInfo = new HIDDevice.MyAsyncInfo(null, null);
 
             HIDDevice device = hidTransactionInfo.m_hidDevice;
             // The read is started before the wait and then awaited here for at most
             // USB_READ_TIMEOUT msec.
-            IAsyncResult asyncRead = device.BeginRawInputReport(asyncInfo, 0, USBPACKET.HID_DATA_LEN);
+            IAsyncResult asyncRead = device.BeginRawInputReport(asyncInfo, 0, USBPACKET.NBYTES);
 
             if (asyncRead == null)
             {
                 hidTransactionInfo.m_result = ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.ERROR_NULL;
                 const bool logIds = true;
-                ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
+                JSRDotNET_Logger.IncludeThreadIds = logIds;
+                JSRDotNET_Logger.IncludeTimestamps = logIds;
                 strMsg = "readHidPacket got NULL back from BeginRawInputReport!";
-                ZALRAVEXDotNET_Logger.logException(strMsg);
+                JSRDotNET_Logger.logException(strMsg);
                 // The done event is signalled before the throw so that a waiter on this
                 // transaction is not left blocked.
                 hidTransactionInfo.m_eventDone.Set();
@@ -513,9 +514,9 @@ namespace ObdeFen
                 {
                     strMsg = "UsbHidDevice.readHidPacket got exception trying to read USB device.";
                     const bool logIds = true;
-                    ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                    ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
-                    ZALRAVEXDotNET_Logger.logException(strMsg, asyncInfo.m_exception);
+                    JSRDotNET_Logger.IncludeThreadIds = logIds;
+                    JSRDotNET_Logger.IncludeTimestamps = logIds;
+                    JSRDotNET_Logger.logException(strMsg, asyncInfo.m_exception);
                     hidTransactionInfo.m_eventDone.Set();
                     throw new ExceptionZALRAVEXDotNET(
                         ERROR_CODE.PLUGIN_USB_HID_GENERAL,
@@ -527,18 +528,18 @@ namespace ObdeFen
 
                 // A short read still returns the bytes it got, with ERROR_READ set. The caller
                 // then tries to parse them.
-                if (asyncInfo.m_nBytes != USBPACKET.HID_DATA_LEN)
+                if (asyncInfo.m_nBytes != USBPACKET.NBYTES)
                 {
-                    bOldThreadIds = ZALRAVEXDotNET_Logger.IncludeThreadIds;
-                    bOldTimestamps = ZALRAVEXDotNET_Logger.IncludeTimestamps;
+                    bOldThreadIds = JSRDotNET_Logger.IncludeThreadIds;
+                    bOldTimestamps = JSRDotNET_Logger.IncludeTimestamps;
                     const bool logIds = true;
-                    ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                    ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
+                    JSRDotNET_Logger.IncludeThreadIds = logIds;
+                    JSRDotNET_Logger.IncludeTimestamps = logIds;
                     strMsg = "UsbHidDevice.readHidPacket did not read 64 bytes. Instead: ("
                              + asyncInfo.m_nBytes + ")";
-                    ZALRAVEXDotNET_Logger.logException(strMsg);
-                    ZALRAVEXDotNET_Logger.IncludeThreadIds = bOldThreadIds;
-                    ZALRAVEXDotNET_Logger.IncludeTimestamps = bOldTimestamps;
+                    JSRDotNET_Logger.logException(strMsg);
+                    JSRDotNET_Logger.IncludeThreadIds = bOldThreadIds;
+                    JSRDotNET_Logger.IncludeTimestamps = bOldTimestamps;
 
                     hidTransactionInfo.m_result = ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.ERROR_READ;
                 }
@@ -547,15 +548,15 @@ namespace ObdeFen
             }
             else
             {
-                bOldThreadIds = ZALRAVEXDotNET_Logger.IncludeThreadIds;
-                bOldTimestamps = ZALRAVEXDotNET_Logger.IncludeTimestamps;
+                bOldThreadIds = JSRDotNET_Logger.IncludeThreadIds;
+                bOldTimestamps = JSRDotNET_Logger.IncludeTimestamps;
                 const bool logIds = true;
-                ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
-                ZALRAVEXDotNET_Logger.logException("UsbHidDevice.readHidPacket timed out waiting for USB device to respond. ("
+                JSRDotNET_Logger.IncludeThreadIds = logIds;
+                JSRDotNET_Logger.IncludeTimestamps = logIds;
+                JSRDotNET_Logger.logException("UsbHidDevice.readHidPacket timed out waiting for USB device to respond. ("
                     + USB_READ_TIMEOUT + " msec)");
-                ZALRAVEXDotNET_Logger.IncludeThreadIds = bOldThreadIds;
-                ZALRAVEXDotNET_Logger.IncludeTimestamps = bOldTimestamps;
+                JSRDotNET_Logger.IncludeThreadIds = bOldThreadIds;
+                JSRDotNET_Logger.IncludeTimestamps = bOldTimestamps;
                 hidTransactionInfo.m_result = ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.TIMEOUT;
             }
             return bytesReply;
@@ -571,8 +572,8 @@ namespace ObdeFen
                 string strMsg;
                 int iNumWriteRetries;
                 int iNumRdRetries;
-                bool bOldThreadIds = ZALRAVEXDotNET_Logger.IncludeThreadIds;
-                bool bOldTimestamps = ZALRAVEXDotNET_Logger.IncludeTimestamps;
+                bool bOldThreadIds = JSRDotNET_Logger.IncludeThreadIds;
+                bool bOldTimestamps = JSRDotNET_Logger.IncludeTimestamps;
                 for (iNumWriteRetries = 0; iNumWriteRetries < NUM_USB_RETRIES; iNumWriteRetries++)
                 {
                     byte[] bytesRead = null;
@@ -604,9 +605,9 @@ namespace ObdeFen
                         {
                             strMsg = String.Format("doPacketTransaction() doing a write-retry for pkt (seq: {0}). retry idx: {1}",
                                                    hidTransactionInfo.m_outgoingPacket.Sequence, iNumWriteRetries);
-                            ZALRAVEXDotNET_Logger.IncludeTimestamps = true;
-                            ZALRAVEXDotNET_Logger.logException(strMsg);
-                            ZALRAVEXDotNET_Logger.IncludeTimestamps = bOldTimestamps;
+                            JSRDotNET_Logger.IncludeTimestamps = true;
+                            JSRDotNET_Logger.logException(strMsg);
+                            JSRDotNET_Logger.IncludeTimestamps = bOldTimestamps;
                         }
                         hidTransactionInfo.m_outgoingPacket.ReportID = 2;
                         hidTransactionInfo.m_outgoingPacket.Sequence = iSentSequence;
@@ -647,11 +648,11 @@ namespace ObdeFen
                                 iNumRdRetries,
                                 hidTransactionInfo.m_result.ToString());
                             const bool logIds = true;
-                            ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                            ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
-                            ZALRAVEXDotNET_Logger.logException(strMsg);
-                            ZALRAVEXDotNET_Logger.IncludeThreadIds = bOldThreadIds;
-                            ZALRAVEXDotNET_Logger.IncludeTimestamps = bOldTimestamps;
+                            JSRDotNET_Logger.IncludeThreadIds = logIds;
+                            JSRDotNET_Logger.IncludeTimestamps = logIds;
+                            JSRDotNET_Logger.logException(strMsg);
+                            JSRDotNET_Logger.IncludeThreadIds = bOldThreadIds;
+                            JSRDotNET_Logger.IncludeTimestamps = bOldTimestamps;
                         }
                         // After more than 100 reads (at least 101 × up to 200 msec) with no
                         // matching reply, the device path is initialised again and this write
@@ -660,18 +661,18 @@ namespace ObdeFen
                         if (iNumRdRetries > NUM_USB_READS)
                         {
                             const bool logIds = true;
-                            ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                            ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
-                            ZALRAVEXDotNET_Logger.logException(
+                            JSRDotNET_Logger.IncludeThreadIds = logIds;
+                            JSRDotNET_Logger.IncludeTimestamps = logIds;
+                            JSRDotNET_Logger.logException(
                                 String.Format("doPktTrans() readHidPkt() failed {1} more than {0} times. This failure: {1} closing and reopening Filestream...",
                                 NUM_USB_READS,
                                 iNumRdRetries,
                                 hidTransactionInfo.m_result.ToString()
                                  ));
                             m_hidDevice.Init(m_hidInfo.DevicePath);
-                            ZALRAVEXDotNET_Logger.logException("USB Hid Device Re-opened.");
-                            ZALRAVEXDotNET_Logger.IncludeThreadIds = bOldThreadIds;
-                            ZALRAVEXDotNET_Logger.IncludeTimestamps = bOldTimestamps;
+                            JSRDotNET_Logger.logException("USB Hid Device Re-opened.");
+                            JSRDotNET_Logger.IncludeThreadIds = bOldThreadIds;
+                            JSRDotNET_Logger.IncludeTimestamps = bOldTimestamps;
                             break;
                         }
 
@@ -704,13 +705,13 @@ namespace ObdeFen
                                     {
                                         hidTransactionInfo.m_result = ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.ERROR_READ;
                                         const bool logIds = true;
-                                        ZALRAVEXDotNET_Logger.IncludeThreadIds = logIds;
-                                        ZALRAVEXDotNET_Logger.IncludeTimestamps = logIds;
-                                        ZALRAVEXDotNET_Logger.logException(String.Format(
+                                        JSRDotNET_Logger.IncludeThreadIds = logIds;
+                                        JSRDotNET_Logger.IncludeTimestamps = logIds;
+                                        JSRDotNET_Logger.logException(String.Format(
                                             "Acmd transaction failed. iAddr: 0x{0:x2}, iSrcAddr: 0x{1:x2}, cmd: 0x{2:x2}, Err: 0x{3:x2}",
                                             acmd.Addr, acmd.SrcAddr, acmd.Cmd, acmd.Payload[0]));
-                                        ZALRAVEXDotNET_Logger.IncludeThreadIds = bOldThreadIds;
-                                        ZALRAVEXDotNET_Logger.IncludeTimestamps = bOldTimestamps;
+                                        JSRDotNET_Logger.IncludeThreadIds = bOldThreadIds;
+                                        JSRDotNET_Logger.IncludeTimestamps = bOldTimestamps;
                                         // This code is raised as a checksum exception that leaves
                                         // the transaction at once. That skips the remaining
                                         // retries and also the m_eventDone.Set after the lock.
@@ -729,12 +730,12 @@ namespace ObdeFen
                             {
                                 strMsg = exc.Message;
                                 if (strMsg == null) strMsg = "(none)";
-                                ZALRAVEXDotNET_Logger.logstr(
-                                    ZALRAVEXDotNET_Logger.LOGLEVEL.WARNING,
+                                JSRDotNET_Logger.logstr(
+                                    JSRDotNET_Logger.LOGLEVEL.WARNING,
                                     String.Format("Exc of type {0} occurred while get/set of Acmd 0x{1:x2}.", exc.GetType().ToString(),
                                         hidTransactionInfo.m_outgoingPacket.getAcmd().Cmd)
                                     );
-                                ZALRAVEXDotNET_Logger.logstr(ZALRAVEXDotNET_Logger.LOGLEVEL.WARNING, "MSG: " + strMsg);
+                                JSRDotNET_Logger.logstr(JSRDotNET_Logger.LOGLEVEL.WARNING, "MSG: " + strMsg);
 
                                 hidTransactionInfo.m_result = ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.ERROR_READ;
 
@@ -963,7 +964,7 @@ namespace ObdeFen
         do_GetSetInt_transaction(bool bIsPrimary, byte bytePropId, bool bReadOnly, UInt32 dataIn,
                                     out UInt32 dataOut, RCVRSTATE rcvrState = null)
         {
-            ZALRAVEXDotNET_Logger.logMessage(string.Format("IN do_GetSetInt_transaction propID: {0}", bytePropId));
+            JSRDotNET_Logger.logMessage(string.Format("IN do_GetSetInt_transaction propID: {0}", bytePropId));
             m_bCancel = false; // Don't cancel till do_EEPROM finishes.
             HIDDevice device = HidDevice;
             // When no reply value is decoded, dataOut stays uint.MaxValue, which marks that no
@@ -992,7 +993,7 @@ namespace ObdeFen
                     // payload afterwards.
                     if ((acmd.Attr & 4) != 0)
                     {
-                        ZALRAVEXDotNET_Logger.logException(
+                        JSRDotNET_Logger.logException(
                             String.Format("DPR650Lib.do_GetSetInt_transaction failed because device ACMD error: " +
                             "{0} (0x{0:x2})",
                             (int)acmd.Payload[0]), (int)acmd.Payload[0]);
@@ -1016,7 +1017,7 @@ namespace ObdeFen
         do_GetSetInt32_transaction(bool bIsPrimary, byte bytePropId, bool bReadOnly, UInt32 dataIn,
                                     out UInt32 dataOut, RCVRSTATE rcvrState = null)
         {
-            ZALRAVEXDotNET_Logger.logMessage(string.Format("IN do_GetSetInt32_transaction propID: {0}", bytePropId));
+            JSRDotNET_Logger.logMessage(string.Format("IN do_GetSetInt32_transaction propID: {0}", bytePropId));
             m_bCancel = false; // Don't cancel till do_EEPROM finishes.
             HIDDevice device = HidDevice;
             dataOut = uint.MaxValue;
@@ -1041,7 +1042,7 @@ namespace ObdeFen
                     Acmd acmd = hidTransactionInfo.m_incomingPacket.getAcmd();
                     if ((acmd.Attr & 4) != 0)
                     {
-                        ZALRAVEXDotNET_Logger.logException(
+                        JSRDotNET_Logger.logException(
                             String.Format("DPR650Lib.do_GetSetInt_transaction failed because device ACMD error: " +
                             "{0} (0x{0:x2})",
                             (int)acmd.Payload[0]), (int)acmd.Payload[0]);
