@@ -152,7 +152,7 @@ namespace MiriRen
                 if (!m_bDiscoverCompleteSent)
                 {
                     JSRDotNET_Logger.logstrSignificant("CalnoRio disc timer expired- Firing complete event. ");
-                    fireDiscoveryCompleteEvent(DiscoveryStateFlags.Completed);
+                    fireDiscoveryCompleteEvent(DiscoveryStateFlags.ACTIVE);
                 }
                 else
                 {
@@ -296,7 +296,7 @@ namespace MiriRen
                 {
                     JSRDotNET_Logger.logstrSignificant("Error: Usb Instrument list has no entry for model '" +
                                                   detachedInst.ModelName + "'  SN: '" + detachedInst.SerialNumber + "'");
-                    throw new ExceptionJSRDotNET(ERROR_CODE.EXISTING_INSTRUMENT_NOT_FOUND, "LibBase.doNotifyOfDevicesDetached() couldn't find  model '" +
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "LibBase.doNotifyOfDevicesDetached() couldn't find  model '" +
                                                   detachedInst.ModelName + "'  SN: '" + detachedInst.SerialNumber + "'");
                 }
                 //-------------------------------------------------------------
@@ -477,7 +477,7 @@ namespace MiriRen
             var eNewException = String.Format("{0} Exception occurred in handle Attach/Detach", ee.GetType().Name);
             // Wraps the original exception as the inner exception so its details reach the
             // discovery exception listeners.
-            fireExceptionDiscoveryEvent(new ExceptionJSRDotNET(ERROR_CODE.EX_JSRDOTNET_EXCEPTION1, eNewException,ee), true);
+            fireExceptionDiscoveryEvent(new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_DISCOVERY_ERROR, eNewException,ee), true);
         }
         //-------------------------------------------------------------------------
     }

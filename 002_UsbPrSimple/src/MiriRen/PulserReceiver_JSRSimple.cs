@@ -76,7 +76,7 @@ namespace MiriRen
                 String strMsg = "The '" + Id.InstrumentId.ModelName + "' SerNum: '" +
                     Id.InstrumentId.SerialNum + "' could not be found. Perhaps it has detached?";
 
-                throw new ValroLio.ExceptionJSRDotNET(ValroLio.ERROR_CODE.ERROR_JSRSIMPLE_SELECTION, strMsg);
+                throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.NO_PULSER_RCVR_SELECTED, strMsg);
             }
             return rb;
         }
@@ -95,16 +95,16 @@ namespace MiriRen
         {
             get
             {
-                TRIGGER_SOURCE val = TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL;
+                TRIGGER_SOURCE val = TRIGGER_SOURCE.INTERNAL;
                 this.SelectMe();
                 Int32 ixUsbVal = m_lib.JsrSimpleLib.get_PropertyInt32(JSR_PropertyIDEnum.JSR_ID_PulserTriggerSource);
                 switch (ixUsbVal)
                 {
                     case 0:
-                        val = TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL;
+                        val = TRIGGER_SOURCE.INTERNAL;
                         break;
                     case 1:
-                        val = TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL;
+                        val = TRIGGER_SOURCE.EXTERNAL;
                         break;
 
                     default:
@@ -118,10 +118,10 @@ namespace MiriRen
                 TRIGGER_SOURCE val = value;
                 switch (val)
                 {
-                    case TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL:
+                    case TRIGGER_SOURCE.INTERNAL:
                         m_lib.JsrSimpleLib.PulserTriggerSource = 0;
                         break;
-                    case TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL:
+                    case TRIGGER_SOURCE.EXTERNAL:
                         m_lib.JsrSimpleLib.PulserTriggerSource = 1;
                         break;
                     default:
@@ -130,21 +130,21 @@ namespace MiriRen
                 this.sendStatusChange("TriggerSource");
             }
         }
-        [PulserSettingAttribute("PulserTriggerSource", PulserPropertyRole.IsIndexValue)]
+        [PulserSettingAttribute("PulserTriggerSource", PulserPropertyRole.INDEX)]
         public override int PulserTriggerSourceIndex
         {
             get
             {
-                TRIGGER_SOURCE val = TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL;
+                TRIGGER_SOURCE val = TRIGGER_SOURCE.INTERNAL;
                 this.SelectMe();
                 Int32 ixUsbVal = m_lib.JsrSimpleLib.get_PropertyInt32(JSR_PropertyIDEnum.JSR_ID_PulserTriggerSource);
                 switch (ixUsbVal)
                 {
                     case 0:
-                        val = TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL;
+                        val = TRIGGER_SOURCE.INTERNAL;
                         break;
                     case 1:
-                        val = TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL;
+                        val = TRIGGER_SOURCE.EXTERNAL;
                         break;
 
                     default:
@@ -158,10 +158,10 @@ namespace MiriRen
                 TRIGGER_SOURCE val = (TRIGGER_SOURCE)value;
                 switch (val)
                 {
-                    case TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL:
+                    case TRIGGER_SOURCE.INTERNAL:
                         m_lib.JsrSimpleLib.PulserTriggerSource = 0;
                         break;
-                    case TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL:
+                    case TRIGGER_SOURCE.EXTERNAL:
                         m_lib.JsrSimpleLib.PulserTriggerSource = 1;
                         break;
                     default:
@@ -171,7 +171,7 @@ namespace MiriRen
                 this.sendStatusChange("PulserTriggerSourceIndex");
             }
         }
-        [PulserSettingAttribute("PulserTriggerSource", PulserPropertyRole.IsMaxOfRange)]
+        [PulserSettingAttribute("PulserTriggerSource", PulserPropertyRole.INDEXMAX)]
         public override int PulserTriggerSourceIndexMax
         {
             get
@@ -181,17 +181,16 @@ namespace MiriRen
         }
 
         /// <summary>
-        /// The names are listed in the order External, Internal, while the index mapping is 0 for
-        /// internal and 1 for external.
+        /// Index 0 is internal and 1 is external, as in the index mapping.
         /// </summary>
-        [PulserSettingAttribute("PulserTriggerSource", PulserPropertyRole.IsValueNameArray)]
+        [PulserSettingAttribute("PulserTriggerSource", PulserPropertyRole.INDEXVALUES)]
         public override String[] PulserTriggerSourceValueNames
         {
             get
             {
                 String[] astr = new String[2];
-                astr[0] = "External";
-                astr[1] = "Internal";
+                astr[0] = "Internal";
+                astr[1] = "External";
                 return astr;
             }
         }
@@ -199,7 +198,7 @@ namespace MiriRen
 
 
         
-         [PulserSettingAttribute("UnitSerialNum", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+         [PulserSettingAttribute("UnitSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool UnitSerialNumSupported
         {
             get
@@ -207,7 +206,7 @@ namespace MiriRen
                 return false;
             }
         }
-        [PulserSettingAttribute("UnitModelName", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("UnitModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool UnitModelNameSupported
         {
             get
@@ -216,7 +215,7 @@ namespace MiriRen
             }
         }
 
-        [PulserSettingAttribute("ReceiverOEMData", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("ReceiverOEMData", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverOEMDataSupported
         {
             get
@@ -224,7 +223,7 @@ namespace MiriRen
                 return false;
             }
         }
-        [PulserSettingAttribute("PulserOEMData", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserOEMData", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserOEMDataSupported
         {
             get
@@ -232,7 +231,7 @@ namespace MiriRen
                 return false;
             }
         }
-        [PulserSettingAttribute("UnitSerialNum", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("UnitSerialNum", PulserPropertyRole.DIRECT)]
         public override String UnitSerialNum
         {
             get
@@ -246,7 +245,7 @@ namespace MiriRen
 
         
          
-         [PulserSettingAttribute("UnitModelName", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+         [PulserSettingAttribute("UnitModelName", PulserPropertyRole.DIRECT)]
         public override String UnitModelName
         {
             get
@@ -260,7 +259,7 @@ namespace MiriRen
 
 
 
-         [PulserSettingAttribute("HVMeasurement", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty, 
+         [PulserSettingAttribute("HVMeasurement", PulserPropertyRole.DIRECTSUPPORTED, 
 IsFactoryProperty = false)]
         public override bool HVMeasurementSupported
         {
@@ -270,7 +269,7 @@ IsFactoryProperty = false)]
             }
         }
          [PulserSettingAttribute("HVMeasurement", 
-            PulserPropertyRole.IsCurrentlyAvailableProperty, IsFactoryProperty = false)]
+            PulserPropertyRole.DIRECT, IsFactoryProperty = false)]
         public override double HVMeasurement
         {
             get
@@ -279,7 +278,7 @@ IsFactoryProperty = false)]
             }
         }
 
-        [PulserSettingAttribute("IsPulserPresent", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty, IsFactoryProperty = false)]
+        [PulserSettingAttribute("IsPulserPresent", PulserPropertyRole.DIRECTSUPPORTED, IsFactoryProperty = false)]
         public override bool IsPulserPresentSupported
         {
             get
@@ -287,7 +286,7 @@ IsFactoryProperty = false)]
                 return true;
             }
         }
-        [PulserSettingAttribute("IsPulserPresent", PulserPropertyRole.IsCurrentlyAvailableProperty, IsFactoryProperty = false)]
+        [PulserSettingAttribute("IsPulserPresent", PulserPropertyRole.DIRECT, IsFactoryProperty = false)]
         public override bool IsPulserPresent
         {
             get
@@ -299,7 +298,7 @@ IsFactoryProperty = false)]
 
 
 
-        [PulserSettingAttribute("PulserMaxPRFs", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserMaxPRFs", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserMaxPRFsSupported
         {
             get
@@ -307,7 +306,7 @@ IsFactoryProperty = false)]
                 return false;
             }
         }
-        [PulserSettingAttribute("PulserMaxPRFs", PulserPropertyRole.IsCurrentlyAvailableProperty, Units = PROPERTY_UNITS.UNITS_HZ)]
+        [PulserSettingAttribute("PulserMaxPRFs", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_HERTZ)]
         public override double[] PulserMaxPRFs
         {
             get
@@ -316,7 +315,7 @@ IsFactoryProperty = false)]
             }
         }
 
-        [PulserSettingAttribute("PulserEnergyCapacitorValues", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserEnergyCapacitorValues", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserEnergyCapacitorValuesSupported
         {
             get
@@ -324,7 +323,7 @@ IsFactoryProperty = false)]
                 return false;
             }
         }
-        [PulserSettingAttribute("PulserEnergyCapacitorValues", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("PulserEnergyCapacitorValues", PulserPropertyRole.DIRECT)]
         public override double[] PulserEnergyCapacitorValues
         {
             get
@@ -333,7 +332,7 @@ IsFactoryProperty = false)]
             }
         }
 
-         [PulserSettingAttribute("ReceiverSupplyVoltages", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+         [PulserSettingAttribute("ReceiverSupplyVoltages", PulserPropertyRole.DIRECT)]
         public override String[] ReceiverSupplyVoltages
         {
             get
@@ -342,7 +341,7 @@ IsFactoryProperty = false)]
             }
         }
 
-         [PulserSettingAttribute("ReceiverSupplyVoltages", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+         [PulserSettingAttribute("ReceiverSupplyVoltages", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverSupplyVoltagesSupported
         {
             get
@@ -355,51 +354,51 @@ IsFactoryProperty = false)]
 
 
          // OEM
-        [PulserSettingAttribute("ReceiverOEMData", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("ReceiverOEMData", PulserPropertyRole.DIRECT)]
         public override byte[] ReceiverOEMData { get { return new byte[8]; } set { } }
-        [PulserSettingAttribute("PulserOEMData", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("PulserOEMData", PulserPropertyRole.DIRECT)]
         public override byte[] PulserOEMData { get { return new byte[8]; } set { } }
 
 
-        [PulserSettingAttribute("ReceiverModelName", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("ReceiverModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverModelNameSupported { get { return false; } }
-        [PulserSettingAttribute("ReceiverModelName", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("ReceiverModelName", PulserPropertyRole.DIRECT)]
         public override String ReceiverModelName { get { return String.Empty; } set { } }
 
 
 
 
 
-        [PulserSettingAttribute("PulserModelName", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserModelNameSupported { get { return false; } }
-        [PulserSettingAttribute("PulserModelName", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("PulserModelName", PulserPropertyRole.DIRECT)]
         public override String PulserModelName { get { return String.Empty; } set { } }
 
 
-        [PulserSettingAttribute("ReceiverSerialNum", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("ReceiverSerialNum", PulserPropertyRole.DIRECT)]
         public override String ReceiverSerialNum { get { return String.Empty; } set { } }
-        [PulserSettingAttribute("ReceiverSerialNum", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("ReceiverSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverSerialNumSupported { get { return false; } }
 
 
 
-         [PulserSettingAttribute("PulserSerialNum", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+         [PulserSettingAttribute("PulserSerialNum", PulserPropertyRole.DIRECT)]
         public override String PulserSerialNum { get { return String.Empty; } set { } }
-        [PulserSettingAttribute("PulserSerialNum", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserSerialNumSupported { get { return false; } }
 
         #region ---------------- Hardware Rev logic: -----------------------
 
-        [PulserSettingAttribute("ReceiverHWRev", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("ReceiverHWRev", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverHWRevSupported { get { return false; } }
-        [PulserSettingAttribute("ReceiverHWRev", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("ReceiverHWRev", PulserPropertyRole.DIRECT)]
         public override String ReceiverHWRev { get { return String.Empty; } set { } }
 
 
 
-        [PulserSettingAttribute("PulserHWRev", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserHWRev", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserHWRevSupported	{ get { return false; } }
-        [PulserSettingAttribute("PulserHWRev", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("PulserHWRev", PulserPropertyRole.DIRECT)]
 		public override String PulserHWRev	{ get { return String.Empty; } set { } }
 
         #endregion ---------------- Hardware Rev logic: -----------------------
@@ -411,16 +410,16 @@ IsFactoryProperty = false)]
 
         #region ------------------ Firmware: ----------------------
 
-        [PulserSettingAttribute("ReceiverFirmwareVer", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("ReceiverFirmwareVer", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverFirmwareVerSupported { get { return false; } }
-        [PulserSettingAttribute("ReceiverFirmwareVer", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("ReceiverFirmwareVer", PulserPropertyRole.DIRECT)]
         public override String ReceiverFirmwareVer { get { return String.Empty; } }
 
 
 
-        [PulserSettingAttribute("PulserFirmwareVer", PulserPropertyRole.IsCurrentlyFlaggedSupportedProperty)]
+        [PulserSettingAttribute("PulserFirmwareVer", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserFirmwareVerSupported { get { return false; } }
-        [PulserSettingAttribute("PulserFirmwareVer", PulserPropertyRole.IsCurrentlyAvailableProperty)]
+        [PulserSettingAttribute("PulserFirmwareVer", PulserPropertyRole.DIRECT)]
         public override String PulserFirmwareVer { get { return String.Empty; } }
 
         #endregion
@@ -481,17 +480,17 @@ IsFactoryProperty = false)]
         {
             get
             {
-                ValroLio.RECEIVER_MODE val = ValroLio.RECEIVER_MODE.RECEIVER_MODE_NORMAL;
+                ValroLio.RECEIVER_MODE val = ValroLio.RECEIVER_MODE.ECHO;
                 this.SelectMe();
                 Int32 ixUsbVal = m_lib.JsrSimpleLib.ReceiverSignalSelect;
 
                 switch (ixUsbVal)
                 {
                     case 0:
-                        val = ValroLio.RECEIVER_MODE.RECEIVER_MODE_NORMAL;
+                        val = ValroLio.RECEIVER_MODE.ECHO;
                         break;
                     case 1:
-                        val = ValroLio.RECEIVER_MODE.RECEIVER_MODE_THROUGH;
+                        val = ValroLio.RECEIVER_MODE.THRU;
                         break;
 
                     default:
@@ -505,10 +504,10 @@ IsFactoryProperty = false)]
                 ValroLio.RECEIVER_MODE val = value;
                 switch (val)
                 {
-                    case ValroLio.RECEIVER_MODE.RECEIVER_MODE_NORMAL:
+                    case ValroLio.RECEIVER_MODE.ECHO:
                         m_lib.JsrSimpleLib.ReceiverSignalSelect = 0;
                         break;
-                    case ValroLio.RECEIVER_MODE.RECEIVER_MODE_THROUGH:
+                    case ValroLio.RECEIVER_MODE.THRU:
                         m_lib.JsrSimpleLib.ReceiverSignalSelect = 1;
                         break;
                     default:
@@ -559,7 +558,7 @@ IsFactoryProperty = false)]
                 // Only index zero exists, so the setter validates the value and notifies without
                 // writing.
                 if(0 != value)
-                    throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERROR_PULSER_PROPERTY_RANGE,
+                    throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE,
                         "The only legal value for the Low Pass Filter index is zero.");
                 this.sendStatusChange("LowPassFilterIndex");
             }
@@ -575,7 +574,7 @@ IsFactoryProperty = false)]
             {
                 SelectMe();
                 if(0 != value)
-                    throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERROR_PULSER_PROPERTY_RANGE,
+                    throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE,
                         "The only legal value for the High Pass Filter index is zero.");
                 this.sendStatusChange("HighPassFilterIndex");
             }
@@ -606,23 +605,21 @@ IsFactoryProperty = false)]
         {
             get
             {
-                TRIGGER_IMPEDANCE val = TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_50;
-                // The impedance is read before SelectMe, so the value can come from whichever
-                // channel was selected beforehand.
+                TRIGGER_IMPEDANCE val = TRIGGER_IMPEDANCE.LOW_Z;
+                this.SelectMe();
                 Int32 ixUsbVal = this.m_lib.JsrSimpleLib.PulserExtTriggerZIndex;
 
                 switch (ixUsbVal)
                 {
                     case 0:
-                        val = TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_50;
+                        val = TRIGGER_IMPEDANCE.LOW_Z;
                         break;
                     case 1:
-                        val = TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_1000;
+                        val = TRIGGER_IMPEDANCE.HIGH_Z;
                         break;
                     default:
                         break;
                 }
-                this.SelectMe();
                 return val;
             }
             set
@@ -631,10 +628,10 @@ IsFactoryProperty = false)]
                 TRIGGER_IMPEDANCE val = value;
                 switch (val)
                 {
-                    case TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_50:
+                    case TRIGGER_IMPEDANCE.LOW_Z:
                         m_lib.JsrSimpleLib.PulserExtTriggerZIndex = 0;
                         break;
-                    case TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_1000:
+                    case TRIGGER_IMPEDANCE.HIGH_Z:
                         m_lib.JsrSimpleLib.PulserExtTriggerZIndex = 1;
                         break;
                     default:
@@ -1005,7 +1002,7 @@ IsFactoryProperty = false)]
         }
  
 
-        [PulserSettingAttribute("PulserId", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("PulserId", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public int PulserId
         {
@@ -1031,7 +1028,7 @@ IsFactoryProperty = false)]
                 return iPulserModel;
             }
         }
-        [PulserSettingAttribute("ReceiverId", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("ReceiverId", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public int ReceiverId
         {
@@ -1058,7 +1055,7 @@ IsFactoryProperty = false)]
             }
         }
 
-        [PulserSettingAttribute("Temperature", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("Temperature", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public int Temperature
         {
@@ -1077,7 +1074,7 @@ IsFactoryProperty = false)]
                 return iTemp;
             }
         }
-        [PulserSettingAttribute("SupplyVoltages", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("SupplyVoltages", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public string[] SupplyVoltages
         {
@@ -1158,7 +1155,7 @@ IsFactoryProperty = false)]
 
 
 
-        [PulserSettingAttribute("BurnEEPROM", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("BurnEEPROM", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public bool BurnEEProm
         {
@@ -1182,7 +1179,7 @@ IsFactoryProperty = false)]
             }
         }
 
-        [PulserSettingAttribute("GainOffsetI", PulserPropertyRole.IsCurrentlyAvailableProperty, 
+        [PulserSettingAttribute("GainOffsetI", PulserPropertyRole.DIRECT, 
             IsFactoryProperty = true)]
         public int GainOffsetI
         {
@@ -1198,7 +1195,7 @@ IsFactoryProperty = false)]
                 m_lib.JsrSimpleLib.setGainOffset(value);
             }
         }
-        [PulserSettingAttribute("GainOffsetD", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("GainOffsetD", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public double GainOffsetD
         {
@@ -1215,7 +1212,7 @@ IsFactoryProperty = false)]
                 const double halfDbStepsPerDb = 2.0;
                 if (0 > value)
                 {
-                    throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERROR_PULSER_PROPERTY_RANGE,
+                    throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE,
                         "The GainOffset cannot be negative.");
                 }
                 else
@@ -1226,7 +1223,7 @@ IsFactoryProperty = false)]
                     // rejected.
                     if ( (int)(dHalfDbs * 100) != ((int)dHalfDbs * 100) )
                     {
-                        throw new ValroLio.ExceptionJSRDotNET(ERROR_CODE.ERROR_PULSER_PROPERTY_RANGE,
+                        throw new ValroLio.ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE,
                             "The GainOffset must be increments of 0.5");
                     }
                     SelectMe();
@@ -1235,7 +1232,7 @@ IsFactoryProperty = false)]
                 }
             }
         }
-        [PulserSettingAttribute("JSONSettings", PulserPropertyRole.IsCurrentlyAvailableProperty, 
+        [PulserSettingAttribute("JSONSettings", PulserPropertyRole.DIRECT, 
             IsFactoryProperty = true)]
         public string JSONSettings
         {
@@ -1277,7 +1274,7 @@ IsFactoryProperty = false)]
             }
         }
 
-        [PulserSettingAttribute("UsbPrDevice", PulserPropertyRole.IsCurrentlyAvailableProperty,
+        [PulserSettingAttribute("UsbPrDevice", PulserPropertyRole.DIRECT,
             IsFactoryProperty = true)]
         public UsbPrSimple.UsbPrDevice UsbPrDeviceObject
         {

@@ -91,7 +91,7 @@ namespace MiriRen
         /// </summary>
         /// <param name="strProp">A valid string property name.</param>
         /// <returns>Returns a object corresponding to the value of strProp, usually boxed to a specific type.</returns>
-        /// <exception cref="ExceptionJSRDotNET">Thrown if strProp is does not match an IPulserReceiver property.</exception>
+        /// <exception cref="ExceptionZALRAVEXDotNET">Thrown if strProp is does not match an IPulserReceiver property.</exception>
         public override object GetPulserPropertyValue(string strProp)
         {
             object oValue = null;
@@ -187,13 +187,13 @@ namespace MiriRen
 
                 // When trigger impedance is unsupported, the NONE value is returned in place of
                 // the stored impedance.
-                case "TriggerImpedance":    oValue = (TriggerImpedanceSupported ? TriggerImpedance : TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_NONE); break;
+                case "TriggerImpedance":    oValue = (TriggerImpedanceSupported ? TriggerImpedance : TRIGGER_IMPEDANCE.LAST_VAL); break;
                 case "TriggerImpedanceSupported":   oValue = TriggerImpedanceSupported; break;
 
                 case "PulserImpedanceSupported":    oValue = PulserImpedanceSupported; break;
                 // When pulser impedance is unsupported, the NONE value is returned; on this base
                 // class that is always the case.
-                case "PulserImpedance":             oValue = (PulserImpedanceSupported ? PulserImpedance : PULSER_IMPEDANCE.PULSER_IMPEDANCE_NONE); break;
+                case "PulserImpedance":             oValue = (PulserImpedanceSupported ? PulserImpedance : PULSER_IMPEDANCE.LAST_VAL); break;
 
                 case "Info": oValue = Info; break;
                 case "PulserIsPulsing": oValue = PulserIsPulsing; break;
@@ -208,9 +208,9 @@ namespace MiriRen
 
 
                 default:
-                    // Every name not listed above is reported with ERROR_PROPERTY_DNE.
+                    // Every name not listed above is reported with NOT_FOUND.
                     string strMessageDad = string.Format("PulserReceiver_USB.GetProperty('{0}') did not have an entry for this prop.", strProp);
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROPERTY_DNE, strMessageDad);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.NOT_FOUND, strMessageDad);
             }
 
             return oValue;
@@ -220,14 +220,14 @@ namespace MiriRen
         /// property cannot be set.
         /// </summary>
         /// <param name="strProp">The strProp that has been set.</param>
-        /// <exception cref="ExceptionJSRDotNET">With the appropriate message and errorCode.</exception>
+        /// <exception cref="ExceptionZALRAVEXDotNET">With the appropriate message and errorCode.</exception>
         private void throwCannotSetException(string strProp)
         {
-            // Read-only properties are reported with the same ERROR_PROPERTY_DNE code used for
+            // Read-only properties are reported with the same NOT_FOUND code used for
             // unknown names, so callers cannot distinguish the two by code alone.
             string strMessageDad = "Cannot set property '" + strProp + "' because is a read-only property";
 
-            throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROPERTY_DNE, strMessageDad);
+            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.NOT_FOUND, strMessageDad);
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace MiriRen
         /// </summary>
         /// <param name="strPropertyName">The C# string name of the property.</param>
         /// <param name="value">A value representing the property, usually a boxed value.</param>
-        /// <exception cref="ExceptionJSRDotNET">If strPropertyName does not identify a property.</exception>
+        /// <exception cref="ExceptionZALRAVEXDotNET">If strPropertyName does not identify a property.</exception>
         public override void SetPulserPropertyValue(string strPropertyName, object value)
         {
             switch (strPropertyName)
@@ -345,8 +345,8 @@ namespace MiriRen
                 case "StatusChangePropertyCriteria": throwCannotSetException(strPropertyName); break;
 
                 default:
-                    // Any name not matched above throws ERROR_PROPERTY_DNE.
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROPERTY_DNE, "PulserReceiverDPR.GetProperty(): Property not supported: " + strPropertyName);
+                    // Any name not matched above throws NOT_FOUND.
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.NOT_FOUND, "PulserReceiverDPR.GetProperty(): Property not supported: " + strPropertyName);
             }
         }
 
@@ -498,7 +498,7 @@ namespace MiriRen
             get { bool bRetVal = SelectMe(); return TRIGGER_POLARITY.RISING; }
             // RISING is the only accepted edge; any other value throws ERROR_TRIGGER_EDGE before a
             // status change is sent, so a rejected set produces no notification.
-            set { bool bRetVal = SelectMe(); if (value != TRIGGER_POLARITY.RISING) throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_TRIGGER_EDGE, "The only legal value for TriggerEdgePolarity is RISING"); sendStatusChange("TriggerEdgePolarity"); }
+            set { bool bRetVal = SelectMe(); if (value != TRIGGER_POLARITY.RISING) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, "The only legal value for TriggerEdgePolarity is RISING"); sendStatusChange("TriggerEdgePolarity"); }
         }
 
         public override bool PulseRepetitionFrequencyIndexSupported { get { bool bRetVal = SelectMe(); return false; } }
@@ -528,7 +528,7 @@ namespace MiriRen
             get { bool bRetVal = SelectMe(); return 0; }
             // Setting the HV supply by index always throws, matching HVSupplyIndexSupported
             // returning false; callers must set HVSupply directly.
-            set { bool bRetVal = SelectMe(); throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PROPERTY_DNE, "This model does not support setting the HV Supply via index."); }
+            set { bool bRetVal = SelectMe(); throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, "This model does not support setting the HV Supply via index."); }
         }
         public override int HVSupplyIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
         public override double[] HVSupplyValues { get { bool bRetVal = SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal;  } }
@@ -558,7 +558,7 @@ namespace MiriRen
 
         public override PULSER_IMPEDANCE PulserImpedance
         {
-            get { bool bRetVal = SelectMe(); return PULSER_IMPEDANCE.IMPEDANCE_50; }
+            get { bool bRetVal = SelectMe(); return PULSER_IMPEDANCE.LOW_Z; }
             // The value is not stored; the getter keeps returning IMPEDANCE_50 while
             // PulserImpedanceSupported is false.
             set { bool bRetVal = SelectMe(); sendStatusChange("PulserImpedance"); }
@@ -571,9 +571,9 @@ namespace MiriRen
             // Reports NO when the trigger is disabled, INTERNAL_TRIGGER only when internal
             // triggering is supported and selected, and EXTERNAL_TRIGGER in every other enabled
             // case.
-            get { bool bRetVal = SelectMe(); IS_PULSING isPulsing = IS_PULSING.EXTERNAL_TRIGGER; if (!TriggerEnable) { isPulsing = IS_PULSING.NO; } else if (TriggerSourceInternalSupported && (TriggerSource == TRIGGER_SOURCE.INTERNAL)) { isPulsing = IS_PULSING.INTERNAL_TRIGGER; } return isPulsing; } 
+            get { bool bRetVal = SelectMe(); IS_PULSING isPulsing = IS_PULSING.ACTIVE; if (!TriggerEnable) { isPulsing = IS_PULSING.INACTIVE; } else if (TriggerSourceInternalSupported && (TriggerSource == TRIGGER_SOURCE.INTERNAL)) { isPulsing = IS_PULSING.ACTIVE; } return isPulsing; } 
         }
-        public override POWER_LIMIT PulserPowerLimitStatus { get { bool bRetVal = SelectMe(); return POWER_LIMIT.NONE; } }
+        public override POWER_LIMIT PulserPowerLimitStatus { get { bool bRetVal = SelectMe(); return POWER_LIMIT.WITHIN_LIMIT; } }
         public override int PulserTriggerCount { get { bool bRetVal = SelectMe(); return 0; } }
         public override bool PulserTriggerCountSupported { get { bool bRetVal = SelectMe(); return false; } }
 
@@ -614,7 +614,7 @@ namespace MiriRen
         public override PROPERTY_UNITS GetPulserPropertyUnits ( string settingName )
         {
             // An unknown setting reports NONE units.
-            PROPERTY_UNITS units = PROPERTY_UNITS.NONE;
+            PROPERTY_UNITS units = PROPERTY_UNITS.UNIT_NONE;
 
             PulserSettingInfo psiProperty = GetPulserSettingInfo ( settingName );
             if ( psiProperty != null )
@@ -641,7 +641,7 @@ namespace MiriRen
         {
             // An unknown setting reports no attributes instead of throwing, usually because this
             // model lacks that feature.
-            int nAttributes = (int) PulserSettingAttribute.NONE;
+            int nAttributes = (int) SettingAttributes.NONE;
 
             PulserSettingInfo psiProperty = GetPulserSettingInfo(settingName);
             if (psiProperty != null)

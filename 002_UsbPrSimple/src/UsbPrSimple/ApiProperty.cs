@@ -97,7 +97,7 @@ namespace UsbPrSimple
         }
 
         /// <summary>
-        /// Return table that can be passed as an "initial" argument to ZALRAVEX_Simple,
+        /// Return table that can be passed as an "initial" argument to JSR_Simple,
         /// to get a base USB ZALRAVEX object with which a call can be made to obtain initial
         /// hardware configurations and display strings
         /// </summary>
@@ -111,8 +111,8 @@ namespace UsbPrSimple
                 if (g_dictDefaultAPIProps == null)
                 {
                     g_dictDefaultAPIProps = new Dictionary<int, APIProperty>();
-                    ZALRAVEX_Simple.initPropertyListsCommon(g_dictDefaultAPIProps);
-                    ZALRAVEX_Simple.initPropertyListsUSB_H(g_dictDefaultAPIProps);
+                    JSR_Simple.initPropertyListsCommon(g_dictDefaultAPIProps);
+                    JSR_Simple.initPropertyListsUSB_H(g_dictDefaultAPIProps);
                 }
 
                 // The cached dictionary itself is returned, not a copy, so entries added or

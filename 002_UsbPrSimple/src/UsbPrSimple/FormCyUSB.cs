@@ -952,12 +952,14 @@ namespace UsbPrSimple
         }   //public byte[] readEEPromBlock( int blockNumber, int iDevHashCode )
 
         /// <summary>
-        /// components owns timer1, so disposing the form also disposes the timer.
+        /// components owns timer1, so disposing the form also disposes the timer. The form is never
+        /// shown, so Close only disposes it without FormClosed: the device list is released here.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
             {
+                Form1_FormClosed(this, null);
                 components.Dispose();
             }
             base.Dispose(disposing);

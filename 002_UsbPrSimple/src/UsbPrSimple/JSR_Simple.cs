@@ -258,8 +258,7 @@ namespace UsbPrSimple {
         internal Int32 m_iCode;
         /// <summary>
         /// While true, checkChannelIndexBounds does nothing. It is set during device init so that
-        /// per-hash-code access works regardless of the current channel, and nothing in this class
-        /// resets it to false.
+        /// per-hash-code access works regardless of the current channel, and cleared when init ends.
         /// </summary>
         private bool m_bDisableChanBoundsCheck;
         
@@ -609,14 +608,14 @@ namespace UsbPrSimple {
                         {
                             if (bAddedDevices)
                             {
-                                m_ewhDeviceDetached.Set();
+                                m_ewhDeviceAttached.Set();
                             }
                         }
                         if (m_bOpen)
                         {
                             if (bRemovedDevices)
                             {
-                                m_ewhDeviceAttached.Set();
+                                m_ewhDeviceDetached.Set();
                             }
                         }
                     }
@@ -1159,7 +1158,7 @@ namespace UsbPrSimple {
             // device record and not from the hardware.
             String modelName = getStringPropFromHardware(JSR_PropertyIDEnum.JSR_ID_InstrumentModelName, iDevHashCode);
 
-            m_bDisableChanBoundsCheck = true;
+            m_bDisableChanBoundsCheck = false;
             m_knownDevices[iDevHashCode].ModelName = modelName;
 
             writeAllPropsToLog(iDevHashCode);

@@ -20,13 +20,13 @@ namespace UsbPrSimple
 			UsbPrStats.m_nExceptions++;
 			// Only constructors given a message write to the significant-events log; the
 			// parameterless one counts without logging.
-			ZALRAVEXDotNET_Logger.logstrSignificant("EXCEPTION : " + msg);
+			JSRDotNET_Logger.logstrSignificant("EXCEPTION : " + msg);
 		}
 
 		public UsbPrException(string msg, Exception innerExc) : base(msg, innerExc)
 		{
 			UsbPrStats.m_nExceptions++;
-			ZALRAVEXDotNET_Logger.logstrSignificant("EXCEPTION : " + msg);
+			JSRDotNET_Logger.logstrSignificant("EXCEPTION : " + msg);
 		}
 	}
 }
