@@ -66,11 +66,11 @@ namespace ValroLio {
 				}
 				return eeReturn;
 			}
-			// Only the first exception is kept; later assignments are ignored until the field is
-			// null again, and no shown code resets it to null.
+			// Only the first exception is kept; later assignments are ignored until the program
+			// clears it by setting null.
 			set {  // PERMIT ONLY WRITE ONCE semantics
 				lock (m_oLastExceptionLock) {
-					if (m_lastExceptionOrNull == null) {
+					if (m_lastExceptionOrNull == null || value == null) {
 						m_lastExceptionOrNull = value;
 					}
 				}
@@ -319,7 +319,9 @@ namespace ValroLio {
 		public void SetDiscoveryEnable(bool bEnable) {
 			// check if UI thread is running - if not, start it now and WAIT till its running
 			// THEN request to start Discovery (don't need to wait for this)
-			if (uiThreadForm == null && !Application.MessageLoop) {
+			// Mono's X11 driver shares one event queue among UI threads: a second message loop steals the
+			// events the program's own UI thread waits for and hangs it, so there discovery runs inline.
+			if (uiThreadForm == null && !Application.MessageLoop && Environment.OSVersion.Platform == PlatformID.Win32NT) {
 				uiThreadForm = new ZALRAVEXDotNET_Form(false);
 				uiThreadForm.OnDiscoveryEnable += setDiscoveryEnable;
 				uiThreadForm.Run();
@@ -865,6 +867,7 @@ namespace ValroLio {
 		}
 		private void handle_SELECT_PULSER_RECEIVER(EventArgsManagerRequest args) {
 			// 'select' has additional significance:	compute the library
+			try {
 			if (args.PulserReceiverId != null) {
 				string sModel = args.Model;
 				string sSerialNum = args.Serial;
@@ -874,8 +877,10 @@ namespace ValroLio {
 				// NULL pulser id passed in to deselect any current pulser
 				rawSelectPulserReceiver("", "", -1);
 			}
-			// in ALL cases set 'confimation received signal'
+			} finally {
+			// in ALL cases set 'confimation received signal' (an error still goes on to the notify handler)
 			m_evtPulserSelectComplete.Set();
+			}
 		}
 		// Async Manager (ZALRAVEXDotNETManager) executes SEND_PROP_CHANGE_NOTIFICATION
 		private void handle_SEND_PROP_CHANGE_NOTIFICATION(EventArgsManagerRequest args) {
