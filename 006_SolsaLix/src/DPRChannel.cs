@@ -29,14 +29,14 @@ namespace SolsaLix {
 
 		// to help make sure that the trigger source gets set on the hardware when refreshed
 		//  we store the last known value of trigger from here (as opposed to on the receiver config)
-		internal TRIGGER_SOURCE m_lastKnownTriggerSource = TRIGGER_SOURCE.TRIG_INTERNAL;
+		internal TRIGGER_SOURCE m_lastKnownTriggerSource = TRIGGER_SOURCE.INTERNAL;
 
 
 		public DPRChannel(DPRInstrument dprDevice, int channelIdx)
 		{
 			if (dprDevice == null)
 				throw new ExceptionZALRAVEXDotNET(
-						(ERROR_CODE) ZALRAVEXDotNetDefs.ERROR_CODE_ARGUMENT_EXCEPTION,
+						ERROR_CODE.INVALID_ARGUMENT,
 						"DPR Instrument cannot be NULL");
 
 			// The index must fall within CHANNEL_CHAR, which also supplies the letter used in log
@@ -50,7 +50,7 @@ namespace SolsaLix {
 			}
 			else
 				throw new ExceptionZALRAVEXDotNET(
-						(ERROR_CODE) ZALRAVEXDotNetDefs.ERROR_CODE_ARGUMENT_EXCEPTION,
+						ERROR_CODE.INVALID_ARGUMENT,
 						string.Format("Invalid channel index: {0}", channelIdx));
 
 			m_initInProgress			= false;
@@ -63,7 +63,7 @@ namespace SolsaLix {
 
 			m_stateCallback				= null;
 
-			ZALRAVEXDotNET_Logger.logstrDefault("{0}: new channel[{1}]", Connection, m_channelChar);
+			JSRDotNET_Logger.logstrDefault("{0}: new channel[{1}]", Connection, m_channelChar);
 		}
 
 		public void SetStateCallback(Action<PulserReceiverState> callback)
@@ -100,7 +100,7 @@ namespace SolsaLix {
 			{
 				if (m_initInProgress)
 				{
-					ZALRAVEXDotNET_Logger.logException("{0}: Initialize - Called while init in progress", this);
+					JSRDotNET_Logger.logException("{0}: Initialize - Called while init in progress", this);
 
 					return false;
 				}
@@ -108,7 +108,7 @@ namespace SolsaLix {
 			}
 
 			if (m_stateCallback != null)
-				m_stateCallback(PulserReceiverState.STATE_INITIALIZING);
+				m_stateCallback(PulserReceiverState.INITIALIZING);
 			// All configs are dropped first, so IsPulserConnected and IsChannelConnected report
 			// false until each part succeeds again.
 			m_pulserReady = pulserConnected;
@@ -135,14 +135,14 @@ namespace SolsaLix {
 					{
 						// Covers the SetPreampGain step too, so a failure there also leaves the
 						// pulser marked not ready while the receiver stays ready.
-						ZALRAVEXDotNET_Logger.logException(ex, "{0}: Initialize - Exception during Pulser Init", this);
+						JSRDotNET_Logger.logException(ex, "{0}: Initialize - Exception during Pulser Init", this);
 						m_pulserReady = false;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				ZALRAVEXDotNET_Logger.logException(ex, "{0}: Initialize - Exception during Receiver Init", this);
+				JSRDotNET_Logger.logException(ex, "{0}: Initialize - Exception during Receiver Init", this);
 				m_receiverReady = false;
 			}
 
@@ -155,17 +155,17 @@ namespace SolsaLix {
 					if (m_receiverReady)
 					{
 						if (m_pulserReady)
-							m_stateCallback(PulserReceiverState.STATE_PULSER_READY);
+							m_stateCallback(PulserReceiverState.READY);
 						else
-							m_stateCallback(PulserReceiverState.STATE_PULSER_NOT_READY);
+							m_stateCallback(PulserReceiverState.NO_PULSER);
 					}
 					else
-						m_stateCallback(PulserReceiverState.STATE_RECEIVER_NOT_READY);
+						m_stateCallback(PulserReceiverState.ERROR);
 				}
 			}
 			catch (Exception ex)
 			{
-				ZALRAVEXDotNET_Logger.logException(ex, "{0}: Initialize - Exception during State Callback", this);
+				JSRDotNET_Logger.logException(ex, "{0}: Initialize - Exception during State Callback", this);
 			}
 
 			// Clears both flags, ending a cycle started by either Refresh or startRefresh.
@@ -181,7 +181,7 @@ namespace SolsaLix {
 
 		protected bool initializePulserConfig(bool pulserConnected)
 		{
-			ZALRAVEXDotNET_Logger.logstrDefault("{0}: Initialize pulser config", this);
+			JSRDotNET_Logger.logstrDefault("{0}: Initialize pulser config", this);
 			m_pulserConfig = new DPRPulserConfig(this);
 
 			return m_pulserConfig.Initialize(pulserConnected);
@@ -189,7 +189,7 @@ namespace SolsaLix {
 
 		protected bool initializeReceiverConfig()
 		{
-			ZALRAVEXDotNET_Logger.logstrDefault("{0}: Initialize receiver config", this);
+			JSRDotNET_Logger.logstrDefault("{0}: Initialize receiver config", this);
 			// The receiver config is always built with channel 0, regardless of m_channelIdx.
 			double channel = 0d;
 			m_receiverConfig = new DPRReceiverConfig(this, channel);
@@ -760,7 +760,7 @@ namespace SolsaLix {
 			}
 			catch (Exception ex)
 			{
-				ZALRAVEXDotNET_Logger.logException(ex, "{0}: {1} exception during Pulser Check", this, ex.GetType().Name);
+				JSRDotNET_Logger.logException(ex, "{0}: {1} exception during Pulser Check", this, ex.GetType().Name);
 				result = false;
 			}
 			// Always reports pulsing as false here, so a check from this path clears
@@ -825,7 +825,7 @@ namespace SolsaLix {
 				//   for safety interlock, because that same response includes that info
 				if (!pulserPresent)
 				{
-					ZALRAVEXDotNET_Logger.logException("{0}: !!!Pulser not found!!!", this);
+					JSRDotNET_Logger.logException("{0}: !!!Pulser not found!!!", this);
 
 					// pulser not detected, mark as not present
 					// start init cycle
@@ -875,7 +875,7 @@ namespace SolsaLix {
 
 				// tell the state machine to go back to STATE_PULSER_NOT_READY
 				if (m_stateCallback != null)
-					m_stateCallback(PulserReceiverState.STATE_PULSER_NOT_READY);
+					m_stateCallback(PulserReceiverState.NO_PULSER);
 			}
 
 			// The queued work always passes true, whatever the caller reported; the present

@@ -15,6 +15,36 @@ namespace SolsaLix
     {
         public enum OPERATINGMODE { ADDR_ASSIGN, NORMAL };
 
+        // Inquiry types (the 'I' address-mode inquiry and SC_INQUIRY)
+        public enum INQUIRY
+        {
+            MODEL_NAME = DPRPacket.ICMD_QUERYVALUE_MODELNAME,
+            SERIAL_NUMBER = DPRPacket.ICMD_QUERYVALUE_SERIALNUM,
+            FWHW_REVISIONS = DPRPacket.ICMD_QUERYVALUE_REVISION,
+            DAISYNUM = DPRPacket.ICMD_QUERYVALUE_HWSERIALNUM,
+            BANDWIDTH = DPRPacket.ICMD_QUERYVALUE_BANDWIDTH,
+            MAX_VOLTAGE = DPRPacket.ICMD_QUERYVALUE_MAX_VOLTS,
+            FRONTPANEL_FWHW_REVS = DPRPacket.ICMD_QUERYVALUE_FRONTPNL,
+            GAIN_RANGE = DPRPacket.ICMD_QUERYVALUE_GAIN_RANGE,
+            PULSER_WIDTH = 11,
+            MAXPRF = 12,
+            PULSER_ENABLED_STATUS = 13
+        };
+
+        public enum INQUIRE_PULSER
+        {
+            INQUIRY_PULSER_STATUS = DPRPacket.DPR500_PULSER_QUERY_PRESENT,
+            INQUIRY_PULSER_TYPE_NAME = DPRPacket.DPR500_PULSER_QUERY_NAME
+        };
+
+        // DPR500 inquiry targets: the instrument, its receiver ('R') or its pulser ('P')
+        public enum TARGET
+        {
+            _MASTER = DPRPacket.IPART_QUERY_INSTRUMENT,
+            CHANNEL_A = DPRPacket.IPART_QUERY_RECEIVER,
+            CHANNEL_B = DPRPacket.IPART_QUERY_PULSER
+        };
+
         protected OPERATINGMODE m_mode;
         protected bool m_isDPR500;
 
@@ -135,12 +165,12 @@ namespace SolsaLix
             // check for null port thread
             if (portThread == null  )
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_DPR_INVALID_PARAMETER, "DPR Port Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Port Connection cannot be NULL");
             }
             // check for null port in port thread or not open port
             if (portThread.Port == null || !portThread.Port.IsOpen)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_DPR_SERIAL_CLOSED, string.Format("{0}: Serial Port is not open", portThread.PortName));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, string.Format("{0}: Serial Port is not open", portThread.PortName));
             }
 
             // Depths outside 0..255 are quietly replaced by 0 instead of rejected.

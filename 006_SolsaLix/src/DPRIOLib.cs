@@ -205,14 +205,14 @@ namespace SolsaLix
             // Validate the channel
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             DPRPortConnection portThread = getPortThread(channel.PortName);
 
             JSRDotNET_Logger.logstrVerbose("{0}: DPRSendCommand({1:X2}, {2})", channel, (byte)command, value);
             if (portThread == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_RESOURCE_OPEN, String.Format("{0}: Port Connection is not available", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, String.Format("{0}: Port Connection is not available", channel));
             }
 
             // Send the command
@@ -227,14 +227,14 @@ namespace SolsaLix
             // Validate the channel
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             DPRPortConnection portThread = getPortThread(channel.PortName);
 
             JSRDotNET_Logger.logstrVerbose("{0}: DPRSendQuery({1:X2})", channel, (byte)command);
             if (portThread == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_RESOURCE_OPEN, String.Format("{0}: Port Connection is not available", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, String.Format("{0}: Port Connection is not available", channel));
             }
 
             // Send the command
@@ -249,14 +249,14 @@ namespace SolsaLix
             // Validate the channel
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             DPRPortConnection portThread = getPortThread(channel.PortName);
 
             JSRDotNET_Logger.logstrVerbose("{0}: DPRSendInquiry({1:X2}, {2})", channel, (byte)type, (char)target);
             if (portThread == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_RESOURCE_OPEN, String.Format("{0}: Port Connection is not available", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, String.Format("{0}: Port Connection is not available", channel));
             }
 
             // Send the command
@@ -276,7 +276,7 @@ namespace SolsaLix
             // Validate the channel
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             pulserEnabled = false;
 
@@ -297,7 +297,7 @@ namespace SolsaLix
             // Validate the channel
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             DPRPortConnection portThread = getPortThread(channel.PortName);
 
@@ -357,7 +357,7 @@ namespace SolsaLix
 
                     JSRDotNET_Logger.logException("{0}: Unable to open Serial Port", strSerialPortName);
 
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_IO, String.Format("{0}: Unable to open Serial Port", strSerialPortName), ex);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Unable to open Serial Port", strSerialPortName), ex);
                 }
             }                                    
             m_portMutex.ReleaseMutex();
@@ -395,7 +395,7 @@ namespace SolsaLix
             // Validate the port thread 
             if (portThread == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Port Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Port Connection cannot be NULL");
             }
             DPRSerialPort port = portThread.Port;
 
@@ -406,7 +406,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to detect devices
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_IO, String.Format("{0}: DPR Serial Port is not Open", portThread.PortName));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: DPR Serial Port is not Open", portThread.PortName));
             }
 
             JSRDotNET_Logger.logstrDefault("{0}: DetectAllDPRInstrumentsOnPort()", port.PortName);
@@ -455,7 +455,7 @@ namespace SolsaLix
             // Validate the port thread parameter
             if (portThread == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Port Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Port Connection cannot be NULL");
             }
 
             if (iDaisyDepth < 0)
@@ -469,7 +469,7 @@ namespace SolsaLix
             if ( port == null || !port.IsOpen )
             {
                 // Serial port needs to be open in order to to detect devices
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", portThread));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", portThread));
             }
 
             rDPRConnection = new DPRConnection(portThread, iDaisyDepth);
@@ -486,7 +486,7 @@ namespace SolsaLix
                 // Have to grab the byte immediately after the daisy 
                 if (!portBeginDetection(port))
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_IO, String.Format("{0}: BEGIN DETECTION - Unable to write to port", port.PortName));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: BEGIN DETECTION - Unable to write to port", port.PortName));
                 }
                 Thread.Sleep(MSEC_WAIT_BETWEEN_ICMDS);
             }
@@ -494,7 +494,7 @@ namespace SolsaLix
             // Set the address
             if (!portSetAddress(rDPRConnection))
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_IO, String.Format("{0}: SET ADDRESS - Unable to write to port", port.PortName));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: SET ADDRESS - Unable to write to port", port.PortName));
             }
 
             // Poll it
@@ -686,7 +686,7 @@ namespace SolsaLix
                     // Send the exit command
                     if (!portExitAddressMode(rDPRConnection))
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_IO, String.Format("{0}: EXIT ADDRESS MDOE - Unable to write to port", port.PortName));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: EXIT ADDRESS MDOE - Unable to write to port", port.PortName));
                     }
                     JSRDotNET_Logger.logstrVerbose("{0}: DetectNextDPRInstrument() - COMPLETE", rDPRConnection);
                 }
@@ -729,7 +729,7 @@ namespace SolsaLix
             // Validate the DPR Connection
             if (conn == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             // No high bit for query responses
@@ -741,7 +741,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to detect devices
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", conn));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", conn));
             }
 
             JSRDotNET_Logger.logstrVerbose("{0}: waitForDPRPacket: {1:X2}", conn, btCommand);
@@ -780,7 +780,7 @@ namespace SolsaLix
             // Validate the connection parameter
             if (conn == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             return portSendAddressCommand(conn.Port, (byte)DPRForm3Protocol.COMMANDS.AM_SET_ADDRESS, conn.Address);
@@ -791,7 +791,7 @@ namespace SolsaLix
             // Validate the connection parameter
             if (conn == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             return portSendAddressCommand(conn.Port, (byte)DPRForm3Protocol.COMMANDS.AM_EXIT_ADDRESSMODE, conn.Address);
@@ -802,7 +802,7 @@ namespace SolsaLix
             // Validate the connection parameter
             if (conn == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             byte btCommand = 0x49; // 'I' - address mode inquiry
@@ -816,7 +816,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to detect devices
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", conn));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", conn));
             }
 
             JSRDotNET_Logger.logstrVerbose("{0}: portSendAddressModeInquiry({1:X2})", conn, type);
@@ -884,11 +884,11 @@ namespace SolsaLix
             // Validate the port parameter
             if (port == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Serial Port cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Serial Port cannot be NULL");
             }
             else if (!port.IsOpen)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", port.PortName));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", port.PortName));
             }
 
             // NOTE: Payload length = 1, so protocol length = 3
@@ -931,7 +931,7 @@ namespace SolsaLix
             // Validate the channel parameter
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
 
             // Set commands are sent with bit 7 clear. A query bit passed in by the caller is
@@ -953,7 +953,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen )
             {
                 // Serial port needs to be open in order to to send a command
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", channel));
             }
 
             JSRDotNET_Logger.logstrVerbose("{0}: PortSendCommand({1:X2}, {2})", channel, btCommand, value);
@@ -1099,11 +1099,11 @@ namespace SolsaLix
                     }
                 }
 
-                if (!Abort && iRetryIndex > retries)
+                if (!Abort && dPacket == null && iRetryIndex >= retries)
                 {
                     JSRDotNET_Logger.logException("{0}: PortSendCommand({1:X2}) - Timed out", channel, btCommand);
 
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_TIMEOUT, String.Format("{0}: PortSendCommand failed - cmd:{1:X2} - TIMEOUT", channel, btCommand));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, String.Format("{0}: PortSendCommand failed - cmd:{1:X2} - TIMEOUT", channel, btCommand));
                 }
 
                 // A received reply clears the timeout flag. It must still parse under the model's
@@ -1123,7 +1123,7 @@ namespace SolsaLix
 
                     if (!resultValue.HasValue)
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PARSE, String.Format("{0}: PortSendCommand({1:X2}) - Invalid response length", channel, btCommand));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RESP_INVALID_LENGTH, String.Format("{0}: PortSendCommand({1:X2}) - Invalid response length", channel, btCommand));
                     }
                     else
                     {
@@ -1132,11 +1132,10 @@ namespace SolsaLix
                 }
                 else
                 {
-                    // The packet can be null here only when the retries ran out or an abort ended
-                    // the loop. Both cases are reported as "Response not received".
+                    // Reached only when an abort ended the loop before a reply arrived.
                     JSRDotNET_Logger.logException("{0}: PortSendCommand({1:X2}) - Packet is NULL", channel, btCommand );
 
-                    throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: PortSendCommand failed - cmd:{1:X2} - Response not received", channel, btCommand));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: PortSendCommand failed - cmd:{1:X2} - Response not received", channel, btCommand));
                 }
             }
 
@@ -1217,7 +1216,7 @@ namespace SolsaLix
             // Validate the channel parameter
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
 
             // Low byte of the DPR command
@@ -1237,7 +1236,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to send a query
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", channel));
             }
 
             JSRDotNET_Logger.logstrVerbose("{0}: PortSendQuery({1:X2})", channel, btBaseCommand);
@@ -1333,11 +1332,11 @@ namespace SolsaLix
                 // -1.
                 if (!Abort)
                 {
-                    if (iRetryIndex > retries)
+                    if (packet == null && iRetryIndex >= retries)
                     {
                         JSRDotNET_Logger.logException("{0}: PortSendQuery({1:X2}) - Timed out", channel, btBaseCommand);
 
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_TIMEOUT, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - TIMEOUT", channel, btBaseCommand));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - TIMEOUT", channel, btBaseCommand));
                     }
                     else if (packet != null)
                     {
@@ -1354,14 +1353,14 @@ namespace SolsaLix
 
                         if (!resultValue.HasValue)
                         {
-                            throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PARSE, String.Format("{0}: PortSendQuery({1:X2}) - Invalid response length", channel, btBaseCommand));
+                            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RESP_INVALID_LENGTH, String.Format("{0}: PortSendQuery({1:X2}) - Invalid response length", channel, btBaseCommand));
                         }
                     }
                     else
                     {
                         JSRDotNET_Logger.logException("{0}: PortSendQuery({1:X2}) - Packet is NULL", channel, btBaseCommand);
 
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - Response not received", channel, btBaseCommand));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - Response not received", channel, btBaseCommand));
                     }
                 }
             }
@@ -1376,7 +1375,7 @@ namespace SolsaLix
             // Validate the channel
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
 
             byte btType = (byte)(type & 0xFF);
@@ -1394,7 +1393,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to send a query
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", channel));
             }
 
             JSRDotNET_Logger.logstrVerbose("{0}: PortSendInquiry({1:X2}, {2})", channel, type, (char) target);
@@ -1504,11 +1503,11 @@ namespace SolsaLix
 
                 if (!Abort)
                 {
-                    if (iRetryIndex > retries)
+                    if (packet == null && iRetryIndex >= retries)
                     {
                         JSRDotNET_Logger.logException("{0}: PortSendInquiry({1:X2}, {2}) - Timed out", channel, type, (char) target);
 
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_TIMEOUT, String.Format("{0}: PortSendInquiry failed - type:{1:X2} target: {2} - TIMEOUT", channel, type, (char)target));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, String.Format("{0}: PortSendInquiry failed - type:{1:X2} target: {2} - TIMEOUT", channel, type, (char)target));
                     }
                     else if (packet != null)
                     {
@@ -1520,7 +1519,7 @@ namespace SolsaLix
                     {
                         JSRDotNET_Logger.logException("{0}: PortSendInquiry({1:X2}, {2}) - Packet is NULL", channel, type, (char)target);
 
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: PortSendInquiry failed - type:{1:X2} target: {2} - Response not received", channel, type, (char)target));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: PortSendInquiry failed - type:{1:X2} target: {2} - Response not received", channel, type, (char)target));
                     }
                 }
             }
@@ -1533,7 +1532,7 @@ namespace SolsaLix
             // Validate the channel parameter
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
 
             byte btExpectedResponse = 0x00;
@@ -1558,7 +1557,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to send a query
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", channel));
             }
 
             JSRDotNET_Logger.logstrVerbose("{0}: PortSendPulserQuery({1:X2})", channel, command);
@@ -1715,17 +1714,17 @@ namespace SolsaLix
 
                 if (!Abort)
                 {
-                    if (iRetryIndex > retries)
+                    if (arrPayload == null && iRetryIndex >= retries)
                     {
                         JSRDotNET_Logger.logException("{0}: PortSendQuery({1:X2}) - Timed out", channel, btExpectedResponse);
 
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_TIMEOUT, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - TIMEOUT", channel, btExpectedResponse));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - TIMEOUT", channel, btExpectedResponse));
                     }
                     else if (arrPayload == null)
                     {
                         JSRDotNET_Logger.logException("{0}: PortSendQuery({1:X2}) - Packet is NULL", channel, btExpectedResponse);
 
-                        throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - Response not received", channel, btExpectedResponse));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: PortSendQuery failed - cmd:{1:X2} - Response not received", channel, btExpectedResponse));
                     }
                 }
             }
@@ -1738,7 +1737,7 @@ namespace SolsaLix
             // Validate the channel parameter
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             DPRSerialPort port = channel.Connection.Port;
             byte[] response = null;
@@ -1748,7 +1747,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to send a query
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", channel));
             }
 
             try
@@ -1786,7 +1785,7 @@ namespace SolsaLix
             {
                 // All exceptions are logged and swallowed, so a unit that does not respond reports
                 // false with pulserEnabled false.
-                ExceptionJSRDotNET jsrEx = ex as ExceptionJSRDotNET;
+                ExceptionZALRAVEXDotNET jsrEx = ex as ExceptionZALRAVEXDotNET;
                 if (jsrEx != null)
                 {
                     JSRDotNET_Logger.logstrDefault("{0}: IsPulserPresent - Not Responding: {1}", channel, jsrEx.ErrorCode);
@@ -1807,7 +1806,7 @@ namespace SolsaLix
             // Validate the channel parameter
             if (channel == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALIDPARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             DPRSerialPort port = channel.Connection.Port;
             byte[] response = null;
@@ -1815,7 +1814,7 @@ namespace SolsaLix
             if (port == null || !port.IsOpen)
             {
                 // Serial port needs to be open in order to to send a query
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_PORT_NOT_OPEN, String.Format("{0}: Serial Port is not open", channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Serial Port is not open", channel));
             }
 
             if (channel.IsDPR500)

@@ -135,7 +135,7 @@ namespace SolsaLix
                 }
             }
 
-            throw new ExceptionJSRDotNET(ERROR_CODE.DPR_ADDRESS_INVALID, String.Format("{0}: Maximum instrument address reached", PortName));
+            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RESP_ADDRESS_MISMATCH, String.Format("{0}: Maximum instrument address reached", PortName));
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace SolsaLix
             catch (InvalidOperationException ioe)
             {
                 JSRDotNET_Logger.logException(ioe, "{0}: Exception waiting for packet", this);
-                throw new ExceptionJSRDotNET(ERROR_CODE.DPR_SERIAL_CONNECTION, String.Format("{0}: Exception waiting for packet", PortName), ioe);
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Exception waiting for packet", PortName), ioe);
             }
             catch (Exception) { packet = null; }
             
@@ -207,14 +207,14 @@ namespace SolsaLix
         {
             if (m_state == PARSERSTATE.CLOSED)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.DPR_SERIAL_CONNECTION, String.Format("{0}: Parser is closed", PortName));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Parser is closed", PortName));
             }
 
             DPRIOParserClient dprConnection = findDPRConnection(address);
 
             if (dprConnection == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.DPR_DEBUG_PRINT, String.Format("{0}: Unknown DPR Parser Client @ address: {1:X2}", PortName, address));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, String.Format("{0}: Unknown DPR Parser Client @ address: {1:X2}", PortName, address));
             }
 
             lock(m_inputQueue)
@@ -349,7 +349,7 @@ namespace SolsaLix
         {
             if (dprConnection == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.DPR_DEBUG_PRINT, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Connection cannot be NULL");
             }
 
             // A closed parser ignores new clients without reporting it.
@@ -387,7 +387,7 @@ namespace SolsaLix
         {
             if (dprConnection == null)
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.DPR_DEBUG_PRINT, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Connection cannot be NULL");
             }
 
             // A client with no address was never added, so there is nothing to remove.

@@ -385,12 +385,12 @@ namespace SolsaLix
             // A missing connection is rejected here so that every packet can report which
             // connection it came from.
             if (connection == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ZALRAVEX_INTERNAL, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Connection cannot be NULL");
 
             // Null or empty input is rejected. Shorter but non-empty arrays are still accepted,
             // and the accessors fall back to 0 for them.
             if ((bytes == null) || (bytes.Length == 0))
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ZALRAVEX_INTERNAL, "Byte Array cannot be NULL or EMPTY");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "Byte Array cannot be NULL or EMPTY");
 
             m_connection = connection;
             // The array is stored by reference, so later changes by the caller show through Bytes

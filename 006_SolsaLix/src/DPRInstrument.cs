@@ -62,7 +62,7 @@ namespace SolsaLix
         {
             if (connection == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             if (connection.IsDPR500)
@@ -97,7 +97,7 @@ namespace SolsaLix
 
             if ((channelIdx < 0) || (channelIdx >= NumChannels))
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, String.Format("Invalid Channel Index: {0} Range: 0-{1}", channelIdx, NumChannels-1));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, String.Format("Invalid Channel Index: {0} Range: 0-{1}", channelIdx, NumChannels-1));
             }
 
             channel = m_channels[channelIdx];
@@ -120,7 +120,7 @@ namespace SolsaLix
         {
             if (channel == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             if (m_channels[channel.ChannelIndex] == null)
             {
@@ -128,7 +128,7 @@ namespace SolsaLix
             }
             else if (m_channels[channel.ChannelIndex] != channel)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, string.Format("{0}: DPR Channel is not valid for this DPR Instrument: {1}", this, channel));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, string.Format("{0}: DPR Channel is not valid for this DPR Instrument: {1}", this, channel));
             }
 
 
@@ -137,7 +137,7 @@ namespace SolsaLix
             bool pulserReady = true;
             bool bOK = true;
 
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: Initialize({1})", m_connection, channel.ChannelChar);
+            JSRDotNET_Logger.logstrVerbose("{0}: Initialize({1})", m_connection, channel.ChannelChar);
             LastTransactionTimedOut = false;
 
             try
@@ -147,7 +147,7 @@ namespace SolsaLix
                 pulserPresent = GetPulserEnable(channel, true);
                 if (pulserPresent)
                 {
-                    ZALRAVEXDotNET_Logger.logstrDefault("{0}: Initialize({1}): Disabling Pulser during init", m_connection, channel.ChannelChar);
+                    JSRDotNET_Logger.logstrDefault("{0}: Initialize({1}): Disabling Pulser during init", m_connection, channel.ChannelChar);
                         // This goes straight through DPRIOLib instead of SetPulserEnable, because
                         // SetPulserEnable needs a pulser config that is not built yet.
                         SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_PLSR_ENABLE, 0);
@@ -155,7 +155,7 @@ namespace SolsaLix
             }
             catch (Exception e)
             {
-                ZALRAVEXDotNET_Logger.logException("{0}: Initialize({1}): Exception during pulser disable, Pulser must not be connected", m_connection, channel.ChannelChar);
+                JSRDotNET_Logger.logException("{0}: Initialize({1}): Exception during pulser disable, Pulser must not be connected", m_connection, channel.ChannelChar);
                 pulserReady = false;
 
                 // if we get an exception we force pulserPresent to false
@@ -172,7 +172,7 @@ namespace SolsaLix
             }
             catch (Exception e)
             {
-                ZALRAVEXDotNET_Logger.logException("{0}: Initialize({1}): Exception while initializing Channel", m_connection, channel.ChannelChar);
+                JSRDotNET_Logger.logException("{0}: Initialize({1}): Exception while initializing Channel", m_connection, channel.ChannelChar);
                 bOK = false;
                 LastTransactionTimedOut = true;
             }
@@ -183,14 +183,14 @@ namespace SolsaLix
             {
                 try
                 {
-                    ZALRAVEXDotNET_Logger.logstrDefault("{0}: Initialize({1}): Re-enabling Pulser after init", m_connection, channel.ChannelChar);
+                    JSRDotNET_Logger.logstrDefault("{0}: Initialize({1}): Re-enabling Pulser after init", m_connection, channel.ChannelChar);
                     // This runs after channel.Initialize, so a config now exists and
                     // SetPulserEnable can pass its ready check.
                     SetPulserEnable(channel, true);
                 }
                 catch (Exception e)
                 {
-                    ZALRAVEXDotNET_Logger.logException("{0}: Initialize({1}): Exception while re-enabling Pulser", m_connection, channel.ChannelChar);
+                    JSRDotNET_Logger.logException("{0}: Initialize({1}): Exception while re-enabling Pulser", m_connection, channel.ChannelChar);
                     pulserReady = false;
                     LastTransactionTimedOut = true;
                 }
@@ -386,7 +386,7 @@ namespace SolsaLix
 
             if(channel != null && channel.IsChannelConnected)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPowerLEDBlinkRateIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPowerLEDBlinkRateIndex()", channel);
                 blinkRate = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_BLINKING);
             }
 
@@ -409,7 +409,7 @@ namespace SolsaLix
                 val |= (byte)(config.EnergyBitMask & (idxEnergy << config.EnergyShift));
                 val |= (byte)(config.DampingBitMask & (idxDamping << config.DampingShift));
                 
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: sendPulserFCmd({1}, {2}, {3}) => {4:X2}", 
+                JSRDotNET_Logger.logstrVerbose("{0}: sendPulserFCmd({1}, {2}, {3}) => {4:X2}", 
                     channel, idxDamping, idxEnergy, idxEchoThru, val);
 
                 // send the command
@@ -417,7 +417,7 @@ namespace SolsaLix
              }
            else
             {
-                ZALRAVEXDotNET_Logger.logException("{0}: SendPulserFCmd() - No pulser connected", Connection);
+                JSRDotNET_Logger.logException("{0}: SendPulserFCmd() - No pulser connected", Connection);
             }
         }
 
@@ -433,7 +433,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Query PulserFCmd");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: queryPulserFCmd()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: queryPulserFCmd()", channel);
                 
                 // The query result is cast to byte, so only its low 8 bits are decoded.
                 byte fcmdVal = (byte)SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_PULSER_FCMD);
@@ -444,14 +444,14 @@ namespace SolsaLix
                 else
                     idxEchoThru = 0;
                 
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: queryPulserFCmd() Result:{1:X2} => {2}, {3}, {4}", 
+                JSRDotNET_Logger.logstrVerbose("{0}: queryPulserFCmd() Result:{1:X2} => {2}, {3}, {4}", 
                     channel, fcmdVal, idxDamping, idxEnergy, idxEchoThru);
 
                 success = true;
             }
             else
             {
-                ZALRAVEXDotNET_Logger.logException("{0}: QueryPulserFCmd() - No pulser connected", Connection);
+                JSRDotNET_Logger.logException("{0}: QueryPulserFCmd() - No pulser connected", Connection);
             }
 
             return success;
@@ -467,7 +467,7 @@ namespace SolsaLix
             // entry.
             if ((blinkRate > 0) && (blinkRate < 255))
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPowerLEDBlinkRateIndex()", GetChannel(0));
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPowerLEDBlinkRateIndex()", GetChannel(0));
                 if (IsDPR500)
                 {
                     for (; blinkIdx < (s_blinkRateCompareDPR500.Length - 1) &&
@@ -507,7 +507,7 @@ namespace SolsaLix
 
             if ((value < 0) || (value > GetPowerLEDBlinkRateIndexMax()))
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER,
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                     String.Format("{0}: Blink rate index must be between 0 and {1}", 
                     Connection, GetPowerLEDBlinkRateIndexMax()));
             }
@@ -525,7 +525,7 @@ namespace SolsaLix
                     val = s_blinkRatesDPR300[value];
                 }
 
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetPowerLEDBlinkRateIndex({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetPowerLEDBlinkRateIndex({1})", channel, value);
                 SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_BLINKING, val);
             }
         }
@@ -541,7 +541,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Get PulserCapacitors");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserCapacitors()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserCapacitors()", channel);
                 capacitorVal = config.CapacitorsPF;
             }
 
@@ -562,7 +562,7 @@ namespace SolsaLix
                 double cableFactor = 1; // DPR500 spec says: "assumes 50 Ohm system"
                 bool hasFrontPanel = channel.HasFrontPanel;
 
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetEnergyPerPulse()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetEnergyPerPulse()", channel);
                 if (config.LastPulserVoltage == null || ((!IsDPR500) && hasFrontPanel))
                     GetPulserVoltage(channel);
 
@@ -591,7 +591,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Get GainIndexMax");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetGainIndexMax()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetGainIndexMax()", channel);
 
                 retVal = (int)config.GainMax - (int)config.GainMin;
                 if (config.HasFractionalGain)
@@ -612,7 +612,7 @@ namespace SolsaLix
 
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetGainValues()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetGainValues()", channel);
                 int count = GetGainIndexMax(channel) + 1;
 
                 if (config.HasFractionalGain)
@@ -649,7 +649,7 @@ namespace SolsaLix
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetGainIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetGainIndex()", channel);
                 int idx = getRawGainValue(channel);
                 if (config.HasFractionalGain)
                 {
@@ -670,7 +670,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Set GainValues");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetGainIndex({1})",
+                JSRDotNET_Logger.logstrVerbose("{0}: SetGainIndex({1})",
                     channel, value);
 
                 if (config.HasFractionalGain)
@@ -694,7 +694,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetGainStepSize()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetGainStepSize()", channel);
                 retVal = config.GainStepSize;
             }
 
@@ -707,7 +707,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Get RawGainValue");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: getRawGainValue()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: getRawGainValue()", channel);
                 retVal = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_RCVR_GAIN);
             }
 
@@ -720,7 +720,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Set GainStepSize");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: setRawGainValue({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: setRawGainValue({1})", channel, value);
                 SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_RCVR_GAIN, value);
             }
         }
@@ -738,7 +738,7 @@ namespace SolsaLix
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: Instrument does not support Fractional Gain", channel));
                 }
             }
@@ -752,13 +752,13 @@ namespace SolsaLix
             {
                 if (config.HasFractionalGain)
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: setRawGainFractionalValue({1})",
+                    JSRDotNET_Logger.logstrVerbose("{0}: setRawGainFractionalValue({1})",
                         channel, value);
                     SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_RCVR_GAIN_FRACTIONAL, value);
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: Instrument does not support Fractional Gain", channel));
                 }
             }
@@ -858,7 +858,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserModelName()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserModelName()", channel);
                 modelName = config.PulserModelName;
             }
 
@@ -872,7 +872,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetReceiverModelName()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetReceiverModelName()", channel);
                 modelName = config.ModelString;
             }
 
@@ -885,7 +885,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetBandwidth()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetBandwidth()", channel);
                 bw = config.Bandwidth;
             }
 
@@ -908,7 +908,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetBandwidth()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetBandwidth()", channel);
                 dampings = config.DampingValues;
             }
 
@@ -921,7 +921,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Get DampingIndex");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetDampingIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetDampingIndex()", channel);
                 if (IsDPR500)
                 {
                     int ei = 0, ti = 0;
@@ -953,7 +953,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Set DampingIndex");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetDampingIndex({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetDampingIndex({1})", channel, value);
                 if (IsDPR500)
                 {
                     int newVal;
@@ -978,7 +978,7 @@ namespace SolsaLix
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserImpedances()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserImpedances()", channel);
                 if (!IsDPR500)
                 {
                     iVal = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_UNDAMPED_ZOUT);
@@ -988,11 +988,11 @@ namespace SolsaLix
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: DPR500 Instruments do not support PulserImpedance", channel));
                 }
             }
-            return (iVal == 0) ? PULSER_IMPEDANCE.PULSER_IMPEDANCE_50OHMS : PULSER_IMPEDANCE.PULSER_IMPEDANCE_UNDAMPED;
+            return (iVal == 0) ? PULSER_IMPEDANCE.LOW_Z : PULSER_IMPEDANCE.HIGH_Z;
         }
 
         public void SetPulserImpedance(DPRChannel channel, PULSER_IMPEDANCE value)
@@ -1000,15 +1000,15 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Set PulserImpedance");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetPulserImpedance({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetPulserImpedance({1})", channel, value);
                 if (!IsDPR500)
                 {
                     SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_UNDAMPED_ZOUT, 
-                        (value == PULSER_IMPEDANCE.PULSER_IMPEDANCE_50OHMS) ? 1 : 0);
+                        (value == PULSER_IMPEDANCE.LOW_Z) ? 1 : 0);
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: DPR500 Instruments do not support PulserImpedance", channel));
                 }
             }
@@ -1022,7 +1022,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Get TriggerImpedance");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetTriggerImpedance()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetTriggerImpedance()", channel);
                 // The read requires hardware revision 80 or later, but the set below accepts 70 or
                 // later. Keep these thresholds independent unless both are meant to change.
                 if (!IsDPR500 && HardwareRevision >= 80)
@@ -1034,16 +1034,16 @@ namespace SolsaLix
                 }
                 else if(!IsDPR500 && HardwareRevision < 80)
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: Installed DPR300 Hardware does not support TriggerImpedance", channel));
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: DPR500 Instruments do not support TriggerImpedance", channel));
                 }
             }
-            return (iVal == 0) ? TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_50OHMS : TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_UNDAMPED;
+            return (iVal == 0) ? TRIGGER_IMPEDANCE.LOW_Z : TRIGGER_IMPEDANCE.HIGH_Z;
         }
 
 
@@ -1052,20 +1052,20 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Set TriggerImpedance");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetTriggerImpedance({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetTriggerImpedance({1})", channel, value);
                 if (!IsDPR500 && HardwareRevision >= 70)
                 {
                     SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_UNDAMPED_ZIN,
-                        (value == TRIGGER_IMPEDANCE.TRIGGER_IMPEDANCE_50OHMS) ? 0 : 1);
+                        (value == TRIGGER_IMPEDANCE.LOW_Z) ? 1 : 0);
                 }
                 else if (!IsDPR500 && HardwareRevision < 70)
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: Installed DPR300 Hardware does not support TriggerImpedance", channel));
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                         String.Format("{0}: DPR500 Instruments do not support TriggerImpedance", channel));
                 }
             }
@@ -1073,13 +1073,13 @@ namespace SolsaLix
 
         protected POWER_LIMIT getPowerLimitStatusDPR300(DPRChannel channel)
         {
-            POWER_LIMIT retVal = POWER_LIMIT.POWER_LIMIT_NO_INFO;
+            POWER_LIMIT retVal = POWER_LIMIT.UNKNOWN;
 
             DPRPulserConfig config = getPulserConfig(channel);
 
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: getPowerLimitStatusDPR300()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: getPowerLimitStatusDPR300()", channel);
                 // This check only applies to DPR300 pulsers whose maximum voltage is above 475 V.
                 // All other pulsers report NO_INFO.
                 if (!IsDPR500 && config.PulserVoltageMax > 475.0)
@@ -1104,8 +1104,8 @@ namespace SolsaLix
                         if (config.GetDPR300PowerLimit(out powerLimited))
                         {
                             retVal = (powerLimited) ?
-                                POWER_LIMIT.POWER_LIMIT_ON : 
-                                POWER_LIMIT.POWER_LIMIT_OFF;
+                                POWER_LIMIT.OVER_LIMIT : 
+                                POWER_LIMIT.WITHIN_LIMIT;
                         }
                         else
                         {
@@ -1130,12 +1130,12 @@ namespace SolsaLix
         /// </summary>
         protected POWER_LIMIT getPowerLimitStatusDPR500(DPRChannel channel)
         {
-            POWER_LIMIT retVal = POWER_LIMIT.POWER_LIMIT_NO_INFO;
+            POWER_LIMIT retVal = POWER_LIMIT.UNKNOWN;
             DPRPulserConfig config = getPulserConfig(channel);
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: getPowerLimitStatusDPR500()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: getPowerLimitStatusDPR500()", channel);
                 if (IsDPR500)
                 {
                     bool hasBoss = channel.HasFrontPanel;
@@ -1152,8 +1152,8 @@ namespace SolsaLix
                         if (config.GetDPR500PowerLimit(out powerLimited))
                         {
                             retVal = (powerLimited) ?
-                                POWER_LIMIT.POWER_LIMIT_ON :
-                                POWER_LIMIT.POWER_LIMIT_OFF;
+                                POWER_LIMIT.OVER_LIMIT :
+                                POWER_LIMIT.WITHIN_LIMIT;
                         }
                         else
                         {
@@ -1189,12 +1189,12 @@ namespace SolsaLix
 
         public IS_PULSING GetPulserIsPulsing(DPRChannel channel)
         {
-            IS_PULSING retVal = IS_PULSING.IS_PULSING_NO_INFO;
+            IS_PULSING retVal = IS_PULSING.UNKNOWN;
             DPRPulserConfig config = getPulserConfig(channel);
             
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserIsPulsing()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserIsPulsing()", channel);
                 // The DPR300 with a front panel always re-queries, because the trigger source may
                 // have been changed at the panel.
                 if (config.LastTriggerSource == null || 
@@ -1205,14 +1205,14 @@ namespace SolsaLix
                 {
                     // Pulsing is only known for the internal trigger. External and subordinate
                     // triggers give NO_INFO.
-                    if (config.LastTriggerSource == TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL)
+                    if (config.LastTriggerSource == TRIGGER_SOURCE.INTERNAL)
                     {
-                        retVal = GetPulserEnable(channel) ? IS_PULSING.IS_PULSING_ON : IS_PULSING.IS_PULSING_OFF;
+                        retVal = GetPulserEnable(channel) ? IS_PULSING.ACTIVE : IS_PULSING.INACTIVE;
                     }
                     else
                     {
                         // DPR interface does not handle external / subordinate
-                        retVal = IS_PULSING.IS_PULSING_NO_INFO;
+                        retVal = IS_PULSING.UNKNOWN;
                     }
                 }
             }
@@ -1226,7 +1226,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetEnergyIndexMax()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetEnergyIndexMax()", channel);
                 energyIdxMax = config.EnergyCount - 1;
             }
 
@@ -1243,7 +1243,7 @@ namespace SolsaLix
             int energyIdxMax = GetEnergyIndexMax(channel) + 1;
             if(energyIdxMax>0)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetEnergyIndexValueNames()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetEnergyIndexValueNames()", channel);
                 energyIdxValueNames = new String[energyIdxMax];
 
                 if(energyIdxMax ==1)
@@ -1279,7 +1279,7 @@ namespace SolsaLix
 
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetEnergyIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetEnergyIndex()", channel);
                 if (IsDPR500)
                 {
                     int di, ti;
@@ -1311,7 +1311,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Get EnergyIndex");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetEnergyIndex({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetEnergyIndex({1})", channel, value);
                 if (IsDPR500)
                 {
                     int damping, thru;
@@ -1342,12 +1342,12 @@ namespace SolsaLix
 
         public RECEIVER_MODE GetReceiverMode(DPRChannel channel)
         {
-            RECEIVER_MODE mode = RECEIVER_MODE.RECEIVER_MODE_NORMAL;
+            RECEIVER_MODE mode = RECEIVER_MODE.ECHO;
             DPRPulserConfig config = getPulserConfig(channel, "Get ReceiverMode");
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetReceiverMode()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetReceiverMode()", channel);
                 int modeValue = 0;
                 if (IsDPR500)
                 {
@@ -1360,7 +1360,7 @@ namespace SolsaLix
                     modeValue = (byte)SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_ECHOTHRU);
                 }
 
-                mode = (modeValue == 0) ? RECEIVER_MODE.RECEIVER_MODE_NORMAL : RECEIVER_MODE.RECEIVER_MODE_ECHO;
+                mode = (modeValue == 0) ? RECEIVER_MODE.ECHO : RECEIVER_MODE.THRU;
             }
 
             return mode;
@@ -1376,14 +1376,14 @@ namespace SolsaLix
             {
                 // These checks run before any query, so an unsupported mode never touches the
                 // instrument.
-                if ((value == RECEIVER_MODE.RECEIVER_MODE_SUBEXT) ||
-                    ((value == RECEIVER_MODE.RECEIVER_MODE_ECHO) && !config.HasThru))
+                if ((value == RECEIVER_MODE.BOTH) ||
+                    ((value == RECEIVER_MODE.THRU) && !config.HasThru))
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                         string.Format("{0}: Receiver mode not supported: {1}", channel, value));
                 }
 
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetReceiverMode({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetReceiverMode({1})", channel, value);
                 if (IsDPR500)
                 {
                     int damping, energyIdx, thru;
@@ -1392,7 +1392,7 @@ namespace SolsaLix
                     // never overwritten with zeros.
                     if (queryPulserFCmd(channel, out damping, out energyIdx, out thru))
                     {
-                        thru = (value == RECEIVER_MODE.RECEIVER_MODE_NORMAL) ? 0 : 1;
+                        thru = (value == RECEIVER_MODE.ECHO) ? 0 : 1;
 
                         sendPulserFCmd(channel, damping, energyIdx, thru);
                     }
@@ -1413,7 +1413,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetHasThruMode()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetHasThruMode()", channel);
                 retVal = config.HasThru;
             }
             return retVal;
@@ -1426,7 +1426,7 @@ namespace SolsaLix
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetHighPassFilterIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetHighPassFilterIndex()", channel);
                 filterIdx = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_HP_FILTER);
                 // Strips high bits from the raw reply so it stays within the filter list's bit
                 // width. This is not a bounds check: for 5 entries the mask still lets indices 5
@@ -1441,7 +1441,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Set HighPassFilterIndex");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetHighPassFilterIndex({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetHighPassFilterIndex({1})", channel, value);
                 // The same masking is applied before sending, so an out-of-range index wraps
                 // rather than being rejected.
                 value &= getIndexMask(config.HPFilterList);
@@ -1455,7 +1455,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetHighPassFilterValues()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetHighPassFilterValues()", channel);
                 filters = config.HPFilterList;
             }
             return filters ?? new double[0];
@@ -1492,7 +1492,7 @@ namespace SolsaLix
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetLowPassFilterIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetLowPassFilterIndex()", channel);
                 filterIdx = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_LP_FILTER);
                 filterIdx &= getIndexMask(config.LPFilterList);
             }
@@ -1504,7 +1504,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel, "Set LowPassFilterIndex");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetLowPassFilterIndex({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetLowPassFilterIndex({1})", channel, value);
                 value &= getIndexMask(config.LPFilterList);
                 SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_LP_FILTER, value);
             }
@@ -1516,7 +1516,7 @@ namespace SolsaLix
             DPRReceiverConfig config = getReceiverConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetLowPassFilterValues()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetLowPassFilterValues()", channel);
                 filters = config.LPFilterList;
             }
             return filters ?? new double[0];
@@ -1543,7 +1543,7 @@ namespace SolsaLix
 
             if(config != null || skipReadyCheck)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserEnable()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserEnable()", channel);
                 int pulsingEnabled = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_PLSR_ENABLE);
 
                 // can not just cast from int to bool
@@ -1564,7 +1564,7 @@ namespace SolsaLix
 
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetPulserEnable({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetPulserEnable({1})", channel, value);
                 SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_PLSR_ENABLE, value ? (byte)1 : (byte)0);
                 config.LastPulserEnable = value;
             }
@@ -1577,12 +1577,12 @@ namespace SolsaLix
 
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetRawPRFDivisor()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetRawPRFDivisor()", channel);
                 divisor = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_PRF_DIVISOR);
 
                 if (divisor < 0)
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_RESPONSE,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RESP_INVALID_LENGTH,
                                    string.Format("{0}: Invalid response for RawPRFDivisor command", channel));
                 }
 
@@ -1597,7 +1597,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Set RawPRFDivisor");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetRawPRFDivisor({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetRawPRFDivisor({1})", channel, value);
                 
                 SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_PRF_DIVISOR, value);
 
@@ -1621,7 +1621,7 @@ namespace SolsaLix
             if (config != null)
             {
 
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPRF()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPRF()", channel);
                 if (IsDPR500)
                 {
                     // A divisor of 0 leaves the PRF at 0.0 and leaves the cache untouched, which
@@ -1656,7 +1656,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Set PRF");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetPRF({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetPRF({1})", channel, value);
                 int prfIdx = -1;
 
                 if (IsDPR500)
@@ -1676,7 +1676,7 @@ namespace SolsaLix
                 
                 if(prfIdx < 0)
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER,
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                         string.Format("{0}: Unable to determine PRF Index value for {1}", channel, value));
                 }
 
@@ -1701,7 +1701,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPRFMin()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPRFMin()", channel);
                 if (IsDPR500)
                 {
                     prfMin = config.MinPrf;
@@ -1726,7 +1726,7 @@ namespace SolsaLix
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPRFNumerator()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPRFNumerator()", channel);
 
                 if (IsDPR500)
                 {
@@ -1743,7 +1743,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPRFMax()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPRFMax()", channel);
                 if (IsDPR500)
                 {
                     prfMax = config.MaxPrf;
@@ -1763,12 +1763,12 @@ namespace SolsaLix
 
         public TRIGGER_SOURCE GetTriggerSource(DPRChannel channel)
         {
-            TRIGGER_SOURCE retVal = TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL;
+            TRIGGER_SOURCE retVal = TRIGGER_SOURCE.EXTERNAL;
             DPRPulserConfig config = getPulserConfig(channel, "Get TriggerSource");
 
             if(config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetTriggerSource()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetTriggerSource()", channel);
                 int retrigVal = 0;
                 if (IsDPR500)
                 {
@@ -1784,11 +1784,11 @@ namespace SolsaLix
                     // Only 0 (internal) and 1 (external) are valid replies. Anything else throws.
                     if (temp == 0)
                     {
-                        retVal = TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL;
+                        retVal = TRIGGER_SOURCE.INTERNAL;
                     }
                     else if (temp == 1)
                     {
-                        retVal = TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL;
+                        retVal = TRIGGER_SOURCE.EXTERNAL;
                     }
                     else
                     {
@@ -1798,7 +1798,7 @@ namespace SolsaLix
                 }
                 else
                 {
-                    retVal = TRIGGER_SOURCE.TRIGGER_SOURCE_SUBEXT;
+                    retVal = TRIGGER_SOURCE.SLAVE;
                 }
 
                 config.LastTriggerSource = retVal;
@@ -1818,22 +1818,22 @@ namespace SolsaLix
             // Only one channel may be subordinate. Only the first channel that differs from the
             // argument is checked, then the loop breaks. m_channels entries may still be null if
             // GetChannel was never called for them.
-            if(IsDPR500 && value == TRIGGER_SOURCE.TRIGGER_SOURCE_SUBEXT)
+            if(IsDPR500 && value == TRIGGER_SOURCE.SLAVE)
             {
                 bool foundSlave = false;
                 for(int i=0; i<m_channels.Length; i++)
                 {
                     if(m_channels[i] != channel)
                     {
-                        foundSlave = (m_channels[i].m_lastKnownTriggerSource == TRIGGER_SOURCE.TRIGGER_SOURCE_SUBEXT);
+                        foundSlave = (m_channels[i].m_lastKnownTriggerSource == TRIGGER_SOURCE.SLAVE);
                         break;
                     }
                 }
 
                 if(foundSlave)
                 {
-                    ZALRAVEXDotNET_Logger.logException("DPRInstrument.SetTriggerSource: Only 1 Chan can be set to Slave");
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER,
+                    JSRDotNET_Logger.logException("DPRInstrument.SetTriggerSource: Only 1 Chan can be set to Slave");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                            string.Format("{0}: Only one channel may be set to slave/subordinate.", channel, value));
                 }
             }
@@ -1851,17 +1851,17 @@ namespace SolsaLix
                 // trigger-source register.
                 if (retrigVal == 0)
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetTriggerSource({1})", channel, value);
+                    JSRDotNET_Logger.logstrVerbose("{0}: SetTriggerSource({1})", channel, value);
 
-                    if (value == TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL)
+                    if (value == TRIGGER_SOURCE.INTERNAL)
                     {
                         trig = 0;
                     }
-                    else if (value == TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL)
+                    else if (value == TRIGGER_SOURCE.EXTERNAL)
                     {
                         trig = 1;
                     }
-                    else if ((value == TRIGGER_SOURCE.TRIGGER_SOURCE_SUBEXT) && IsDPR500)
+                    else if ((value == TRIGGER_SOURCE.SLAVE) && IsDPR500)
                     {
                         trig = 2;
                     }
@@ -1883,23 +1883,23 @@ namespace SolsaLix
                     else
                     {
                         // invalid value
-                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER,
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                                string.Format("{0}: Invalid Trigger Source value: {1}", channel, value));
                     }
                 }
                 else
                 {
-                    ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetTriggerSource({1})", channel, value);
+                    JSRDotNET_Logger.logstrVerbose("{0}: SetTriggerSource({1})", channel, value);
 
-                    if (value == TRIGGER_SOURCE.TRIGGER_SOURCE_INTERNAL)
+                    if (value == TRIGGER_SOURCE.INTERNAL)
                     {
                         trig = 0;
                     }
-                    else if (value == TRIGGER_SOURCE.TRIGGER_SOURCE_EXTERNAL)
+                    else if (value == TRIGGER_SOURCE.EXTERNAL)
                     {
                         trig = 1;
                     }
-                    else if ((value == TRIGGER_SOURCE.TRIGGER_SOURCE_SUBEXT) && IsDPR500)
+                    else if ((value == TRIGGER_SOURCE.SLAVE) && IsDPR500)
                     {
                         trig = 2;
                     }
@@ -1923,7 +1923,7 @@ namespace SolsaLix
                     else
                     {
                         // invalid value
-                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER,
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                                string.Format("{0}: Invalid Trigger Source value: {1}", channel, value));
                     }
                 }
@@ -1936,7 +1936,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageValues()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageValues()", channel);
                 voltageValues = config.PulserVoltageValues;
             }
 
@@ -1949,7 +1949,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageMax()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageMax()", channel);
                 retVal = config.PulserVoltageMax;
             }
             return retVal;
@@ -1961,7 +1961,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageMin()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageMin()", channel);
                 retVal = config.PulserVoltageMin;
             }
             return retVal;
@@ -1977,7 +1977,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Get PulserVoltage");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserVoltage()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserVoltage()", channel);
                 int idx = GetPulserVoltageIndex(channel);
 
                 if (IsDPR500)
@@ -2004,13 +2004,11 @@ namespace SolsaLix
             if (config != null)
             {
                 int idx = -1;
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetPulserVoltage({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetPulserVoltage({1})", channel, value);
                 if (IsDPR500)
                 {
-                    // This condition is an OR, so almost every value passes. The real range check
-                    // happens in SetPulserVoltageIndex, which silently ignores out-of-range
-                    // values.
-                    if (value <= config.PulserVoltageMax || value >= config.PulserVoltageMin)
+                    // A value outside Min..Max leaves idx at -1 and is refused below.
+                    if (value <= config.PulserVoltageMax && value >= config.PulserVoltageMin)
                     {
                         // Convert.ToInt32 rounds half to even, so 50.5 becomes 50 and 51.5 becomes
                         // 52.
@@ -2028,7 +2026,7 @@ namespace SolsaLix
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, 
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, 
                         string.Format("{0}: Invalid Pulser Voltage: {1}", channel, value));
                 }
             }
@@ -2041,7 +2039,7 @@ namespace SolsaLix
 
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageIndex()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulserVoltageIndex()", channel);
                 idx = SolsaLix.DPRIOLib.Instance.DPRSendQuery(channel, DPRProtocol.QUERY_VOLTAGE);
                 // The DPR500 cache is written without any range check. The DPR300 cache is written
                 // only for a valid table index.
@@ -2073,7 +2071,7 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel, "Set PulserVoltageIndex");
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: SetPulserVoltageIndex({1})", channel, value);
+                JSRDotNET_Logger.logstrVerbose("{0}: SetPulserVoltageIndex({1})", channel, value);
                 if (IsDPR500)
                 {
                     // Set 0 to 100 => value is volts on DPR500
@@ -2103,7 +2101,7 @@ namespace SolsaLix
         {
             bool retVal = false;
 
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetHasFrontPanel()", this);
+            JSRDotNET_Logger.logstrVerbose("{0}: GetHasFrontPanel()", this);
             if (!IsDPR500)
             {
                 retVal = Connection.HasFrontPanel;
@@ -2118,14 +2116,14 @@ namespace SolsaLix
             DPRPulserConfig config = getPulserConfig(channel);
             if (config != null)
             {
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: GetPulseRepetitionFrequencyValues()", channel);
+                JSRDotNET_Logger.logstrVerbose("{0}: GetPulseRepetitionFrequencyValues()", channel);
                 if (!IsDPR500)
                 {
                     prfValues = config.PrfValues;
                 }
                 else
                 {
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.REMOTE_FUNCTIONALITY_NOT_AVAILABLE, 
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, 
                         string.Format("{0}: Instrument does not support a PRF Index Values", channel));
                 }
             }
@@ -2230,7 +2228,7 @@ namespace SolsaLix
             if (channel == null ||
                 (((debugOp != null)) && (!channel.IsPulserConnected || channel.PulserConfig == null)))
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PROBE_NOT_INITIALIZED,
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY,
                     string.Format("{0}: {1}{2}Pulser not ready", 
                         (channel != null) ? channel.ToString() : Connection.ToString(), 
                         debugOp, (!String.IsNullOrWhiteSpace(debugOp))? ": " : ""));
@@ -2249,7 +2247,7 @@ namespace SolsaLix
             if ((channel == null) ||
                 (((debugOp != null)) && (!channel.IsChannelConnected || channel.ReceiverConfig == null)))
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PROBE_NOT_INITIALIZED,
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY,
                     string.Format("{0}: {1}{2}Receiver not ready",
                         (channel != null) ? channel.ToString() : Connection.ToString(), 
                         debugOp, (!String.IsNullOrWhiteSpace(debugOp)) ? ": " : ""));

@@ -68,11 +68,11 @@ namespace SolsaLix
         {
             if ( lib == null )
             {
-                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.BAD_PARAMETER, "DPRIO Lib cannot be NULL" );
+                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.INVALID_ARGUMENT, "DPRIO Lib cannot be NULL" );
             }
             if ( string.IsNullOrWhiteSpace(serialPortName) )
             {
-                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.BAD_PARAMETER, "DPR Serial Port cannot be NULL" );
+                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.INVALID_ARGUMENT, "DPR Serial Port cannot be NULL" );
             }
 
             try
@@ -84,8 +84,8 @@ namespace SolsaLix
             }
             catch (Exception e)
             {
-                ZALRAVEXDotNET_Logger.logException( "{0}: Initialize Serial Port failed", serialPortName);
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_INVALID_PORT, string.Format("{0}: Initialize Serial Port failed", serialPortName), e );
+                JSRDotNET_Logger.logException( "{0}: Initialize Serial Port failed", serialPortName);
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, string.Format("{0}: Initialize Serial Port failed", serialPortName), e );
             }
             m_portName = serialPortName;
 
@@ -125,8 +125,8 @@ namespace SolsaLix
                     }
                     catch (Exception e)
                     {
-                        ZALRAVEXDotNET_Logger.logException("Port {0} open failed: {1}", m_port.PortName, e.Message);
-                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_INVALID_PORT, string.Format("Unable to open Port: {0}", m_port.PortName), e);
+                        JSRDotNET_Logger.logException("Port {0} open failed: {1}", m_port.PortName, e.Message);
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, string.Format("Unable to open Port: {0}", m_port.PortName), e);
                     }
                 }
 
@@ -135,7 +135,7 @@ namespace SolsaLix
                 // m_commandThread.
                 if (m_commandThread == null)
                 {
-                    ZALRAVEXDotNET_Logger.logProtocol("{0} - Starting Command Thread", m_port.PortName);
+                    JSRDotNET_Logger.logProtocol("{0} - Starting Command Thread", m_port.PortName);
 
                     // The queue is cleared before the worker starts so operations queued before an
                     // earlier Close are not replayed.
@@ -156,7 +156,7 @@ namespace SolsaLix
                 // waiters end by timeout.
                 if (m_commandThread.IsAlive)
                 {
-                    ZALRAVEXDotNET_Logger.logProtocol("{0} - Stopping Command Thread", m_port.PortName);
+                    JSRDotNET_Logger.logProtocol("{0} - Stopping Command Thread", m_port.PortName);
 
                     m_isRunning = false;
                     m_commandQueue.Clear();
@@ -194,10 +194,10 @@ namespace SolsaLix
         {
             if ( channel == null )
             {
-                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.BAD_PARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
             
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: AddDeviceToPoll({1})", PortName, channel);
+            JSRDotNET_Logger.logstrVerbose("{0}: AddDeviceToPoll({1})", PortName, channel);
             lock(m_pollDevices)
             {
                 if( !m_pollDevices.Contains(channel) )
@@ -211,10 +211,10 @@ namespace SolsaLix
         {
             if( channel == null)
             {
-                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.BAD_PARAMETER, "DPR Channel cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
             }
 
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: RemoveDeviceToPoll({1})", PortName, channel);
+            JSRDotNET_Logger.logstrVerbose("{0}: RemoveDeviceToPoll({1})", PortName, channel);
             lock(m_pollDevices)
             {
                 if( m_pollDevices.Contains(channel) )
@@ -242,7 +242,7 @@ namespace SolsaLix
             if (strSerialPortName == m_port.PortName)
             {
                 CommandOp op = new CommandOp(m_port.PortName);
-                ZALRAVEXDotNET_Logger.logstrVerbose("{0}: DPRDetectDevices()", PortName );
+                JSRDotNET_Logger.logstrVerbose("{0}: DPRDetectDevices()", PortName );
                 if (queueAction(op))
                 {
                     lConnections = op.WaitDetect();
@@ -385,15 +385,15 @@ namespace SolsaLix
             // also null.
             if (ar == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_PARAMETER, "AsyncResult object cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "AsyncResult object cannot be NULL");
             }
             else if (call == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_PARAMETER, string.Format( "AsyncResult type is invalid: {0}", ar.GetType().Name ) );
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, string.Format( "AsyncResult type is invalid: {0}", ar.GetType().Name ) );
             }
             else if (ar.CompletedSynchronously)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_MULTI_PROCS, "EndAsync: AsyncResult object was completed Synchronously");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "EndAsync: AsyncResult object was completed Synchronously");
             }
             return call.WaitCommand();
         }
@@ -408,19 +408,19 @@ namespace SolsaLix
             CommandOp call = ar as CommandOp;
             if (ar == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_PARAMETER, "AsyncResult object cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "AsyncResult object cannot be NULL");
             }
             else if (call == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.BAD_PARAMETER, string.Format( "AsyncResult type is invalid: {0}", ar.GetType().Name ) );
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, string.Format( "AsyncResult type is invalid: {0}", ar.GetType().Name ) );
             }
             else if (ar.CompletedSynchronously)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_MULTI_PROCS, "EndDetectAsync: AsyncResult object was completed Synchronously");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "EndDetectAsync: AsyncResult object was completed Synchronously");
             }
             else if (call.Command != Command.DETECT )
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_MULTI_PROCS, "AsyncResult is not for DETECT operation");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "AsyncResult is not for DETECT operation");
             }
             return call.WaitDetect();
         }
@@ -451,7 +451,7 @@ namespace SolsaLix
         {
             CommandOp op = null;
             bool isCommandWaiting = false;
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - TaskLoop Started", m_port.PortName );
+            JSRDotNET_Logger.logProtocol("{0} - TaskLoop Started", m_port.PortName );
             // The loop ends when Close clears m_isRunning or the library reports an abort. On exit
             // the worker closes the port itself, so Close finds it already closed only if the
             // worker got there first.
@@ -506,7 +506,7 @@ namespace SolsaLix
                     isCommandWaiting = doPollingCheck();                    
                 }
             }
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - TaskLoop Terminated", m_port.PortName );
+            JSRDotNET_Logger.logProtocol("{0} - TaskLoop Terminated", m_port.PortName );
             if (m_port.IsOpen)
             {
                 m_port.Close();
@@ -529,12 +529,12 @@ namespace SolsaLix
                 {
                     if (action.Command == Command.DETECT)
                     {
-                        ZALRAVEXDotNET_Logger.logstrVerbose("{0}: ProcessAction: {1}", action.PortName, action.Command );
+                        JSRDotNET_Logger.logstrVerbose("{0}: ProcessAction: {1}", action.PortName, action.Command );
                         result = m_lib.PortDetectAllDPRInstruments(this);
                     }
                     else if (action.Channel != null)
                     {
-                        ZALRAVEXDotNET_Logger.logstrVerbose("{0}: ProcessAction: {1}", action.Channel, action.Command);
+                        JSRDotNET_Logger.logstrVerbose("{0}: ProcessAction: {1}", action.Channel, action.Command);
                         switch (action.Command)
                         {
                             case Command.GET_PULSER_NAME:
@@ -569,7 +569,7 @@ namespace SolsaLix
                                 }
                                 else
                                 {
-                                    error = ERROR_CODE.BAD_PARAMETER;
+                                    error = ERROR_CODE.INVALID_ARGUMENT;
                                 }
                                 break;
                             }
@@ -581,7 +581,7 @@ namespace SolsaLix
                                 }
                                 else
                                 {
-                                    error = ERROR_CODE.BAD_PARAMETER;
+                                    error = ERROR_CODE.INVALID_ARGUMENT;
                                 }
                                 break;
                             }
@@ -593,13 +593,13 @@ namespace SolsaLix
                                 }
                                 else
                                 {
-                                    error = ERROR_CODE.BAD_PARAMETER;
+                                    error = ERROR_CODE.INVALID_ARGUMENT;
                                 }
                                 break;
                             }
                             default:
                             {
-                                ZALRAVEXDotNET_Logger.logException("{0}: ProcessAction - Invalid command: {1}", action.Channel, action.Command );
+                                JSRDotNET_Logger.logException("{0}: ProcessAction - Invalid command: {1}", action.Channel, action.Command );
                                 // For an unknown command the method returns without completing the
                                 // operation. A synchronous caller then waits until its timeout and
                                 // receives a timeout exception.
@@ -631,7 +631,7 @@ namespace SolsaLix
                 }
                 else
                 {
-                    action.ExceptionOccurred(new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_FAILED_FUNCTION, string.Format("{0}: Error occurred during {1} command", action.Channel, action.Command)));
+                    action.ExceptionOccurred(new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, string.Format("{0}: Error occurred during {1} command", action.Channel, action.Command)));
                 }
             }
         }
@@ -845,11 +845,11 @@ namespace SolsaLix
                     // Timeout occurred
                     if ( Command == Command.DETECT || Channel == null )
                     {
-                        Exception = new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_TIMEOUT, string.Format("{0}: {1} operation timed out", PortName, Command));
+                        Exception = new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, string.Format("{0}: {1} operation timed out", PortName, Command));
                     }
                     else
                     {
-                        Exception = new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_TIMEOUT, string.Format("{0}: {1} operation timed out", Channel.Connection, Command));
+                        Exception = new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, string.Format("{0}: {1} operation timed out", Channel.Connection, Command));
                     }
                 }
 
@@ -870,7 +870,7 @@ namespace SolsaLix
                     {
                         throw new ExceptionZALRAVEXDotNET(exn.ErrorCode, exn.Message, exn);
                     }
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.FAK_FAILED_FUNCTION, Exception.Message, Exception);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, Exception.Message, Exception);
                 } 
                 return Result;
             }

@@ -24,6 +24,10 @@ namespace SolsaLix
 		/// </summary>
 		public const double dblPRF_NUMERATOR = 12000000.0;
 		/// <summary>
+		/// DPR500: PRF = DPR500_PRF_FACTOR / raw divisor, the numerator GetPRF reads back with.
+		/// </summary>
+		public const double DPR500_PRF_FACTOR = dblPRF_NUMERATOR;
+		/// <summary>
 		/// The maximum 'raw' PRF value for DPR500 models.
 		/// </summary>
 		/// <remarks>
@@ -617,12 +621,12 @@ namespace SolsaLix
 		/// Constructor ensures that a valid channel is provided.
 		/// </summary>
 		/// <param name="channel">DPR Channel Family Member Device</param>
-		/// <exception cref="ExceptionJSRDotNET"></exception>
+		/// <exception cref="ExceptionZALRAVEXDotNET"></exception>
 		public DPRPulserConfig(DPRChannel channel)
 		{
 			// A null channel is rejected, since every property and query dereferences m_channel.
 			if (channel == null)
-				throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALID_PARAM, "DPR Channel cannot be NULL");
+				throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
 
 			this.m_channel = channel;
 			resetValues();
@@ -1352,7 +1356,7 @@ namespace SolsaLix
 		/// <param name="channel">DPR Channel being queried</param>
 		/// <returns>Returns a string that represents the model of the currently connected pulser.
 		/// Returns string "NONE" if no pulser is connected, or "DPR300" if this is a DPR300 model.</returns>
-		/// <exception cref="ExceptionJSRDotNET"></exception>
+		/// <exception cref="ExceptionZALRAVEXDotNET"></exception>
 		/// <exception cref="ExceptionDPRIO"></exception>
 		/// <remarks>
 		/// <para>Returns string "DPR300" for DPR300, or "NONE" if no pulser is connected.</para>
@@ -1366,7 +1370,7 @@ namespace SolsaLix
 			// Any channel that is not a DPR500 reports "DPR300" without any device query.
 			string model = DPRPulserConfig.sMODEL_DPR300; //Initialize as the DPR300 by default
 			if (channel == null)
-				throw new ExceptionJSRDotNET(ERROR_CODE.ERROR_INVALID_PARAM, "DPR Channel cannot be NULL");
+				throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Channel cannot be NULL");
 
 			if (channel.IsDPR500) //Only querying if it's a DPR500
 			{
@@ -1459,12 +1463,12 @@ namespace SolsaLix
 			byte[] buf;
 			try
 			{
-				// Only ExceptionJSRDotNET is caught here. Other exceptions propagate to
+				// Only ExceptionZALRAVEXDotNET is caught here. Other exceptions propagate to
 				// Initialize, which treats them as disconnected.
 				this.m_modelString = DPRPulserConfig.GetPulserModelName(m_channel); 
 				ValroLio.JSRDotNET_Logger.logstrVerbose("{0}: Pulser Config - Pulser Model: '{1}'", m_channel, m_modelString);
 			}
-			catch (ExceptionJSRDotNET ex)
+			catch (ExceptionZALRAVEXDotNET ex)
 			{
 				//Got an error back when querying the device
 				ValroLio.JSRDotNET_Logger.logException(ex, "{0}: Exception querying Pulser Model Name", m_channel);
@@ -1490,7 +1494,7 @@ namespace SolsaLix
 
 					ValroLio.JSRDotNET_Logger.logstrVerbose("{0}: Pulser Config - Pulser S/N: {1}", m_channel, m_serialNumber);
 				}
-				catch (ExceptionJSRDotNET ex)
+				catch (ExceptionZALRAVEXDotNET ex)
 				{
 					ValroLio.JSRDotNET_Logger.logException(ex, "{0}: Exception querying Pulser Serial", m_channel);
 					return false;
@@ -1511,7 +1515,7 @@ namespace SolsaLix
 
 					ValroLio.JSRDotNET_Logger.logstrVerbose("{0}: Pulser Config - Pulser HW S/N: {1}", m_channel, m_hardwareSerialNumber);
 				}
-				catch (ExceptionJSRDotNET ex)
+				catch (ExceptionZALRAVEXDotNET ex)
 				{
 					ValroLio.JSRDotNET_Logger.logException(ex, "{0}: Exception querying Pulser HW Serial", m_channel);
 					return false;
@@ -1532,7 +1536,7 @@ namespace SolsaLix
 
 					ValroLio.JSRDotNET_Logger.logstrVerbose("{0}: Pulser Config - Pulser Revision: {1}", m_channel, m_hardwareRev);
 				}
-				catch (ExceptionJSRDotNET ex)
+				catch (ExceptionZALRAVEXDotNET ex)
 				{
 					ValroLio.JSRDotNET_Logger.logException(ex, "{0}: Exception querying Pulser HW Revision", m_channel);
 					return false;

@@ -130,7 +130,7 @@ namespace SolsaLix
         public DPRReceiverConfig(DPRChannel channel, double pulserPreampGain = 0.0)
         {
             if (channel== null)
-                throw new ExceptionJSRDotNET(ERROR_CODE.DPR_DEBUG_PRINT, "DPR Channel cannot be NULL"); 
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Channel cannot be NULL"); 
             
             //Init all 
             m_modelString      = sNO_RECEIVER; 
@@ -383,7 +383,7 @@ namespace SolsaLix
         {
             if (IsDPR500)
 			{
-				throw new ExceptionJSRDotNET(ERROR_CODE.DPR_INTERNAL_SOFTWARE_ERROR,
+				throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT,
 					String.Format("{0}: Trying to configure as DPR300", m_channel));
 			}
 
@@ -480,7 +480,7 @@ namespace SolsaLix
                 {
                     b = dprIOLib.DPRSendInquiry(m_channel, 0, 82);
                 }
-                catch (ExceptionJSRDotNET exception)
+                catch (ExceptionZALRAVEXDotNET exception)
                 {
                     JSRDotNET_Logger.logException(exception, "{0}: Exception querying Receiver Name", m_channel);
                     return false;
@@ -520,7 +520,7 @@ namespace SolsaLix
                 {
                     b = dprIOLib.DPRSendInquiry(m_channel, 1, 82);
                 }
-                catch (ExceptionJSRDotNET exception)
+                catch (ExceptionZALRAVEXDotNET exception)
                 {
                     JSRDotNET_Logger.logException(exception, "{0}: Exception querying Receiver Serial Num", m_channel);
                     return false;
@@ -540,7 +540,7 @@ namespace SolsaLix
                 {
                     b = dprIOLib.DPRSendInquiry(m_channel, 3, 82);
                 }
-                catch (ExceptionJSRDotNET exception)
+                catch (ExceptionZALRAVEXDotNET exception)
                 {
                     JSRDotNET_Logger.logException(exception, "{0}: Exception querying Receiver HW Serial Num", m_channel);
                     return false;
@@ -559,7 +559,7 @@ namespace SolsaLix
                 {
                     b = dprIOLib.DPRSendInquiry(m_channel, 2, 82);
                 }
-                catch (ExceptionJSRDotNET exception)
+                catch (ExceptionZALRAVEXDotNET exception)
                 {
                     JSRDotNET_Logger.logException(exception, "{0}: Exception querying Receiver HW Revision", m_channel);
                     return false;

@@ -54,11 +54,11 @@ namespace SolsaLix
             if (Parser == null)
             {
                 // The parser is null after Close, so waiting on a closed port fails here.
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_DPR_PARSER_NULL,  "Parser is NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT,  "Parser is NULL");
             }
             if (conn == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_DPR_INVALID_PARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             // With txCommand 0 any packet for this connection matches; otherwise only a response
@@ -98,7 +98,7 @@ namespace SolsaLix
 
         public new void Close()
         {
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - Close", PortName);
+            JSRDotNET_Logger.logProtocol("{0} - Close", PortName);
             // The port is closed before the parser is shut down and dropped, so the parser does
             // not outlive the open port.
             base.Close();
@@ -111,7 +111,7 @@ namespace SolsaLix
 
         public new void DiscardInBuffer()
         {
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - DiscardInBuffer", PortName);
+            JSRDotNET_Logger.logProtocol("{0} - DiscardInBuffer", PortName);
             base.DiscardInBuffer();
             if (Parser != null)
             {
@@ -123,13 +123,13 @@ namespace SolsaLix
 
         public new void DiscardOutBuffer()
         {
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - DiscardOutBuffer", PortName);
+            JSRDotNET_Logger.logProtocol("{0} - DiscardOutBuffer", PortName);
             base.DiscardOutBuffer();
         }
 
         public new void Open()
         {
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - Open", PortName);
+            JSRDotNET_Logger.logProtocol("{0} - Open", PortName);
             try
             {
                 base.Open();
@@ -141,7 +141,7 @@ namespace SolsaLix
             {
                 // Any failure to open, of whatever type, is rethrown as a port-open error with the
                 // original kept as the inner exception.
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_DPR_PORT_OPEN_FAILURE, string.Format("[{0}]: Unable to open port", this.PortName), ioe);
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PORT_OPEN_FAILED, string.Format("[{0}]: Unable to open port", this.PortName), ioe);
             }
         }
 
@@ -152,14 +152,14 @@ namespace SolsaLix
             int bytesRead = base.Read(buffer, offset, count);
             // The whole buffer is logged, not only the bytes actually read, so entries can include
             // stale data past bytesRead.
-            ZALRAVEXDotNET_Logger.logProtocol(buffer, "{0} - Read(byte[], {1}, {2})", PortName, offset, count );
+            JSRDotNET_Logger.logProtocol(buffer, "{0} - Read(byte[], {1}, {2})", PortName, offset, count );
             return bytesRead;
         }
 
         public new int Read(char[] buffer, int offset, int count)
         {
             int bytesRead = base.Read(buffer, offset, count);
-            ZALRAVEXDotNET_Logger.logProtocol(buffer, "{0} - Read(char[], {1}, {2})", PortName, offset, count);
+            JSRDotNET_Logger.logProtocol(buffer, "{0} - Read(char[], {1}, {2})", PortName, offset, count);
             return bytesRead;
         }
 
@@ -167,14 +167,14 @@ namespace SolsaLix
         {
             int readByte = base.ReadByte();
             // -1 appears here as FFFFFFFF in hex when the stream has ended.
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - ReadByte() -> {1:X}", PortName, readByte);
+            JSRDotNET_Logger.logProtocol("{0} - ReadByte() -> {1:X}", PortName, readByte);
             return readByte;
         }
 
         public new int ReadChar()
         {
             int readByte = base.ReadChar();
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - ReadChar() -> {1:X}", PortName, readByte);
+            JSRDotNET_Logger.logProtocol("{0} - ReadChar() -> {1:X}", PortName, readByte);
             return readByte;
         }
 
@@ -186,7 +186,7 @@ namespace SolsaLix
         {
             string result = base.ReadExisting();
             char[] bytesRead = result.ToCharArray();
-            ZALRAVEXDotNET_Logger.logProtocol(bytesRead, "{0} - ReadExisting()", PortName);
+            JSRDotNET_Logger.logProtocol(bytesRead, "{0} - ReadExisting()", PortName);
             return bytesRead;
         }
 
@@ -194,7 +194,7 @@ namespace SolsaLix
         {
             string result = base.ReadLine();
             char[] bytesRead = result.ToCharArray();
-            ZALRAVEXDotNET_Logger.logProtocol(bytesRead, "{0} - ReadLine()", PortName);
+            JSRDotNET_Logger.logProtocol(bytesRead, "{0} - ReadLine()", PortName);
             return bytesRead;
         }
 
@@ -202,32 +202,32 @@ namespace SolsaLix
         {
             string result = base.ReadTo(value);
             char[] bytesRead = result.ToCharArray();
-            ZALRAVEXDotNET_Logger.logProtocol(bytesRead, "{0} - ReadTo('{1}')", PortName, value);
+            JSRDotNET_Logger.logProtocol(bytesRead, "{0} - ReadTo('{1}')", PortName, value);
             return bytesRead;
         }
 
         public new void Write(string text)
         {
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - Write('{1}')", PortName, text);
+            JSRDotNET_Logger.logProtocol("{0} - Write('{1}')", PortName, text);
             base.Write(text);
         }
 
         public new void Write(byte[] buffer, int offset, int count)
         {
             // Writes are logged before sending, so a write that throws is still recorded.
-            ZALRAVEXDotNET_Logger.logProtocol(buffer,"{0} - Write(byte[], {1}, {2})", PortName, offset, count);
+            JSRDotNET_Logger.logProtocol(buffer,"{0} - Write(byte[], {1}, {2})", PortName, offset, count);
             base.Write(buffer, offset, count);            
         }
 
         public new void Write(char[] buffer, int offset, int count)
         {
-            ZALRAVEXDotNET_Logger.logProtocol(buffer, "{0} - Write(char[], {1}, {2})", PortName, offset, count);
+            JSRDotNET_Logger.logProtocol(buffer, "{0} - Write(char[], {1}, {2})", PortName, offset, count);
             base.Write(buffer, offset, count);
         }
 
         public new void WriteLine(string text)
         {
-            ZALRAVEXDotNET_Logger.logProtocol("{0} - WriteLine({1})", PortName, text);
+            JSRDotNET_Logger.logProtocol("{0} - WriteLine({1})", PortName, text);
             base.WriteLine(text);
         }
         #endregion

@@ -12,7 +12,7 @@ namespace SolsaLix
         {
             if (conn == null)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_DPR_INVALID_PARAMETER, "DPR Connection cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Connection cannot be NULL");
             }
 
             // Trim assumes ModelName and SerialNumber are non-null; the connection constructor

@@ -24,7 +24,7 @@ namespace SolsaLix
         public Char ChannelChar { get { return m_channel.ChannelChar; } }
         #endregion
 
-        [PulserSetting("IsPulserPresent", PulserPropertyRole.Value, IsVolatile = true)]
+        [PulserSetting("IsPulserPresent", PulserPropertyRole.DIRECT, IsVolatile = true)]
         public override Boolean IsPulserPresent
         {
             get
@@ -34,7 +34,7 @@ namespace SolsaLix
                 {
                     // The value is read through getValue on every call rather than returned from
                     // the field; the field only records the last read, under m_cacheLock.
-                    m_IsPulserPresent = Convert.ToBoolean(getValue("IsPulserPresent", PulserPropertyRole.Value));
+                    m_IsPulserPresent = Convert.ToBoolean(getValue("IsPulserPresent", PulserPropertyRole.DIRECT));
                     bRet = m_IsPulserPresent;
                 }
                 // bRet can be null only if the field were null, so the result falls back to false.
@@ -42,7 +42,7 @@ namespace SolsaLix
             }
         }
 
-        [PulserSetting("PulserModel", PulserPropertyRole.Value, IsVolatile = true)]
+        [PulserSetting("PulserModel", PulserPropertyRole.DIRECT, IsVolatile = true)]
         public String PulserModel
         {
             get
@@ -52,14 +52,14 @@ namespace SolsaLix
                 {
                     // ToString is called on the result without a null check, so a null from
                     // getValue throws here.
-                    m_PulserModel = getValue("PulserModel", PulserPropertyRole.Value).ToString();
+                    m_PulserModel = getValue("PulserModel", PulserPropertyRole.DIRECT).ToString();
                     sRet = m_PulserModel ?? string.Empty;
                 }
                 return sRet;
             }
         }
 
-        [PulserSetting("ReceiverModel", PulserPropertyRole.Value)]
+        [PulserSetting("ReceiverModel", PulserPropertyRole.DIRECT)]
         public String ReceiverModel
         {
             get
@@ -68,7 +68,7 @@ namespace SolsaLix
                 lock (m_cacheLock)
                 {
                     // Same read-through pattern as PulserModel, also guarded by m_cacheLock.
-                    m_ReceiverModel = getValue("ReceiverModel", PulserPropertyRole.Value).ToString();
+                    m_ReceiverModel = getValue("ReceiverModel", PulserPropertyRole.DIRECT).ToString();
                     sRet = m_ReceiverModel ?? string.Empty;
                 }
                 return sRet;
@@ -102,10 +102,10 @@ namespace SolsaLix
         /// Static and no channel; refresh picks the final mode from the channel.
         /// </summary>
         public PulserReceiver_DPR(IPulserReceiverIdentity prID, DPRInstrument instrument)
-            : base(prID, CacheMode.Static)
+            : base(prID, CacheMode.ALL)
         {
             if (instrument == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "DPR Instrument cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Instrument cannot be NULL");
             m_instrument = instrument;
 
             // Only the index is kept; the channel itself is looked up later, during refresh.
@@ -147,13 +147,13 @@ namespace SolsaLix
 
             // must have an opened channel
             if (m_channel == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.NOT_READY, string.Format("{0}:{1} - Device is not ready", settingName, role));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY, string.Format("{0}:{1} - Device is not ready", settingName, role));
 
             if (String.IsNullOrWhiteSpace(settingName))
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "SettingName cannot be NULL or Empty");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "SettingName cannot be NULL or Empty");
 
             // logit
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: DPR GET VALUE: {1}:{2}", m_prId, settingName, role);
+            JSRDotNET_Logger.logstrVerbose("{0}: DPR GET VALUE: {1}:{2}", m_prId, settingName, role);
             switch (settingName)
             {
                 // empty values
@@ -288,12 +288,12 @@ namespace SolsaLix
             // other role throws ATTRIBUTE_INVALID.
             if (oRet == null)
             {
-                if (role == PulserPropertyRole.IsReadOnly || role == PulserPropertyRole.IsSupported)
+                if (role == PulserPropertyRole.DIRECTSUPPORTED || role == PulserPropertyRole.INDEXSUPPORTED)
                 {
                     oRet = false;
                 }
                 else
-                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ATTRIBUTE_INVALID, string.Format("GetValue - {0}:{1} is not supported", settingName, role));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, string.Format("GetValue - {0}:{1} is not supported", settingName, role));
             }
             return oRet;
         }
@@ -308,21 +308,21 @@ namespace SolsaLix
 
             // must have an opened channel
             if (m_channel == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.NOT_READY, string.Format("{0}:{1} - Device is not ready", settingName, role));
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY, string.Format("{0}:{1} - Device is not ready", settingName, role));
 
             if (String.IsNullOrWhiteSpace(settingName))
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "SettingName cannot be NULL or Empty");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "SettingName cannot be NULL or Empty");
             // Setters rely on this check and call Convert and casts on value without testing for
             // null.
             if (value == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "Value cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "Value cannot be NULL");
 
             // logit
-            ZALRAVEXDotNET_Logger.logstrVerbose("{0}: DPR SET VALUE: {1}:{2}", m_prId, settingName, role);
+            JSRDotNET_Logger.logstrVerbose("{0}: DPR SET VALUE: {1}:{2}", m_prId, settingName, role);
 
-            // Only Value, Index and Denominator roles reach the per-setting setters; any other
+            // Only Value and Index roles reach the per-setting setters; any other
             // role leaves bRet false and ends in the ATTRIBUTE_INVALID throw below.
-            if (role == PulserPropertyRole.Value || role == PulserPropertyRole.Index || role == PulserPropertyRole.Denominator)
+            if (role == PulserPropertyRole.DIRECT || role == PulserPropertyRole.INDEX)
             {
                 switch (settingName)
                 {
@@ -395,7 +395,7 @@ namespace SolsaLix
             // false, so every rejected write surfaces as one ATTRIBUTE_INVALID error.
             if (!bRet)
             {
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ATTRIBUTE_INVALID,
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                             String.Format("SetValue - {0}:{1} is not supported", settingName, role));
             }
         }
@@ -421,7 +421,7 @@ namespace SolsaLix
 
             // reconnect to the channel
             if (m_instrument == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_PARAMETER, "DPR Instrument cannot be NULL");
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, "DPR Instrument cannot be NULL");
 
             try
             {
@@ -440,7 +440,7 @@ namespace SolsaLix
                         // changes feed setState and the status notifications.
                         m_channel.SetStateCallback(callback_ChannelState);
                         // set cache mode
-                        cacheMode = m_channel.HasFrontPanel ? CacheMode.Dynamic : CacheMode.Static;
+                        cacheMode = m_channel.HasFrontPanel ? CacheMode.PARAMETERS : CacheMode.ALL;
                         // Refresh runs after the cache mode is set, so values read during the
                         // refresh are cached under the mode matching this channel.
                         bRet = m_channel.Refresh();
@@ -456,16 +456,16 @@ namespace SolsaLix
                 }
                 else
                 {
-                    refreshComplete(false, new ExceptionZALRAVEXDotNET(ERROR_CODE.NOT_READY, String.Format("{0}: Device is not responding", m_prId)));
+                    refreshComplete(false, new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_READY, String.Format("{0}: Device is not responding", m_prId)));
                 }
             }
             catch (Exception e)
             {
                 // Exceptions from the channel are logged and reported through refreshComplete as
                 // DEVICE_GEN_FAILURE wrapping the cause, so this method does not throw for them.
-                ZALRAVEXDotNET_Logger.logException(e, "{0}: Exception during refresh", m_prId);
+                JSRDotNET_Logger.logException(e, "{0}: Exception during refresh", m_prId);
                 refreshComplete(false,
-                        new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_GEN_FAILURE,
+                        new ExceptionZALRAVEXDotNET(ERROR_CODE.HARDWARE_FAILURE,
                                                 String.Format("{0}: Device is not responding", m_prId),
                                                 e));
             }
@@ -504,30 +504,30 @@ namespace SolsaLix
         {
             if (m_channel.PowerLEDBlinkValues != null && m_channel.PowerLEDBlinkValues.Length > 0)
             {
-                if (role == PulserPropertyRole.Index)
+                if (role == PulserPropertyRole.INDEX)
                 {
                     return m_channel.PowerLEDBlinkRateIndex;
                 }
-                else if (role == PulserPropertyRole.IsSupported)
+                else if (role == PulserPropertyRole.INDEXSUPPORTED)
                 {
                     return true;
                 }
-                else if (role == PulserPropertyRole.NameList)
+                else if (role == PulserPropertyRole.INDEXVALUES)
                 {
                     return m_channel.PowerLEDBlinkValues;
                 }
-                else if (role == PulserPropertyRole.MaxIndex)
+                else if (role == PulserPropertyRole.INDEXMAX)
                 {
                     // Highest valid index; with 4 values this is 3.
                     return m_channel.PowerLEDBlinkValues.Length - 1;
                 }
-                else if (role == PulserPropertyRole.Value)
+                else if (role == PulserPropertyRole.DIRECT)
                 {
                     // The stored index selects the entry from the list; an index outside
                     // 0..Length-1 throws here.
                     return m_channel.PowerLEDBlinkValues[m_channel.PowerLEDBlinkRateIndex];
                 }
-                else if (role == PulserPropertyRole.IsReadOnly)
+                else if (role == PulserPropertyRole.DIRECTSUPPORTED)
                 {
                     return false;
                 }
@@ -540,7 +540,7 @@ namespace SolsaLix
             Boolean bRet = false;
             // The value must be a boxed Int32; a long or a string holding a number is refused even
             // if convertible.
-            if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetLEDBlinkModeValue(PulserPropertyRole.IsSupported)))
+            if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetLEDBlinkModeValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.PowerLEDBlinkRateIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -550,12 +550,12 @@ namespace SolsaLix
 
         protected Object GetHasManualControlsValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 // True only for a channel with a front panel that is not a DPR500.
                 return !(m_channel.IsDPR500) && m_channel.HasFrontPanel;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -570,37 +570,37 @@ namespace SolsaLix
         {
             switch (role)
             {
-                case PulserPropertyRole.Value:
+                case PulserPropertyRole.DIRECT:
                     return m_channel.Gain;
 
-                case PulserPropertyRole.IsReadOnly:
+                case PulserPropertyRole.DIRECTSUPPORTED:
                     return true;
 
-                case PulserPropertyRole.Min:
+                case PulserPropertyRole.MIN:
                     return m_channel.GainMin;
 
-                case PulserPropertyRole.Max:
+                case PulserPropertyRole.MAX:
                     return m_channel.GainMax;
 
-                case PulserPropertyRole.Index:
+                case PulserPropertyRole.INDEX:
                     return m_channel.GainIndex;
 
-                case PulserPropertyRole.IsSupported:
+                case PulserPropertyRole.INDEXSUPPORTED:
                     // Supported only when the channel lists at least one gain value.
                     return (m_channel.GainValues != null && m_channel.GainValues.Length > 0);
 
-                case PulserPropertyRole.NameList:
+                case PulserPropertyRole.INDEXVALUES:
                     return m_channel.GainValues;
 
-                case PulserPropertyRole.MaxIndex:
+                case PulserPropertyRole.INDEXMAX:
                     // Yields -1 when the list is null, so an empty range reads as MaxIndex below
                     // zero.
                     return (m_channel.GainValues != null) ? (m_channel.GainValues.Length - 1) : -1;
 
-                case PulserPropertyRole.IsDistinctControls:
+                case PulserPropertyRole.STEPSIZESUPPORTED:
                     return true;
 
-                case PulserPropertyRole.StepSize:
+                case PulserPropertyRole.STEPSIZE:
                     return m_channel.GainStepSize;
 
                 default:
@@ -612,12 +612,12 @@ namespace SolsaLix
         {
             Boolean bRet = false;
             // NULL is checked in the caller
-            if (role == PulserPropertyRole.Value && value is double && Convert.ToBoolean(GetGainValue(PulserPropertyRole.IsReadOnly)))
+            if (role == PulserPropertyRole.DIRECT && value is double && Convert.ToBoolean(GetGainValue(PulserPropertyRole.DIRECTSUPPORTED)))
             {
                 m_channel.Gain = Convert.ToDouble(value);
                 bRet = true;
             }
-            else if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetGainValue(PulserPropertyRole.IsSupported)))
+            else if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetGainValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.GainIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -631,15 +631,15 @@ namespace SolsaLix
         /// </summary>
         protected Object GetReceiverModeValue(PulserPropertyRole role, Int32 idx)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.ReceiverMode;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return true;
             }
-            else if (role == PulserPropertyRole.IsValueSupported)
+            else if (role == PulserPropertyRole.SPECIFICVALUESUPPORTED)
             {
                 switch (idx)
                 {
@@ -661,7 +661,7 @@ namespace SolsaLix
             Boolean bRet = false;
             // Convert.ToInt32 runs before the cast, so a value that cannot convert throws there,
             // and only mode numbers 0 and 1 pass.
-            if (role == PulserPropertyRole.Value && Convert.ToBoolean(GetReceiverModeValue(PulserPropertyRole.IsValueSupported, Convert.ToInt32(value))))
+            if (role == PulserPropertyRole.DIRECT && Convert.ToBoolean(GetReceiverModeValue(PulserPropertyRole.SPECIFICVALUESUPPORTED, Convert.ToInt32(value))))
             {
                 // The unboxing cast needs the value boxed as RECEIVER_MODE; another boxed type
                 // throws InvalidCastException after the check passed.
@@ -679,28 +679,28 @@ namespace SolsaLix
         {
             if (m_channel.LowPassFilterValues != null && m_channel.LowPassFilterValues.Length > 0)
             {
-                if (role == PulserPropertyRole.Index)
+                if (role == PulserPropertyRole.INDEX)
                 {
                     return m_channel.LowPassFilterIndex;
                 }
-                else if (role == PulserPropertyRole.IsSupported)
+                else if (role == PulserPropertyRole.INDEXSUPPORTED)
                 {
                     return true;
                 }
-                else if (role == PulserPropertyRole.NameList)
+                else if (role == PulserPropertyRole.INDEXVALUES)
                 {
                     return m_channel.LowPassFilterValues;
                 }
-                else if (role == PulserPropertyRole.MaxIndex)
+                else if (role == PulserPropertyRole.INDEXMAX)
                 {
                     return m_channel.LowPassFilterValues.Length - 1;
                 }
-                else if (role == PulserPropertyRole.Value)
+                else if (role == PulserPropertyRole.DIRECT)
                 {
                     // Value is the name at the current index, not a frequency number.
                     return m_channel.LowPassFilterValues[m_channel.LowPassFilterIndex];
                 }
-                else if (role == PulserPropertyRole.IsReadOnly)
+                else if (role == PulserPropertyRole.DIRECTSUPPORTED)
                 {
                     return false;
                 }
@@ -711,7 +711,7 @@ namespace SolsaLix
         protected Boolean SetLowPassFilterValue(PulserPropertyRole role, Object value)
         {
             Boolean bRet = false;
-            if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetLowPassFilterValue(PulserPropertyRole.IsSupported)))
+            if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetLowPassFilterValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.LowPassFilterIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -726,27 +726,27 @@ namespace SolsaLix
         {
             if (m_channel.HighPassFilterValues != null && m_channel.HighPassFilterValues.Length > 0)
             {
-                if (role == PulserPropertyRole.Index)
+                if (role == PulserPropertyRole.INDEX)
                 {
                     return m_channel.HighPassFilterIndex;
                 }
-                else if (role == PulserPropertyRole.IsSupported)
+                else if (role == PulserPropertyRole.INDEXSUPPORTED)
                 {
                     return true;
                 }
-                else if (role == PulserPropertyRole.NameList)
+                else if (role == PulserPropertyRole.INDEXVALUES)
                 {
                     return m_channel.HighPassFilterValues;
                 }
-                else if (role == PulserPropertyRole.MaxIndex)
+                else if (role == PulserPropertyRole.INDEXMAX)
                 {
                     return m_channel.HighPassFilterValues.Length - 1;
                 }
-                else if (role == PulserPropertyRole.Value)
+                else if (role == PulserPropertyRole.DIRECT)
                 {
                     return m_channel.HighPassFilterValues[m_channel.HighPassFilterIndex];
                 }
-                else if (role == PulserPropertyRole.IsReadOnly)
+                else if (role == PulserPropertyRole.DIRECTSUPPORTED)
                 {
                     return false;
                 }
@@ -757,7 +757,7 @@ namespace SolsaLix
         protected Boolean SetHighPassFilterValue(PulserPropertyRole role, Object value)
         {
             Boolean bRet = false;
-            if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetHighPassFilterValue(PulserPropertyRole.IsSupported)))
+            if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetHighPassFilterValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.HighPassFilterIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -767,12 +767,12 @@ namespace SolsaLix
 
         protected Object GetTriggerEdgePolarityValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 // Fixed result; polarity is not read from the channel.
-                return TRIGGER_POLARITY.POSITIVE;
+                return TRIGGER_POLARITY.RISING;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -787,33 +787,33 @@ namespace SolsaLix
         {
             switch (role)
             {
-                case PulserPropertyRole.Value:
+                case PulserPropertyRole.DIRECT:
                     return m_channel.PRF;
 
-                case PulserPropertyRole.IsReadOnly:
+                case PulserPropertyRole.DIRECTSUPPORTED:
                     return true;
 
-                case PulserPropertyRole.Min:
+                case PulserPropertyRole.MIN:
                     return m_channel.PRFMin;
 
-                case PulserPropertyRole.Max:
+                case PulserPropertyRole.MAX:
                     return m_channel.PRFMax;
 
-                case PulserPropertyRole.Numerator:
+                case PulserPropertyRole.NUMERATOR:
                     return m_channel.PRFNumerator;
 
-                case PulserPropertyRole.Index:
+                case PulserPropertyRole.INDEX:
                     return m_channel.RawPRFDivisor;
 
-                case PulserPropertyRole.IsSupported:
+                case PulserPropertyRole.INDEXSUPPORTED:
                     // Indexed repetition rate is reported unsupported on DPR500 channels even when
                     // a list exists.
                     return (!m_channel.IsDPR500 && m_channel.PulseRepetitionFrequencyValues != null && m_channel.PulseRepetitionFrequencyValues.Length > 0);
 
-                case PulserPropertyRole.NameList:
+                case PulserPropertyRole.INDEXVALUES:
                     return m_channel.PulseRepetitionFrequencyValues;
 
-                case PulserPropertyRole.MaxIndex:
+                case PulserPropertyRole.INDEXMAX:
                     return (m_channel.PulseRepetitionFrequencyValues != null) ? (m_channel.PulseRepetitionFrequencyValues.Length - 1) : -1;
 
                 default:
@@ -824,12 +824,12 @@ namespace SolsaLix
         protected Boolean SetPulseRepetitionFrequencyValue(PulserPropertyRole role, Object value)
         {
             Boolean bRet = false;
-            if (role == PulserPropertyRole.Value && value is double && Convert.ToBoolean(GetPulseRepetitionFrequencyValue(PulserPropertyRole.IsReadOnly)))
+            if (role == PulserPropertyRole.DIRECT && value is double && Convert.ToBoolean(GetPulseRepetitionFrequencyValue(PulserPropertyRole.DIRECTSUPPORTED)))
             {
                 m_channel.PRF = Convert.ToDouble(value);
                 bRet = true;
             }
-            else if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetPulseRepetitionFrequencyValue(PulserPropertyRole.IsSupported)))
+            else if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetPulseRepetitionFrequencyValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.RawPRFDivisor = Convert.ToInt32(value);
                 bRet = true;
@@ -845,29 +845,29 @@ namespace SolsaLix
         {
             switch (role)
             {
-                case PulserPropertyRole.Value:
+                case PulserPropertyRole.DIRECT:
                     return m_channel.PulserVoltage;
 
-                case PulserPropertyRole.IsReadOnly:
+                case PulserPropertyRole.DIRECTSUPPORTED:
                     return true;
 
-                case PulserPropertyRole.Min:
+                case PulserPropertyRole.MIN:
                     return m_channel.PulserVoltageMin;
 
-                case PulserPropertyRole.Max:
+                case PulserPropertyRole.MAX:
                     return m_channel.PulserVoltageMax;
 
-                case PulserPropertyRole.Index:
+                case PulserPropertyRole.INDEX:
                     return m_channel.PulserVoltageIndex;
 
-                case PulserPropertyRole.IsSupported:
+                case PulserPropertyRole.INDEXSUPPORTED:
                     // Requires a non-DPR500 channel and a non-empty voltage list.
                     return (!m_channel.IsDPR500 && m_channel.PulserVoltageValues != null && m_channel.PulserVoltageValues.Length > 0);
 
-                case PulserPropertyRole.NameList:
+                case PulserPropertyRole.INDEXVALUES:
                     return m_channel.PulserVoltageValues;
 
-                case PulserPropertyRole.MaxIndex:
+                case PulserPropertyRole.INDEXMAX:
                     return (m_channel.PulserVoltageValues != null) ? (m_channel.PulserVoltageValues.Length - 1) : -1;
 
                 default:
@@ -878,12 +878,12 @@ namespace SolsaLix
         protected Boolean SetHVSupplyValue(PulserPropertyRole role, Object value)
         {
             Boolean bRet = false;
-            if (role == PulserPropertyRole.Value && value is double && Convert.ToBoolean(GetHVSupplyValue(PulserPropertyRole.IsReadOnly)))
+            if (role == PulserPropertyRole.DIRECT && value is double && Convert.ToBoolean(GetHVSupplyValue(PulserPropertyRole.DIRECTSUPPORTED)))
             {
                 m_channel.PulserVoltage = Convert.ToDouble(value);
                 bRet = true;
             }
-            else if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetHVSupplyValue(PulserPropertyRole.IsSupported)))
+            else if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetHVSupplyValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.PulserVoltageIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -898,27 +898,27 @@ namespace SolsaLix
         {
             if (m_channel.DampingValues != null && m_channel.DampingValues.Length > 0)
             {
-                if (role == PulserPropertyRole.Index)
+                if (role == PulserPropertyRole.INDEX)
                 {
                     return m_channel.DampingIndex;
                 }
-                else if (role == PulserPropertyRole.IsSupported)
+                else if (role == PulserPropertyRole.INDEXSUPPORTED)
                 {
                     return true;
                 }
-                else if (role == PulserPropertyRole.NameList)
+                else if (role == PulserPropertyRole.INDEXVALUES)
                 {
                     return m_channel.DampingValues;
                 }
-                else if (role == PulserPropertyRole.MaxIndex)
+                else if (role == PulserPropertyRole.INDEXMAX)
                 {
                     return m_channel.DampingValues.Length - 1;
                 }
-                else if (role == PulserPropertyRole.Value)
+                else if (role == PulserPropertyRole.DIRECT)
                 {
                     return m_channel.DampingValues[m_channel.DampingIndex];
                 }
-                else if (role == PulserPropertyRole.IsReadOnly)
+                else if (role == PulserPropertyRole.DIRECTSUPPORTED)
                 {
                     return false;
                 }
@@ -929,7 +929,7 @@ namespace SolsaLix
         protected Boolean SetDampingValue(PulserPropertyRole role, Object value)
         {
             Boolean bRet = false;
-            if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetDampingValue(PulserPropertyRole.IsSupported)))
+            if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetDampingValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.DampingIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -945,28 +945,28 @@ namespace SolsaLix
         {
             if (m_channel.EnergyIndexValueNames != null && m_channel.EnergyIndexValueNames.Length > 0)
             {
-                if (role == PulserPropertyRole.Index)
+                if (role == PulserPropertyRole.INDEX)
                 {
                     return m_channel.EnergyIndex;
                 }
-                else if (role == PulserPropertyRole.IsSupported)
+                else if (role == PulserPropertyRole.INDEXSUPPORTED)
                 {
                     return true;
                 }
-                else if (role == PulserPropertyRole.NameList)
+                else if (role == PulserPropertyRole.INDEXVALUES)
                 {
                     return m_channel.EnergyIndexValueNames;
                 }
-                else if (role == PulserPropertyRole.MaxIndex)
+                else if (role == PulserPropertyRole.INDEXMAX)
                 {
                     return m_channel.EnergyIndexValueNames.Length - 1;
                 }
-                else if (role == PulserPropertyRole.Value)
+                else if (role == PulserPropertyRole.DIRECT)
                 {
                     // An EnergyIndex outside the list range throws IndexOutOfRangeException here.
                     return m_channel.EnergyIndexValueNames[m_channel.EnergyIndex];
                 }
-                else if (role == PulserPropertyRole.IsReadOnly)
+                else if (role == PulserPropertyRole.DIRECTSUPPORTED)
                 {
                     return false;
                 }
@@ -977,7 +977,7 @@ namespace SolsaLix
         protected Boolean SetPulseEnergyValue(PulserPropertyRole role, Object value)
         {
             Boolean bRet = false;
-            if (role == PulserPropertyRole.Index && value is Int32 && Convert.ToBoolean(GetPulseEnergyValue(PulserPropertyRole.IsSupported)))
+            if (role == PulserPropertyRole.INDEX && value is Int32 && Convert.ToBoolean(GetPulseEnergyValue(PulserPropertyRole.INDEXSUPPORTED)))
             {
                 m_channel.EnergyIndex = Convert.ToInt32(value);
                 bRet = true;
@@ -987,11 +987,11 @@ namespace SolsaLix
 
         protected Object GetTriggerEnableValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.PulserEnable;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return true;
             }
@@ -1002,7 +1002,7 @@ namespace SolsaLix
         {
             Boolean bRet = false;
             // Only a boxed Boolean is taken; other types leave bRet false.
-            if (role == PulserPropertyRole.Value && value is Boolean)
+            if (role == PulserPropertyRole.DIRECT && value is Boolean)
             {
                 m_channel.PulserEnable = Convert.ToBoolean(value);
                 bRet = true;
@@ -1017,31 +1017,31 @@ namespace SolsaLix
         protected Object GetTriggerSourceValue(PulserPropertyRole role, Int32 idx)
         {
             String[] names = m_channel.IsDPR500 ? m_triggerSourceValueNamesDPR500 : m_triggerSourcevalueNamesDPR300;
-            if (role == PulserPropertyRole.Index)
+            if (role == PulserPropertyRole.INDEX)
             {
                 return m_channel.TriggerSource;
             }
-            else if (role == PulserPropertyRole.IsSupported)
+            else if (role == PulserPropertyRole.INDEXSUPPORTED)
             {
                 return true;
             }
-            else if (role == PulserPropertyRole.NameList)
+            else if (role == PulserPropertyRole.INDEXVALUES)
             {
                 return names;
             }
-            else if (role == PulserPropertyRole.MaxIndex)
+            else if (role == PulserPropertyRole.INDEXMAX)
             {
                 return names.Length - 1;
             }
-            else if (role == PulserPropertyRole.Value)
+            else if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.TriggerSource;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return true;
             }
-            else if (role == PulserPropertyRole.IsValueSupported)
+            else if (role == PulserPropertyRole.SPECIFICVALUESUPPORTED)
             {
                 switch (idx)
                 {
@@ -1060,7 +1060,7 @@ namespace SolsaLix
             // Convert.ToInt32 runs for every role, so an unconvertible value throws before the
             // role is checked.
             Int32 idx = Convert.ToInt32(value);
-            if (role == PulserPropertyRole.Value && Convert.ToBoolean(GetTriggerSourceValue(PulserPropertyRole.IsValueSupported, idx)))
+            if (role == PulserPropertyRole.DIRECT && Convert.ToBoolean(GetTriggerSourceValue(PulserPropertyRole.SPECIFICVALUESUPPORTED, idx)))
             {
                 // The unboxing cast needs the value boxed as TRIGGER_SOURCE.
                 m_channel.TriggerSource = (TRIGGER_SOURCE)value;
@@ -1074,11 +1074,11 @@ namespace SolsaLix
         /// </summary>
         protected Object GetMaxFrequencyValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.Bandwidth;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1087,11 +1087,11 @@ namespace SolsaLix
 
         protected Object GetTriggerImpedanceValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.TriggerImpedance;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 // The read-only answer depends only on the instrument's hardware revision, not on
                 // the channel.
@@ -1109,7 +1109,7 @@ namespace SolsaLix
         {
             Boolean bRet = false;
             // NULL is checked in the caller
-            if (role == PulserPropertyRole.Value && Convert.ToBoolean(GetTriggerImpedanceValue(PulserPropertyRole.IsReadOnly)))
+            if (role == PulserPropertyRole.DIRECT && Convert.ToBoolean(GetTriggerImpedanceValue(PulserPropertyRole.DIRECTSUPPORTED)))
             {
                 // The unboxing cast needs the value boxed as TRIGGER_IMPEDANCE.
                 m_channel.TriggerImpedance = (TRIGGER_IMPEDANCE)value;
@@ -1120,12 +1120,12 @@ namespace SolsaLix
 
         protected Object GetPulserImpedanceValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 // DPR500 channels always report IGNORED instead of the stored impedance.
-                return m_channel.IsDPR500 ? PULSER_IMPEDANCE.IGNORED : m_channel.PulserImpedance;
+                return m_channel.IsDPR500 ? PULSER_IMPEDANCE.LAST_VAL : m_channel.PulserImpedance;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 // The answer is true for every model except DPR500.
                 return !m_channel.IsDPR500;
@@ -1137,7 +1137,7 @@ namespace SolsaLix
         {
             Boolean bRet = false;
             // NULL is checked in the caller
-            if (role == PulserPropertyRole.Value && Convert.ToBoolean(GetPulserImpedanceValue(PulserPropertyRole.IsReadOnly)))
+            if (role == PulserPropertyRole.DIRECT && Convert.ToBoolean(GetPulserImpedanceValue(PulserPropertyRole.DIRECTSUPPORTED)))
             {
                 // The unboxing cast needs the value boxed as PULSER_IMPEDANCE.
                 m_channel.PulserImpedance = (PULSER_IMPEDANCE)value;
@@ -1148,11 +1148,11 @@ namespace SolsaLix
 
         protected Object GetEnergyPerPulseValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.EnergyPerPulse;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1161,11 +1161,11 @@ namespace SolsaLix
 
         protected Object GetInfoValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.Info;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1174,11 +1174,11 @@ namespace SolsaLix
 
         protected Object GetPulserIsPulsingValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.PulserIsPulsing;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1187,11 +1187,11 @@ namespace SolsaLix
 
         protected Object GetPulserPowerLimitStatusValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.PulserPowerLimitStatus;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1200,12 +1200,12 @@ namespace SolsaLix
 
         protected Object GetPulserTriggerCountValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 // Fixed zero; no count is read from the channel.
                 return 0;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1214,12 +1214,12 @@ namespace SolsaLix
 
         protected Object GetHVSupplyEnableValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 // always enabled for DPR
                 return true;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1228,11 +1228,11 @@ namespace SolsaLix
 
         protected Object GetPulserModelValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.PulserModelName;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1241,11 +1241,11 @@ namespace SolsaLix
 
         protected Object GetReceiverModelValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 return m_channel.ReceiverModelName;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1253,12 +1253,12 @@ namespace SolsaLix
         }
         protected Object GetIsPulserPresentValue(PulserPropertyRole role)
         {
-            if (role == PulserPropertyRole.Value)
+            if (role == PulserPropertyRole.DIRECT)
             {
                 // Presence is taken from the channel's connection flag.
                 return m_channel.IsPulserConnected;
             }
-            else if (role == PulserPropertyRole.IsReadOnly)
+            else if (role == PulserPropertyRole.DIRECTSUPPORTED)
             {
                 return false;
             }
@@ -1272,11 +1272,11 @@ namespace SolsaLix
         protected override SettingRoleNames.SettingId getCustomPulserPropertyValue(String strProp)
         {
             if (strProp == "IsPulserPresent")
-                return new SettingRoleNames.SettingId("IsPulserPresent", PulserPropertyRole.Value);
+                return new SettingRoleNames.SettingId("IsPulserPresent", PulserPropertyRole.DIRECT);
             else if (strProp == "PulserModel")
-                return new SettingRoleNames.SettingId("PulserModel", PulserPropertyRole.Value);
+                return new SettingRoleNames.SettingId("PulserModel", PulserPropertyRole.DIRECT);
             else if (strProp == "ReceiverModel")
-                return new SettingRoleNames.SettingId("ReceiverModel", PulserPropertyRole.Value);
+                return new SettingRoleNames.SettingId("ReceiverModel", PulserPropertyRole.DIRECT);
             return base.getCustomPulserPropertyValue(strProp);
         }
     }

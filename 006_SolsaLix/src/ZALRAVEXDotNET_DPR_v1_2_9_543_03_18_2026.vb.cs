@@ -15,13 +15,13 @@ namespace SolsaLix
     /// </summary>
     [ExportZALRAVEXDotNETLib(typeof(ZALRAVEXDotNET_DPR),
                         "DPR Series",
-                        new CONNECTION_TYPE[] { CONNECTION_TYPE.SERIAL },
+                        new CONNECTION_TYPE[] { CONNECTION_TYPE.SERIALPORT },
                         new String[] { "DPR300", "DPR500" },
                         "",
                         OpenOptions=new String[] { "SERIAL_PORT_TIMEOUT_MSEC:int|100|10000",
                                                    "SERIAL_PORT_TIMEOUT_RETRIES:int|1|10",
                                                    "DPR500_POLL:ENABLE,DISABLE"})]
-    public class ZALRAVEXDotNET_DPR : ZALRAVEXDotNET
+    public class ZALRAVEXDotNET_DPR : JSRDotNET
     {
         #region Instance Data
 
@@ -364,8 +364,8 @@ namespace SolsaLix
                     {
                         // With nothing to scan, discovery fails at once and no work items or
                         // countdown are created.
-                        ZALRAVEXDotNET_Logger.logException("DPR: No ports found to query");
-                        fireDiscoveryCompleteEvent(DiscoveryStateFlags.FAIL_NO_INSTRUMENTS);
+                        JSRDotNET_Logger.logException("DPR: No ports found to query");
+                        fireDiscoveryCompleteEvent(DiscoveryStateFlags.STOPPED_ON_ERR);
                     }
                 }
 
@@ -450,7 +450,7 @@ namespace SolsaLix
                                     {
                                         // A failing channel is logged and skipped; the remaining
                                         // channels of the same instrument are still tried.
-                                        ZALRAVEXDotNET_Logger.logException(e1, "{0}: Exception initializing channel #{1}", conn, j);
+                                        JSRDotNET_Logger.logException(e1, "{0}: Exception initializing channel #{1}", conn, j);
                                     }
                                 }
 
@@ -469,13 +469,13 @@ namespace SolsaLix
                             }
                             catch (Exception e)
                             {
-                                ZALRAVEXDotNET_Logger.logException(e, "{0}: Exception initializing instrument: {1}", port, conn);
+                                JSRDotNET_Logger.logException(e, "{0}: Exception initializing instrument: {1}", port, conn);
                                 fireExceptionDiscoveryEvent(e, false);
                             }
                         }
                         else
                         {
-                            ZALRAVEXDotNET_Logger.logException("{0}: Found NULL Connection in device list", port);
+                            JSRDotNET_Logger.logException("{0}: Found NULL Connection in device list", port);
                         }
                     }
                 }
@@ -493,12 +493,12 @@ namespace SolsaLix
                 // Wait(token) throws OperationCanceledException once doShutdown cancels the token,
                 // which turns the result into CANCELLED instead of SUCCESS.
                 countDown.Wait(token);
-                fireDiscoveryCompleteEvent(DiscoveryStateFlags.SUCCESS);
+                fireDiscoveryCompleteEvent(DiscoveryStateFlags.ACTIVE);
             }
             catch (Exception e)
             {
-                ZALRAVEXDotNET_Logger.logException("DPR: Detection cancelled");
-                fireDiscoveryCompleteEvent(DiscoveryStateFlags.CANCELLED);
+                JSRDotNET_Logger.logException("DPR: Detection cancelled");
+                fireDiscoveryCompleteEvent(DiscoveryStateFlags.NONE);
             }
         }
 
@@ -514,7 +514,7 @@ namespace SolsaLix
                     // example, "enable" is on and "YES" is off.
                     DPR500_Poll_Enable = (option_val.ToUpper() == "ENABLE");
 
-                    ZALRAVEXDotNET_Logger.logstrDefault("DPR Open Options: DPR500_POLL: {0}", 
+                    JSRDotNET_Logger.logstrDefault("DPR Open Options: DPR500_POLL: {0}", 
                                 DPR500_Poll_Enable ? "ENABLE" : "DISABLE");
                 }
 
@@ -525,12 +525,12 @@ namespace SolsaLix
                     if (Int32.TryParse(option_val, out val))
                     {
                         SerialPortTimeoutMsec = val;
-                        ZALRAVEXDotNET_Logger.logstrDefault("DPR Open Options: SERIAL_PORT_TIMEOUT_MSEC: {0}", 
+                        JSRDotNET_Logger.logstrDefault("DPR Open Options: SERIAL_PORT_TIMEOUT_MSEC: {0}", 
                                     SerialPortTimeoutMsec);
                     }
                     else
                     {
-                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_BAD_CONTROL_VALUE_ARG,
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                                 String.Format("DPR Open Options: Invalid SERIAL_PORT_TIMEOUT_MSEC: '{0}'", option_val));
                     }
                 }
@@ -542,12 +542,12 @@ namespace SolsaLix
                     {
                         NumSerialPortTimeoutsBeforeGivingUp = val;
 
-                        ZALRAVEXDotNET_Logger.logstrDefault("DPR Open Options: SERIAL_PORT_TIMEOUT_RETRIES: {0}", 
+                        JSRDotNET_Logger.logstrDefault("DPR Open Options: SERIAL_PORT_TIMEOUT_RETRIES: {0}", 
                                     NumSerialPortTimeoutsBeforeGivingUp);
                     }
                     else
                     {
-                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERR_BAD_CONTROL_VALUE_ARG,
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT,
                                 String.Format("DPR Open Options: Invalid SERIAL_PORT_TIMEOUT_RETRIES: '{0}'", option_val));
                     }
                 }
@@ -573,7 +573,7 @@ namespace SolsaLix
                     }
                     else
                     {
-                        ZALRAVEXDotNET_Logger.logstrDefault("DPR: OpenCriteria included port: '{0}' (INVALID)", port);
+                        JSRDotNET_Logger.logstrDefault("DPR: OpenCriteria included port: '{0}' (INVALID)", port);
                     }
                 }
             }
@@ -586,20 +586,20 @@ namespace SolsaLix
             {
                 if (ports_to_query.Contains(portx))
                 {
-                    ZALRAVEXDotNET_Logger.logstrDefault("DPR: OpenCriteria excluded port: '{0}'", portx);
+                    JSRDotNET_Logger.logstrDefault("DPR: OpenCriteria excluded port: '{0}'", portx);
                     ports_to_query.Remove(portx);
                 }
                 else
                 {
-                    ZALRAVEXDotNET_Logger.logstrDefault("DPR: OpenCriteria excluded port: '{0}' (NOT FOUND)", portx);
+                    JSRDotNET_Logger.logstrDefault("DPR: OpenCriteria excluded port: '{0}' (NOT FOUND)", portx);
                 }
             }
 
             // The log lists every present port and marks the ones selected for scanning.
-            ZALRAVEXDotNET_Logger.logstrDefault("DPR: Found {0} COM Ports (Ports with '***' will be used)", all_ports.Count);
+            JSRDotNET_Logger.logstrDefault("DPR: Found {0} COM Ports (Ports with '***' will be used)", all_ports.Count);
             foreach (String port in all_ports)
             {
-                ZALRAVEXDotNET_Logger.logstrDefault("    PORT: '{0}' {1}", port, ports_to_query.Contains(port) ? "***" : "");
+                JSRDotNET_Logger.logstrDefault("    PORT: '{0}' {1}", port, ports_to_query.Contains(port) ? "***" : "");
             }
 
             return ports_to_query;
