@@ -84,7 +84,7 @@ namespace JalviRo
             // own ArgumentException.
             if (m_dict.ContainsKey(prop))
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ERR_NOT_SUPPORTED,
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                     String.Format("FixedPulserSettings.Add('{0}') error already in dictionary.", prop.ToString()));
             }
             m_dict.Add(prop, value);
@@ -97,7 +97,7 @@ namespace JalviRo
             // KeyNotFoundException, so callers handle one exception type.
             if (!m_dict.ContainsKey(prop))
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ERR_NOT_SUPPORTED,
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
                     String.Format("FixedPulserSettings.getSetting('{0}') error not in dictionary.", prop.ToString()));
             }
             return m_dict[prop];

@@ -96,6 +96,8 @@ namespace JalviRo
             if (!cboxInstrument.Items.Contains(instrDisplayName))
             {
                 cboxInstrument.Items.Add(instrDisplayName);
+                // A list that started empty was disabled; it can be chosen from now.
+                cboxInstrument.Enabled = true;
                 ret = true;
             }
             return ret;
@@ -172,9 +174,9 @@ namespace JalviRo
         /// <param name="e"></param>
         private void FormDeviceSelector_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing from the title bar is cancelled and the form only hidden, so the same
-            // instance can be shown again; the result is always Cancel.
-            e.Cancel = true;
+            // A dialog shown modally is only hidden when it closes, so the same instance can be
+            // shown again; the result is always Cancel. The close is not vetoed: a veto leaves the
+            // owner windows disabled and blocks the program's exit.
             DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.Hide();
         }

@@ -227,7 +227,7 @@ namespace JalviRo
             }
             else
             {
-                List<PulserSettingInfo> pl = m_pulserReceiver.PulserSettings;
+                IEnumerable<PulserSettingInfo> pl = m_pulserReceiver.PulserSettings;
 
                 foreach (PulserSettingInfo pi in pl)
                 {
@@ -265,7 +265,7 @@ namespace JalviRo
             else
             {
                 string settingName = "";
-                PulserPropertyRole role = PulserPropertyRole.eRoleAny;
+                PulserPropertyRole role = PulserPropertyRole.OTHER;
 
                 PulserSettingInfo.GetSettingNameAndRoleFromName(prPropertyName, out settingName, out role);
 
@@ -285,8 +285,11 @@ namespace JalviRo
 
         protected void waitForAsyncComplete()
         {
+            // Under Mono, EndInvoke on the form's own thread waits for a call that only this thread
+            // can run, so a call still queued is left to run later.
             foreach (IAsyncResult iar in invokeList)
-                EndInvoke(iar);
+                if (iar.IsCompleted || InvokeRequired)
+                    EndInvoke(iar);
         }
 
         protected void reloadListView()
@@ -437,6 +440,19 @@ namespace JalviRo
         protected internal bool Attached
         {
             get { return cbAttach.Checked; }
+            set
+            {
+                cbAttach.Checked = value;
+                updateMenu();
+                // While attached the grid follows the host's changes to its pulser. A detach
+                // (ForceDetach) clears the pulser's handlers, so this subscribes again on attach.
+                if (m_pulserReceiver != null)
+                {
+                    m_pulserReceiver.StatusChangeEventHandler -= dummyPulserStatusChangeHandler;
+                    if (value)
+                        m_pulserReceiver.StatusChangeEventHandler += dummyPulserStatusChangeHandler;
+                }
+            }
         }
 
         protected void updateMenu()
@@ -475,7 +491,7 @@ namespace JalviRo
             {
                 default:
                     break;
-                case STATUS_CHANGE.STATUS_PULSER_PROPERTY:
+                case STATUS_CHANGE.PROPERTY_CHANGE:
 
                     if (!String.IsNullOrWhiteSpace(args.PulserProperty))
                     {
@@ -496,7 +512,7 @@ namespace JalviRo
 
                     break;
 
-                case STATUS_CHANGE.STATUS_REMOVED:
+                case STATUS_CHANGE.INSTRUMENT_DISCONNECT:
 
                     if (m_pulserReceiver != null && args.PulserReceiverId == m_pulserReceiver.Id)
                     {
@@ -575,7 +591,8 @@ namespace JalviRo
                     m_diaglib = null;
                 }
 
-                lock (m_pulserReceiver)
+                // The form itself is locked: a removal notice may already have cleared the field.
+                lock (this)
                 {
                     tempPulser = m_pulserReceiver;
                     m_pulserReceiver = null;
@@ -1192,7 +1209,7 @@ namespace JalviRo
             {
                 // Any failure while looking up or applying the device is wrapped as a simulator
                 // error, with the original kept as the inner exception.
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERR_SIMULATOR_ERROR, ex.Message, ex);
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, ex.Message, ex);
             }
 
             if (!String.IsNullOrWhiteSpace(stgFailReason))
@@ -1200,7 +1217,7 @@ namespace JalviRo
                 // This throw sits outside the try, so a not-found result is not rewrapped as a
                 // general simulator error. A missing instrument leaves the initial reason in
                 // place.
-                throw new ExceptionJSRDotNET(ERROR_CODE.ERR_SIMULATOR_PULSER_NOT_FOUND, stgFailReason);
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, stgFailReason);
             }
         }
 

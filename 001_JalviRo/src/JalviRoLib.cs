@@ -10,7 +10,7 @@ namespace JalviRo
     /// The open options advertise NUM_PULSERS_PER_SIM from 1 to 2 and NUM_SIMULATED_INSTRUMENTS
     /// from 1 to 4, matching the MAX constants below. Any change has to be made in both places.
     /// </summary>
-    [ValroLio.ExportJSRDotNETLib(typeof(JalviRoLib), "Generic Simulator", new ValroLio.CONNECTION_TYPE[] { ValroLio.CONNECTION_TYPE.OTHER }, new string[] { "SimPR" }, "",
+    [ValroLio.ExportZALRAVEXDotNETLib(typeof(JalviRoLib), "Generic Simulator", new ValroLio.CONNECTION_TYPE[] { ValroLio.CONNECTION_TYPE.SOFTWARE }, new string[] { "SimPR" }, "",
                                    OpenOptions = new string[] { "NUM_PULSERS_PER_SIM:int|1|2", "NUM_SIMULATED_INSTRUMENTS:int|1|4", "SHOW_SIMULATOR_WINDOWS:NO,YES", "CONNECT_ON_OPEN:NO,YES" })]
     public class JalviRoLib : ValroLio.JSRDotNET
     {
@@ -87,14 +87,14 @@ namespace JalviRo
 
                     ValroLio.JSRDotNET_Logger.logstrSignificant("JalviRoLib::InstrumentDiscoveryEnable - Created " + this.m_instruments.Count + " instrument(s)");
                     base.sendEvent(ValroLio.EventArgsInstrumentDiscovered.CreateCompleteEvent(
-                                            InstrumentDiscoveryEnable ? ValroLio.DiscoveryStateFlags.DISC_STATE_OPEN : ValroLio.DiscoveryStateFlags.DISC_STATE_CLOSED));
+                                            InstrumentDiscoveryEnable ? ValroLio.DiscoveryStateFlags.ACTIVE : ValroLio.DiscoveryStateFlags.NONE));
                 }
                 catch (Exception ex)
                 {
                     ValroLio.JSRDotNET_Logger.logstrSignificant("JalviRoLib::InstrumentDiscoveryEnable - Error: " + ex.Message); 
                     base.sendEvent(ValroLio.EventArgsInstrumentDiscovered.CreateErrorEvent(
-                        new ValroLio.ExceptionJSRDotNET((ValroLio.ERROR_CODE)ValroLio.ERROR_CODE.CUSTOM_DSO_BASE_ERROR_VAL, ex.Message, ex),
-                        ValroLio.DiscoveryStateFlags.DISC_STATE_OPEN));
+                        new ValroLio.ExceptionZALRAVEXDotNET((ValroLio.ERROR_CODE)ValroLio.ERROR_CODE.DEVICE_DISCOVERY_ERROR, ex.Message, ex),
+                        ValroLio.DiscoveryStateFlags.ACTIVE));
                 }
             }
             m_DiscoveryEnable = enable;
@@ -147,7 +147,7 @@ namespace JalviRo
                                               NumInstruments);
                     }
                     else
-                        throw new ValroLio.ExceptionJSRDotNET(ValroLio.ERROR_CODE.ARGUMENT_INVALID_ERROR, "JalviRoLib - Could not parse " +
+                        throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.INVALID_ARGUMENT, "JalviRoLib - Could not parse " +
                             OPTION_STG_NUM_INSTRUMENTS + " value: '" + strOpenOption + "'");
                 }
                 else
@@ -165,7 +165,7 @@ namespace JalviRo
                                               NumPulserReceiversPerInstrument);
                     }
                     else
-                        throw new ValroLio.ExceptionJSRDotNET(ValroLio.ERROR_CODE.ARGUMENT_INVALID_ERROR, "JalviRoLib - Could not parse " +
+                        throw new ValroLio.ExceptionZALRAVEXDotNET(ValroLio.ERROR_CODE.INVALID_ARGUMENT, "JalviRoLib - Could not parse " +
                             OPTION_STG_PULSERS_PER_SIM + " value: '" + strOpenOption + "'");
                 }
                 else
@@ -175,21 +175,19 @@ namespace JalviRo
 
             }
             
-            // The instrument count is checked only against the maximum here. A value of 0 or below
-            // passes, and the creation loop then builds no instruments. The pulser-receiver count
-            // is checked on both ends.
-            if (NumInstrumentsMax < 1 || (NumInstruments > NumInstrumentsMax))
+            // Both counts are checked on both ends.
+            if (NumInstruments < 1 || (NumInstruments > NumInstrumentsMax))
             {
-                ValroLio.ERROR_CODE err = (ValroLio.ERROR_CODE)ValroLio.ERROR_CODE.ARGUMENT_OUT_OF_RANGE_ERROR;
-                throw new ValroLio.ExceptionJSRDotNET(err, "JalviRoLib - Invalid value for " + OPTION_STG_NUM_INSTRUMENTS + ": " + NumInstruments + 
+                ValroLio.ERROR_CODE err = (ValroLio.ERROR_CODE)ValroLio.ERROR_CODE.VALUE_OUT_RANGE;
+                throw new ValroLio.ExceptionZALRAVEXDotNET(err, "JalviRoLib - Invalid value for " + OPTION_STG_NUM_INSTRUMENTS + ": " + NumInstruments + 
                                 " - Must be 1 to " + NumInstrumentsMax);
             }
             // Must be 1 to 2. Any other value throws, and the caller turns that into a discovery
             // error event.
             if (NumPulserReceiversPerInstrument < 1 || (NumPulserReceiversPerInstrument > NumPulserReceiversPerInstrumentMax))
             {
-                ValroLio.ERROR_CODE err = (ValroLio.ERROR_CODE)ValroLio.ERROR_CODE.ARGUMENT_OUT_OF_RANGE_ERROR;
-                throw new ValroLio.ExceptionJSRDotNET(err, "JalviRoLib - Invalid value for " + OPTION_STG_PULSERS_PER_SIM + ": " + NumPulserReceiversPerInstrument + 
+                ValroLio.ERROR_CODE err = (ValroLio.ERROR_CODE)ValroLio.ERROR_CODE.VALUE_OUT_RANGE;
+                throw new ValroLio.ExceptionZALRAVEXDotNET(err, "JalviRoLib - Invalid value for " + OPTION_STG_PULSERS_PER_SIM + ": " + NumPulserReceiversPerInstrument + 
                                 " - Must be 1 to " + NumPulserReceiversPerInstrumentMax);
             }
             
@@ -347,8 +345,8 @@ namespace JalviRo
                 //- fire new instrument event
                 base.sendEvent(ValroLio.EventArgsInstrumentDiscovered.CreateNewInstrumentEvent(instr.Id, prIds.ToArray(),
                     bMorePending
-                        ? ValroLio.DiscoveryStateFlags.DISC_STATE_OPEN | ValroLio.DiscoveryStateFlags.DISC_FLAG_MORE_PENDING
-                        : ValroLio.DiscoveryStateFlags.DISC_STATE_OPEN));
+                        ? ValroLio.DiscoveryStateFlags.ACTIVE | ValroLio.DiscoveryStateFlags.PENDING
+                        : ValroLio.DiscoveryStateFlags.ACTIVE));
             }
         }//attachInstrument
 

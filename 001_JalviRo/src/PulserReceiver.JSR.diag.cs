@@ -74,7 +74,7 @@ namespace JalviRo
                 }
                 catch (Exception ex)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_CONFIG_LOAD, @"JalviRo: Failed to load the JSON Configuration", ex);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, @"JalviRo: Failed to load the JSON Configuration", ex);
                 }
             }
 
@@ -200,7 +200,7 @@ namespace JalviRo
                 }
                 catch (Exception ex)
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_CONFIG_LOAD, @"JalviRo: Failed to load the JSON Configuration", ex);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_FAILED, @"JalviRo: Failed to load the JSON Configuration", ex);
                 }
             }
 
@@ -259,7 +259,7 @@ namespace JalviRo
 
             myControlValues.Pulser.ModelNumber = @"SIM-P";
             myControlValues.Pulser.TriggerEdgePolaritySupported = true;
-            myControlValues.Pulser.TriggerEdgePolarity = TRIGGER_POLARITY.POSITIVE;
+            myControlValues.Pulser.TriggerEdgePolarity = TRIGGER_POLARITY.RISING;
 
             myControlValues.Pulser.HVSupplyEnableSupported = true;
             myControlValues.Pulser.HVSupplyEnable = true;
@@ -267,10 +267,10 @@ namespace JalviRo
             myControlValues.TriggerEnable = false;
 
             myControlValues.Pulser.PulserImpedanceSupported = true;
-            myControlValues.Pulser.PulserImpedance = PULSER_IMPEDANCE.FIFTY_OHM;
+            myControlValues.Pulser.PulserImpedance = PULSER_IMPEDANCE.LOW_Z;
 
             myControlValues.Pulser.TriggerImpedanceSupported = true;
-            myControlValues.Pulser.TriggerImpedance = TRIGGER_IMPEDANCE.FIFTY_OHM;
+            myControlValues.Pulser.TriggerImpedance = TRIGGER_IMPEDANCE.LOW_Z;
 
             myControlValues.Pulser.TriggerSource = TRIGGER_SOURCE.EXTERNAL;
             myControlValues.Pulser.TriggerSourceExternalSupported = true;
@@ -314,15 +314,15 @@ namespace JalviRo
         {
             if (this.simConfig.UpdatePulserIsPulsing())
             {
-                sendStatusChange(@"PulserIsPulsing", this.PulserIsPulsing, PulserPropertyDataType.TypeBool);
+                sendStatusChange(@"PulserIsPulsing", this.PulserIsPulsing, PulserPropertyDataType.BOOLEAN);
             }
             if (this.simConfig.UpdatePulserEnergy())
             {
-                sendStatusChange(@"EnergyPerPulse", this.EnergyPerPulse, PulserPropertyDataType.TypeDouble);
+                sendStatusChange(@"EnergyPerPulse", this.EnergyPerPulse, PulserPropertyDataType.DOUBLE);
             }
             if (this.simConfig.UpdatePowerLimitStatus())
             {
-                sendStatusChange(@"PulserPowerLimitStatus", this.PulserPowerLimitStatus, PulserPropertyDataType.TypeEnum);
+                sendStatusChange(@"PulserPowerLimitStatus", this.PulserPowerLimitStatus, PulserPropertyDataType.ENUM);
             }
         }
 
@@ -353,12 +353,12 @@ namespace JalviRo
         //---------------------------------------
         // READ-ONLY PROPERTIES
         //---------------------------------------
-        [PulserSetting("TriggerSenseLevel", PulserPropertyRole.PROPROLE_MIN)]
+        [PulserSetting("TriggerSenseLevel", PulserPropertyRole.MIN)]
         public int TriggerSenseLevelMin { get { return 0; } }
-        [PulserSetting("TriggerSenseLevel", PulserPropertyRole.PROPROLE_MAX)]
+        [PulserSetting("TriggerSenseLevel", PulserPropertyRole.MAX)]
         public int TriggerSenseLevelMax { get { return 255; } }
 
-        [PulserSetting("TriggerSenseLevel", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("TriggerSenseLevel", PulserPropertyRole.DIRECT)]
         public int TriggerSenseLevel
         {
             get
@@ -374,7 +374,7 @@ namespace JalviRo
         private void throwCannotSetException(string strProp)
         {
             string strErr = @"Cannot set property '" + strProp + @"' because is a read-only property";
-            throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, strErr);
+            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, strErr);
         } // throwCannotSetException()
 
         /// <summary>
@@ -665,7 +665,7 @@ namespace JalviRo
                 //---------------------------------------
                 default:
                     string strErr = @"PulserReceiverDPR.GetProperty(): Property not supported: " + strPropertyName;
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, strErr);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, strErr);
                 //---------------------------------------
                 case @"":
                     // Nop on empty string
@@ -690,30 +690,30 @@ namespace JalviRo
                     (value == TRIGGER_SOURCE.SLAVE && this.simConfig.Pulser.TriggerSourceSlaveSupported))
                 {
                     this.simConfig.Pulser.TriggerSource = value;
-                    sendStatusChange(@"TriggerSource", this.TriggerSource, PulserPropertyDataType.TypeEnum);
+                    sendStatusChange(@"TriggerSource", this.TriggerSource, PulserPropertyDataType.ENUM);
 
                     this.updatePulserStatus();
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"TriggerSource.{0}: This property is not supported by this Pulser/Receiver", value.ToString()));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"TriggerSource.{0}: This property is not supported by this Pulser/Receiver", value.ToString()));
                 }
             }
         }
 
-        [PulserSetting("UnitSerialNum", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("UnitSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool UnitSerialNumSupported { get { return false; } }
 
-        [PulserSetting("UnitModelName", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("UnitModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool UnitModelNameSupported { get { return false; } }
 
-        [PulserSetting("ReceiverOEMData", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("ReceiverOEMData", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverOEMDataSupported { get { return false; } }
 
-        [PulserSetting("PulserOEMData", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserOEMData", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserOEMDataSupported { get { return false; } }
 
-        [PulserSetting("UnitSerialNum", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("UnitSerialNum", PulserPropertyRole.DIRECT)]
         public override string UnitSerialNum
         {
             get
@@ -725,7 +725,7 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("UnitModelName", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("UnitModelName", PulserPropertyRole.DIRECT)]
         public override string UnitModelName
         {
             get
@@ -737,22 +737,22 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("HVMeasurement", PulserPropertyRole.PROPROLE_READONLY, IsFactoryProperty=false)]
+        [PulserSetting("HVMeasurement", PulserPropertyRole.DIRECTSUPPORTED, IsFactoryProperty=false)]
         public override bool HVMeasurementSupported { get { return false; } }
 
-        [PulserSetting("HVMeasurement", PulserPropertyRole.PROPROLE_CURVAL, IsFactoryProperty = false)]
+        [PulserSetting("HVMeasurement", PulserPropertyRole.DIRECT, IsFactoryProperty = false)]
         public override double HVMeasurement { get { return 0; } }
 
-        [PulserSetting("IsPulserPresent", PulserPropertyRole.PROPROLE_READONLY, IsFactoryProperty = false)]
+        [PulserSetting("IsPulserPresent", PulserPropertyRole.DIRECTSUPPORTED, IsFactoryProperty = false)]
         public override bool IsPulserPresentSupported { get { return true; } }
 
-        [PulserSetting("IsPulserPresent", PulserPropertyRole.PROPROLE_CURVAL, IsFactoryProperty = false)]
+        [PulserSetting("IsPulserPresent", PulserPropertyRole.DIRECT, IsFactoryProperty = false)]
         public override bool IsPulserPresent { get { return true; } }
 
-        [PulserSetting("PulserMaxPRFs", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserMaxPRFs", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserMaxPRFsSupported { get { return false; } }
 
-        [PulserSetting("PulserMaxPRFs", PulserPropertyRole.PROPROLE_CURVAL, Units = PROPERTY_UNITS.UNITS_Hertz)]
+        [PulserSetting("PulserMaxPRFs", PulserPropertyRole.DIRECT, Units = PROPERTY_UNITS.UNIT_HERTZ)]
         public override double[] PulserMaxPRFs
         {
             get
@@ -762,10 +762,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserEnergyCapacitorValuesSupported { get { return false; } }
 
-        [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("PulserEnergyCapacitorValues", PulserPropertyRole.DIRECT)]
         public override double[] PulserEnergyCapacitorValues
         {
             get
@@ -775,7 +775,7 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.DIRECT)]
         public override string[] ReceiverSupplyVoltages
         {
             get
@@ -785,10 +785,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("ReceiverSupplyVoltages", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverSupplyVoltagesSupported { get { return false; } }
 
-        [PulserSetting("ReceiverOEMData", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("ReceiverOEMData", PulserPropertyRole.DIRECT)]
         public override byte[] ReceiverOEMData
         {
             get
@@ -802,7 +802,7 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserOEMData", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("PulserOEMData", PulserPropertyRole.DIRECT)]
         public override byte[] PulserOEMData
         {
             get
@@ -816,10 +816,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("ReceiverModelName", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("ReceiverModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverModelNameSupported { get { return false; } }
 
-        [PulserSetting("ReceiverModelName", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("ReceiverModelName", PulserPropertyRole.DIRECT)]
         public override string ReceiverModelName
         {
             get
@@ -832,10 +832,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserModelName", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserModelName", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserModelNameSupported { get { return false; } }
 
-        [PulserSetting("PulserModelName", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("PulserModelName", PulserPropertyRole.DIRECT)]
         public override string PulserModelName
         {
             get
@@ -848,7 +848,7 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("ReceiverSerialNum", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("ReceiverSerialNum", PulserPropertyRole.DIRECT)]
         public override string ReceiverSerialNum
         {
             get
@@ -861,10 +861,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("ReceiverSerialNum", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("ReceiverSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverSerialNumSupported { get { return false; } }
 
-        [PulserSetting("PulserSerialNum", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("PulserSerialNum", PulserPropertyRole.DIRECT)]
         public override string PulserSerialNum
         {
             get
@@ -877,13 +877,13 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserSerialNum", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserSerialNum", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserSerialNumSupported { get { return false; } }
 
-        [PulserSetting("ReceiverHWRev", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("ReceiverHWRev", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverHWRevSupported { get { return false; } }
 
-        [PulserSetting("ReceiverHWRev", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("ReceiverHWRev", PulserPropertyRole.DIRECT)]
         public override string ReceiverHWRev
         {
             get
@@ -896,10 +896,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserHWRev", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserHWRev", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserHWRevSupported { get { return false; } }
 
-        [PulserSetting("PulserHWRev", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("PulserHWRev", PulserPropertyRole.DIRECT)]
         public override string PulserHWRev
         {
             get
@@ -912,10 +912,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("ReceiverFirmwareVer", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("ReceiverFirmwareVer", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool ReceiverFirmwareVerSupported { get { return false; } }
 
-        [PulserSetting("ReceiverFirmwareVer", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("ReceiverFirmwareVer", PulserPropertyRole.DIRECT)]
         public override string ReceiverFirmwareVer
         {
             get
@@ -924,10 +924,10 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserFirmwareVer", PulserPropertyRole.PROPROLE_READONLY)]
+        [PulserSetting("PulserFirmwareVer", PulserPropertyRole.DIRECTSUPPORTED)]
         public override bool PulserFirmwareVerSupported { get { return false; } }
 
-        [PulserSetting("PulserFirmwareVer", PulserPropertyRole.PROPROLE_CURVAL)]
+        [PulserSetting("PulserFirmwareVer", PulserPropertyRole.DIRECT)]
         public override string PulserFirmwareVer
         {
             get
@@ -976,16 +976,16 @@ namespace JalviRo
                     if ((value >= 0) && (value <= this.simConfig.LEDBlinkModeIndexMax))
                     {
                         this.simConfig.LEDBlinkModeIndex = value;
-                        sendStatusChange(@"LEDBlinkModeIndex", this.LEDBlinkModeIndex, PulserPropertyDataType.TypeEnum);
+                        sendStatusChange(@"LEDBlinkModeIndex", this.LEDBlinkModeIndex, PulserPropertyDataType.ENUM);
                     }
                     else
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"LEDBlinkModeIndex: Invalid index value {0} - Max {1}", value, this.simConfig.LEDBlinkModeIndexMax));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"LEDBlinkModeIndex: Invalid index value {0} - Max {1}", value, this.simConfig.LEDBlinkModeIndexMax));
                     }
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"LEDBlinkModeIndex: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"LEDBlinkModeIndex: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1034,11 +1034,11 @@ namespace JalviRo
                     if (ix >= 0)
                     {
                         this.simConfig.Receiver.GainIndex = ix;
-                        sendStatusChange(@"GainIndex", this.GainIndex, PulserPropertyDataType.TypeInt);
+                        sendStatusChange(@"GainIndex", this.GainIndex, PulserPropertyDataType.INTEGER);
                     }
                 }
 
-                sendStatusChange(@"Gain", this.Gain, PulserPropertyDataType.TypeDouble);
+                sendStatusChange(@"Gain", this.Gain, PulserPropertyDataType.DOUBLE);
             }
         }
 
@@ -1071,11 +1071,11 @@ namespace JalviRo
                     (value == RECEIVER_MODE.BOTH && this.simConfig.Receiver.ReceiverModeBothSupported))
                 {
                     this.simConfig.Receiver.ReceiverMode = value;
-                    sendStatusChange(@"ReceiverMode", this.ReceiverMode, PulserPropertyDataType.TypeEnum);
+                    sendStatusChange(@"ReceiverMode", this.ReceiverMode, PulserPropertyDataType.ENUM);
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"ReceiverMode.{0}: This property is not supported by this Pulser/Receiver", value.ToString()));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"ReceiverMode.{0}: This property is not supported by this Pulser/Receiver", value.ToString()));
                 }
             }
         }
@@ -1093,11 +1093,11 @@ namespace JalviRo
                 if ((value >= 0) && (value <= this.simConfig.Receiver.LowPassFilterIndexMax))
                 {
                     this.simConfig.Receiver.LowPassFilterIndex = value;
-                    sendStatusChange(@"LowPassFilterIndex", this.LowPassFilterIndex, PulserPropertyDataType.TypeInt);
+                    sendStatusChange(@"LowPassFilterIndex", this.LowPassFilterIndex, PulserPropertyDataType.INTEGER);
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"LowPassFilterIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Receiver.LowPassFilterIndexMax));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"LowPassFilterIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Receiver.LowPassFilterIndexMax));
                 }
             }
         }
@@ -1121,11 +1121,11 @@ namespace JalviRo
                 if ((value >= 0) && (value <= this.simConfig.Receiver.HighPassFilterIndexMax))
                 {
                     this.simConfig.Receiver.HighPassFilterIndex = value;
-                    sendStatusChange(@"HighPassFilterIndex", this.HighPassFilterIndex, PulserPropertyDataType.TypeInt);
+                    sendStatusChange(@"HighPassFilterIndex", this.HighPassFilterIndex, PulserPropertyDataType.INTEGER);
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"HighPassFilterIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Receiver.HighPassFilterIndexMax));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"HighPassFilterIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Receiver.HighPassFilterIndexMax));
                 }
             }
         }
@@ -1165,11 +1165,11 @@ namespace JalviRo
                 if (this.TriggerEdgePolaritySupported)
                 {
                     this.simConfig.Pulser.TriggerEdgePolarity = value;
-                    sendStatusChange(@"TriggerEdgePolarity", this.TriggerEdgePolarity, PulserPropertyDataType.TypeEnum);
+                    sendStatusChange(@"TriggerEdgePolarity", this.TriggerEdgePolarity, PulserPropertyDataType.ENUM);
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"TriggerEdgePolarity: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"TriggerEdgePolarity: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1185,11 +1185,11 @@ namespace JalviRo
                 if (this.TriggerImpedanceSupported)
                 {
                     this.simConfig.Pulser.TriggerImpedance = value;
-                    sendStatusChange(@"TriggerImpedance", this.TriggerImpedance, PulserPropertyDataType.TypeEnum);
+                    sendStatusChange(@"TriggerImpedance", this.TriggerImpedance, PulserPropertyDataType.ENUM);
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"TriggerImpedance: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"TriggerImpedance: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1214,11 +1214,11 @@ namespace JalviRo
                         if (ix >= 0)
                         {
                             this.simConfig.Pulser.PulseRepetitionFrequencyIndex = ix;
-                            sendStatusChange(@"PulseRepetitionFrequencyIndex", this.PulseRepetitionFrequencyIndex, PulserPropertyDataType.TypeInt);
+                            sendStatusChange(@"PulseRepetitionFrequencyIndex", this.PulseRepetitionFrequencyIndex, PulserPropertyDataType.INTEGER);
                         }
                     }
 
-                    sendStatusChange(@"PulseRepetitionFrequency", this.PulseRepetitionFrequency, PulserPropertyDataType.TypeDouble);
+                    sendStatusChange(@"PulseRepetitionFrequency", this.PulseRepetitionFrequency, PulserPropertyDataType.DOUBLE);
 
                     // The pulsing, energy and power-limit status depend on PRF, so they are
                     // recomputed after every accepted change.
@@ -1226,7 +1226,7 @@ namespace JalviRo
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"PulseRepetitionFrequency: Invalid PRF value {0:F1} - Min {1:F1} Max {2:F1}", value, this.simConfig.Pulser.PulseRepetitionFrequencyMin, this.simConfig.Pulser.PulseRepetitionFrequencyMax));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"PulseRepetitionFrequency: Invalid PRF value {0:F1} - Min {1:F1} Max {2:F1}", value, this.simConfig.Pulser.PulseRepetitionFrequencyMin, this.simConfig.Pulser.PulseRepetitionFrequencyMax));
                 }
             }
         } // PulseRepetitionFrequency
@@ -1272,19 +1272,19 @@ namespace JalviRo
                         // the index and value stay paired. The index notice is sent before the
                         // value notice.
                         this.simConfig.Pulser.PulseRepetitionFrequency = this.simConfig.Pulser.PulseRepetitionFrequencyValues[value];
-                        sendStatusChange(@"PulseRepetitionFrequencyIndex", this.PulseRepetitionFrequencyIndex, PulserPropertyDataType.TypeInt);
-                        sendStatusChange(@"PulseRepetitionFrequency", this.PulseRepetitionFrequency, PulserPropertyDataType.TypeDouble);
+                        sendStatusChange(@"PulseRepetitionFrequencyIndex", this.PulseRepetitionFrequencyIndex, PulserPropertyDataType.INTEGER);
+                        sendStatusChange(@"PulseRepetitionFrequency", this.PulseRepetitionFrequency, PulserPropertyDataType.DOUBLE);
 
                         this.updatePulserStatus();
                     }
                     else
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"PulseRepetitionFrequencyIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.PulseRepetitionFrequencyIndexMax));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"PulseRepetitionFrequencyIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.PulseRepetitionFrequencyIndexMax));
                     }
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"PulseRepetitionFrequencyIndex: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"PulseRepetitionFrequencyIndex: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1333,16 +1333,16 @@ namespace JalviRo
                         if (ix >= 0)
                         {
                             this.simConfig.Pulser.HVSupplyIndex = ix;
-                            sendStatusChange(@"HVSupplyIndex", this.HVSupplyIndex, PulserPropertyDataType.TypeInt);
+                            sendStatusChange(@"HVSupplyIndex", this.HVSupplyIndex, PulserPropertyDataType.INTEGER);
                         }
                     }
-                    sendStatusChange(@"HVSupply", this.HVSupply, PulserPropertyDataType.TypeDouble);
+                    sendStatusChange(@"HVSupply", this.HVSupply, PulserPropertyDataType.DOUBLE);
 
                     this.updatePulserStatus();
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"HVSupply: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"HVSupply: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1387,19 +1387,19 @@ namespace JalviRo
                         // Same pairing as the PRF index. The voltage is taken from the value table
                         // at the chosen index.
                         this.simConfig.Pulser.HVSupply = this.simConfig.Pulser.HVSupplyValues[value];
-                        sendStatusChange(@"HVSupplyIndex", this.HVSupplyIndex, PulserPropertyDataType.TypeInt);
-                        sendStatusChange(@"HVSupply", this.HVSupply, PulserPropertyDataType.TypeDouble);
+                        sendStatusChange(@"HVSupplyIndex", this.HVSupplyIndex, PulserPropertyDataType.INTEGER);
+                        sendStatusChange(@"HVSupply", this.HVSupply, PulserPropertyDataType.DOUBLE);
 
                         this.updatePulserStatus();
                     }
                     else
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"HVSupplyIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.HVSupplyIndexMax));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"HVSupplyIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.HVSupplyIndexMax));
                     }
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"HVSupplyIndex: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"HVSupplyIndex: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1433,17 +1433,17 @@ namespace JalviRo
                     if ((value >= 0) && (value <= this.simConfig.Pulser.DampingIndexMax))
                     {
                         this.simConfig.Pulser.DampingIndex = value;
-                        sendStatusChange(@"DampingIndex", this.DampingIndex, PulserPropertyDataType.TypeInt);
+                        sendStatusChange(@"DampingIndex", this.DampingIndex, PulserPropertyDataType.INTEGER);
                     }
                     else
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"DampingIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.DampingIndexMax));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"DampingIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.DampingIndexMax));
                     }
 
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"DampingIndex: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"DampingIndex: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1477,17 +1477,17 @@ namespace JalviRo
                     if ((value >= 0) && (value <= this.simConfig.Pulser.PulseEnergyIndexMax))
                     {
                         this.simConfig.Pulser.PulseEnergyIndex = value;
-                        sendStatusChange(@"PulseEnergyIndex", this.PulseEnergyIndex, PulserPropertyDataType.TypeInt);
+                        sendStatusChange(@"PulseEnergyIndex", this.PulseEnergyIndex, PulserPropertyDataType.INTEGER);
                         this.updatePulserStatus();
                     }
                     else
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"PulseEnergyIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.PulseEnergyIndexMax));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"PulseEnergyIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Pulser.PulseEnergyIndexMax));
                     }
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"PulseEnergyIndex: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"PulseEnergyIndex: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1519,7 +1519,7 @@ namespace JalviRo
                 // Trigger enable affects whether the pulser is pulsing, so the derived status is
                 // recomputed afterwards.
                 this.simConfig.TriggerEnable = value;
-                sendStatusChange(@"TriggerEnable", this.TriggerEnable, PulserPropertyDataType.TypeBool);
+                sendStatusChange(@"TriggerEnable", this.TriggerEnable, PulserPropertyDataType.BOOLEAN);
 
                 this.updatePulserStatus();
             }
@@ -1554,17 +1554,17 @@ namespace JalviRo
                         // The gain is taken from the table, so after this
                         // GainIndexValues[GainIndex] equals Gain exactly.
                         this.simConfig.Receiver.Gain = this.simConfig.Receiver.GainIndexValues[value];
-                        sendStatusChange(@"GainIndex", this.GainIndex, PulserPropertyDataType.TypeInt);
-                        sendStatusChange(@"Gain", this.Gain, PulserPropertyDataType.TypeDouble);
+                        sendStatusChange(@"GainIndex", this.GainIndex, PulserPropertyDataType.INTEGER);
+                        sendStatusChange(@"Gain", this.Gain, PulserPropertyDataType.DOUBLE);
                     }
                     else
                     {
-                        throw new ExceptionJSRDotNET(ERROR_CODE.JSR_ARG_INVALID, String.Format(@"GainIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Receiver.GainIndexMax));
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, String.Format(@"GainIndex: Invalid index value {0} - Max {1}", value, this.simConfig.Receiver.GainIndexMax));
                     }
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"GainIndex: This property is not supported by this Pulser/Receiver"));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"GainIndex: This property is not supported by this Pulser/Receiver"));
                 }
             }
         }
@@ -1998,7 +1998,7 @@ namespace JalviRo
                     }
                     else
                     {
-                        objReturnValue = TRIGGER_IMPEDANCE.FIFTY_OHM;
+                        objReturnValue = TRIGGER_IMPEDANCE.LOW_Z;
                     }
                     break;
 
@@ -2020,13 +2020,18 @@ namespace JalviRo
                     }
                     else
                     {
-                        objReturnValue = PULSER_IMPEDANCE.FIFTY_OHM;
+                        objReturnValue = PULSER_IMPEDANCE.LOW_Z;
                     }
                     break;
 
                 //---------------------------------------
                 case @"Info":
                     objReturnValue = this.Info;
+                    break;
+
+                //---------------------------------------
+                case @"IsPulserPresent":
+                    objReturnValue = this.IsPulserPresent;
                     break;
 
                 //---------------------------------------
@@ -2072,7 +2077,7 @@ namespace JalviRo
 
                 default:
                     strErr = string.Format(@"PulserReceiver_Diag.GetProperty('{0}') did not have an entry for this prop.", strProp);
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_INVALID_PROPERTY, strErr);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INVALID_ARGUMENT, strErr);
 
             } // switch
 
@@ -2107,7 +2112,7 @@ namespace JalviRo
                 // No supported check is done here, and it cannot be reached by name from
                 // SetPulserPropertyValue, where PulserImpedance is read-only.
                 this.simConfig.Pulser.PulserImpedance = value;
-                sendStatusChange(@"PulserImpedance", this.PulserImpedance, PulserPropertyDataType.TypeEnum);
+                sendStatusChange(@"PulserImpedance", this.PulserImpedance, PulserPropertyDataType.ENUM);
 
                 this.updatePulserStatus();
             }
@@ -2177,7 +2182,7 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserTriggerSource", PulserPropertyRole.PROPROLE_INDEX)]
+        [PulserSetting("PulserTriggerSource", PulserPropertyRole.INDEX)]
         public override int PulserTriggerSourceIndex
         {
             get
@@ -2196,20 +2201,20 @@ namespace JalviRo
                     (value == (int)TRIGGER_SOURCE.SLAVE && this.simConfig.Pulser.TriggerSourceSlaveSupported))
                 {
                     this.simConfig.Pulser.TriggerSource = (TRIGGER_SOURCE)value;
-                    sendStatusChange(@"TriggerSource", this.TriggerSource, PulserPropertyDataType.TypeEnum);
+                    sendStatusChange(@"TriggerSource", this.TriggerSource, PulserPropertyDataType.ENUM);
                     // Two notices go out, one for the enum and one for the index, so listeners on
                     // either name stay current.
-                    sendStatusChange("PulserTriggerSourceIndex", value, PulserPropertyDataType.TypeInt);
+                    sendStatusChange("PulserTriggerSourceIndex", value, PulserPropertyDataType.INTEGER);
                     this.updatePulserStatus();
                 }
                 else
                 {
-                    throw new ExceptionJSRDotNET(ERROR_CODE.JSR_DEVICE_NOT_SUPPORTED, String.Format(@"TriggerSource.{0}: This property is not supported by this Pulser/Receiver", value.ToString()));
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, String.Format(@"TriggerSource.{0}: This property is not supported by this Pulser/Receiver", value.ToString()));
                 }
             }
         }
 
-        [PulserSetting("PulserTriggerSource", PulserPropertyRole.PROPROLE_INDEXMAX)]
+        [PulserSetting("PulserTriggerSource", PulserPropertyRole.INDEXMAX)]
         public override int PulserTriggerSourceIndexMax
         {
             get
@@ -2225,7 +2230,7 @@ namespace JalviRo
             }
         }
 
-        [PulserSetting("PulserTriggerSource", PulserPropertyRole.PROPROLE_STRARRAY)]
+        [PulserSetting("PulserTriggerSource", PulserPropertyRole.INDEXVALUES)]
         public override string[] PulserTriggerSourceValueNames
         {
             get
@@ -2249,7 +2254,7 @@ namespace JalviRo
             set
             {
                 this.simConfig.Pulser.HVSupplyEnable = value;
-                sendStatusChange(@"HVSupplyEnable", this.HVSupplyEnable, PulserPropertyDataType.TypeBool);
+                sendStatusChange(@"HVSupplyEnable", this.HVSupplyEnable, PulserPropertyDataType.BOOLEAN);
 
                 this.updatePulserStatus();
             }
@@ -2289,7 +2294,7 @@ namespace JalviRo
 
         public override int GetPulserPropertyAttributes(string settingName)
         {
-            int nAttrFlags = PULSER_PROP_ATTRIBUTES.ATTR_NONE;
+            int nAttrFlags = SettingAttributes.NONE;
 
             PulserSettingInfo theProp = this.GetPulserSettingInfo(settingName);
             if (theProp != null)
@@ -2302,7 +2307,7 @@ namespace JalviRo
 
         public override PROPERTY_UNITS GetPulserPropertyUnits(string settingName)
         {
-            PROPERTY_UNITS Units = PROPERTY_UNITS.UNITS_NA;
+            PROPERTY_UNITS Units = PROPERTY_UNITS.UNIT_NONE;
 
             PulserSettingInfo theProp = this.GetPulserSettingInfo(settingName);
             if (theProp != null)

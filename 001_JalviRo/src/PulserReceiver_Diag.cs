@@ -137,8 +137,7 @@ namespace JalviRo
 
                 //Clean-up the attaching
                 ForceDetach();
-                // The form is closed only after ForceDetach, because AttachedStateChanged updates
-                // m_bAttached only while m_form exists.
+                // The form is closed only after ForceDetach, so its checkbox shows the detach.
                 CloseForm();
 
             }
@@ -199,13 +198,13 @@ namespace JalviRo
                     if (m_form.Visible)
                     {
                         
-                        ZALRAVEXDotNET_Logger.logstrDefault(String.Format("Hiding window for diag pulser '{0}'", Id.ToString()));
+                        JSRDotNET_Logger.logstrDefault(String.Format("Hiding window for diag pulser '{0}'", Id.ToString()));
                         m_form.Hide();
                     }
                     else
                     {
 
-                        ZALRAVEXDotNET_Logger.logstrDefault(String.Format("Showing window for diag pulser '{0}'", Id.ToString()));
+                        JSRDotNET_Logger.logstrDefault(String.Format("Showing window for diag pulser '{0}'", Id.ToString()));
 
                         m_form.Show();
                     }
@@ -255,8 +254,7 @@ namespace JalviRo
         /// </summary>
         public override void ForceDetach()
         {
-            // base.ForceDetach runs only when attached. If AttachedStateChanged is marshalled to
-            // the UI thread, base.ForceDetach runs before m_bAttached is cleared.
+            // base.ForceDetach runs only when attached.
             if (m_bAttached)
             {
                 AttachedStateChanged(false);
@@ -271,8 +269,9 @@ namespace JalviRo
         /// <param name="attached"></param>
         public void AttachedStateChanged( bool attached)
         {
-            // With no form open neither the form nor m_bAttached changes, so m_bAttached only
-            // follows states pushed to a form.
+            // m_bAttached follows every state, with or without a form, so a detach of a
+            // simulator without a window still sends its disconnect notice.
+            m_bAttached = attached;
             if (m_form != null)
             {
                 if (m_form.InvokeRequired)
@@ -283,7 +282,6 @@ namespace JalviRo
                 else
                 {
                     m_form.Attached = attached;
-                    m_bAttached = attached;
 
                 }
             }

@@ -51,11 +51,11 @@ namespace GalleLio
             LEDBlinkModeValues = new string[0];
 
             HasManualControls = false;
-            PulserPowerLimitStatus = POWER_LIMIT.None;
+            PulserPowerLimitStatus = POWER_LIMIT.UNKNOWN;
 
             PulserTriggerCount = 0;
             PulserTriggerCountSupported = false;
-            PulserIsPulsing = IS_PULSING.None;
+            PulserIsPulsing = IS_PULSING.UNKNOWN;
 
             EnergyPerPulse = 0.0;
 
@@ -267,18 +267,18 @@ namespace GalleLio
         //! return trigger mode status
         public bool UpdatePulserIsPulsing()
         {
-            IS_PULSING nIsPulsing = IS_PULSING.None;
+            IS_PULSING nIsPulsing = IS_PULSING.UNKNOWN;
             bool bChanged = false;
             // Pulsing is reported only when triggering is enabled and the source is External;
             // every other combination, including the Internal source, yields Not.
-            if ((TriggerEnable) && (Pulser.TriggerSource == TRIGGER_SOURCE.External))
+            if ((TriggerEnable) && (Pulser.TriggerSource == TRIGGER_SOURCE.EXTERNAL))
             {
-                nIsPulsing = IS_PULSING.Pulsing;
+                nIsPulsing = IS_PULSING.ACTIVE;
             }
             else
             {
                 //external trigger or triggering is not enabled
-                nIsPulsing = IS_PULSING.Not;
+                nIsPulsing = IS_PULSING.INACTIVE;
             }
 
             if (PulserIsPulsing != nIsPulsing)
@@ -287,7 +287,7 @@ namespace GalleLio
                 PulserIsPulsing = nIsPulsing;
                 // The trigger count rises once per transition into Pulsing, not once per call,
                 // because this runs only when the state changed.
-                if ((PulserIsPulsing == IS_PULSING.Pulsing) && (PulserTriggerCountSupported))
+                if ((PulserIsPulsing == IS_PULSING.ACTIVE) && (PulserTriggerCountSupported))
                 {
                     PulserTriggerCount++;
                 }
@@ -324,7 +324,7 @@ namespace GalleLio
             {
                 // 50 ohm: Energy = 100%
                 // 400 ohm: Energy = 50%
-                dEnergy *= (Pulser.PulserImpedance == PULSER_IMPEDANCE._50) ? 1.0 : 0.5;
+                dEnergy *= (Pulser.PulserImpedance == PULSER_IMPEDANCE.LOW_Z) ? 1.0 : 0.5;
             }
 
             // Pulse energy setting
@@ -351,40 +351,40 @@ namespace GalleLio
         //! return the maximum power limit status
         public bool UpdatePowerLimitStatus()
         {
-            POWER_LIMIT ePower = POWER_LIMIT.None;
+            POWER_LIMIT ePower = POWER_LIMIT.UNKNOWN;
             bool bChanged = false;
             // Power limit only applies while pulsing; any other pulsing state reports None.
-            if (PulserIsPulsing == IS_PULSING.Pulsing)
+            if (PulserIsPulsing == IS_PULSING.ACTIVE)
             {
                 //pulsing
                 if (EnergyPerPulse > 9.9)
                 {
-                    ePower = POWER_LIMIT.MaximumPowerLimitExceeded;
+                    ePower = POWER_LIMIT.OVER_LIMIT;
                 }
                 else if (EnergyPerPulse < 8.5)
                 {
-                    ePower = POWER_LIMIT.BelowMaximumPowerLimit;
+                    ePower = POWER_LIMIT.WITHIN_LIMIT;
 
                 }
                 else if (Pulser.PulseRepetitionFrequency < (0.5 * Pulser.PulseRepetitionFrequencyMax))
                 {
-                    ePower = POWER_LIMIT.BelowMaximumPowerLimit;
+                    ePower = POWER_LIMIT.WITHIN_LIMIT;
 
                 }
                 else if (Pulser.PulseRepetitionFrequencyIndexSupported && Pulser.PulseRepetitionFrequencyIndex < (0.666666666666f * Pulser.PulseRepetitionFrequencyIndexMax))
                 {
-                    ePower = POWER_LIMIT.BelowMaximumPowerLimit;
+                    ePower = POWER_LIMIT.WITHIN_LIMIT;
                 }
                 else
                 {
-                    ePower = POWER_LIMIT.MaximumPowerLimitExceeded;
+                    ePower = POWER_LIMIT.OVER_LIMIT;
 
                 }
             }
             else
             {
                 //not pulsing
-                ePower = POWER_LIMIT.None;
+                ePower = POWER_LIMIT.UNKNOWN;
             }
             if (PulserPowerLimitStatus != ePower)
             {
@@ -483,7 +483,7 @@ namespace GalleLio
                 ReceiverModeEchoSupported = false;
                 ReceiverModeThruSupported = false;
                 ReceiverModeBothSupported = false;
-                ReceiverMode = RECEIVER_MODE.Echo;
+                ReceiverMode = RECEIVER_MODE.ECHO;
 
             }
 
@@ -526,10 +526,7 @@ namespace GalleLio
                 GainMax = p.GainMax;
                 GainStepSize = p.GainStepSize;
                 GainStepSizeSupported = p.GainStepSizeSupported;
-                // GainIndexValues is still unset at this point, so this test reads the field
-                // before assignment; ValidateGain later rebuilds the table from the step size when
-                // that is supported.
-                if (GainIndexSupported)
+                if (p.GainIndexSupported)
                 {
                     GainIndex = p.GainIndex;
                     GainIndexValues = new List<Double>(p.GainValues).ToArray();
@@ -803,7 +800,7 @@ namespace GalleLio
                 HardwareSerialNumber = "";
 
                 TriggerEdgePolaritySupported = false;
-                TriggerEdgePolarity = TRIGGER_POLARITY.Rising;
+                TriggerEdgePolarity = TRIGGER_POLARITY.RISING;
 
                 HVSupplyEnableSupported = false;
                 HVSupplyEnable = false;
@@ -816,12 +813,12 @@ namespace GalleLio
                 HVSupplyValues = new Double[0];
 
                 PulserImpedanceSupported = false;
-                PulserImpedance = PULSER_IMPEDANCE._400;
+                PulserImpedance = PULSER_IMPEDANCE.HIGH_Z;
 
                 TriggerImpedanceSupported = false;
-                TriggerImpedance = TRIGGER_IMPEDANCE._50;
+                TriggerImpedance = TRIGGER_IMPEDANCE.LOW_Z;
 
-                TriggerSource = TRIGGER_SOURCE.Internal;
+                TriggerSource = TRIGGER_SOURCE.INTERNAL;
                 TriggerSourceExternalSupported = false;
                 TriggerSourceInternalSupported = false;
                 TriggerSourceSlaveSupported = false;

@@ -6,7 +6,6 @@ using System.IO;
 using Microsoft.Win32;
 
 using ValroLio;
-using GalleLio.Properties;
 
 using Newtonsoft.Json;
 
@@ -165,7 +164,7 @@ namespace GalleLio
             // validation; a loaded setup that fails validation throws instead.
             if (dcs != null && !dcs.Validate())
             {
-                throw new ExceptionJSRDotNET(ERROR_CODE.SERIALIZATION_FAILURE, "JSON Configuration validation failed: " + dcs.ToString());
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.SERIALIZATION_FAILURE, "JSON Configuration validation failed: " + dcs.ToString());
             }
             return dcs;
         }

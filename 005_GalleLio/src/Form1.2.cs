@@ -14,7 +14,7 @@ namespace GalleLio
         {
             string strSimulatorName = DIAG_PLUGIN_NAME;
 
-            if (m_zalravexManager.GetPluginNames().Contains(strSimulatorName))
+            if (m_jsrManager.GetPluginNames().Contains(strSimulatorName))
             {
                 // Any earlier simulator is shut down before the options are read again. The cached
                 // instance is kept and reused.
@@ -25,11 +25,11 @@ namespace GalleLio
                 {
                     try
                     {
-                        m_SimulatorLib = m_zalravexManager.GetPluginLibraryInstance(strSimulatorName);
+                        m_SimulatorLib = m_jsrManager.GetPluginLibraryInstance(strSimulatorName);
                     }
                     catch (Exception ex) 
                     {
-                        ZALRAVEXDotNET_Logger.logException(ex, "{0}: Unable to retrieve plugin", strSimulatorName);
+                        JSRDotNET_Logger.logException(ex, "{0}: Unable to retrieve plugin", strSimulatorName);
 
                         // When the lookup fails the simulator stays unconfigured; the exception is
                         // logged and not passed on.
@@ -47,34 +47,34 @@ namespace GalleLio
                         {
                             try
                             {
-                                ZALRAVEXDotNET_Logger.logstrSignificant("{0}: Configuring plugin open options", strSimulatorName);
-                                m_zalravexManager.AddManagedPlugin(strSimulatorName);
+                                JSRDotNET_Logger.logstrSignificant("{0}: Configuring plugin open options", strSimulatorName);
+                                m_jsrManager.AddManagedPlugin(strSimulatorName);
                                 // Old open options are removed first so that settings from an
                                 // earlier run do not pile up.
-                                m_zalravexManager.RemoveAllOpenOptions(strSimulatorName);
-                                m_zalravexManager.AddPluginOpenOption(strSimulatorName, "NUM_PULSERS_PER_SIM", m_options.NumPulsersPerSim.ToString());
-                                m_zalravexManager.AddPluginOpenOption(strSimulatorName, "NUM_SIMULATED_INSTRUMENTS", m_options.SimulatedInstruments.ToString());
+                                m_jsrManager.RemoveAllOpenOptions(strSimulatorName);
+                                m_jsrManager.AddPluginOpenOption(strSimulatorName, "NUM_PULSERS_PER_SIM", m_options.NumPulsersPerSim.ToString());
+                                m_jsrManager.AddPluginOpenOption(strSimulatorName, "NUM_SIMULATED_INSTRUMENTS", m_options.SimulatedInstruments.ToString());
                                 // This runs only when EnableSimulation is true, so the value is
                                 // always "YES".
-                                m_zalravexManager.AddPluginOpenOption(strSimulatorName, "SHOW_SIMULATOR_WINDOWS", (m_options.EnableSimulation ? "YES" : "NO"));
-                                m_zalravexManager.AddPluginOpenOption(strSimulatorName, "CONNECT_ON_OPEN", "NO");
-                                ZALRAVEXDotNET_Logger.logstrSignificant("{0}: Enabling Instrument Discovery", strSimulatorName);
+                                m_jsrManager.AddPluginOpenOption(strSimulatorName, "SHOW_SIMULATOR_WINDOWS", (m_options.EnableSimulation ? "YES" : "NO"));
+                                m_jsrManager.AddPluginOpenOption(strSimulatorName, "CONNECT_ON_OPEN", "NO");
+                                JSRDotNET_Logger.logstrSignificant("{0}: Enabling Instrument Discovery", strSimulatorName);
                                 m_SimulatorLib.InstrumentDiscoveryEnable = true;
                             } catch (Exception ex)
                             {
-                                ZALRAVEXDotNET_Logger.logException(ex, "{0}: Exception during instrument discovery", strSimulatorName);
+                                JSRDotNET_Logger.logException(ex, "{0}: Exception during instrument discovery", strSimulatorName);
                             }
 
                         }
                         else
                         {
-                            m_zalravexManager.RemoveManagedPlugin(strSimulatorName);
+                            m_jsrManager.RemoveManagedPlugin(strSimulatorName);
                         }
                     } else
                     {
                         // A plugin listed as disabled is taken out of management even if
                         // simulation is enabled.
-                        m_zalravexManager.RemoveManagedPlugin(strSimulatorName);
+                        m_jsrManager.RemoveManagedPlugin(strSimulatorName);
                     }
 
 
@@ -192,7 +192,7 @@ namespace GalleLio
             strSerial = args.Serial;
             iPRIndex = args.PRIndex;
             m_myToaster.MakeToast("Removing {0}", args.Model);
-            ZALRAVEXDotNET_Logger.logstrSignificant(":Form:RemovePulserReceiverFromList: {0} S/N: {1}", args.Model, args.Serial);
+            JSRDotNET_Logger.logstrSignificant(":Form:RemovePulserReceiverFromList: {0} S/N: {1}", args.Model, args.Serial);
             object itemToRemove = null;
             foreach (object obj in listBoxPulserSelect.Items)
             {
@@ -272,6 +272,19 @@ namespace GalleLio
             return piFound;
         }
 
+        private bool isThisPulserTheCurrentlySelectedOne(IPulserReceiverIdentity pulserId)
+        {
+            PulserReceiverItem pItem = listBoxPulserSelect.SelectedItem as PulserReceiverItem;
+            return (pulserId != null) && (pItem != null)
+                && pItem.isMatch(pulserId.InstrumentId.ModelName, pulserId.InstrumentId.SerialNum, pulserId.PulserReceiverIndex);
+        }
+
+        private string getCurrentModelName()
+        {
+            PulserReceiverItem pItem = listBoxPulserSelect.SelectedItem as PulserReceiverItem;
+            return (pItem != null) ? pItem.ModelDescription : string.Empty;
+        }
+
         private void AddPulserReceiverToList(EventArgsManagerNotify args)
         {
             string strModel = args.Model;
@@ -293,7 +306,7 @@ namespace GalleLio
             {
                 if (string.IsNullOrEmpty(args.PluginName)) return;
 
-                IJSRDotNETLibMetadata md = m_zalravexManager.GetPluginLibraryMetadata(args.PluginName);
+                IJSRDotNETLibMetadata md = m_jsrManager.GetPluginLibraryMetadata(args.PluginName);
 
                 m_myToaster.MakeToastWarning("No {0} instruments found.", md.FriendlyName);
                 return;
@@ -334,10 +347,10 @@ namespace GalleLio
             strMaxFrequency = args.MaxFrequency.ToString("###0.0") + "MHz";
 
             PulserReceiverItem pItemNew = new PulserReceiverItem(args.PulserReceiverId, strModel, strSerial, iPRIndex, strPort, strMaxFrequency, strType, listBoxPulserSelect);
-            IPulserReceiver pr = m_zalravexManager.GetPulserReceiver(args.PulserReceiverId);
+            IPulserReceiver pr = m_jsrManager.GetPulserReceiver(args.PulserReceiverId);
             // When the device cannot report whether a pulser is present, it is taken as present.
             pItemNew.NoPulserPresent = ((pr != null && pr.IsPulserPresentSupported) ? (!pr.IsPulserPresent) : false);
-            pItemNew.ErrorReported = (args.State == PulserReceiverState.PR_ERROR_CONTINUE);
+            pItemNew.ErrorReported = (args.State == PulserReceiverState.ERROR);
 
             int iNewIndex = listBoxPulserSelect.Items.Add(pItemNew);
             grpBoxInstrument.Text = "Instruments (" + listBoxPulserSelect.Items.Count + " connected)";
@@ -359,7 +372,7 @@ namespace GalleLio
             }
 
             m_myToaster.MakeToast("Discovered {0}", pItemNew.ToString());
-            ZALRAVEXDotNET_Logger.logstrSignificant(":Form:AddPulserReceiverToList: " + pItemNew.ToString());
+            JSRDotNET_Logger.logstrSignificant(":Form:AddPulserReceiverToList: " + pItemNew.ToString());
 
             // Only the first device found is selected automatically, so a later discovery does not
             // take the user's selection away.
@@ -404,7 +417,7 @@ namespace GalleLio
         /// </summary>
         private void HandleManagerNotifyEvents(object sender, EventArgsManagerNotify args)
         {
-            ZALRAVEXDotNET_Logger.logstrSignificant(":Form:Manager Notify: {0} Args: {1}, {2}, {3}, {4}",
+            JSRDotNET_Logger.logstrSignificant(":Form:Manager Notify: {0} Args: {1}, {2}, {3}, {4}",
                 args.NotifyType,
                 args.PropertyName,
                 args.Model,
@@ -412,30 +425,30 @@ namespace GalleLio
                 args.PRIndex);
             switch (args.NotifyType)
             {
-                case NOTIFY_TYPE.ADD_PULSERRECEIVER:
+                case NOTIFY_TYPE.PULSER_RCVR_DISCOVERED:
                     AddPulserReceiverToList(args);
                     break;
-                case NOTIFY_TYPE.CURRENT_PULSERRECEIVER_CHANGED:
+                case NOTIFY_TYPE.CURRENT_PULSER_RCVR_CHANGED:
                     HandleCurrentPulserReceiverChanged(args);
                     break;
-                case NOTIFY_TYPE.REMOVE_PULSERRECEIVER:
+                case NOTIFY_TYPE.PULSER_RCVR_DETACH:
                     RemovePulserReceiverFromList(args);
                     break;
                 case NOTIFY_TYPE.DISCOVERY_STARTED:
                     m_myToaster.MakeToast("{0} : Device Discovery Started", args.PluginName);
-                    ZALRAVEXDotNET_Logger.logstrSignificant(":Form:{0} : DISCOVERY STARTED", args.PluginName);
+                    JSRDotNET_Logger.logstrSignificant(":Form:{0} : DISCOVERY STARTED", args.PluginName);
                     break;
                 case NOTIFY_TYPE.DISCOVERY_COMPLETE:
                     m_myToaster.MakeToast("{0} : Device Discovery Complete", args.PluginName);
-                    ZALRAVEXDotNET_Logger.logstrSignificant(":Form:{0} : DISCOVERY COMPLETE", args.PluginName);
+                    JSRDotNET_Logger.logstrSignificant(":Form:{0} : DISCOVERY COMPLETE", args.PluginName);
                     break;
                 case NOTIFY_TYPE.ERROR:
                     HandleErrorNotification(args);
                     break;
-                case NOTIFY_TYPE.HARDWARE_STATE_CHANGED:
+                case NOTIFY_TYPE.STATE_CHANGE:
                     HandlePRStateChange(args);
                     break;
-                case NOTIFY_TYPE.PROPERTY_CHANGED:
+                case NOTIFY_TYPE.PROPERTY_CHANGE:
                     HandlePropertyChangeNotification(args);
                     break;
             }
@@ -449,7 +462,7 @@ namespace GalleLio
         {
             if (args.NewValue == null) return;
             string strPulserName = args.NewValue.ToString();
-            ZALRAVEXDotNET_Logger.logstrDefault(":Form:PulserNameChanged('{0}') - Model: {1} S/N: {2}",
+            JSRDotNET_Logger.logstrDefault(":Form:PulserNameChanged('{0}') - Model: {1} S/N: {2}",
                                     strPulserName, args.Model, args.Serial);
             for (int ii = 0; ii < listBoxPulserSelect.Items.Count; ii++)
             {
@@ -458,7 +471,7 @@ namespace GalleLio
 
                 if ((pMatch != null) && pMatch.isMatch(args.Model, args.Serial, args.PRIndex))
                 {
-                    ZALRAVEXDotNET_Logger.logstrSignificant(":Form:PulserNameChange - Found match: '{0}' -> '{1}'", pMatch.PulserModel, strPulserName);
+                    JSRDotNET_Logger.logstrSignificant(":Form:PulserNameChange - Found match: '{0}' -> '{1}'", pMatch.PulserModel, strPulserName);
 
                     pMatch.PulserModel = strPulserName;
 
@@ -487,15 +500,15 @@ namespace GalleLio
                 return;
             }
 
-            IPulserReceiver pr = m_zalravexManager.GetPulserReceiver(args.PulserReceiverId);
+            IPulserReceiver pr = m_jsrManager.GetPulserReceiver(args.PulserReceiverId);
 
             if (pr == null)
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant("ERROR: HandlePRStateChange GetPulserReceiver(" + args.PulserReceiverId.ToString() + ") was null");
+                JSRDotNET_Logger.logstrSignificant("ERROR: HandlePRStateChange GetPulserReceiver(" + args.PulserReceiverId.ToString() + ") was null");
             }
             else
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant(string.Format("HandlePRState: args.PRSTate: {0}.  Pulser state property: {1}", args.State.ToString(), pr.State.ToString()));
+                JSRDotNET_Logger.logstrSignificant(string.Format("HandlePRState: args.PRSTate: {0}.  Pulser state property: {1}", args.State.ToString(), pr.State.ToString()));
 
             }
 
@@ -503,12 +516,12 @@ namespace GalleLio
             // states change nothing.
             switch (args.State)
             {
-                case PulserReceiverState.PR_READY:
+                case PulserReceiverState.READY:
                     handlePulserPresentChange(args.PulserReceiverId, true);
                     break;
-                case PulserReceiverState.PR_ERROR:
-                case PulserReceiverState.PR_ERROR_CONTINUE:
-                case PulserReceiverState.PR_ERROR_STOP:
+                case PulserReceiverState.ERROR:
+                case PulserReceiverState.NO_PULSER:
+                case PulserReceiverState.DETACHED:
                     handlePulserPresentChange(args.PulserReceiverId, false);
                     break;
             }
@@ -552,13 +565,13 @@ namespace GalleLio
             // PulserModel.
             if (args.PropertyName == "PulserModel" || args.PropertyName == "PulserModel")
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant(":Form:Property change: Processing PulserModel change - Model: {0} S/N: {1}",
+                JSRDotNET_Logger.logstrSignificant(":Form:Property change: Processing PulserModel change - Model: {0} S/N: {1}",
                     args.Model, args.Serial);
             }
             else if (args.NewValue != null)
             {
                 string strValue = args.NewValue.ToString();
-                ZALRAVEXDotNET_Logger.logstrSignificant(":Form:Property change [{0}] - Model: {1} S/N: {2}, newValue: {3}",
+                JSRDotNET_Logger.logstrSignificant(":Form:Property change [{0}] - Model: {1} S/N: {2}, newValue: {3}",
                     args.PropertyName,
                     args.Model,
                     args.Serial,
@@ -566,13 +579,13 @@ namespace GalleLio
             }
             else
             {
-                ZALRAVEXDotNET_Logger.logstrSignificant(":Form:Property change [{0}] - Model: {1} S/N: {2}",
+                JSRDotNET_Logger.logstrSignificant(":Form:Property change [{0}] - Model: {1} S/N: {2}",
                     args.PropertyName,
                     args.Model,
                     args.Serial);
             }
             // Nothing is changed when the new value is null; that case is only logged above.
-            if ((m_zalravexManager != null) && (args.PropertyName != null) && (args.NewValue != null))
+            if ((m_jsrManager != null) && (args.PropertyName != null) && (args.NewValue != null))
             {
 
                 if (args.PropertyName == "EnergyPerPulse")
@@ -589,14 +602,14 @@ namespace GalleLio
                 {
                     // Gain controls are rebuilt only when the range changes. A change to the gain
                     // value alone leaves the controls and m_oldGain as they were.
-                    if ((m_zalravexManager.GainMin != m_oldGainMin) ||
-                        (m_zalravexManager.GainMax != m_oldGainMax))
+                    if ((m_jsrManager.GainMin != m_oldGainMin) ||
+                        (m_jsrManager.GainMax != m_oldGainMax))
                     {
-                        PulserSettingInfo psi = m_zalravexManager.GetPulserSettingInfo("Gain");
+                        PulserSettingInfo psi = m_jsrManager.GetPulserSettingInfo("Gain");
                         SetControlsFromSettingValue(psi);
-                        m_oldGain = m_zalravexManager.Gain;
-                        m_oldGainMin = m_zalravexManager.GainMin;
-                        m_oldGainMax = m_zalravexManager.GainMax;
+                        m_oldGain = m_jsrManager.Gain;
+                        m_oldGainMin = m_jsrManager.GainMin;
+                        m_oldGainMax = m_jsrManager.GainMax;
                     }
                 }
                 if ((args.PropertyName == "PulseRepetitionFrequency") ||
@@ -606,14 +619,14 @@ namespace GalleLio
                     (args.PropertyName == "PulseRepetitionFrequencyIndexMax"))
                 {
 
-                    PulserSettingInfo psi = m_zalravexManager.GetPulserSettingInfo("PulseRepetitionFrequency");
+                    PulserSettingInfo psi = m_jsrManager.GetPulserSettingInfo("PulseRepetitionFrequency");
                     SetControlsFromSettingValue(psi);
                 }
                 if ((args.PropertyName == "HVSupply") ||
                     (args.PropertyName == "HVSupplyMin") ||
                     (args.PropertyName == "HVSupplyMax"))
                 {
-                    PulserSettingInfo psi = m_zalravexManager.GetPulserSettingInfo("HVSupply");
+                    PulserSettingInfo psi = m_jsrManager.GetPulserSettingInfo("HVSupply");
                     SetControlsFromSettingValue(psi);
                 }
 
@@ -629,15 +642,15 @@ namespace GalleLio
                     case "HVSupplyMin":
                     case "HVSupplyMax":
                         // These casts assume the setting's limits are boxed doubles.
-                        double min = (double)m_zalravexManager.GetPulserSettingInfo("HVSupply").DirectValueMin;
-                        double max = (double)m_zalravexManager.GetPulserSettingInfo("HVSupply").DirectValueMax;
-                        ZALRAVEXDotNET_Logger.logstrSignificant("Form1:HandlePropChange HVSupplyMin: {0:0.00} HVSupplyMax: {1:0.00}",
+                        double min = (double)m_jsrManager.GetPulserSettingInfo("HVSupply").DirectValueMin;
+                        double max = (double)m_jsrManager.GetPulserSettingInfo("HVSupply").DirectValueMax;
+                        JSRDotNET_Logger.logstrSignificant("Form1:HandlePropChange HVSupplyMin: {0:0.00} HVSupplyMax: {1:0.00}",
                             min, max);
                         setHVMinMaxControl(min, max);
 
                         break;
-                    case "HVEnable":
-                        ckBoxHVEnable.Checked = m_zalravexManager.HVSupplyEnable;
+                    case "HVSupplyEnable":
+                        ckBoxHVEnable.Checked = m_jsrManager.HVSupplyEnable;
                         break;
                 }
 
@@ -674,7 +687,7 @@ namespace GalleLio
             if (args.ErrorMsg.ToUpperInvariant().Contains("AUTH FAILURE"))
             {
                 MessageBox.Show(args.ErrorMsg, "Could not start device", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                ZALRAVEXDotNET_Logger.logstrSignificant(":Form:ERROR: AUTH FAILURE: Plugin: {0} - Exception: {1}", args.PluginName, args.ExceptionTypeInfo);
+                JSRDotNET_Logger.logstrSignificant(":Form:ERROR: AUTH FAILURE: Plugin: {0} - Exception: {1}", args.PluginName, args.ExceptionTypeInfo);
             }
             else
             {
@@ -682,16 +695,16 @@ namespace GalleLio
 
                 if (args.InstrumentId == null)
                 {
-                    ZALRAVEXDotNET_Logger.logstrSignificant(":Form:ERROR: Plugin: {0} - Exception: {1}", args.PluginName, args.ExceptionTypeInfo);
+                    JSRDotNET_Logger.logstrSignificant(":Form:ERROR: Plugin: {0} - Exception: {1}", args.PluginName, args.ExceptionTypeInfo);
                 }
                 else
                 {
-                    ZALRAVEXDotNET_Logger.logstrSignificant(":Form:ERROR: Device: {0} - Exception: {1}", 
+                    JSRDotNET_Logger.logstrSignificant(":Form:ERROR: Device: {0} - Exception: {1}", 
                                         args.InstrumentId.ToString(), args.ExceptionTypeInfo);
                 }
             }
-            ZALRAVEXDotNET_Logger.logstrSignificant(":Form:ERROR: Message: " + args.ErrorMsg);
-            ZALRAVEXDotNET_Logger.logstrSignificant(":Form:ERROR:  Detail: " + args.ErrorText);
+            JSRDotNET_Logger.logstrSignificant(":Form:ERROR: Message: " + args.ErrorMsg);
+            JSRDotNET_Logger.logstrSignificant(":Form:ERROR:  Detail: " + args.ErrorText);
 
             if ((m_nMessageBoxesUp == 0) && (m_strLastErrorMessage != args.ErrorMsg))
             {
@@ -706,7 +719,7 @@ namespace GalleLio
 
             // Errors raised while the discovery service is running skip the detail dialogs and the
             // extra warning.
-            if ((args.DiscoverState & DiscoverState.DISCOVER_SERVICE) == 0)
+            if ((args.DiscoverState & DiscoveryStateFlags.ACTIVE) == 0)
             {
                 if (m_bShowErrorDialogs)
                 {
@@ -726,8 +739,8 @@ namespace GalleLio
 
             if (pr != null)
             {
-                m_zalravexManager.SetCurrentPulserReceiver(pr.Model, pr.Serial, pr.PRIndex);
-                ZALRAVEXDotNET_Logger.logstrSignificant(":Form:Pulser selected: {0}", pr.ToString());
+                m_jsrManager.SetCurrentPulserReceiver(pr.Model, pr.Serial, pr.PRIndex);
+                JSRDotNET_Logger.logstrSignificant(":Form:Pulser selected: {0}", pr.ToString());
             }
         }
 
@@ -760,8 +773,8 @@ namespace GalleLio
             butSettingsDelete.Enabled = false;
             m_bIgnoreSelChanges = false;
 
-            setPulsingLED(IS_PULSING.IS_PULSING_DEFAULT);
-            setPowerLimitLED(POWER_LIMIT.POWER_LIMIT_DEFAULT);
+            setPulsingLED(IS_PULSING.UNKNOWN);
+            setPowerLimitLED(POWER_LIMIT.UNKNOWN);
             setPulserModelLabel(string.Empty);
 
         }
@@ -805,7 +818,7 @@ namespace GalleLio
         {
             // PRF need not be "present and supported" because it can be derived from the Period
         
-            if (setting.IsRoleSupported(PulserPropertyRole.ROLE_PRF, 1))
+            if (setting.IsRoleSupported(PulserPropertyRole.DIRECT, 1))
             {
                 if (setting.IsIndexedPresentAndSupported)
                 {
@@ -814,8 +827,7 @@ namespace GalleLio
                 }
                 else if (!setting.IsNumeratorSupported)
                 {
-                    // This branch sets the mode field directly and does not call initPrfControls.
-                    m_prfMode = PRFMode.PRF_DROPBOX;
+                    initPrfControls(PRFMode.PRF_DROPBOX);
                     fillComboBoxUsingMinAndMax(cbBoxPRF, (Double)setting.DirectValueMin, (Double)setting.DirectValueMax,
                         (Double)setting.DirectValue, 1);
                 }

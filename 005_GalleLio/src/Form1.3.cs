@@ -915,7 +915,7 @@ namespace GalleLio
                 if (pulserItem != null && !pulserItem.NoPulserPresent)
                 {
                     pulsing = m_jsrManager.PulserIsPulsing;
-                    if (pulsing == IS_PULSING.NOT_PULSING)
+                    if (pulsing == IS_PULSING.INACTIVE)
                     {
                         pulsing = IS_PULSING.UNKNOWN;
                     }
@@ -941,10 +941,10 @@ namespace GalleLio
                 case IS_PULSING.UNKNOWN:
                     this.picBoxPulsing.BackgroundImage = lstLedImages.Images["GreyLed32T.png"];
                     break;
-                case IS_PULSING.PULSING:
+                case IS_PULSING.ACTIVE:
                     this.picBoxPulsing.BackgroundImage = lstLedImages.Images["RedLed32T.png"];
                     break;
-                case IS_PULSING.NOT_PULSING:
+                case IS_PULSING.INACTIVE:
                     this.picBoxPulsing.BackgroundImage = lstLedImages.Images["GreenLed32T.png"];
                     break;
             }
@@ -965,7 +965,7 @@ namespace GalleLio
                     limitStatus = m_jsrManager.PulserPowerLimitStatus;
                     if (limitStatus == POWER_LIMIT.UNKNOWN)
                     {
-                        limitStatus = POWER_LIMIT.NO_LIMIT;
+                        limitStatus = POWER_LIMIT.WITHIN_LIMIT;
                     }
                 }
             }
@@ -988,7 +988,7 @@ namespace GalleLio
                 case POWER_LIMIT.OVER_LIMIT:
                     this.picBoxPowerLimit.BackgroundImage = lstLedImages.Images["RedLed32T.png"];
                     break;
-                case POWER_LIMIT.NO_LIMIT:
+                case POWER_LIMIT.WITHIN_LIMIT:
                     this.picBoxPowerLimit.BackgroundImage = lstLedImages.Images["GreenLed32T.png"];
                     break;
             }
@@ -1002,7 +1002,7 @@ namespace GalleLio
         {
             String strPulserModel = String.Empty;
             if (!m_jsrManager.GetPulserReceiver(m_jsrManager.Id).IsPulserSettingSupported("IsPulserPresent") ||
-                    !m_jsrManager.GetPulserReceiver(m_jsrManager.Id).IsPulserSettingSupported("PulserModel"))
+                    !m_jsrManager.GetPulserReceiver(m_jsrManager.Id).IsPulserSettingSupported("PulserModelName"))
             {
                 return strPulserModel;
             }

@@ -39,8 +39,8 @@ namespace GalleLio
                     switch (setting.SettingName)
                     {
                         //--------------------------------------------------------
-                        case "PulserModel":
-                            string strVersion = setting.DirectValue.ToString();
+                        case "PulserModelName":
+                            string strVersion = Convert.ToString(setting.DirectValue);
                             if (strVersion.Length > 0)
                             {
                                 setPulserModelLabel(strVersion);
@@ -76,17 +76,16 @@ namespace GalleLio
                             cbBoxRcvrMode.SelectedIndex = -1;
                             cbBoxRcvrMode.Items.Clear();
                             // Only receiver modes 0 to 2 are probed. A mode is listed only if the
-                            // device reports it as a boundary value. The device's DirectValue is
-                            // then used as the combo index, so it lines up only when the supported
-                            // modes form a prefix of 0, 1, 2.
+                            // device reports it as a boundary value; the device's DirectValue is
+                            // selected by its text.
                             for (int ireceiverMode = 0; ireceiverMode < 3; ireceiverMode++)
                             {
-                                if (setting.IsRoleSupported(ValroLio.PulserPropertyRole.Boundary_Value, ireceiverMode))
+                                if (setting.IsRoleSupported(ValroLio.PulserPropertyRole.SPECIFICVALUESUPPORTED, ireceiverMode))
                                 {
                                     cbBoxRcvrMode.Items.Add(ValroLio.EnumXlator.GetReceiverModeText((ValroLio.RECEIVER_MODE)ireceiverMode));
                                 }
                             }
-                            cbBoxRcvrMode.SelectedIndex = (int)setting.DirectValue;
+                            cbBoxRcvrMode.SelectedItem = ValroLio.EnumXlator.GetReceiverModeText((ValroLio.RECEIVER_MODE)setting.DirectValue);
                             // A single entry leaves nothing to choose, so the combo is disabled.
                             cbBoxRcvrMode.Enabled = cbBoxRcvrMode.Items.Count > 1;
                             break;
@@ -102,9 +101,9 @@ namespace GalleLio
                             }
                             else
                             {
-                                if ((bool)setting.GetPropertyValue(ValroLio.PulserPropertyRole.IsPresent, 0))
+                                if ((bool)setting.GetPropertyValue(ValroLio.PulserPropertyRole.STEPSIZESUPPORTED, 0))
                                 {
-                                    object osz = setting.GetPropertyValue(ValroLio.PulserPropertyRole.Stepsize, 0);
+                                    object osz = setting.GetPropertyValue(ValroLio.PulserPropertyRole.STEPSIZE, 0);
                                     double stepsize = (double)osz;
                                     fillComboBoxUsingMinAndMax(cbBoxGain,
                                         (double)setting.DirectValueMin,
@@ -182,7 +181,7 @@ namespace GalleLio
                             configurePRF(setting);
                             break;
                         //--------------------------------------------------------
-                        case "HVEnable":
+                        case "HVSupplyEnable":
                             // The box is checked first, so when HV enable is unsupported the
                             // disabled box still shows checked.
                             ckBoxHVEnable.Checked = true;
@@ -253,7 +252,7 @@ namespace GalleLio
                             cbBoxPulserZ.Items.Clear();
                             // Index 0 here means the setting has no index. When unsupported, the
                             // combo and its label are hidden rather than only disabled.
-                            if (setting.IsRoleSupported(ValroLio.PulserPropertyRole.Value, 0/*no index*/))
+                            if (setting.IsRoleSupported(ValroLio.PulserPropertyRole.DIRECT, 0/*no index*/))
                             {
                                 cbBoxPulserZ.Enabled = true;
                                 cbBoxPulserZ.Visible = true;
@@ -376,8 +375,8 @@ namespace GalleLio
             bool bReturn = false;
             // A manager that is shutting down, or that is asked to shut down, is treated as having
             // no device, so no settings are queried from it.
-            if (m_jsrManager != null && m_desiredManagerState != ValroLio.JSRDotNETManager.MANAGER_STATE.SHUTDOWN
-                && m_jsrManager.Id != null && m_jsrManager.ManagerState != ValroLio.JSRDotNETManager.MANAGER_STATE.SHUTDOWN)
+            if (m_jsrManager != null && m_desiredManagerState != ValroLio.ZALRAVEXDotNETManager.MANAGER_STATE.SHUTTING_DOWN
+                && m_jsrManager.Id != null && m_jsrManager.ManagerState != ValroLio.ZALRAVEXDotNETManager.MANAGER_STATE.SHUTTING_DOWN)
             {
                 String modelName = m_jsrManager.Id.InstrumentId.ModelName;
                 String serialNum = m_jsrManager.Id.InstrumentId.SerialNum;
@@ -459,7 +458,7 @@ namespace GalleLio
                     }
                 }
             }
-            catch (ValroLio.ExceptionJSRDotNET edotNET)
+            catch (ValroLio.ExceptionZALRAVEXDotNET edotNET)
             {
                 if (!piCurrent.NoPulserPresent)
                     piCurrent.NoPulserPresent = bPulserDisconnected = ((int)edotNET.ErrorCode == -999);
@@ -1037,7 +1036,7 @@ namespace GalleLio
                 }
                 catch (Exception x)
                 {
-                    bNewStatusNoPulser = ((x is ExceptionJSRDotNET) && ((int)((x as ExceptionJSRDotNET).ErrorCode) == -990));
+                    bNewStatusNoPulser = ((x is ExceptionZALRAVEXDotNET) && ((int)((x as ExceptionZALRAVEXDotNET).ErrorCode) == -990));
                 }
             }
 

@@ -34,9 +34,9 @@ namespace GalleLio {
                 string exceptionTitle = null;
 
                 // added 2015-12-09 - check for pulser not plugged in :
-                if (m_jsrManager != null && m_jsrManager.ManagerState == ValroLio.JSRDotNETManager.MANAGER_STATE.RUNNING) {
+                if (m_jsrManager != null && m_jsrManager.ManagerState == ValroLio.ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING) {
                     // are we shut down?                    
-                    if (m_desiredManagerState == ValroLio.JSRDotNETManager.MANAGER_STATE.RUNNING) {
+                    if (m_desiredManagerState == ValroLio.ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING) {
                         // are we in the process of changing states?
                         if (m_jsrManager.IsPulserReceiverSelected) {
                             // do we have a PR selected?
@@ -63,7 +63,7 @@ namespace GalleLio {
                                                 updatePulsingLED();
                                             }
                                         }
-                                    } catch (ExceptionJSRDotNET exjsr) {
+                                    } catch (ExceptionZALRAVEXDotNET exjsr) {
                                         // Simulation exceptions are not shown to the user. The
                                         // reported flag below is still set, so the manager's
                                         // stored exception is not reported a second time either.
@@ -149,7 +149,7 @@ namespace GalleLio {
 
                 // RUNNING together with a null manager is the signal that a shutdown has finished
                 // and a restart is due.
-                if (m_desiredManagerState == JSRDotNETManager.MANAGER_STATE.RUNNING) {
+                if (m_desiredManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING) {
                     // if we just finished waiting for m_jsrManager==null so that we could restart it... do that.
                     // Note, we don't want to do this if there was a startup error from a previous attempt, hence
                     // the m_bStartupError test.
@@ -161,7 +161,7 @@ namespace GalleLio {
                         // later ticks skip this branch.
                         LoadPluginsAndStart();
                     }
-                } else if (m_desiredManagerState == JSRDotNETManager.MANAGER_STATE.SHUTTINGDOWN) {
+                } else if (m_desiredManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.SHUTTING_DOWN) {
                     // Shutdown in progress - stop the timer while we clean things up.
                     // If our old device went away, select a different device (if one is available)
                     // If no devices are available, call shutdown.
@@ -172,8 +172,8 @@ namespace GalleLio {
                         // Switching or shutting down is done only from INITIALIZING or RUNNING. In
                         // any other state the timer is simply restarted and the work is tried
                         // again on a later tick.
-                        if (m_jsrManager.ManagerState == JSRDotNETManager.MANAGER_STATE.RUNNING
-                            || m_jsrManager.ManagerState == JSRDotNETManager.MANAGER_STATE.INITIALIZING) {
+                        if (m_jsrManager.ManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING
+                            || m_jsrManager.ManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.PLUGINS_LOADED) {
 
                             // 2015-11-17 - we are trying to shut down, but we're still INITIALIZING or RUNNING, and our options
                             // have changed.
@@ -217,7 +217,7 @@ namespace GalleLio {
                                 JSRDotNET_Logger.logstrSignificant(":Form:TimerTick - new state is SHUTTINGDOWN but is RUNNING - calling shutdown()");
                                 // UNKNOWN is an intermediate state that blocks Reload while
                                 // Shutdown runs.
-                                m_desiredManagerState = JSRDotNETManager.MANAGER_STATE.UNKNOWN; // stops Reload button
+                                m_desiredManagerState = ZALRAVEXDotNETManager.MANAGER_STATE.NOT_STARTED; // stops Reload button
                                 // After Shutdown, the manager is released so that the RUNNING plus
                                 // null check above starts a fresh one on the next tick.
                                 m_jsrManager.Shutdown();
@@ -226,7 +226,7 @@ namespace GalleLio {
                                 JSRDotNET_Logger.logstrSignificant(":Form:TimerTick - shutdown complete - restarting");
                                 // Setting RUNNING with a null manager makes the next active tick
                                 // call LoadPluginsAndStart.
-                                m_desiredManagerState = JSRDotNETManager.MANAGER_STATE.RUNNING;
+                                m_desiredManagerState = ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING;
                             }
                         }
 
@@ -433,6 +433,7 @@ namespace GalleLio {
                 // results in an exception)
                 // 2017-06-09 - make sure the log window is visible even if it was minimized.
                 m_options.LoggerFormVisible = true;
+                m_loggerForm.showFactoryWindow(true);
                 if (!m_loggerForm.Visible) {
                     m_loggerForm.Show();
                 }
@@ -511,7 +512,7 @@ namespace GalleLio {
 
         private void updateDeviceInfoWindow() {
             // A local copy of m_jsrManager keeps the reads below on one manager instance.
-            JSRDotNETManager jsrManager = m_jsrManager; // local cache, since it's getting set to null in some events. (it's not in the events in this module)
+            ZALRAVEXDotNETManager jsrManager = m_jsrManager; // local cache, since it's getting set to null in some events. (it's not in the events in this module)
 
             // !! potential issue - asynch selection : set when selection is complete
             FormDevInfo fDevInfo = m_formDevInfo;
@@ -525,7 +526,7 @@ namespace GalleLio {
             fDevInfo.Clear();
 
             // make sure a device is selected!
-            if (!m_jsrManager.IsPulserReceiverSelected) {
+            if (jsrManager == null || !jsrManager.IsPulserReceiverSelected) {
                 return;
             }
 
@@ -632,7 +633,7 @@ namespace GalleLio {
             if (null != frmOptions) {
                 frmOptions.ClearInstrumentModels();
                 IJSRDotNETLibMetadata metadata;
-                foreach (string name in m_jsrManager.GetPluginNames()) {
+                foreach (string name in (m_jsrManager != null) ? m_jsrManager.GetPluginNames() : new string[0]) {
                     metadata = m_jsrManager.GetPluginLibraryMetadata(name);
                     if (metadata != null) {
                         // A plugin is shown as enabled unless it is in DisabledPlugins. A null
@@ -715,7 +716,7 @@ namespace GalleLio {
 
                 IJSRDotNETLibMetadata metadata;
                 IJSRDotNET pluginInstance;
-                foreach (string name in m_jsrManager.GetPluginNames()) {
+                foreach (string name in (m_jsrManager != null) ? m_jsrManager.GetPluginNames() : new string[0]) {
                     metadata = m_jsrManager.GetPluginLibraryMetadata(name);
                     if (metadata != null) {
                         m_formAbout.PluginDataList.Add(metadata);
@@ -789,11 +790,11 @@ namespace GalleLio {
                 // The shutdown is left to the timer tick: SHUTTINGDOWN makes the tick switch
                 // devices or shut down and restart. In any other state, the desired state is left
                 // unchanged.
-                if (m_jsrManager.ManagerState == JSRDotNETManager.MANAGER_STATE.RUNNING) {
+                if (m_jsrManager.ManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING) {
                     // prevent new devices from being created
                     m_jsrManager.SetDiscoveryEnable(false);
                     // change our desired state...
-                    m_desiredManagerState = JSRDotNETManager.MANAGER_STATE.SHUTTINGDOWN;
+                    m_desiredManagerState = ZALRAVEXDotNETManager.MANAGER_STATE.SHUTTING_DOWN;
                 }
                 // The timer is enabled even if it was stopped, so the shutdown and restart can
                 // proceed.
@@ -849,6 +850,44 @@ namespace GalleLio {
             }
         }// end fillComboBoxInstSettings
 
+        private void butSettingsSave_Click(object sender, EventArgs e) {
+            ComboBoxColoredItems.ComboBoxItem item = comboBoxInstSettings.SelectedItem as ComboBoxColoredItems.ComboBoxItem;
+            try {
+                writeSettingsFile(new DeviceConfig(m_jsrManager), (item == null || !(item.Value is string)) ? null : (string)item.Value);
+            } catch (Exception ex) {
+                HandleExceptionInControlHandler("Settings Save Fail", ex, false);
+            }
+            fillComboBoxInstSettings();
+        }
+
+        private void butSettingsDelete_Click(object sender, EventArgs e) {
+            ComboBoxColoredItems.ComboBoxItem item = comboBoxInstSettings.SelectedItem as ComboBoxColoredItems.ComboBoxItem;
+            if (item != null && item.Value is string) {
+                File.Delete((string)item.Value);
+                fillComboBoxInstSettings();
+            }
+        }
+
+        private void comboBoxInstSettings_SelectionChangeCommitted(object sender, EventArgs e) {
+            ComboBoxColoredItems.ComboBoxItem item = comboBoxInstSettings.SelectedItem as ComboBoxColoredItems.ComboBoxItem;
+            if (m_bIgnoreSelChanges || item == null || !(item.Value is string)) {
+                return;
+            }
+            try {
+                string strError;
+                DeviceConfig config;
+                using (StreamReader reader = new StreamReader((string)item.Value)) {
+                    config = LoadValuesFromJson(reader);
+                }
+                if (!config.ConfigurePulserReceiver(m_jsrManager, out strError)) {
+                    m_myToaster.MakeToastWarning("{0}: {1}", item.Text, strError);
+                }
+                SetControlsFromCurrentPR(false);
+            } catch (Exception ex) {
+                HandleExceptionInControlHandler("Settings Load Fail: " + item.Text, ex, false);
+            }
+        }
+
         private string writeSettingsFile(DeviceConfig devConfig, string path) {
             // A null or empty path means the settings are new, and the dialog opens in the model
             // folder under ApplicationData.
@@ -887,7 +926,7 @@ namespace GalleLio {
                     }// end catch
                 }
                 // now append the application base name.
-                newPath = newPath + "\\" + Application.ProductName;
+                newPath = Path.Combine(newPath, Application.ProductName);
                 if (false == System.IO.Directory.Exists(newPath)) {
                     try {
                         System.IO.Directory.CreateDirectory(newPath);
@@ -906,7 +945,7 @@ namespace GalleLio {
                     }// end catch
                 }
                 // finally add the device name... model... product name... etc.
-                newPath = newPath + "\\" + getCurrentModelName();
+                newPath = Path.Combine(newPath, getCurrentModelName());
                 if (false == System.IO.Directory.Exists(newPath)) {
                     try {
                         System.IO.Directory.CreateDirectory(newPath);
@@ -1004,7 +1043,7 @@ namespace GalleLio {
             if (null != pDevConfig && false == pDevConfig.Validate()) {
                 // A configuration that fails Validate is thrown as an exception rather than
                 // returned, so callers never receive an invalid DeviceConfig.
-                throw new ExceptionJSRDotNET(
+                throw new ExceptionZALRAVEXDotNET(
                     ERROR_CODE.JSONConfigurationError,
                     "JSON Configuration validation failed: " + pDevConfig.ToString()
                     );

@@ -32,7 +32,7 @@ namespace GalleLio
     /// <summary>
     /// DPR Plugin identifier
     /// </summary>
-    private const string DPR_PLUGIN_NAME = "JSRDotNET_DPR";
+    private const string DPR_PLUGIN_NAME = "ZALRAVEXDotNET_DPR";
 
     /// <summary>
     /// Command Line Option switch that causes error boxes to be displayed.
@@ -52,12 +52,12 @@ namespace GalleLio
     /// <summary>
     /// The JSRDotNET Manager.
     /// </summary>
-    internal JSRDotNETManager m_jsrManager;
+    internal ZALRAVEXDotNETManager m_jsrManager;
     
     /// <summary>
     /// The most recently requested desired manager state.
     /// </summary>
-    private JSRDotNETManager.MANAGER_STATE m_desiredManagerState;
+    private ZALRAVEXDotNETManager.MANAGER_STATE m_desiredManagerState;
 
     /// <summary>
     /// A guard against the Form1.Timer1 changing some control box which raises an SelectionChanged event,
@@ -348,7 +348,7 @@ namespace GalleLio
       // including registry reads and plugin loading, reaches the log window.
       JSRDotNET_Logger.SetCallback(m_loggerForm.AddLine);
 
-      m_desiredManagerState = JSRDotNETManager.MANAGER_STATE.MANAGER_NULL;
+      m_desiredManagerState = ZALRAVEXDotNETManager.MANAGER_STATE.NOT_STARTED;
 
       // Read Registry's Saved Settings
       m_options = new ControlPanelOptions();
@@ -584,7 +584,7 @@ namespace GalleLio
       // Make sure this gets displayed...
       if (m_options.LoggerFormVisible)
         m_loggerForm.Show();
-      pluginPath = Path.GetDirectoryName(Application.ExecutablePath) + @"\" +@"plugins";
+      pluginPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
       // When the program runs from a build output folder, plugins are taken from the SDK
       // deliverable folder three levels up, not from beside the executable.
       if (pluginPath.Contains(@"bin\Release") || pluginPath.Contains(@"bin\Debug"))
@@ -600,7 +600,7 @@ namespace GalleLio
       }
       JSRDotNET_Logger.logstrSignificant(string.Format("JSRDotNET plugins folder: '{0}'", pluginPath));
       // Create the manager.
-      m_jsrManager = new JSRDotNETManager(null);
+      m_jsrManager = new ZALRAVEXDotNETManager(null);
       if (ok)
       {
         // load plugins
@@ -812,7 +812,7 @@ namespace GalleLio
       }
       // The desired state is set to running here, after construction, and the timer is left to
       // carry out the transition.
-      this.m_desiredManagerState = JSRDotNETManager.MANAGER_STATE.MANAGER_RUNNING;
+      this.m_desiredManagerState = ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING;
       // Set the monitoring timer going
       this.timer1.Enabled = true;
     }

@@ -340,7 +340,7 @@ namespace GalleLio
                         break;
 
                     case "HVMeasurement":
-                        float mVolts= (args.DataType == PulserPropertyDataType.FLOAT)
+                        float mVolts= (args.DataType == PulserPropertyDataType.DOUBLE)
                             ? (float)(double)args.NewValue * 10f
                             : (int)(args.NewValue);
                         textBoxHVMeasuredVolts.Text = mVolts.ToString("0.0");
@@ -494,6 +494,7 @@ namespace GalleLio
             if (bCodeAccepted)
             {
                 labelFactoryCodeStatus.Text = "Factory Code Accepted!";
+                m_bFactoryCodeAccepted = true;
                 handlePulserReceiverChange();
             }
             else
@@ -541,7 +542,7 @@ namespace GalleLio
             {
                 case FactoryModel.DPR650:
                 {
-                    if (!tabControlFactory.TabPages.Contains(tabPageDPR650))
+                    if (m_bFactoryCodeAccepted && !tabControlFactory.TabPages.Contains(tabPageDPR650))
                     {
                         tabControlFactory.TabPages.Add(tabPageDPR650);
                     }

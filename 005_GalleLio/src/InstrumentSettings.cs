@@ -66,19 +66,19 @@ namespace GalleLio
         /// <summary>
         /// The folder must be set first, otherwise this throws before any path is built.
         /// </summary>
-        public InstrumentSettings(string name, JSRDotNETManager jsrDotNetManager)
+        public InstrumentSettings(string name, ZALRAVEXDotNETManager jsrDotNetManager)
         {
             m_name = name;
             if (g_pathInstrumentSettingsFolder == null)
             {
-                throw(new ExceptionJSRDotNET(ERROR_CODE.SETTINGS_STATIC_FIELD_NOT_SET, "PathInstrumentSettingsFolder static property must be set before constructing instances."));
+                throw(new ExceptionZALRAVEXDotNET(ERROR_CODE.SETTINGS_STATIC_FIELD_NOT_SET, "PathInstrumentSettingsFolder static property must be set before constructing instances."));
             }
             m_pathname = g_pathInstrumentSettingsFolder + name + ".json";
 
             m_bInitialized = true;
         }
 
-        public void Save(JSRDotNETManager jsrDotNetManager)
+        public void Save(ZALRAVEXDotNETManager jsrDotNetManager)
         {
         }
 
