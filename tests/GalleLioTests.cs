@@ -31,9 +31,10 @@ namespace GalleLio.Tests
             return condition();
         }
 
-        /// <summary>The program's own options in the registry; simulation with 2 instruments of 2 pulsers.</summary>
+        /// <summary>The program's own options in the registry, from its defaults; simulation with 2 instruments of 2 pulsers.</summary>
         static void SetOptions(bool simulation)
         {
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\TorvoZo\GalleLio", false);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TorvoZo\GalleLio"))
             {
                 key.SetValue("EnableSimulation", simulation ? 1 : 0, RegistryValueKind.DWord);

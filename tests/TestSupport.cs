@@ -47,12 +47,18 @@ namespace GalleLio.Tests
             return mgr;
         }
 
-        /// <summary>Waits until the condition holds or the time runs out; returns the condition.</summary>
+        /// <summary>
+        /// Waits until the condition holds or the time runs out, pumping the test thread's messages
+        /// meanwhile (under Mono the test thread is the one UI thread); returns the condition.
+        /// </summary>
         public static bool WaitFor(Func<bool> condition, int msec = 10000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(msec);
             while (!condition() && DateTime.Now < end)
-                Thread.Sleep(50);
+            {
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(20);
+            }
             return condition();
         }
     }

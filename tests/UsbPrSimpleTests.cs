@@ -23,23 +23,17 @@ namespace GalleLio.Tests
         private readonly List<Process> m_standIn = new List<Process>();
         private readonly List<EventArgsManagerNotify> m_notes = new List<EventArgsManagerNotify>();
         private ZALRAVEXDotNETManager m_mgr;
-        private Form m_ui;
         private readonly List<Exception> m_uiErrors = new List<Exception>();
 
-        /// <summary>The program's UI thread: a shown form whose message loop runs the library's device scan.</summary>
+        /// <summary>The library's device scan runs on the test thread's messages; errors there are collected.</summary>
         public UsbPrSimpleTests()
         {
-            ManualResetEvent shown = new ManualResetEvent(false);
-            Thread ui = new Thread(() =>
-            {
-                Application.ThreadException += (s, e) => { lock (m_uiErrors) m_uiErrors.Add(e.Exception); };
-                m_ui = new Form();
-                m_ui.Shown += (s, e) => shown.Set();
-                Application.Run(m_ui);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(shown.WaitOne(10000));
+            Application.ThreadException += onUiError;
+        }
+
+        private void onUiError(object sender, ThreadExceptionEventArgs e)
+        {
+            lock (m_uiErrors) m_uiErrors.Add(e.Exception);
         }
 
         private string EepromFile { get { return Path.Combine(m_dir, "usbpr.eeprom"); } }
@@ -88,7 +82,7 @@ namespace GalleLio.Tests
         public void Dispose()
         {
             if (m_mgr != null) m_mgr.Shutdown();
-            m_ui.Invoke(new Action(m_ui.Close));
+            Application.ThreadException -= onUiError;
             Unplug();
             Environment.SetEnvironmentVariable("CYUSB_DEVICES", null);
         }
@@ -120,7 +114,7 @@ namespace GalleLio.Tests
             m_mgr.SetDiscoveryEnable(false);
             int detached = Count(NOTIFY_TYPE.PULSER_RCVR_DETACH);
             Unplug();
-            Thread.Sleep(1000);
+            TestSupport.WaitFor(() => false, 1000);
             Assert.Equal(detached, Count(NOTIFY_TYPE.PULSER_RCVR_DETACH));
             lock (m_uiErrors) Assert.Empty(m_uiErrors);
         }
