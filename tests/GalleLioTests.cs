@@ -149,7 +149,7 @@ namespace GalleLio.Tests
                 ["cbBoxGain"] = () => pr.Gain, ["cbBoxHVSupply"] = () => pr.HVSupply, ["cbBoxDamping"] = () => pr.DampingIndex,
                 ["cbBoxEnergy"] = () => pr.PulseEnergyIndex, ["cbBoxLPFilter"] = () => pr.LowPassFilterIndex,
                 ["cbBoxHPFilter"] = () => pr.HighPassFilterIndex, ["cbBoxRcvrMode"] = () => pr.ReceiverMode,
-                ["cbBoxTrigZ"] = () => pr.TriggerImpedance,
+                ["cbBoxTrigZ"] = () => pr.TriggerImpedance, ["cbBoxTriggerSrc"] = () => pr.TriggerSource,
                 ["cbBoxTriggerPolarity"] = () => pr.TriggerEdgePolarity, ["cbBoxPulserZ"] = () => pr.PulserImpedance,
                 ["cbLEDBlink"] = () => pr.LEDBlinkModeIndex };
             foreach (var c in combos)

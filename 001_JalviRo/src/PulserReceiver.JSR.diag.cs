@@ -2235,8 +2235,8 @@ namespace JalviRo
         {
             get
             {
-                string[] arTwo = { "External", "Internal" };
-                string[] arThree = { "External", "Internal", "Aux" };
+                string[] arTwo = { "Internal", "External" };
+                string[] arThree = { "Internal", "External", "Aux" };
                 if (this.simConfig.Pulser.TriggerSourceSlaveSupported)
                 {
                     return arThree;

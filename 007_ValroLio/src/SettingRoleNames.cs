@@ -283,6 +283,13 @@ namespace ValroLio
                             }
                         default: break;
                     }
+                } else if ("PulserTriggerSource" == settingName) {
+                    switch (role) {
+                        case PulserPropertyRole.INDEX: return "PulserTriggerSourceIndex";
+                        case PulserPropertyRole.INDEXMAX: return "PulserTriggerSourceIndexMax";
+                        case PulserPropertyRole.INDEXVALUES: return "PulserTriggerSourceValueNames";
+                        default: return string.Empty;
+                    }
                 } else if ("TriggerImpedance" == settingName) {
                     switch (role) {
                         case PulserPropertyRole.DIRECT: return "TriggerImpedance";
@@ -422,6 +429,9 @@ namespace ValroLio
                     case "TriggerSourceInternalSupported": return new SettingId("TriggerSource", 0);
                     case "TriggerSourceSlaveSupported": return new SettingId("TriggerSource", 2);
                     case "TriggerSource": return new SettingId("TriggerSource", PulserPropertyRole.DIRECT);
+                    case "PulserTriggerSourceIndex": return new SettingId("PulserTriggerSource", PulserPropertyRole.INDEX);
+                    case "PulserTriggerSourceIndexMax": return new SettingId("PulserTriggerSource", PulserPropertyRole.INDEXMAX);
+                    case "PulserTriggerSourceValueNames": return new SettingId("PulserTriggerSource", PulserPropertyRole.INDEXVALUES);
                     case "TriggerImpedanceSupported": return new SettingId("TriggerImpedance", PulserPropertyRole.DIRECTSUPPORTED);
                     case "TriggerImpedance": return new SettingId("TriggerImpedance", PulserPropertyRole.DIRECT);
                     case "PulserImpedanceSupported": return new SettingId("PulserImpedance", PulserPropertyRole.DIRECTSUPPORTED);
