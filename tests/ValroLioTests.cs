@@ -41,6 +41,30 @@ namespace GalleLio.Tests
         }
 
         [Fact]
+        public void PulserSettings_DescribeTheCurrentPulsersSettingsWithRolesAndUnits()
+        {
+            var notes = new List<EventArgsManagerNotify>();
+            ZALRAVEXDotNETManager mgr = TestSupport.NewManager(notes);
+            mgr.LoadPlugins();
+            mgr.AddManagedPlugin("JalviRoLib");
+            mgr.AddPluginOpenOption("JalviRoLib", "SHOW_SIMULATOR_WINDOWS", "NO");
+            mgr.SetDiscoveryEnable(true);
+            Assert.True(TestSupport.WaitFor(() => { lock (notes) return notes.Any(n => n.NotifyType == NOTIFY_TYPE.DISCOVERY_COMPLETE); }));
+            mgr.SetCurrentPulserReceiver(mgr.GetPulserReceivers()[0]);
+            Assert.True(TestSupport.WaitFor(() => mgr.IsPulserReceiverSelected));
+
+            // As the program asks: the current pulser's settings, described from its attributed properties.
+            Dictionary<string, PulserSettingInfo> settings = mgr.PulserSettings.ToDictionary(p => p.SettingName);
+            Assert.Contains(PulserPropertyRole.DIRECT, settings["Gain"].ListOfRoles);
+            Assert.Contains(PulserPropertyRole.MAX, settings["Gain"].ListOfRoles);
+            Assert.Equal(PROPERTY_UNITS.UNIT_DB, settings["Gain"].Units);
+            Assert.Equal(PROPERTY_UNITS.UNIT_HERTZ, settings["PulseRepetitionFrequency"].Units);
+            Assert.Equal(PulserPropertyRole.INDEXVALUES, settings["LowPassFilter"].ListOfRoles.First(r => r == PulserPropertyRole.INDEXVALUES));
+            Assert.Equal("GainIndexMax", PulserSettingInfo.MakePropertyName("Gain", PulserPropertyRole.INDEXMAX));
+            mgr.Shutdown();
+        }
+
+        [Fact]
         public void IdStrings_RoundTripAndRefuseMalformed()
         {
             string id = ZALRAVEXDotNETManager.MakeIdString(" DPR500 ", "1234", 1);
