@@ -366,5 +366,28 @@ namespace GalleLio.Tests
             Assert.Contains("Exception in Timer Tick", shown);
             Exit(f);
         }
+
+        [Fact]
+        public void Print_SendsTheWindowThroughThePrintDialogToThePdfQueue()
+        {
+            // The printer is cupsd's default queue on cups-pdf (set up by .ci/run); the PDF lands in its Out folder.
+            const string conf = "/etc/cups/cups-pdf.conf";
+            Assert.True(File.Exists(conf) && new System.Drawing.Printing.PrinterSettings().IsValid,
+                "the Print test needs cupsd running with a default cups-pdf queue (see .ci/run)");
+            string dir = (File.ReadLines(conf).LastOrDefault(l => l.StartsWith("Out ")) ?? "Out ${HOME}/PDF").Substring(4).Trim()
+                .Replace("${HOME}", Environment.GetEnvironmentVariable("HOME")).Replace("${USER}", Environment.UserName);
+            Func<string[]> pdfs = () => Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf") : new string[0];
+            string[] before = pdfs();
+            Form1 f = StartWithSimulator();
+            Answer("DialogForm", w => ((Button)w.AcceptButton).PerformClick());
+            Handler(f, "printToolStripMenuItem_Click");
+            string pdf = null;
+            Assert.True(Pump(() => (pdf = pdfs().Except(before).FirstOrDefault()) != null && File.ReadAllText(pdf).TrimEnd().EndsWith("%%EOF"), 30000),
+                "no PDF from the queue in " + dir);
+            string text = File.ReadAllText(pdf);
+            Assert.StartsWith("%PDF", text);
+            Assert.Contains("/Subtype/Image", text);
+            Exit(f);
+        }
     }
 }
