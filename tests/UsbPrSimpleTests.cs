@@ -120,6 +120,15 @@ namespace GalleLio.Tests
         }
 
         [Fact]
+        public void PulserPresent_IsAnsweredByName_AsTheProgramPollsIt()
+        {
+            Plug();
+            StartAndSelect();
+            Assert.True(m_mgr.IsPulserSettingSupported("IsPulserPresent"));
+            Assert.True((bool)m_mgr.GetPulserPropertyValue("IsPulserPresent"));
+        }
+
+        [Fact]
         public void Initialise_BlankOrDamagedEepromGivesDefaults_AndSafeStartIsWritten()
         {
             Plug();

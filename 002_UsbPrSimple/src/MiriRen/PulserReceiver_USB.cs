@@ -203,6 +203,7 @@ namespace MiriRen
 
                 case "HVSupplyEnableSupported": oValue = HVSupplyEnableSupported; break;
                 case "HVSupplyEnable": oValue = HVSupplyEnable; break;
+                case "IsPulserPresent": oValue = IsPulserPresent; break;
 
 
 
