@@ -149,6 +149,23 @@ namespace GalleLio.Tests
         }
 
         [Fact]
+        public void ProgramRefresh_ReadsPulserModelByNameAndTriggerSourceNamesFromTheDescription()
+        {
+            using (Board board = new Board("PVR01", "--json " + ShippedDescription))
+            {
+                ZALRAVEXDotNETManager mgr = Start(null);
+                try
+                {
+                    IPulserReceiver pr = WaitForBoard(mgr, board);
+                    Assert.True(pr.IsPulserSettingSupported("PulserModelName"));
+                    Assert.True(string.IsNullOrEmpty((string)pr.GetPulserPropertyValue("PulserModel")));
+                    Assert.Equal(new[] { "Internal", "External" }, pr.PulserTriggerSourceValueNames);
+                }
+                finally { mgr.Shutdown(); }
+            }
+        }
+
+        [Fact]
         public void SerialAndEepromSize_ComeFromTheBoard()
         {
             using (Board board = new Board("PVQ01", "--eeprom 2048 --json " + ShippedDescription))

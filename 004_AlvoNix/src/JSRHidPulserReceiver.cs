@@ -139,13 +139,19 @@ namespace AlvoNix
         }
 
         /// <summary>
-        /// The board is gone: its handle is closed.
+        /// Names the program reads as strings: pulser presence, and the pulser model by its key
+        /// "PulserModel", which is the PulserModelName setting.
         /// </summary>
         protected override SettingRoleNames.SettingId getCustomPulserPropertyValue(string strProp)
         {
+            if (strProp == PRPropertyNames.PulserModelName)
+                return new SettingRoleNames.SettingId(PROP_NAMES.PULSERMODELNAME, PulserPropertyRole.DIRECT);
             return (strProp == PROP_NAMES.ISPULSERPRESENT) ? new SettingRoleNames.SettingId(strProp, PulserPropertyRole.DIRECT) : base.getCustomPulserPropertyValue(strProp);
         }
 
+        /// <summary>
+        /// The board is gone: its handle is closed.
+        /// </summary>
         protected override void instrumentForceDetach()
         {
             m_usbDevice.close();
