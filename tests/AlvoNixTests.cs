@@ -24,10 +24,8 @@ namespace GalleLio.Tests
                 string dir = TestSupport.NewTempDir();
                 Host = Path.Combine(dir, "pv.host");
                 Serial = serial;
-                m_procs.Add(Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={Host} pty,raw,echo=0,link={dir}/pv.dev") { UseShellExecute = false }));
-                Assert.True(TestSupport.WaitFor(() => File.Exists(Host) && File.Exists(dir + "/pv.dev"), 5000));
-                string devices = Path.Combine(TestSupport.RepoRoot, "stubs", "Devices", "bin", "Debug", "net48", "Devices.exe");
-                m_procs.Add(Process.Start(new ProcessStartInfo("mono", $"{devices} PureView {dir}/pv.dev --serial {serial} {options}") { UseShellExecute = false }));
+                m_procs.Add(TestSupport.PtyPair(Host, dir + "/pv.dev"));
+                m_procs.Add(Process.Start(new ProcessStartInfo("mono", $"{TestSupport.DevicesExe} PureView {dir}/pv.dev --serial {serial} {options}") { UseShellExecute = false }));
                 Plug(true);
             }
 

@@ -26,9 +26,7 @@ namespace GalleLio.Tests
         /// <summary>Runs the form's message loop (its timers and posted calls) until the condition holds.</summary>
         static bool Pump(Func<bool> condition, int msec = 20000)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(msec);
-            while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
-            return condition();
+            return TestSupport.WaitFor(condition, msec);
         }
 
         /// <summary>The program's own options in the registry, from its defaults; simulation with 2 instruments of 2 pulsers.</summary>

@@ -135,14 +135,6 @@ namespace GalleLio.Tests
             Assert.True(TestSupport.WaitFor(() => System.Diagnostics.Process.GetCurrentProcess().Threads.Count <= threadsBefore + 1));
         }
 
-        /// <summary>Runs the message loop of this thread, the simulator windows' UI thread, until the condition holds.</summary>
-        private static bool Pump(Func<bool> condition)
-        {
-            DateTime end = DateTime.Now.AddSeconds(10);
-            while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
-            return condition();
-        }
-
         private static string GridValue(Form form, string setting)
         {
             return ((DataGridView)form.Controls.Find("gridProperties", true)[0]).Rows.Cast<DataGridViewRow>()
@@ -191,11 +183,11 @@ namespace GalleLio.Tests
 
             // Attached, the host's changes show in the window.
             Call(win, "mnuItemAttach_Click", win, EventArgs.Empty);
-            Assert.True(Pump(() => Count(notes, NOTIFY_TYPE.PULSER_RCVR_DISCOVERED) == 2));
+            Assert.True(TestSupport.WaitFor(() => Count(notes, NOTIFY_TYPE.PULSER_RCVR_DISCOVERED) == 2));
             mgr.SetCurrentPulserReceiver("SIM", "00", 0);
             Assert.Equal(222.0, mgr.HVSupply);
             mgr.Gain = 20;
-            Assert.True(Pump(() => GridValue(win, "Gain") == "20.00"));
+            Assert.True(TestSupport.WaitFor(() => GridValue(win, "Gain") == "20.00"));
 
             // The saved file loads back as a device model.
             Assert.True((bool)Call(win, "LoadInstrument", saved));
@@ -204,7 +196,7 @@ namespace GalleLio.Tests
             using (RegistryKey company = Registry.CurrentUser.OpenSubKey("Software\\" + key("CU_COMPANY_KEY"), true))
                 company.DeleteSubKeyTree(key("CU_PRODUCT_KEY"));
             mgr.Shutdown();
-            Assert.True(Pump(() => !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "FormPulserReceiver")));
+            Assert.True(TestSupport.WaitFor(() => !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "FormPulserReceiver")));
             Environment.SetEnvironmentVariable("HOME", home);
         }
     }

@@ -22,10 +22,8 @@ namespace GalleLio.Tests
             {
                 string dir = TestSupport.NewTempDir();
                 string host = Path.Combine(dir, "dpr650.host"), dev = Path.Combine(dir, "dpr650.dev");
-                m_socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={host} pty,raw,echo=0,link={dev}") { UseShellExecute = false });
-                Assert.True(TestSupport.WaitFor(() => File.Exists(host) && File.Exists(dev), 5000));
-                string exe = Path.Combine(TestSupport.RepoRoot, "stubs", "Devices", "bin", "Debug", "net48", "Devices.exe");
-                m_device = Process.Start(new ProcessStartInfo("mono", $"{exe} Dpr650 {dev} {(dual ? "dual" : "single")} {serial}")
+                m_socat = TestSupport.PtyPair(host, dev);
+                m_device = Process.Start(new ProcessStartInfo("mono", $"{TestSupport.DevicesExe} Dpr650 {dev} {(dual ? "dual" : "single")} {serial}")
                 { UseShellExecute = false, RedirectStandardInput = true });
                 Environment.SetEnvironmentVariable("SIMPLEHID_DEVICES", $"{host}|2301|7882|{serial}|DPR650");
             }

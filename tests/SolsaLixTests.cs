@@ -31,17 +31,12 @@ namespace GalleLio.Tests
                 Port = "/dev/ttyUSB" + n;
                 EmptyPort = "/dev/ttyUSB" + (n + 1);
                 foreach (string name in new[] { "dpr", "empty" })
-                {
-                    m_procs.Add(Process.Start(new ProcessStartInfo("socat",
-                        $"pty,raw,echo=0,link={dir}/{name}.host pty,raw,echo=0,link={dir}/{name}.dev") { UseShellExecute = false }));
-                    Assert.True(TestSupport.WaitFor(() => File.Exists($"{dir}/{name}.host") && File.Exists($"{dir}/{name}.dev"), 5000));
-                }
+                    m_procs.Add(TestSupport.PtyPair($"{dir}/{name}.host", $"{dir}/{name}.dev"));
                 HostPty = Shell($"readlink -f {dir}/dpr.host");
                 Link(HostPty, Port);
                 Link(Shell($"readlink -f {dir}/empty.host"), EmptyPort);
                 PulserFile = $"{dir}/dpr.nopulser";
-                string exe = Path.Combine(TestSupport.RepoRoot, "stubs", "Devices", "bin", "Debug", "net48", "Devices.exe");
-                Process dev = Process.Start(new ProcessStartInfo("mono", $"{exe} Dpr {dir}/dpr.dev {PulserFile}")
+                Process dev = Process.Start(new ProcessStartInfo("mono", $"{TestSupport.DevicesExe} Dpr {dir}/dpr.dev {PulserFile}")
                 { UseShellExecute = false, RedirectStandardOutput = true });
                 dev.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_sets) m_sets.Add(e.Data); };
                 dev.BeginOutputReadLine();

@@ -37,6 +37,21 @@ namespace GalleLio.Tests
             return dir;
         }
 
+        /// <summary>The stand-in instruments' program (stubs/Devices).</summary>
+        public static string DevicesExe
+        {
+            get { return Path.Combine(RepoRoot, "stubs", "Devices", "bin", "Debug", "net48", "Devices.exe"); }
+        }
+
+        /// <summary>Starts socat with a pty pair linked at host and dev, as stubs/start-devices.sh does, and waits for both links.</summary>
+        public static System.Diagnostics.Process PtyPair(string host, string dev)
+        {
+            System.Diagnostics.Process socat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("socat",
+                $"pty,raw,echo=0,link={host} pty,raw,echo=0,link={dev}") { UseShellExecute = false });
+            Assert.True(WaitFor(() => File.Exists(host) && File.Exists(dev), 5000));
+            return socat;
+        }
+
         /// <summary>A manager on the real plugins folder, as the program starts it; notifications are collected.</summary>
         public static ZALRAVEXDotNETManager NewManager(List<EventArgsManagerNotify> notes)
         {

@@ -42,10 +42,8 @@ namespace GalleLio.Tests
         private void Plug()
         {
             string host = Path.Combine(m_dir, "usbpr.host"), dev = Path.Combine(m_dir, "usbpr.dev");
-            m_standIn.Add(Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + host + " pty,raw,echo=0,link=" + dev) { UseShellExecute = false }));
-            Assert.True(TestSupport.WaitFor(() => File.Exists(host) && File.Exists(dev), 5000));
-            string exe = Path.Combine(TestSupport.RepoRoot, "stubs", "Devices", "bin", "Debug", "net48", "Devices.exe");
-            m_standIn.Add(Process.Start(new ProcessStartInfo("mono", exe + " UsbPulser " + dev + " " + EepromFile) { UseShellExecute = false }));
+            m_standIn.Add(TestSupport.PtyPair(host, dev));
+            m_standIn.Add(Process.Start(new ProcessStartInfo("mono", TestSupport.DevicesExe + " UsbPulser " + dev + " " + EepromFile) { UseShellExecute = false }));
             Environment.SetEnvironmentVariable("CYUSB_DEVICES", host + "|2301|0100|" + SERIAL);
         }
 

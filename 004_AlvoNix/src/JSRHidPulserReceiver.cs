@@ -64,7 +64,8 @@ namespace AlvoNix
                 check(lib.do_Query_transaction(usbDevice.HidDevice, USBPACKET.PACKETSUBTYPE_GET_EEPROM_SIZE, 0, out m_eepromSize, out reply), "EEPROM size");
                 string text, message;
                 int errCode;
-                if (!new EEPromRemoteString(0, 32, (int)m_eepromSize / 32 - 1, new EEPromIO(this)).readStringFromEEProm(out text, out errCode, out message))
+                EEPromIO io = new EEPromIO(this);
+                if (!new EEPromRemoteString(0, 32, io.getMaxBlockNum(), io).readStringFromEEProm(out text, out errCode, out message))
                 {
                     JSRDotNET_Logger.logstrSignificant("{0}: {1}", id, message);
                     if (lib.AllowHardcodedJson)
@@ -168,13 +169,20 @@ namespace AlvoNix
             return (name.Length > 0) ? name : settingName + SettingRoleNames.Get(role);
         }
 
-        private Type roleType(string settingName, PulserPropertyRole role, int idx)
+        /// <summary>The type of each role's property, found by reflection once per role.</summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Type> s_roleTypes =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, Type>();
+
+        private static Type roleType(string settingName, PulserPropertyRole role, int idx)
         {
-            foreach (System.Reflection.PropertyInfo property in GetType().GetProperties())
-                foreach (PulserSettingAttribute attr in Attribute.GetCustomAttributes(property, typeof(PulserSettingAttribute), true))
-                    if (attr.SettingName == settingName && attr.Role == role && attr.IndexValue == idx)
-                        return property.PropertyType;
-            return typeof(object);
+            return s_roleTypes.GetOrAdd(settingName + "|" + role + "|" + idx, key =>
+            {
+                foreach (System.Reflection.PropertyInfo property in typeof(JSRHidPulserReceiver).GetProperties())
+                    foreach (PulserSettingAttribute attr in Attribute.GetCustomAttributes(property, typeof(PulserSettingAttribute), true))
+                        if (attr.SettingName == settingName && attr.Role == role && attr.IndexValue == idx)
+                            return property.PropertyType;
+                return typeof(object);
+            });
         }
 
         private uint transact(byte propId, bool readOnly, uint value)
