@@ -255,16 +255,38 @@ namespace GalleLio.Tests
         }
 
         [Fact]
-        public void Shutdown_StopsDiscoveryAndClosesTheDevice()
+        public void SavedSettings_AppliedToTheBoard_RestoreTheSavedGain()
+        {
+            using (Board board = new Board("PVG01", "--json " + ShippedDescription))
+            {
+                ZALRAVEXDotNETManager mgr = Start(null);
+                try
+                {
+                    IPulserReceiver pr = WaitForBoard(mgr, board);
+                    mgr.SetCurrentPulserReceiver(pr.Id);
+                    mgr.Gain = 40;
+                    TestSupport.SaveChangeAndApply(mgr, () => mgr.Gain = 10);
+                    Assert.Equal(40.0, mgr.Gain);
+                }
+                finally { mgr.Shutdown(); }
+            }
+        }
+
+        [Fact]
+        public void Shutdown_DetachesThePulserStopsDiscoveryAndClosesTheDevice()
         {
             using (Board board = new Board("PVX01", "--json " + ShippedDescription))
             {
                 int threadsBefore = Process.GetCurrentProcess().Threads.Count;
                 ZALRAVEXDotNETManager mgr = Start(null);
                 IJSRDotNET lib = mgr.GetPluginLibraryInstance(Plugin);
-                Assert.NotNull(WaitForBoard(mgr, board));
+                IPulserReceiver pr = WaitForBoard(mgr, board);
                 Assert.Equal(1, board.OpenHandles());
+                // As the program does: its status-change criteria, then a setting written.
+                pr.StatusChangePropertyCriteria = new PropertyChangeEventCriteria(new[] { "HVSupplyIndex" });
+                pr.HVSupplyIndex = 1;
                 mgr.Shutdown();
+                Assert.Equal(PulserReceiverState.DETACHED, pr.State);
                 Assert.Equal(0, board.OpenHandles());
                 Assert.Empty(lib.InstrumentIdentities);
                 Assert.True(TestSupport.WaitFor(() => Process.GetCurrentProcess().Threads.Count <= threadsBefore + 1));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using ValroLio;
 using Xunit;
@@ -60,6 +61,26 @@ namespace GalleLio.Tests
             if (notes != null)
                 mgr.NotifyEventHandler += (s, e) => { lock (notes) notes.Add(e); };
             return mgr;
+        }
+
+        /// <summary>
+        /// The program's saved-settings round trip on the manager's current pulser: its settings are
+        /// saved as Form1 saves them, change runs, then the file is read and applied as Form1 applies it.
+        /// </summary>
+        public static void SaveChangeAndApply(ZALRAVEXDotNETManager mgr, Action change)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            string file = Path.Combine(NewTempDir(), "saved.json");
+            using (Form1 form = new Form1())
+            {
+                object config = Activator.CreateInstance(typeof(Form1).Assembly.GetType("GalleLio.DeviceConfig"), mgr);
+                typeof(Form1).GetMethod("SaveValuesToJson", any).Invoke(form, new object[] { config, file });
+                change();
+                using (StreamReader reader = new StreamReader(file))
+                    config = typeof(Form1).GetMethod("LoadValuesFromJson", any).Invoke(form, new object[] { reader });
+                object[] args = { mgr, null };
+                Assert.True((bool)config.GetType().GetMethod("ConfigurePulserReceiver").Invoke(config, args), (string)args[1]);
+            }
         }
 
         /// <summary>

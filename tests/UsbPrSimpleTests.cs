@@ -127,6 +127,16 @@ namespace GalleLio.Tests
         }
 
         [Fact]
+        public void SavedSettings_AreAppliedWithTheirOneHVSupplyEntry()
+        {
+            Plug();
+            StartAndSelect();
+            m_mgr.Gain = 20;
+            TestSupport.SaveChangeAndApply(m_mgr, () => m_mgr.Gain = 5);
+            Assert.Equal(20.0, m_mgr.Gain);
+        }
+
+        [Fact]
         public void Initialise_BlankOrDamagedEepromGivesDefaults_AndSafeStartIsWritten()
         {
             Plug();

@@ -1225,6 +1225,15 @@ namespace AlvoNix
             this.close();
             lock (m_instruments)
             {
+                 // Each pulser is detached, as when its board goes missing, which ends its event
+                 // thread.
+                 foreach (UsbHidDevice device in m_instruments)
+                 {
+                     foreach (JSRHidPulserReceiver pr in device.ListOfPulserReceivers)
+                     {
+                         pr.ForceDetach();
+                     }
+                 }
                  m_instruments.ForEach(device => device.close());
                  m_instruments.Clear();
 

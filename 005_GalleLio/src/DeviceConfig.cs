@@ -660,6 +660,9 @@ namespace GalleLio
                     {
                         GainIndexValues[i] = GainMin + (GainStepSize * i);
                     }
+                    // The saved index may belong to no table (a device without its own gain
+                    // index saves 0), so the index is taken from the saved Gain.
+                    GainIndex = FindClosestIndex(Gain, GainIndexValues);
                 }
 
                 if (GainIndexSupported && (GainIndexValues != null) && (GainIndexValues.Length > 0))

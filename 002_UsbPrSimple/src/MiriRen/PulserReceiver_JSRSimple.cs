@@ -705,6 +705,16 @@ IsFactoryProperty = false)]
                 return dvals;
             }
         }
+        public override int HVSupplyIndex
+        {
+            set
+            {
+                // HVSupplyValues holds only the present voltage, so, as with HVSupply, nothing is
+                // written to the device.
+                this.SelectMe();
+                this.sendStatusChange("HVSupplyIndex");
+            }
+        }
 
         
         public override double HVSupply
