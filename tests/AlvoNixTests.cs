@@ -149,14 +149,14 @@ namespace GalleLio.Tests
         [Fact]
         public void ProgramRefresh_ReadsPulserModelByNameAndTriggerSourceNamesFromTheDescription()
         {
-            using (Board board = new Board("PVR01", "--json " + ShippedDescription))
+            using (Board board = new Board("PVR01", "--json " + DescriptionFile("{ \"PulserModelName\": \"PV-R\", \"PulserTriggerSourceValueNames\": [\"Internal\", \"External\"] }")))
             {
                 ZALRAVEXDotNETManager mgr = Start(null);
                 try
                 {
                     IPulserReceiver pr = WaitForBoard(mgr, board);
                     Assert.True(pr.IsPulserSettingSupported("PulserModelName"));
-                    Assert.True(string.IsNullOrEmpty((string)pr.GetPulserPropertyValue("PulserModel")));
+                    Assert.Equal("PV-R", pr.GetPulserPropertyValue("PulserModel"));
                     Assert.Equal(new[] { "Internal", "External" }, pr.PulserTriggerSourceValueNames);
                 }
                 finally { mgr.Shutdown(); }

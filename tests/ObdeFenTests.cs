@@ -199,8 +199,8 @@ namespace GalleLio.Tests
                     pr.SetPulserPropertyValue("FactoryCode", challenge);
                     Assert.False((bool)pr.GetPulserPropertyValue("FactoryModeEnabled"));
                     Assert.NotEqual(challenge, pr.GetPulserPropertyValue("FactoryCode"));
-                    Assert.Throws<ExceptionZALRAVEXDotNET>(() => pr.SetPulserPropertyValue("CalModeEnable", 1));
-                    Assert.Throws<ExceptionZALRAVEXDotNET>(() => pr.SetPulserPropertyValue("RcvrHVDac", 100));
+                    Assert.Equal(ERROR_CODE.JSR_INVALID_VALUE_ERROR, Assert.Throws<ExceptionZALRAVEXDotNET>(() => pr.SetPulserPropertyValue("CalModeEnable", 1)).ErrorCode);
+                    Assert.Equal(ERROR_CODE.ERR_NOT_APPLICABLE, Assert.Throws<ExceptionZALRAVEXDotNET>(() => pr.SetPulserPropertyValue("RcvrHVDac", 100)).ErrorCode);
                 }
             }
             finally

@@ -30,6 +30,7 @@ namespace GalleLio.Tests
             mgr.PluginPath = TestSupport.NewTempDir();
             mgr.LoadPlugins(null);
             Assert.Empty(mgr.GetPluginNames());
+            Assert.Equal(ZALRAVEXDotNETManager.MANAGER_STATE.PLUGINS_LOADED, mgr.ManagerState);
             mgr.Shutdown();
 
             ZALRAVEXDotNETManager mgr2 = new ZALRAVEXDotNETManager(null);
@@ -59,7 +60,7 @@ namespace GalleLio.Tests
             Assert.Contains(PulserPropertyRole.MAX, settings["Gain"].ListOfRoles);
             Assert.Equal(PROPERTY_UNITS.UNIT_DB, settings["Gain"].Units);
             Assert.Equal(PROPERTY_UNITS.UNIT_HERTZ, settings["PulseRepetitionFrequency"].Units);
-            Assert.Equal(PulserPropertyRole.INDEXVALUES, settings["LowPassFilter"].ListOfRoles.First(r => r == PulserPropertyRole.INDEXVALUES));
+            Assert.Contains(PulserPropertyRole.INDEXVALUES, settings["LowPassFilter"].ListOfRoles);
             Assert.Equal("GainIndexMax", PulserSettingInfo.MakePropertyName("Gain", PulserPropertyRole.INDEXMAX));
             mgr.Shutdown();
         }

@@ -12,10 +12,19 @@ namespace ObdeFen
     public class RCVRSTATE
     {
         public const int NBYTES = 13;
-        public int rcvr_Atten_1_Data, rcvr_Atten_2_Data, rcvr_Atten_3_Data, rcvr_Atten_4_Data;
-        public int rcvr_HV_LoByte, rcvr_HV_HiByte;
+        public int rcvr_Atten_1_Data;
+        public int rcvr_Atten_2_Data;
+        public int rcvr_Atten_3_Data;
+        public int rcvr_Atten_4_Data;
+        public int rcvr_HV_LoByte;
+        public int rcvr_HV_HiByte;
         public uint rcvr_Trig_Active;
-        public int rcvr_RP_Present, rcvr_Error_Flags, hv_enabled, hv_LoByte, hv_HiByte, led_blink;
+        public int rcvr_RP_Present;
+        public int rcvr_Error_Flags;
+        public int hv_enabled;
+        public int hv_LoByte;
+        public int hv_HiByte;
+        public int led_blink;
 
         public void fromBytes(byte[] payload)
         {
@@ -36,21 +45,40 @@ namespace ObdeFen
 
         public void CopyFrom(RCVRSTATE other)
         {
-            lock (other) { fromBytes(other.toBytes()); }
+            lock (other)
+            {
+                fromBytes(other.toBytes());
+            }
         }
 
         public byte[] toBytes()
         {
-            return new byte[] { (byte)rcvr_Atten_1_Data, (byte)rcvr_Atten_2_Data, (byte)rcvr_Atten_3_Data, (byte)rcvr_Atten_4_Data,
-                (byte)rcvr_HV_LoByte, (byte)rcvr_HV_HiByte, (byte)rcvr_Trig_Active, (byte)rcvr_RP_Present, (byte)rcvr_Error_Flags,
-                (byte)hv_enabled, (byte)hv_LoByte, (byte)hv_HiByte, (byte)led_blink };
+            byte[] ret = new byte[NBYTES];
+            ret[0] = (byte)rcvr_Atten_1_Data;
+            ret[1] = (byte)rcvr_Atten_2_Data;
+            ret[2] = (byte)rcvr_Atten_3_Data;
+            ret[3] = (byte)rcvr_Atten_4_Data;
+            ret[4] = (byte)rcvr_HV_LoByte;
+            ret[5] = (byte)rcvr_HV_HiByte;
+            ret[6] = (byte)rcvr_Trig_Active;
+            ret[7] = (byte)rcvr_RP_Present;
+            ret[8] = (byte)rcvr_Error_Flags;
+            ret[9] = (byte)hv_enabled;
+            ret[10] = (byte)hv_LoByte;
+            ret[11] = (byte)hv_HiByte;
+            ret[12] = (byte)led_blink;
+            return ret;
         }
     }
 
-    /// <summary>Link transfer statistics (command 0x14): three 16-bit little-endian counts from an offset.</summary>
+    /// <summary>
+    /// Link transfer statistics (command 0x14): three 16-bit little-endian counts from an offset.
+    /// </summary>
     public class XFERSTATS
     {
-        public int nErrors, nPacketsSent, nTimeouts;
+        public int nErrors;
+        public int nPacketsSent;
+        public int nTimeouts;
 
         public void fromBytes(byte[] payload, int offset)
         {
@@ -60,7 +88,9 @@ namespace ObdeFen
         }
     }
 
-    /// <summary>Which of the (one or two) pulser/receivers of a DPR650 an identity names.</summary>
+    /// <summary>
+    /// Which of the (one or two) pulser/receivers of a DPR650 an identity names.
+    /// </summary>
     public enum PulserIndex
     {
         E_PRIMARY = 0,
@@ -69,10 +99,14 @@ namespace ObdeFen
 
     public class DPR650_PulserReceiverIdentity : PulserReceiverIdentity
     {
-        public DPR650_PulserReceiverIdentity(IInstrumentIdentity id, PulserIndex index) : base(id, (int)index) { }
+        public DPR650_PulserReceiverIdentity(IInstrumentIdentity id, PulserIndex index) : base(id, (int)index)
+        {
+        }
     }
 
-    /// <summary>Error while parsing the EEPROM JSON.</summary>
+    /// <summary>
+    /// Error while parsing the EEPROM JSON.
+    /// </summary>
     public class ExceptionJson : Exception
     {
         public MY_ERROR_CODE ErrorCode { get; private set; }

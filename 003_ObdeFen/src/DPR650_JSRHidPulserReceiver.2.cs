@@ -1,6 +1,5 @@
 using System;
 using ValroLio;
-using static ObdeFen.ZALRAVEXDotNET_Dpr650;
 
 namespace ObdeFen
 {
@@ -53,7 +52,7 @@ namespace ObdeFen
       [PulserSetting("TriggerEdgePolarity", PulserPropertyRole.DIRECT)]
       public override TRIGGER_POLARITY TriggerEdgePolarity
       {
-         // The polarity always reads as POSITIVE. The setter only validates the value and never
+         // The polarity always reads as RISING. The setter only validates the value and never
          // writes to the hardware.
          get { return TRIGGER_POLARITY.RISING; }
          set
@@ -79,13 +78,13 @@ namespace ObdeFen
          {
             uint val;
             string strPropName = "PulseRepetitionFrequency";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             txRes = m_parentUsbDevice.do_GetSetInt32_transaction(m_prId.PulserReceiverIndex == 0,
                (byte)BULK_USB_COMMAND.GETSET_PULSER_PULSE_FREQUENCY, true, 0,
                out val, null);
 
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + val.ToString() + " failure: " + txRes.ToString());
@@ -100,7 +99,7 @@ namespace ObdeFen
             uint val = (uint)value;
             uint resval;
             string strPropName = "PulseRepetitionFrequency";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             testNewValueForSetting(strPropName, value);
 
@@ -108,7 +107,7 @@ namespace ObdeFen
                (byte)BULK_USB_COMMAND.GETSET_PULSER_PULSE_FREQUENCY, false, val,
                out resval, null);
 
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + resval.ToString() + " failure: " + txRes.ToString());
@@ -217,13 +216,13 @@ namespace ObdeFen
          {
             uint val;
             string strPropName = "HVSupply";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             // NUM_HV_CAL_VOLTAGES is passed where the other properties pass a BULK_GETSET_COMMAND
             // code.
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, NUM_HV_CAL_VOLTAGES,
                true, 0, out val, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + val.ToString() + " failure: " + txRes.ToString());
@@ -237,13 +236,13 @@ namespace ObdeFen
             uint val = (uint)value;
             uint resval;
             string strPropName = "HVSupply";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             testNewValueForSetting(strPropName, value);
 
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, NUM_HV_CAL_VOLTAGES,
                false, val, out resval, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " val: " + resval.ToString() + " failure: " + txRes.ToString());
@@ -345,11 +344,11 @@ namespace ObdeFen
             if (IsPulserPresent)
             {
                string strPropName = "Damping";
-               TRANSACTIONRESULT txRes;
+               ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
                txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.DAMPING,
                   true, 0, out val, null);
-               if (txRes == TRANSACTIONRESULT.SUCCESS)
+               if (txRes == ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                {
                   JSRDotNET_Logger.logstrSignificant("get " + strPropName + " succeeded.  uint32: " + val);
                }
@@ -365,13 +364,13 @@ namespace ObdeFen
                uint val = (uint)value;
                uint resval;
                string strPropName = "Damping";
-               TRANSACTIONRESULT txRes;
+               ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
                testNewValueForIndexSetting(strPropName, value);
 
                txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.DAMPING,
                   false, val, out resval, null);
-               if (txRes == TRANSACTIONRESULT.SUCCESS)
+               if (txRes == ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                {
                   JSRDotNET_Logger.logstrSignificant("set " + strPropName + " succeeded.  uint32: " + resval);
                   this.sendStatusChange("DampingIndex", DampingIndex, PulserPropertyDataType.INTEGER);
@@ -444,11 +443,11 @@ namespace ObdeFen
             if (IsPulserPresent)
             {
                string strPropName = "PulseEnergy";
-               TRANSACTIONRESULT txRes;
+               ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
                txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.PULSE_ENERGY,
                   true, 0, out val, null);
-               if (txRes == TRANSACTIONRESULT.SUCCESS)
+               if (txRes == ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                {
                   JSRDotNET_Logger.logstrSignificant("get " + strPropName + " succeeded.  uint32: " + val);
                }
@@ -478,7 +477,7 @@ namespace ObdeFen
                uint val = (uint)value;
                uint resval;
                string strPropName = "PulseEnergy";
-               TRANSACTIONRESULT txRes;
+               ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
                testNewValueForIndexSetting(strPropName, value);
 
@@ -486,7 +485,7 @@ namespace ObdeFen
                   false, val, out resval, null);
                // On a failed transfer the set returns quietly, without throwing, and leaves the
                // cached energy index unchanged.
-               if (txRes != TRANSACTIONRESULT.SUCCESS)
+               if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
                {
                   return;
                }
@@ -546,11 +545,11 @@ namespace ObdeFen
          {
             uint triggerenable;
             string strPropName = "TriggerEnable";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_ENABLE,
                   true, 0, out triggerenable, null);
 
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
@@ -566,13 +565,13 @@ namespace ObdeFen
             uint triggerenable = value ? (uint)1 : (uint)0;
             uint resttriggerenable;
             string strPropName = "TriggerEnable";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             testNewValueForBooleanSetting(strPropName, triggerenable);
 
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_ENABLE,
                   false, triggerenable, out resttriggerenable, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
@@ -608,12 +607,12 @@ namespace ObdeFen
             int triggerindexreturn = 0;
             string strPropName = "PulserTriggerSource";
             TRIGGER_SOURCE triggerstate;
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
             uint devicetriggersrc;
             triggerstate = TRIGGER_SOURCE.SLAVE;
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_SOURCE,
                         true, 0, out devicetriggersrc, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
@@ -656,12 +655,12 @@ namespace ObdeFen
             uint triggerenable = (uint)((2 > value) ? ((uint)1 ^ value) : value);
             uint resttriggerenable;
             string strPropName = "PulserTriggerSource";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
             JSRDotNET_Logger.logstrSignificant("Set: " + strPropName + " value: " + value + ", newValue: " + triggerenable);
 
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_SOURCE,
                   false, triggerenable, out resttriggerenable, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
@@ -714,11 +713,11 @@ namespace ObdeFen
             uint devicetriggersrc;
             string strPropName = "TriggerSource";
             TRIGGER_SOURCE triggerstate;
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
             triggerstate = TRIGGER_SOURCE.SLAVE;
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_SOURCE,
                true, 0, out devicetriggersrc, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
@@ -735,14 +734,14 @@ namespace ObdeFen
             uint devicetriggersrc = (uint)(int)value;
             uint resttriggerenable;
             string strPropName = "TriggerSource";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             // this is deprecated, use PulserTriggerSource instead.
             JSRDotNET_Logger.logException("DPR650 TriggerSource Propery is deprecated.  Please use PulserTriggerSource property instead.");
 
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_SOURCE,
                   false, devicetriggersrc, out resttriggerenable, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
@@ -776,20 +775,20 @@ namespace ObdeFen
             uint stateSetting;
             TRIGGER_IMPEDANCE triggerimpedance = TRIGGER_IMPEDANCE.HIGH_Z;
             string strPropName = "TriggerImpedance";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_IMPEDANCE,
                   true, 0, out stateSetting, null);
 
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());
             }
 
             JSRDotNET_Logger.logstrSignificant("get " + strPropName + " succeeded.  uint32: " + stateSetting);
-            // Only the exact 100K code reads as HIGH. Every other code, including an unexpected
-            // one, reads as LOW.
+            // Only the exact 100K code reads as HIGH_Z. Every other code, including an unexpected
+            // one, reads as LOW_Z.
             if (stateSetting == (uint)BULK_GETSET_COMMAND.TRIGGER_IMP_100K_VALUE)
             {
                triggerimpedance = TRIGGER_IMPEDANCE.HIGH_Z;
@@ -803,17 +802,17 @@ namespace ObdeFen
 
          set
          {
-            // LOW is written as the 50 code. Any other enum value is written as the 100K code.
+            // LOW_Z is written as the 50 code. Any other enum value is written as the 100K code.
             uint newVal = (uint)(value == TRIGGER_IMPEDANCE.LOW_Z ? (byte)BULK_GETSET_COMMAND.TRIGGER_IMP_50_VALUE : (byte)BULK_GETSET_COMMAND.TRIGGER_IMP_100K_VALUE);
             uint returnVal;
             string strPropName = "TriggerImpedance";
-            TRANSACTIONRESULT txRes;
+            ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
             testNewValueForEnumSetting(strPropName, (int)value, 1);
 
             txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, (byte)BULK_GETSET_COMMAND.TRIGGER_IMPEDANCE,
                   false, newVal, out returnVal, null);
-            if (txRes != TRANSACTIONRESULT.SUCCESS)
+            if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.ERROR_PROTOCOL_EXCHANGE,
                   "Error reading " + strPropName + " failure: " + txRes.ToString());

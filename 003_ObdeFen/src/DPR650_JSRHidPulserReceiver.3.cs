@@ -49,7 +49,7 @@ namespace ObdeFen
 
         /// <summary>
         /// Returns whether the pulser is pulsing. 
-        /// 0=No, 1=Yes.
+        /// 0=INACTIVE, 1=ACTIVE.
         /// </summary>
         [PulserSetting("PulserIsPulsing", PulserPropertyRole.DIRECT, IsVolatile = true)]
         public override IS_PULSING PulserIsPulsing
@@ -81,7 +81,7 @@ namespace ObdeFen
             {
                 POWER_LIMIT ret = POWER_LIMIT.UNKNOWN;
 
-                // With HV disabled, droop means nothing, so NOT_RELEVANT is returned and
+                // With HV disabled, droop means nothing, so UNKNOWN is returned and
                 // HVMeasurement is not read.
                 if (m_rcvrState.hv_enabled != 0)
                 {
@@ -89,8 +89,8 @@ namespace ObdeFen
                     // The programmed HV is rebuilt from two bytes, low + high*256. For example,
                     // lo=0x2C and hi=0x01 give 44 + 256 = 300.
                     double programmedHV = m_rcvrState.hv_LoByte + ((m_rcvrState.hv_HiByte) * 256);
-                    // Power limit is ON when the measured HV sags below the programmed HV by at
-                    // least PULSERPOWERLIMIT_DROOPTHRESHOLD. A smaller droop reports OFF.
+                    // OVER_LIMIT is reported when the measured HV sags below the programmed HV by at
+                    // least PULSERPOWERLIMIT_DROOPTHRESHOLD. A smaller droop reports WITHIN_LIMIT.
                     ret = ((programmedHV - actualHV) < PULSERPOWERLIMIT_DROOPTHRESHOLD) ? POWER_LIMIT.WITHIN_LIMIT : POWER_LIMIT.OVER_LIMIT;
                 }
 

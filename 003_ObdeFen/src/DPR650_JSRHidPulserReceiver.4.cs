@@ -740,7 +740,7 @@ namespace ObdeFen
             int rval = 0;
             PulserSettingInfo psi = this.GetPulserSettingInfo(settingName);
             // If the setting name is unknown, 0 flags are returned. The two methods below likewise
-            // fall back to NONE units and an empty string.
+            // fall back to UNIT_NONE and an empty string.
             if (psi != null)
                 rval = psi.AttributeFlags;
             return rval;

@@ -300,7 +300,7 @@ namespace ObdeFen
                     break;
                 case "TriggerImpedance":
                     // When the trigger impedance is not supported, the fixed value
-                    // IMPEDANCE_50_OHMS is reported and the TriggerImpedance property is never
+                    // LOW_Z is reported and the TriggerImpedance property is never
                     // read. Callers therefore always get an enum value back, never null.
                     if (TriggerImpedanceSupported)
                         o = TriggerImpedance;
@@ -315,7 +315,7 @@ namespace ObdeFen
                     break;
                 case "PulserImpedance":
                     // Same pattern as the trigger impedance: when the pulser impedance is
-                    // unsupported, IMPEDANCE_34_OHMS is returned and the PulserImpedance property
+                    // unsupported, LOW_Z is returned and the PulserImpedance property
                     // is never read.
                     if (PulserImpedanceSupported)
                         o = PulserImpedance;
@@ -1071,7 +1071,7 @@ namespace ObdeFen
         public override void ForceDetach()
         {
             // The state is set before subscribers are told, so a handler that queries the state
-            // already sees UNATTACHED.
+            // already sees DETACHED.
             m_State = ValroLio.PulserReceiverState.DETACHED;
             // Tell the StatusChangeEventHandler that we will shortly be ourselves
             // released in the future.

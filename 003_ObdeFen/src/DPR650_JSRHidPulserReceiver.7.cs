@@ -158,7 +158,7 @@ namespace ObdeFen
 								m_eeResultRPJson = readEEPromJsonData(true, out strErrMsg);
 
 								// A content error may go on to the hardcoded-JSON check and
-								// JSON_OK proceeds normally. Any other result is fatal unless
+								// SUCCESS proceeds normally. Any other result is fatal unless
 								// AllowCorruptedEEProm is set, in which case it goes on to the
 								// normal apply path.
 								if ((m_eeResultRPJson != EEPROM_RESULT.EEPROM_CONTENT_ERROR) &&							// not an error where we can proceed

@@ -405,9 +405,9 @@ namespace ObdeFen
                     JSRDotNET_Logger.logstrSignificant(string.Format("!!!!!ERROR: JSON Err on Rcvr. type {0}  msg: {1}", m_eeResultRcvrJson.ToString(), strJsonErrorMsg));
                 }
 
-                // This throws only on results other than GOOD, CONTENT_ERROR and PARSE_FAILURE,
-                // and only when corrupted EEPROM is not allowed; content and parse errors are
-                // handled by the next block instead.
+                // This throws only on results other than SUCCESS, EEPROM_CONTENT_ERROR and
+                // PARSE_FAILURE, and only when corrupted EEPROM is not allowed; content and parse
+                // errors are handled by the next block instead.
                 if ( (EEPROM_RESULT.EEPROM_CONTENT_ERROR != m_eeResultRcvrJson) &&
                      (EEPROM_RESULT.PARSE_FAILURE != m_eeResultRcvrJson) &&
                      (EEPROM_RESULT.SUCCESS != m_eeResultRcvrJson) &&

@@ -104,8 +104,8 @@ namespace ObdeFen
             }
         }
         /// <summary>
-        /// Only INT and ENUM settings are accepted. Only INT settings are range-checked against
-        /// DirectValueMin and DirectValueMax, with both bounds inclusive.
+        /// Only INTEGER and ENUM settings are accepted. Only INTEGER settings are range-checked
+        /// against DirectValueMin and DirectValueMax, with both bounds inclusive.
         /// </summary>
         private void testNewValueForSetting(String settingName, int value)
         {
@@ -185,7 +185,7 @@ namespace ObdeFen
             }
         }
         /// <summary>
-        /// Only the type is checked. Any UInt32 value is accepted for a BOOL setting.
+        /// Only the type is checked. Any UInt32 value is accepted for a BOOLEAN setting.
         /// </summary>
         private void testNewValueForBooleanSetting(String settingName, UInt32 value)
         {

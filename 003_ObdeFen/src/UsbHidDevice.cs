@@ -378,7 +378,7 @@ namespace ObdeFen
 
         /// <summary>
         /// This method builds a second HIDDevice on the stored path and starts the notify thread. A
-        /// failure to open is turned into COULDNT_OPEN_INSTRUMENT with state Error.
+        /// failure to open is turned into COULDNT_OPEN_INSTRUMENT with state ERROR.
         /// </summary>
         void
         open()

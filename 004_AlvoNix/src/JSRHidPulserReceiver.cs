@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 using ValroLio;
 
@@ -18,34 +17,36 @@ namespace AlvoNix
         /// <summary>
         /// The board's property id for each setting role it holds, keyed by the property name.
         /// </summary>
-        private static readonly Dictionary<string, byte> s_propIds = new Dictionary<string, byte>
-        {
-            { "DampingIndex", USBPACKET.PROPID_DAMPING_INDEX },
-            { "Gain", USBPACKET.PROPID_GAIN_VALUE },
-            { "HighPassFilterIndex", USBPACKET.PROPID_HIGHPASSFILTER_INDEX },
-            { "LowPassFilterIndex", USBPACKET.PROPID_LOWPASSFILTER_INDEX },
-            { "HVSupplyIndex", USBPACKET.PROPID_HVSUPPLY_INDEX },
-            { "LEDBlinkModeIndex", USBPACKET.PROPID_LEDBLINKMODE_INDEX },
-            { "PulseEnergyIndex", USBPACKET.PROPID_PULSEENERGY_INDEX },
-            { "PulseRepetitionFrequencyIndex", USBPACKET.PROPID_PULSEREPETITIONFREQUENCY_INDEX },
-            { "PulserImpedance", USBPACKET.PROPID_PULSERIMPEDANCE_INDEX },
-            { "PulserTriggerCount", USBPACKET.PROPID_PULSERTRIGGERCOUNT_VALUE },
-            { "ReceiverMode", USBPACKET.PROPID_RECEIVERMODE_INDEX },
-            { "TriggerEdgePolarity", USBPACKET.PROPID_TRIGGEREDGEPOLARITY_INDEX },
-            { "TriggerImpedance", USBPACKET.PROPID_TRIGGERIMPEDANCE_INDEX },
-            { "TriggerSource", USBPACKET.PROPID_TRIGGERSOURCE_INDEX },
-            { "EnergyPerPulse", USBPACKET.PROPID_ENERGYPERPULSE_VALUE },
-            { "HVSupply", USBPACKET.PROPID_HVSUPPLY_VALUE },
-            { "HVSupplyEnable", USBPACKET.PROPID_HVSUPPLYENABLE_VALUE },
-            { "PulseRepetitionFrequency", USBPACKET.PROPID_PULSEREPETITIONFREQUENCY_VALUE },
-            { "TriggerEnable", USBPACKET.PROPID_TRIGGERENABLE_VALUE },
-            { "PulserIsPulsing", USBPACKET.PROPID_ISPULSING },
-        };
+        private static readonly Dictionary<string, byte> m_propIds = new Dictionary<string, byte>();
 
         private readonly JSRHidLibrary m_lib;
         private readonly UsbHidDevice m_usbDevice;
         private readonly uint m_eepromSize;
         private readonly JObject m_description;
+
+        static JSRHidPulserReceiver()
+        {
+            m_propIds.Add("DampingIndex", USBPACKET.PROPID_DAMPING_INDEX);
+            m_propIds.Add("Gain", USBPACKET.PROPID_GAIN_VALUE);
+            m_propIds.Add("HighPassFilterIndex", USBPACKET.PROPID_HIGHPASSFILTER_INDEX);
+            m_propIds.Add("LowPassFilterIndex", USBPACKET.PROPID_LOWPASSFILTER_INDEX);
+            m_propIds.Add("HVSupplyIndex", USBPACKET.PROPID_HVSUPPLY_INDEX);
+            m_propIds.Add("LEDBlinkModeIndex", USBPACKET.PROPID_LEDBLINKMODE_INDEX);
+            m_propIds.Add("PulseEnergyIndex", USBPACKET.PROPID_PULSEENERGY_INDEX);
+            m_propIds.Add("PulseRepetitionFrequencyIndex", USBPACKET.PROPID_PULSEREPETITIONFREQUENCY_INDEX);
+            m_propIds.Add("PulserImpedance", USBPACKET.PROPID_PULSERIMPEDANCE_INDEX);
+            m_propIds.Add("PulserTriggerCount", USBPACKET.PROPID_PULSERTRIGGERCOUNT_VALUE);
+            m_propIds.Add("ReceiverMode", USBPACKET.PROPID_RECEIVERMODE_INDEX);
+            m_propIds.Add("TriggerEdgePolarity", USBPACKET.PROPID_TRIGGEREDGEPOLARITY_INDEX);
+            m_propIds.Add("TriggerImpedance", USBPACKET.PROPID_TRIGGERIMPEDANCE_INDEX);
+            m_propIds.Add("TriggerSource", USBPACKET.PROPID_TRIGGERSOURCE_INDEX);
+            m_propIds.Add("EnergyPerPulse", USBPACKET.PROPID_ENERGYPERPULSE_VALUE);
+            m_propIds.Add("HVSupply", USBPACKET.PROPID_HVSUPPLY_VALUE);
+            m_propIds.Add("HVSupplyEnable", USBPACKET.PROPID_HVSUPPLYENABLE_VALUE);
+            m_propIds.Add("PulseRepetitionFrequency", USBPACKET.PROPID_PULSEREPETITIONFREQUENCY_VALUE);
+            m_propIds.Add("TriggerEnable", USBPACKET.PROPID_TRIGGERENABLE_VALUE);
+            m_propIds.Add("PulserIsPulsing", USBPACKET.PROPID_ISPULSING);
+        }
 
         /// <summary>
         /// Reads the description from the EEPROM (header at block 0). A board whose EEPROM holds no
@@ -62,10 +63,12 @@ namespace AlvoNix
             {
                 USBPACKET reply;
                 check(lib.do_Query_transaction(usbDevice.HidDevice, USBPACKET.PACKETSUBTYPE_GET_EEPROM_SIZE, 0, out m_eepromSize, out reply), "EEPROM size");
-                string text, message;
+                string text;
+                string message;
                 int errCode;
                 EEPromIO io = new EEPromIO(this);
-                if (!new EEPromRemoteString(0, 32, io.getMaxBlockNum(), io).readStringFromEEProm(out text, out errCode, out message))
+                EEPromRemoteString eepromString = new EEPromRemoteString(0, 32, io.getMaxBlockNum(), io);
+                if (!eepromString.readStringFromEEProm(out text, out errCode, out message))
                 {
                     JSRDotNET_Logger.logstrSignificant("{0}: {1}", id, message);
                     if (lib.AllowHardcodedJson)
@@ -76,10 +79,12 @@ namespace AlvoNix
                         throw new ExceptionZALRAVEXDotNET(ERROR_CODE.EEPROM_CONTENT_ERROR, message);
                 }
                 m_description = JObject.Parse(text);
-                foreach (KeyValuePair<string, byte> hwId in new Dictionary<string, byte> { { "PulserBoardId", USBPACKET.PROPID_PULSERBOARDID }, { "MainBoardId", USBPACKET.PROPID_MAINBOARDID } })
+                string[] hwIdNames = new string[] { "PulserBoardId", "MainBoardId" };
+                byte[] hwIdPropIds = new byte[] { USBPACKET.PROPID_PULSERBOARDID, USBPACKET.PROPID_MAINBOARDID };
+                for (int i = 0; i < hwIdNames.Length; i++)
                 {
-                    if (m_description[hwId.Key] != null && (uint)m_description[hwId.Key] != transact(hwId.Value, true, 0) && !lib.AllowHardwareIdMismatch)
-                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PULSER_RECEIVER_MISMATCH, String.Format("{0}: {1} differs from the EEPROM description", id, hwId.Key));
+                    if (m_description[hwIdNames[i]] != null && (uint)m_description[hwIdNames[i]] != transact(hwIdPropIds[i], true, 0) && !lib.AllowHardwareIdMismatch)
+                        throw new ExceptionZALRAVEXDotNET(ERROR_CODE.PULSER_RECEIVER_MISMATCH, String.Format("{0}: {1} differs from the EEPROM description", id, hwIdNames[i]));
                 }
             }
             catch (Exception)
@@ -94,7 +99,11 @@ namespace AlvoNix
         public override string UnitSerialNum
         {
             get { return (string)getValue(PROP_NAMES.UNITSERIALNUM, PulserPropertyRole.DIRECT); }
-            set { setValue(PROP_NAMES.UNITSERIALNUM, PulserPropertyRole.DIRECT, value); resetPulserInfoCache(); }
+            set
+            {
+                setValue(PROP_NAMES.UNITSERIALNUM, PulserPropertyRole.DIRECT, value);
+                resetPulserInfoCache();
+            }
         }
 
         /// <summary>
@@ -107,9 +116,9 @@ namespace AlvoNix
             string name = propertyName(settingName, role, idx);
             Type type = roleType(settingName, role, Math.Max(idx, 0));
             string serial;
-            if (s_propIds.ContainsKey(name))
+            if (m_propIds.ContainsKey(name))
             {
-                int value = (int)transact(s_propIds[name], true, 0);
+                int value = (int)transact(m_propIds[name], true, 0);
                 return type.IsEnum ? Enum.ToObject(type, value) : Convert.ChangeType(value, type);
             }
             if (name == PROP_NAMES.UNITSERIALNUM || name == PROP_NAMES.INFO)
@@ -124,15 +133,19 @@ namespace AlvoNix
             JToken token = m_description[name];
             if (token != null)
                 return token.ToObject(type);
-            return type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : (type.IsValueType ? Activator.CreateInstance(type) : null);
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsValueType)
+                return Activator.CreateInstance(type);
+            return null;
         }
 
         protected override void instrumentSetValue(string settingName, PulserPropertyRole role, int idx, object value)
         {
             string name = propertyName(settingName, role, idx);
             string serial;
-            if (s_propIds.ContainsKey(name))
-                transact(s_propIds[name], false, Convert.ToUInt32(value));
+            if (m_propIds.ContainsKey(name))
+                transact(m_propIds[name], false, Convert.ToUInt32(value));
             else if (name == PROP_NAMES.UNITSERIALNUM)
                 check(m_lib.do_GetSetString_transaction(m_usbDevice.HidDevice, false, (string)value, out serial), name);
             else
@@ -147,7 +160,9 @@ namespace AlvoNix
         {
             if (strProp == PRPropertyNames.PulserModelName)
                 return new SettingRoleNames.SettingId(PROP_NAMES.PULSERMODELNAME, PulserPropertyRole.DIRECT);
-            return (strProp == PROP_NAMES.ISPULSERPRESENT) ? new SettingRoleNames.SettingId(strProp, PulserPropertyRole.DIRECT) : base.getCustomPulserPropertyValue(strProp);
+            if (strProp == PROP_NAMES.ISPULSERPRESENT)
+                return new SettingRoleNames.SettingId(strProp, PulserPropertyRole.DIRECT);
+            return base.getCustomPulserPropertyValue(strProp);
         }
 
         /// <summary>
@@ -169,20 +184,20 @@ namespace AlvoNix
             return (name.Length > 0) ? name : settingName + SettingRoleNames.Get(role);
         }
 
-        /// <summary>The type of each role's property, found by reflection once per role.</summary>
-        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Type> s_roleTypes =
-            new System.Collections.Concurrent.ConcurrentDictionary<string, Type>();
-
+        /// <summary>
+        /// The type of the property that holds the role, found by reflection; object if none does.
+        /// </summary>
         private static Type roleType(string settingName, PulserPropertyRole role, int idx)
         {
-            return s_roleTypes.GetOrAdd(settingName + "|" + role + "|" + idx, key =>
+            foreach (System.Reflection.PropertyInfo property in typeof(JSRHidPulserReceiver).GetProperties())
             {
-                foreach (System.Reflection.PropertyInfo property in typeof(JSRHidPulserReceiver).GetProperties())
-                    foreach (PulserSettingAttribute attr in Attribute.GetCustomAttributes(property, typeof(PulserSettingAttribute), true))
-                        if (attr.SettingName == settingName && attr.Role == role && attr.IndexValue == idx)
-                            return property.PropertyType;
-                return typeof(object);
-            });
+                foreach (PulserSettingAttribute attr in Attribute.GetCustomAttributes(property, typeof(PulserSettingAttribute), true))
+                {
+                    if (attr.SettingName == settingName && attr.Role == role && attr.IndexValue == idx)
+                        return property.PropertyType;
+                }
+            }
+            return typeof(object);
         }
 
         private uint transact(byte propId, bool readOnly, uint value)
@@ -237,7 +252,9 @@ namespace AlvoNix
 
             public byte[] readBlock(int iBlockNum)
             {
-                return transact("read", iBlockNum, null)._bytes.Take(32).ToArray();
+                byte[] block = new byte[32];
+                Array.Copy(transact("read", iBlockNum, null)._bytes, block, 32);
+                return block;
             }
 
             private USBPACKET transact(string readOrWrite, int iBlockNum, byte[] bytes)

@@ -269,8 +269,8 @@ namespace GalleLio
         {
             IS_PULSING nIsPulsing = IS_PULSING.UNKNOWN;
             bool bChanged = false;
-            // Pulsing is reported only when triggering is enabled and the source is External;
-            // every other combination, including the Internal source, yields Not.
+            // ACTIVE is reported only when triggering is enabled and the source is EXTERNAL;
+            // every other combination, including the INTERNAL source, yields INACTIVE.
             if ((TriggerEnable) && (Pulser.TriggerSource == TRIGGER_SOURCE.EXTERNAL))
             {
                 nIsPulsing = IS_PULSING.ACTIVE;
@@ -285,7 +285,7 @@ namespace GalleLio
             {
                 bChanged = true;
                 PulserIsPulsing = nIsPulsing;
-                // The trigger count rises once per transition into Pulsing, not once per call,
+                // The trigger count rises once per transition into ACTIVE, not once per call,
                 // because this runs only when the state changed.
                 if ((PulserIsPulsing == IS_PULSING.ACTIVE) && (PulserTriggerCountSupported))
                 {
@@ -353,7 +353,7 @@ namespace GalleLio
         {
             POWER_LIMIT ePower = POWER_LIMIT.UNKNOWN;
             bool bChanged = false;
-            // Power limit only applies while pulsing; any other pulsing state reports None.
+            // Power limit only applies while pulsing; any other pulsing state reports UNKNOWN.
             if (PulserIsPulsing == IS_PULSING.ACTIVE)
             {
                 //pulsing

@@ -512,8 +512,8 @@ namespace GalleLio
 
             }
 
-            // Ready counts as the pulser being present and every error state as not present. Other
-            // states change nothing.
+            // READY counts as the pulser being present; ERROR, NO_PULSER and DETACHED as not
+            // present. Other states change nothing.
             switch (args.State)
             {
                 case PulserReceiverState.READY:

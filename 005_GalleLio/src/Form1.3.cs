@@ -903,7 +903,7 @@ namespace GalleLio
         }
 
         /// <summary>
-        /// Shows the pulsing state only for a selected item that has a pulser. NOT_PULSING is
+        /// Shows the pulsing state only for a selected item that has a pulser. INACTIVE is
         /// reported as UNKNOWN, so this path never shows the green light.
         /// </summary>
         private void updatePulsingLED()
@@ -951,8 +951,8 @@ namespace GalleLio
         }
 
         /// <summary>
-        /// For a present pulser, an UNKNOWN status is shown as NO_LIMIT (green). Grey is shown only
-        /// when no pulser is selected or present.
+        /// For a present pulser, an UNKNOWN status is shown as WITHIN_LIMIT (green). Grey is shown
+        /// only when no pulser is selected or present.
         /// </summary>
         private void updatePowerLimitLED()
         {

@@ -76,8 +76,8 @@ namespace GalleLio
                             cbBoxRcvrMode.SelectedIndex = -1;
                             cbBoxRcvrMode.Items.Clear();
                             // Only receiver modes 0 to 2 are probed. A mode is listed only if the
-                            // device reports it as a boundary value; the device's DirectValue is
-                            // selected by its text.
+                            // device reports SPECIFICVALUESUPPORTED for it; the device's
+                            // DirectValue is selected by its text.
                             for (int ireceiverMode = 0; ireceiverMode < 3; ireceiverMode++)
                             {
                                 if (setting.IsRoleSupported(ValroLio.PulserPropertyRole.SPECIFICVALUESUPPORTED, ireceiverMode))

@@ -169,13 +169,13 @@ namespace GalleLio {
                         // The timer is stopped while devices are switched or shut down, so no tick
                         // runs in the middle of this work. It is restarted below.
                         timer1.Stop();
-                        // Switching or shutting down is done only from INITIALIZING or RUNNING. In
-                        // any other state the timer is simply restarted and the work is tried
+                        // Switching or shutting down is done only from PLUGINS_LOADED or RUNNING.
+                        // In any other state the timer is simply restarted and the work is tried
                         // again on a later tick.
                         if (m_jsrManager.ManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING
                             || m_jsrManager.ManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.PLUGINS_LOADED) {
 
-                            // 2015-11-17 - we are trying to shut down, but we're still INITIALIZING or RUNNING, and our options
+                            // 2015-11-17 - we are trying to shut down, but we're still PLUGINS_LOADED or RUNNING, and our options
                             // have changed.
                             JSRDotNET_Logger.logstrSignificant(":Form:TimerTick - new state is SHUTTINGDOWN - turning off discovery");
                             // Discovery is turned off first so that no new devices appear while
@@ -199,7 +199,7 @@ namespace GalleLio {
                                     // The model, serial number and index must all match the
                                     // selected device before it counts as the same pulser.
                                     JSRDotNET_Logger.logstrSignificant(":Form:TimerTick - new state is SHUTTINGDOWN - forcing detach: {0}", m_jsrManager.Id);
-                                    // The desired state stays SHUTTINGDOWN here. Discovery events
+                                    // The desired state stays SHUTTING_DOWN here. Discovery events
                                     // continue the work through handleSelect.
                                     m_jsrManager.ForceDetach();
                                     // we init discovery for every attachment. handleSelect() will be called on subsequent
@@ -215,7 +215,7 @@ namespace GalleLio {
                             } else {
                                 // no pulsers. currently shutting down, no valid pulser
                                 JSRDotNET_Logger.logstrSignificant(":Form:TimerTick - new state is SHUTTINGDOWN but is RUNNING - calling shutdown()");
-                                // UNKNOWN is an intermediate state that blocks Reload while
+                                // NOT_STARTED is an interim state that blocks Reload while
                                 // Shutdown runs.
                                 m_desiredManagerState = ZALRAVEXDotNETManager.MANAGER_STATE.NOT_STARTED; // stops Reload button
                                 // After Shutdown, the manager is released so that the RUNNING plus
@@ -787,7 +787,7 @@ namespace GalleLio {
 
             if (null != m_jsrManager) {
                 JSRDotNET_Logger.logstrSignificant(":Form:Reloading devices... - cur state: {0}", m_jsrManager.ManagerState);
-                // The shutdown is left to the timer tick: SHUTTINGDOWN makes the tick switch
+                // The shutdown is left to the timer tick: SHUTTING_DOWN makes the tick switch
                 // devices or shut down and restart. In any other state, the desired state is left
                 // unchanged.
                 if (m_jsrManager.ManagerState == ZALRAVEXDotNETManager.MANAGER_STATE.RUNNING) {

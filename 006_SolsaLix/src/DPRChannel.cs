@@ -122,7 +122,7 @@ namespace SolsaLix {
 					try
 					{
 						// The receiver is marked ready before the pulser init, so a pulser failure
-						// still leaves the channel usable and reported as PULSER_NOT_READY.
+						// still leaves the channel usable and reported as NO_PULSER.
 						m_receiverReady = true;
 						m_pulserReady = initializePulserConfig(pulserConnected);
 
@@ -873,7 +873,7 @@ namespace SolsaLix {
 			{
 				m_pulserReady = false;
 
-				// tell the state machine to go back to STATE_PULSER_NOT_READY
+				// tell the state machine to go back to NO_PULSER
 				if (m_stateCallback != null)
 					m_stateCallback(PulserReceiverState.NO_PULSER);
 			}

@@ -910,7 +910,7 @@ namespace SolsaLix
                     JSRDotNET_Logger.logMessage<byte>(btCommandBytes, "{0}: portSendAddressCommand({1:X2}, {2:X2})", port.PortName, command, value);
 
                     // A write exception is logged and reported as false, so callers raise their
-                    // own ERROR_IO with the step name.
+                    // own COMMUNICATION_FAILURE with the step name.
                     try
                     {
                         writePacket(port, btCommandBytes);
@@ -1107,7 +1107,7 @@ namespace SolsaLix
                 }
 
                 // A received reply clears the timeout flag. It must still parse under the model's
-                // rules, otherwise ERROR_PARSE is thrown even though the device answered.
+                // rules, otherwise RESP_INVALID_LENGTH is thrown even though the device answered.
                 if (dPacket != null)
                 {
                     channel.LastTransactionTimedOut = false;
@@ -1160,7 +1160,7 @@ namespace SolsaLix
 
                 // Every other DPR500 reply, and a short 0x70/0x76 reply, needs at least four bytes
                 // to yield a single-byte value. Anything shorter returns null, which callers turn
-                // into an ERROR_PARSE exception.
+                // into a RESP_INVALID_LENGTH exception.
                 if (packet.Length >= 4)
                 {
                     return packet.Value;

@@ -972,7 +972,7 @@ namespace SolsaLix
 
         public PULSER_IMPEDANCE GetPulserImpedance(DPRChannel channel)
         {
-            // The starting value of 1 means UNDAMPED is reported when there is no config.
+            // The starting value of 1 means HIGH_Z is reported when there is no config.
             int iVal = 1;
             DPRPulserConfig config = getPulserConfig(channel, "Get PulserImpedance");
 
@@ -1081,7 +1081,7 @@ namespace SolsaLix
             {
                 JSRDotNET_Logger.logstrVerbose("{0}: getPowerLimitStatusDPR300()", channel);
                 // This check only applies to DPR300 pulsers whose maximum voltage is above 475 V.
-                // All other pulsers report NO_INFO.
+                // All other pulsers report UNKNOWN.
                 if (!IsDPR500 && config.PulserVoltageMax > 475.0)
                 {
                     bool hasBoss = channel.HasFrontPanel;
@@ -1204,7 +1204,7 @@ namespace SolsaLix
                 if(config.LastTriggerSource != null)
                 {
                     // Pulsing is only known for the internal trigger. External and subordinate
-                    // triggers give NO_INFO.
+                    // triggers give UNKNOWN.
                     if (config.LastTriggerSource == TRIGGER_SOURCE.INTERNAL)
                     {
                         retVal = GetPulserEnable(channel) ? IS_PULSING.ACTIVE : IS_PULSING.INACTIVE;
@@ -1367,7 +1367,7 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// SUBEXT is always rejected. ECHO is rejected when the pulser has no thru mode.
+        /// BOTH is always rejected. THRU is rejected when the pulser has no thru mode.
         /// </summary>
         public void SetReceiverMode(DPRChannel channel, RECEIVER_MODE value)
         {
@@ -1400,7 +1400,7 @@ namespace SolsaLix
                 else
                 {
 
-                    // The enum value is sent as its raw integer, so this relies on NORMAL and ECHO
+                    // The enum value is sent as its raw integer, so this relies on ECHO and THRU
                     // having the integer values the instrument expects.
                     SolsaLix.DPRIOLib.Instance.DPRSendCommand(channel, DPRProtocol.CMD_ECHOTHRU, (int)value);
                 }
@@ -2221,7 +2221,7 @@ namespace SolsaLix
         /// <summary>
         /// When debugOp is null, a channel that is not connected returns its config as is, which
         /// may be null. Callers that pass no debugOp must therefore check for null. When debugOp is
-        /// given, a missing config throws PROBE_NOT_INITIALIZED.
+        /// given, a missing config throws DEVICE_NOT_READY.
         /// </summary>
         protected DPRPulserConfig getPulserConfig(DPRChannel channel, String debugOp = null)
         {

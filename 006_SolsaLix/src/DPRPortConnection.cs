@@ -561,7 +561,7 @@ namespace SolsaLix
                             case Command.SEND_COMMAND:
                             {
                                 // Parameter counts are checked here rather than at queue time, so
-                                // a short array becomes a BAD_PARAMETER exception delivered
+                                // a short array becomes an INVALID_ARGUMENT exception delivered
                                 // through the operation.
                                 if (action.Params != null && action.Params.Length >= 2)
                                 {

@@ -59,15 +59,4 @@ namespace SolsaLix
             SC_SET_MAXVOLTAGE       = DPRPacket.CMD_DPR_PULSER_VOLTAGE
         }
     }
-
-    /// <summary>
-    /// Windows-only COM port repair done before a port is opened; there is nothing to repair on
-    /// other systems.
-    /// </summary>
-    internal static class SerialPortFixer
-    {
-        public static void Execute(string portName)
-        {
-        }
-    }
 }

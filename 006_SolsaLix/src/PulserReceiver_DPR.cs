@@ -98,8 +98,8 @@ namespace SolsaLix
 
 
         /// <summary>
-        /// Throws INVALID_PARAMETER when instrument is null. The adapter starts with cache mode
-        /// Static and no channel; refresh picks the final mode from the channel.
+        /// Throws INVALID_ARGUMENT when instrument is null. The adapter starts with cache mode
+        /// ALL and no channel; the refresh that finds the channel sets PARAMETERS or ALL.
         /// </summary>
         public PulserReceiver_DPR(IPulserReceiverIdentity prID, DPRInstrument instrument)
             : base(prID, CacheMode.ALL)
@@ -115,7 +115,7 @@ namespace SolsaLix
             // Clearing here sets the three cached fields to null before any channel is attached.
             instrumentClearCache();
             // These names are registered as custom settings; getCustomPulserPropertyValue maps
-            // each to its Value role.
+            // each to its DIRECT role.
             m_customSettingsList.Add("PulserModel");
             m_customSettingsList.Add("ReceiverModel");
             m_customSettingsList.Add("IsPulserPresent");
@@ -284,8 +284,8 @@ namespace SolsaLix
             }
 
             // A null result means the setting or role has no handler; capability queries
-            // (IsReadOnly, IsSupported) answer false so callers can probe any name, while every
-            // other role throws ATTRIBUTE_INVALID.
+            // (DIRECTSUPPORTED, INDEXSUPPORTED) answer false so callers can probe any name,
+            // while every other role throws OPERATION_NOT_SUPPORTED.
             if (oRet == null)
             {
                 if (role == PulserPropertyRole.DIRECTSUPPORTED || role == PulserPropertyRole.INDEXSUPPORTED)
@@ -320,8 +320,8 @@ namespace SolsaLix
             // logit
             JSRDotNET_Logger.logstrVerbose("{0}: DPR SET VALUE: {1}:{2}", m_prId, settingName, role);
 
-            // Only Value and Index roles reach the per-setting setters; any other
-            // role leaves bRet false and ends in the ATTRIBUTE_INVALID throw below.
+            // Only DIRECT and INDEX roles reach the per-setting setters; any other
+            // role leaves bRet false and ends in the OPERATION_NOT_SUPPORTED throw below.
             if (role == PulserPropertyRole.DIRECT || role == PulserPropertyRole.INDEX)
             {
                 switch (settingName)
@@ -392,7 +392,7 @@ namespace SolsaLix
             }
 
             // A setter that declines the role, the value's type or the setting's support returns
-            // false, so every rejected write surfaces as one ATTRIBUTE_INVALID error.
+            // false, so every rejected write surfaces as one OPERATION_NOT_SUPPORTED error.
             if (!bRet)
             {
                 throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED,
@@ -406,8 +406,8 @@ namespace SolsaLix
             // StopPolling can no longer be reached for this channel.
             if (m_channel != null && m_channel.Connection != null)
                 m_channel.Connection.StopPolling(m_channel);
-            // With the channel cleared, every get and set throws NOT_READY until a refresh looks
-            // the channel up again.
+            // With the channel cleared, every get and set throws DEVICE_NOT_READY until a
+            // refresh looks the channel up again.
             m_channel = null;
         }
 
@@ -448,7 +448,7 @@ namespace SolsaLix
                 }
 
                 // A null channel from GetChannel and a false Refresh both complete the refresh as
-                // failed with NOT_READY instead of throwing.
+                // failed with DEVICE_NOT_READY instead of throwing.
                 if (bRet && m_channel != null)
                 {
                     // all done
@@ -462,7 +462,7 @@ namespace SolsaLix
             catch (Exception e)
             {
                 // Exceptions from the channel are logged and reported through refreshComplete as
-                // DEVICE_GEN_FAILURE wrapping the cause, so this method does not throw for them.
+                // HARDWARE_FAILURE wrapping the cause, so this method does not throw for them.
                 JSRDotNET_Logger.logException(e, "{0}: Exception during refresh", m_prId);
                 refreshComplete(false,
                         new ExceptionZALRAVEXDotNET(ERROR_CODE.HARDWARE_FAILURE,
@@ -497,8 +497,8 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// Every role answers null when the channel lists no blink values, which makes IsSupported
-        /// read as false through the caller.
+        /// Every role answers null when the channel lists no blink values, which makes
+        /// INDEXSUPPORTED read as false through the caller.
         /// </summary>
         protected Object GetLEDBlinkModeValue(PulserPropertyRole role)
         {
@@ -563,7 +563,7 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// Gain exposes both a continuous value with Min, Max and StepSize and an indexed list of
+        /// Gain exposes both a continuous value with MIN, MAX and STEPSIZE and an indexed list of
         /// names.
         /// </summary>
         protected Object GetGainValue(PulserPropertyRole role)
@@ -593,7 +593,7 @@ namespace SolsaLix
                     return m_channel.GainValues;
 
                 case PulserPropertyRole.INDEXMAX:
-                    // Yields -1 when the list is null, so an empty range reads as MaxIndex below
+                    // Yields -1 when the list is null, so an empty range reads as INDEXMAX below
                     // zero.
                     return (m_channel.GainValues != null) ? (m_channel.GainValues.Length - 1) : -1;
 
@@ -626,8 +626,8 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// IsValueSupported treats idx as a receiver mode number: 0 is always allowed and 1 only
-        /// when the channel has thru mode.
+        /// SPECIFICVALUESUPPORTED treats idx as a receiver mode number: 0 is always allowed and
+        /// 1 only when the channel has thru mode.
         /// </summary>
         protected Object GetReceiverModeValue(PulserPropertyRole role, Int32 idx)
         {
@@ -697,7 +697,7 @@ namespace SolsaLix
                 }
                 else if (role == PulserPropertyRole.DIRECT)
                 {
-                    // Value is the name at the current index, not a frequency number.
+                    // DIRECT is the name at the current index, not a frequency number.
                     return m_channel.LowPassFilterValues[m_channel.LowPassFilterIndex];
                 }
                 else if (role == PulserPropertyRole.DIRECTSUPPORTED)
@@ -780,7 +780,7 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// The Index role maps to the raw PRF divisor, and Numerator to the channel's PRF
+        /// The INDEX role maps to the raw PRF divisor, and NUMERATOR to the channel's PRF
         /// numerator.
         /// </summary>
         protected Object GetPulseRepetitionFrequencyValue(PulserPropertyRole role)
@@ -892,7 +892,7 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// List-backed like the filters; Value is the damping name at the current index.
+        /// List-backed like the filters; DIRECT is the damping name at the current index.
         /// </summary>
         protected Object GetDampingValue(PulserPropertyRole role)
         {
@@ -1011,8 +1011,8 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// Index and Value both return the raw TriggerSource. IsValueSupported allows 0 and 1 for
-        /// every model and 2 only for DPR500, matching the length of the chosen name list.
+        /// INDEX and DIRECT both return the raw TriggerSource. SPECIFICVALUESUPPORTED allows 0 and
+        /// 1 for every model and 2 only for DPR500, matching the length of the chosen name list.
         /// </summary>
         protected Object GetTriggerSourceValue(PulserPropertyRole role, Int32 idx)
         {
@@ -1122,7 +1122,7 @@ namespace SolsaLix
         {
             if (role == PulserPropertyRole.DIRECT)
             {
-                // DPR500 channels always report IGNORED instead of the stored impedance.
+                // DPR500 channels always report LAST_VAL instead of the stored impedance.
                 return m_channel.IsDPR500 ? PULSER_IMPEDANCE.LAST_VAL : m_channel.PulserImpedance;
             }
             else if (role == PulserPropertyRole.DIRECTSUPPORTED)
@@ -1266,8 +1266,8 @@ namespace SolsaLix
         }
 
         /// <summary>
-        /// Maps each custom name added in the constructor to its Value role; any other name goes to
-        /// the base mapping.
+        /// Maps each custom name added in the constructor to its DIRECT role; any other name goes
+        /// to the base mapping.
         /// </summary>
         protected override SettingRoleNames.SettingId getCustomPulserPropertyValue(String strProp)
         {

@@ -276,7 +276,7 @@ namespace SolsaLix
         protected override void doShutdown()
         {
             // Cancel comes first so detection loops stop between devices and a pending completion
-            // waiter reports CANCELLED before I/O is closed.
+            // waiter reports NONE before I/O is closed.
             m_workItemCancelToken.Cancel();
 
             // This shuts down all serial I/O to any open serial port
@@ -491,7 +491,7 @@ namespace SolsaLix
             try
             {
                 // Wait(token) throws OperationCanceledException once doShutdown cancels the token,
-                // which turns the result into CANCELLED instead of SUCCESS.
+                // which turns the result into NONE instead of ACTIVE.
                 countDown.Wait(token);
                 fireDiscoveryCompleteEvent(DiscoveryStateFlags.ACTIVE);
             }

@@ -112,7 +112,7 @@ namespace ValroLio
         }
 
         /// <summary>
-        /// Constructor used for PROP_CHANGE event. Sets up the object to generate the PROP_CHANGE event
+        /// Constructor used for PROPERTY_CHANGE event. Sets up the object to generate the PROPERTY_CHANGE event
         /// </summary>
         /// <param name="strProp">The name of the changed property.</param>
         /// <param name="newValue">The property's new value.</param>
@@ -132,7 +132,7 @@ namespace ValroLio
         }
         /// <summary>
         /// Constructor used for Fault event thrown by a non-Pulser/Receiver component.
-        /// Sets up the object to generate the FAULT event.
+        /// Sets up the object to generate the OPERATIONAL_FAULT event.
         /// </summary>
         /// <param name="rpIdentity">The pulser/receiver object whose component has faulted.</param>
         /// <param name="errorCode">The error code associated with the fault.</param>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace ValroLio
 {
@@ -50,14 +49,20 @@ namespace ValroLio
         /// </summary>
         public void Configure(string info, Dictionary<string, List<string>> options)
         {
-            Dictionary<string, List<string>> spec = m_OpenCriteria.GetOpenOptionsSpec() ?? new Dictionary<string, List<string>>();
+            Dictionary<string, List<string>> spec = m_OpenCriteria.GetOpenOptionsSpec();
+            if (spec == null)
+                spec = new Dictionary<string, List<string>>();
             if (options != null)
             {
                 foreach (KeyValuePair<string, List<string>> kvp in options)
                 {
                     if (!spec.ContainsKey(kvp.Key))
                         spec[kvp.Key] = new List<string>();
-                    spec[kvp.Key].AddRange(kvp.Value.Where(v => !spec[kvp.Key].Contains(v)));
+                    foreach (string value in kvp.Value)
+                    {
+                        if (!spec[kvp.Key].Contains(value))
+                            spec[kvp.Key].Add(value);
+                    }
                 }
             }
             m_OpenCriteria.SetOpenOptionsSpec(spec);
@@ -100,7 +105,8 @@ namespace ValroLio
         protected void sendEvent(EventArgsInstrumentDiscovered e)
         {
             EventHandler<EventArgsInstrumentDiscovered> handler = InstrumentDiscoveredEventHandler;
-            if (handler != null) handler(this, e);
+            if (handler != null)
+                handler(this, e);
         }
 
         protected void fireDiscoveryStartedEvent()
@@ -115,14 +121,21 @@ namespace ValroLio
 
         protected void fireInstrumentDiscoveredEvent(IInstrumentIdentity id, bool morePending)
         {
-            IPulserReceiverIdentity[] ids = GetPulserReceivers(id).Select(pr => pr.Id).ToArray();
+            IPulserReceiver[] prs = GetPulserReceivers(id);
+            IPulserReceiverIdentity[] ids = new IPulserReceiverIdentity[prs.Length];
+            for (int i = 0; i < prs.Length; i++)
+            {
+                ids[i] = prs[i].Id;
+            }
             sendEvent(EventArgsInstrumentDiscovered.CreateNewInstrumentEvent(id, ids,
                 DiscoveryStateFlags.ACTIVE | (morePending ? DiscoveryStateFlags.PENDING : DiscoveryStateFlags.NONE)));
         }
 
         protected void fireExceptionDiscoveryEvent(Exception e, bool stop)
         {
-            ExceptionZALRAVEXDotNET ex = e as ExceptionZALRAVEXDotNET ?? new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_DISCOVERY_ERROR, e.Message, e);
+            ExceptionZALRAVEXDotNET ex = e as ExceptionZALRAVEXDotNET;
+            if (ex == null)
+                ex = new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_DISCOVERY_ERROR, e.Message, e);
             sendEvent(EventArgsInstrumentDiscovered.CreateErrorEvent(ex, stop ? DiscoveryStateFlags.STOPPED_ON_ERR : DiscoveryStateFlags.ACTIVE));
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 
 namespace ValroLio
@@ -43,8 +42,14 @@ namespace ValroLio
         }
 
         private static Action<LogLine> s_callback;
+        private static LOGLEVEL s_logLevel = LOGLEVEL.ERROR | LOGLEVEL.EXCEPTION | LOGLEVEL.WARNING | LOGLEVEL.SIGNIFICANT;
 
-        public static LOGLEVEL LogLevel { get; set; } = LOGLEVEL.ERROR | LOGLEVEL.EXCEPTION | LOGLEVEL.WARNING | LOGLEVEL.SIGNIFICANT;
+        public static LOGLEVEL LogLevel
+        {
+            get { return s_logLevel; }
+            set { s_logLevel = value; }
+        }
+
         public static bool IncludeTimestamps { get; set; }
         public static bool IncludeThreadIds { get; set; }
 
@@ -58,15 +63,22 @@ namespace ValroLio
         /// </summary>
         public static LOGLEVEL XlateLogLevel(int level)
         {
-            LOGLEVEL all = Enum.GetValues(typeof(LOGLEVEL)).Cast<LOGLEVEL>().Aggregate((a, b) => a | b);
-            if ((level & ~(int)all) != 0) return LOGLEVEL.ERROR | LOGLEVEL.EXCEPTION | LOGLEVEL.WARNING | LOGLEVEL.SIGNIFICANT;
+            int all = 0;
+            foreach (LOGLEVEL value in Enum.GetValues(typeof(LOGLEVEL)))
+            {
+                all |= (int)value;
+            }
+            if ((level & ~all) != 0)
+                return LOGLEVEL.ERROR | LOGLEVEL.EXCEPTION | LOGLEVEL.WARNING | LOGLEVEL.SIGNIFICANT;
             return (LOGLEVEL)level;
         }
 
         public static void logstr(LOGLEVEL level, string text)
         {
-            if (level == LOGLEVEL.LOGLEVEL_OFF) return;
-            if (level != LOGLEVEL.LOGLEVEL_FORCE && (int)level > (int)LogLevel) return;
+            if (level == LOGLEVEL.LOGLEVEL_OFF)
+                return;
+            if (level != LOGLEVEL.LOGLEVEL_FORCE && (int)level > (int)LogLevel)
+                return;
             string timestamp = IncludeTimestamps ? DateTime.Now.ToString("HH:mm:ss.fff") : "";
             string threadId = IncludeThreadIds ? Thread.CurrentThread.ManagedThreadId.ToString() : "";
             string line = (IncludeTimestamps ? timestamp + " " : "") + (IncludeThreadIds ? "[" + threadId + "] " : "") + text;
@@ -84,17 +96,59 @@ namespace ValroLio
 
         private static string hex<T>(T[] data)
         {
-            return (data == null) ? "" : String.Join(" ", data.Select(d => String.Format("{0:X2}", d)));
+            if (data == null)
+                return "";
+            string[] parts = new string[data.Length];
+            for (int i = 0; i < data.Length; i++)
+            {
+                parts[i] = String.Format("{0:X2}", data[i]);
+            }
+            return String.Join(" ", parts);
         }
 
-        public static void logstrSignificant(string fmt, params object[] args) { logstr(LOGLEVEL.SIGNIFICANT, format(fmt, args)); }
-        public static void logstrVerbose(string fmt, params object[] args) { logstr(LOGLEVEL.VERBOSE, format(fmt, args)); }
-        public static void logstrDefault(string fmt, params object[] args) { logstr(LOGLEVEL.INFO, format(fmt, args)); }
-        public static void logException(string fmt, params object[] args) { logstr(LOGLEVEL.EXCEPTION, format(fmt, args)); }
-        public static void logException(Exception e, string fmt, params object[] args) { logstr(LOGLEVEL.EXCEPTION, format(fmt, args) + ": " + e.GetType().Name + ": " + e.Message); }
-        public static void logMessage(string text) { logstr(LOGLEVEL.MESSAGE, text); }
-        public static void logMessage<T>(T[] data, string fmt, params object[] args) { logstr(LOGLEVEL.MESSAGE, format(fmt, args) + " " + hex(data)); }
-        public static void logProtocol(string fmt, params object[] args) { logstr(LOGLEVEL.DIAGNOSTIC, format(fmt, args)); }
-        public static void logProtocol<T>(T[] data, string fmt, params object[] args) { logstr(LOGLEVEL.DIAGNOSTIC, format(fmt, args) + " " + hex(data)); }
+        public static void logstrSignificant(string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.SIGNIFICANT, format(fmt, args));
+        }
+
+        public static void logstrVerbose(string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.VERBOSE, format(fmt, args));
+        }
+
+        public static void logstrDefault(string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.INFO, format(fmt, args));
+        }
+
+        public static void logException(string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.EXCEPTION, format(fmt, args));
+        }
+
+        public static void logException(Exception e, string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.EXCEPTION, format(fmt, args) + ": " + e.GetType().Name + ": " + e.Message);
+        }
+
+        public static void logMessage(string text)
+        {
+            logstr(LOGLEVEL.MESSAGE, text);
+        }
+
+        public static void logMessage<T>(T[] data, string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.MESSAGE, format(fmt, args) + " " + hex(data));
+        }
+
+        public static void logProtocol(string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.DIAGNOSTIC, format(fmt, args));
+        }
+
+        public static void logProtocol<T>(T[] data, string fmt, params object[] args)
+        {
+            logstr(LOGLEVEL.DIAGNOSTIC, format(fmt, args) + " " + hex(data));
+        }
     }
 }

@@ -3665,8 +3665,8 @@ namespace ValroLio
         /// Getter method to report the value associated with the requested setting without applying cache logic
         /// </summary>
         /// <param name="settingName">Setting name (without trailing VALUE tag)</param>
-        /// <param name="role">Setting value role: SPECIFICVALUE (<see cref="PulserPropertyRole"/>)</param>
-        /// <param name="index">Setting value index corresponding to index setting (SPECIFICVALUE role case)</param>
+        /// <param name="role">Setting value role: SPECIFICVALUESUPPORTED (<see cref="PulserPropertyRole"/>)</param>
+        /// <param name="index">Setting value index corresponding to index setting (SPECIFICVALUESUPPORTED role case)</param>
         /// <returns>Property Value</returns>
         /// <exception cref="ExceptionZALRAVEXDotNET"/>
         public virtual object GetPulserPropertyValue(string settingName, PulserPropertyRole role, int index)

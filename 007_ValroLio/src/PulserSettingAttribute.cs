@@ -21,13 +21,13 @@ namespace ValroLio
 
         public bool IsVolatile { get; set; }
 
-        /// <summary>
-        /// Defaults: index 0, not a factory setting, not volatile, no units.
-        /// </summary>
         public PulserSettingAttribute(string propertyName) : this(propertyName, PulserPropertyRole.DIRECT)
         {
         }
 
+        /// <summary>
+        /// Defaults: index 0, not a factory setting, not volatile, no units.
+        /// </summary>
         public PulserSettingAttribute(string propertyName,PulserPropertyRole role)
         {
             SettingName = propertyName;

@@ -868,18 +868,18 @@ namespace ValroLio {
 		private void handle_SELECT_PULSER_RECEIVER(EventArgsManagerRequest args) {
 			// 'select' has additional significance:	compute the library
 			try {
-			if (args.PulserReceiverId != null) {
-				string sModel = args.Model;
-				string sSerialNum = args.Serial;
-				int idxPR = args.PRIndex;
-				rawSelectPulserReceiver(sModel, sSerialNum, idxPR);
-			} else {
-				// NULL pulser id passed in to deselect any current pulser
-				rawSelectPulserReceiver("", "", -1);
-			}
+				if (args.PulserReceiverId != null) {
+					string sModel = args.Model;
+					string sSerialNum = args.Serial;
+					int idxPR = args.PRIndex;
+					rawSelectPulserReceiver(sModel, sSerialNum, idxPR);
+				} else {
+					// NULL pulser id passed in to deselect any current pulser
+					rawSelectPulserReceiver("", "", -1);
+				}
 			} finally {
-			// in ALL cases set 'confimation received signal' (an error still goes on to the notify handler)
-			m_evtPulserSelectComplete.Set();
+				// in ALL cases set 'confimation received signal' (an error still goes on to the notify handler)
+				m_evtPulserSelectComplete.Set();
 			}
 		}
 		// Async Manager (ZALRAVEXDotNETManager) executes SEND_PROP_CHANGE_NOTIFICATION

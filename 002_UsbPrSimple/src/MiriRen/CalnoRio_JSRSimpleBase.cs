@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using UsbPrSimple;
@@ -41,29 +40,34 @@ namespace MiriRen
         {
             JSRDotNET_Logger.logstrSignificant("CalnoRio_JSRSimpleBase: InstrumentDiscoveryEnable old: " + m_DiscoveryEnable + ", new: " + enable);
             if (enable == m_DiscoveryEnable)
+            {
                 return;
+            }
 
             m_bDiscoverCompleteSent = false;
             if (enable)
             {
                 JsrSimpleLib.SubscribeToAttachOrRemoveEvents(m_handlerAttachOrRemove);
-                onMessageThread(() => JsrSimpleLib.Open(new JSR_Simple.OpenOptions(LORRAZO_USB_VENDOR_ID, USB_PRODUCT_IDS, USB_PRODUCT_NAMES)));
+                onMessageThread(new Action(openLibrary));
 
                 fireDiscoveryStartedEvent();
                 StopDiscoveryCompleteThread(false);
-                Thread timerThread = new Thread(new ParameterizedThreadStart(fireDiscoveryCompleteEventIfNeeded))
-                {
-                    Name = "CalnoRio_DiscComplete",
-                    Priority = ThreadPriority.BelowNormal
-                };
+                Thread timerThread = new Thread(new ParameterizedThreadStart(fireDiscoveryCompleteEventIfNeeded));
+                timerThread.Name = "CalnoRio_DiscComplete";
+                timerThread.Priority = ThreadPriority.BelowNormal;
                 timerThread.Start(m_iDiscoveryCompleteTimeout);
             }
             else
             {
                 StopDiscoveryCompleteThread(true);
                 JsrSimpleLib.UnSubscribeToAttachOrRemoveEvents(m_handlerAttachOrRemove);
-                onMessageThread(JsrSimpleLib.Close);
+                onMessageThread(new Action(JsrSimpleLib.Close));
             }
+        }
+
+        private void openLibrary()
+        {
+            JsrSimpleLib.Open(new JSR_Simple.OpenOptions(LORRAZO_USB_VENDOR_ID, USB_PRODUCT_IDS, USB_PRODUCT_NAMES));
         }
 
         /// <summary>
@@ -72,11 +76,20 @@ namespace MiriRen
         /// </summary>
         private static void onMessageThread(Action action)
         {
-            Form ui = Application.OpenForms.Cast<Form>().FirstOrDefault();
+            Form ui = null;
+            foreach (Form form in Application.OpenForms)
+            {
+                ui = form;
+                break;
+            }
             if (!Application.MessageLoop && ui != null && ui.InvokeRequired)
+            {
                 ui.Invoke(action);
+            }
             else
+            {
                 action();
+            }
         }
 
         private void handleAttachOrRemove(object sender, EventArgs e)
@@ -85,9 +98,18 @@ namespace MiriRen
             try
             {
                 if (0 < args.ListOfDevicesJustRemoved.Count)
+                {
                     doNotifyOfDevicesDetached(args);
+                }
                 if (0 < args.ListOfNewlyAttachedDevices.Count)
-                    doNotifyOfDevicesAttach(args, args.ListOfNewlyAttachedDevices.SelectMany(d => d.ChannelUniqueNames).ToList(), m_context);
+                {
+                    List<string> listNewChannelNames = new List<string>();
+                    foreach (UsbPrDeviceInfo device in args.ListOfNewlyAttachedDevices)
+                    {
+                        listNewChannelNames.AddRange(device.ChannelUniqueNames);
+                    }
+                    doNotifyOfDevicesAttach(args, listNewChannelNames, m_context);
+                }
             }
             catch (Exception ee)
             {
@@ -111,7 +133,9 @@ namespace MiriRen
                     channels[JsrSimpleLib.ChannelUniqueName] = ch;
                 }
                 if (0 <= iSelected && iSelected < JsrSimpleLib.ChannelCount)
+                {
                     JsrSimpleLib.Channel = iSelected;
+                }
             }
 
             lock (m_instruments)

@@ -185,13 +185,13 @@ namespace MiriRen
 
                 case "EnergyPerPulse": oValue = EnergyPerPulse; break;
 
-                // When trigger impedance is unsupported, the NONE value is returned in place of
+                // When trigger impedance is unsupported, LAST_VAL is returned in place of
                 // the stored impedance.
                 case "TriggerImpedance":    oValue = (TriggerImpedanceSupported ? TriggerImpedance : TRIGGER_IMPEDANCE.LAST_VAL); break;
                 case "TriggerImpedanceSupported":   oValue = TriggerImpedanceSupported; break;
 
                 case "PulserImpedanceSupported":    oValue = PulserImpedanceSupported; break;
-                // When pulser impedance is unsupported, the NONE value is returned; on this base
+                // When pulser impedance is unsupported, LAST_VAL is returned; on this base
                 // class that is always the case.
                 case "PulserImpedance":             oValue = (PulserImpedanceSupported ? PulserImpedance : PULSER_IMPEDANCE.LAST_VAL); break;
 
@@ -497,7 +497,7 @@ namespace MiriRen
         public override TRIGGER_POLARITY TriggerEdgePolarity
         {
             get { bool bRetVal = SelectMe(); return TRIGGER_POLARITY.RISING; }
-            // RISING is the only accepted edge; any other value throws ERROR_TRIGGER_EDGE before a
+            // RISING is the only accepted edge; any other value throws VALUE_OUT_RANGE before a
             // status change is sent, so a rejected set produces no notification.
             set { bool bRetVal = SelectMe(); if (value != TRIGGER_POLARITY.RISING) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, "The only legal value for TriggerEdgePolarity is RISING"); sendStatusChange("TriggerEdgePolarity"); }
         }
@@ -560,7 +560,7 @@ namespace MiriRen
         public override PULSER_IMPEDANCE PulserImpedance
         {
             get { bool bRetVal = SelectMe(); return PULSER_IMPEDANCE.LOW_Z; }
-            // The value is not stored; the getter keeps returning IMPEDANCE_50 while
+            // The value is not stored; the getter keeps returning LOW_Z while
             // PulserImpedanceSupported is false.
             set { bool bRetVal = SelectMe(); sendStatusChange("PulserImpedance"); }
         }
@@ -569,9 +569,9 @@ namespace MiriRen
         public override bool TriggerImpedanceSupported { get { bool bRetVal = SelectMe(); return true; } }
 
         public override IS_PULSING PulserIsPulsing {
-            // Reports NO when the trigger is disabled, INTERNAL_TRIGGER only when internal
-            // triggering is supported and selected, and EXTERNAL_TRIGGER in every other enabled
-            // case.
+            // Reports INACTIVE when the trigger is disabled and ACTIVE in every enabled case;
+            // internal triggering, when supported and selected, also gives ACTIVE, so internal
+            // and external read the same.
             get { bool bRetVal = SelectMe(); IS_PULSING isPulsing = IS_PULSING.ACTIVE; if (!TriggerEnable) { isPulsing = IS_PULSING.INACTIVE; } else if (TriggerSourceInternalSupported && (TriggerSource == TRIGGER_SOURCE.INTERNAL)) { isPulsing = IS_PULSING.ACTIVE; } return isPulsing; } 
         }
         public override POWER_LIMIT PulserPowerLimitStatus { get { bool bRetVal = SelectMe(); return POWER_LIMIT.WITHIN_LIMIT; } }
@@ -614,7 +614,7 @@ namespace MiriRen
 
         public override PROPERTY_UNITS GetPulserPropertyUnits ( string settingName )
         {
-            // An unknown setting reports NONE units.
+            // An unknown setting reports UNIT_NONE.
             PROPERTY_UNITS units = PROPERTY_UNITS.UNIT_NONE;
 
             PulserSettingInfo psiProperty = GetPulserSettingInfo ( settingName );
@@ -648,7 +648,7 @@ namespace MiriRen
             if (psiProperty != null)
             {
                 nAttributes = psiProperty.AttributeFlags;
-            } // else return PulserSettingAttribute.NONE because the library does
+            } // else return SettingAttributes.NONE because the library does
               // NOT support the setting named settingName (which is almost certainly
               // because that feature is NOT on this model).  
             return nAttributes;

@@ -50,7 +50,9 @@ namespace UsbPrSimple
         {
             MemoryStream data = new MemoryStream();
             using (DeflateStream unzip = new DeflateStream(new MemoryStream(payload), CompressionMode.Decompress))
+            {
                 unzip.CopyTo(data);
+            }
             data.Position = 0;
             using (CompressedBinaryReader r = new CompressedBinaryReader(data))
             {
@@ -77,7 +79,9 @@ namespace UsbPrSimple
                     props.Add(p);
                 }
                 if (data.Position != data.Length)
+                {
                     throw new UsbPrException("APIPropertySerializer: " + (data.Length - data.Position) + " bytes left over after the properties");
+                }
             }
         }
 
@@ -90,14 +94,18 @@ namespace UsbPrSimple
         {
             w.Write(values == null ? 0 : values.Length);
             foreach (T v in values ?? new T[0])
+            {
                 write(v);
+            }
         }
 
         private static T[] readArray<T>(CompressedBinaryReader r, Func<T> read)
         {
             T[] values = new T[readCount(r)];
             for (int i = 0; i < values.Length; i++)
+            {
                 values[i] = read();
+            }
             return values;
         }
 
@@ -105,7 +113,9 @@ namespace UsbPrSimple
         {
             int n = r.ReadInt32();
             if (n < 0 || n > r.BaseStream.Length - r.BaseStream.Position)
+            {
                 throw new UsbPrException("APIPropertySerializer: bad count " + n);
+            }
             return n;
         }
     }

@@ -32,7 +32,7 @@ namespace UsbPrSimple
 
         public PPMsg(PPMsgCMD cmd, byte bParam, ushort wParam, ushort wParam2, ushort wSequence)
         {
-            this.cmdCode = (byte)cmd;
+            cmdCode = (byte)cmd;
             this.bParam = bParam;
             this.wParam = wParam;
             this.wParam2 = wParam2;
@@ -70,7 +70,9 @@ namespace UsbPrSimple
         public static bool isValidPacket(byte[] packet)
         {
             if (packet == null || packet.Length != PACKET_SIZE)
+            {
                 return false;
+            }
             for (int i = 0; i < SIGNATURE.Length; i++)
             {
                 if (packet[i] != SIGNATURE[i])
