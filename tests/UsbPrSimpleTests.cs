@@ -134,6 +134,10 @@ namespace GalleLio.Tests
             m_mgr.Gain = 20;
             TestSupport.SaveChangeAndApply(m_mgr, () => m_mgr.Gain = 5);
             Assert.Equal(20.0, m_mgr.Gain);
+            // the program's HV Supply box selects the entry the core reads at the INDEX role
+            PulserSettingInfo hv = m_mgr.GetPulserSettingInfo("HVSupply");
+            Assert.Equal(0, hv.IndexValue);
+            Assert.Equal(m_mgr.HVSupply, hv.IndexValues[0]);
         }
 
         [Fact]

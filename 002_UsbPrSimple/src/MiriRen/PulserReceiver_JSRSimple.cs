@@ -707,6 +707,11 @@ IsFactoryProperty = false)]
         }
         public override int HVSupplyIndex
         {
+            get
+            {
+                this.SelectMe();
+                return base.HVSupplyIndex;
+            }
             set
             {
                 // HVSupplyValues holds only the present voltage, so, as with HVSupply, nothing is
