@@ -178,6 +178,8 @@ namespace GalleLio.Tests
             Assert.Equal(20.5, m_mgr.Gain);
             Assert.Equal(2500.0, m_mgr.PulseRepetitionFrequency);
             Assert.True(m_mgr.HVSupplyEnable);
+            m_mgr.GetPulserReceiver(m_mgr.Id).SetPulserPropertyValue("HVSupplyEnable", false);
+            Assert.False(m_mgr.HVSupplyEnable);
             Assert.True(m_mgr.TriggerEnable);
             Assert.Equal(TRIGGER_SOURCE.EXTERNAL, m_mgr.TriggerSource);
             Assert.Equal("External", PR.PulserTriggerSourceValueNames[(int)TRIGGER_SOURCE.EXTERNAL]);

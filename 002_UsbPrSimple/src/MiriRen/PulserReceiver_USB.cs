@@ -336,10 +336,9 @@ namespace MiriRen
                 case "PulserTriggerCountSupported": throwCannotSetException(strPropertyName); break;
                 
                 case "HVSupplyEnableSupported": throwCannotSetException(strPropertyName); break;
-                // An empty name and HVSupplyEnable are both accepted and do nothing; no value is
-                // applied.
-                case "":
-                case "HVSupplyEnable": break;
+                // An empty name is accepted and does nothing; no value is applied.
+                case "": break;
+                case "HVSupplyEnable": HVSupplyEnable = (bool)value; break;
 
                 // StatusChangePropertyCriteria cannot be set by name here, though its property
                 // setter is public.
