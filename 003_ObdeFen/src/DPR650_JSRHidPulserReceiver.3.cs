@@ -193,7 +193,7 @@ namespace ObdeFen
                     // single command.
                     if (IsPulserPresent)
                     {
-                        // The result of this second transaction is not checked before logging.
+                        // The result of this second transaction is checked before logging.
                         res = m_parentUsbDevice.do_GetSetInt_transaction(
                             m_prId.PulserReceiverIndex == (int)0,
                             43,  //0x2B PULSER CMD - HV Onoff  43
@@ -201,6 +201,11 @@ namespace ObdeFen
                             propVal,   //HVSupplyEnable: 0 or 1
                             out oldPropVal,
                             null);
+
+                        if (res != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
+                        {
+                            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
+                        }
 
                         JSRDotNET_Logger.logstrSignificant(((System.String)(("set ") + (settingName))) + " succeeded. new val: " + propVal + "Old Value: " + oldPropVal);
                     }
