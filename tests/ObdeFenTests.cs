@@ -123,6 +123,9 @@ namespace GalleLio.Tests
                     Assert.Equal(ERROR_CODE.INDEX_OOR, ((ExceptionZALRAVEXDotNET)e.InnerException.InnerException).ErrorCode);
                     Assert.Equal(2, mgr.LowPassFilterIndex);
                     Assert.Equal(200.0, mgr.HVSupply);
+                    // One fine attenuation code loads both DACs alike.
+                    pr.SetPulserPropertyValue("FineAttenuation", (byte)0x40);
+                    Assert.Equal(0x4040, pr.GetPulserPropertyValue("Rcvr_FINEGAINVDACS"));
                 }
             }
             finally
