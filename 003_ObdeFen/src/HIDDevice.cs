@@ -213,9 +213,16 @@ namespace ObdeFen
     /// </summary>
     public void Dispose()
     {
-      this.fileStream.Close();
-      this.fileStream = null;
-      HIDNativeMethods.CloseHandle(this.handle);
+      if (this.fileStream != null)
+      {
+        this.fileStream.Close();
+        this.fileStream = null;
+      }
+      if (this.handle != IntPtr.Zero)
+      {
+        HIDNativeMethods.CloseHandle(this.handle);
+        this.handle = IntPtr.Zero;
+      }
     }
    #endregion
 
