@@ -165,7 +165,7 @@ namespace ObdeFen
                 m_bKillUsbDiscoverThread = true;
                 try
                 {
-                    if (m_threadUsbDiscover.ThreadState == System.Threading.ThreadState.Running)
+                    if (m_threadUsbDiscover.IsAlive)
                     {
                         // The thread gets twice the scan period to exit on its own, 2000 ms with
                         // the default 1000 ms period, before it is interrupted.
@@ -411,14 +411,19 @@ namespace ObdeFen
                 try
                 {
                     doDeviceDiscovery();
-                    // The sleep is inside the try, so a scan that throws skips the sleep and the
-                    // next scan begins at once.
-                    Thread.Sleep(m_iDiscoveryTimerPeriodMsec);
                 }
                 catch (System.Exception eee)
                 {
                     JSRDotNET_Logger.logException("JSRHidLIb.doDeviceDiscovery Exception of type: " + eee.GetType().ToString());
                     fireExceptionDiscoveryEvent(eee, true);
+                }
+                // The sleep follows every scan, including one that throws.
+                try
+                {
+                    Thread.Sleep(m_iDiscoveryTimerPeriodMsec);
+                }
+                catch (ThreadInterruptedException)
+                {
                 }
             }
             while (!m_bKillUsbDiscoverThread);
@@ -428,12 +433,12 @@ namespace ObdeFen
         {
             get 
             {
-                // The array is sized before the lock is taken, so it reflects the count at that
-                // moment.
-                IInstrumentIdentity[] ai = new IInstrumentIdentity[m_instruments.Count];
+                // The array is sized inside the lock, so it matches the list being copied.
+                IInstrumentIdentity[] ai;
 
                 lock (m_instruments)
                 {
+                    ai = new IInstrumentIdentity[m_instruments.Count];
                     for (int ii = 0; ii < m_instruments.Count; ii++)
                     {
                         ai[ii] = m_instruments[ii].InstrumentId;
@@ -448,7 +453,9 @@ namespace ObdeFen
         {
             IPulserReceiver pr = null;
 
-            // This loop runs without locking m_instruments, unlike the other lookups.
+            // This loop locks m_instruments, like the other lookups.
+            lock (m_instruments)
+            {
             foreach (UsbHidDevice dev in m_instruments)
             {
                 if(dev.InstrumentId == id.InstrumentId)
@@ -466,6 +473,7 @@ namespace ObdeFen
                         }
                     }
                 }
+            }
             }
 
             return pr;
