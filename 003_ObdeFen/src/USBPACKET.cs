@@ -502,6 +502,8 @@ namespace ObdeFen
 
             int i;
 
+            m_bIsPrimary = bIsPrimary;
+
             // ACMD packet must have destination address.
             byte addrByte = (byte)((bIsPrimary ? USBPACKET.RECV_BOARD_TYPE_PRIMARY : USBPACKET.RECV_BOARD_TYPE_SECONDARY) 
                                                 + (bIsForRemotePulser ? USBPACKET.NBYTES_EEPROM_ROW : 0));
