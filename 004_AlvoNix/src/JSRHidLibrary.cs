@@ -170,7 +170,7 @@ namespace AlvoNix
                 {
                     // since we have signaled the thread to quit itself...wait the time of a discovery cycle
                     // 
-                    if (m_threadUsbDiscover.ThreadState == System.Threading.ThreadState.Running)
+                    if (m_threadUsbDiscover.IsAlive)
                     {
                         //then wait for timer pass
                         Boolean stopped = m_threadUsbDiscover.Join(m_iDiscoveryTimerPeriodMsec * 2);
@@ -679,7 +679,7 @@ namespace AlvoNix
             }
 
 
-            switch (hidTransaction.m_result)
+            switch (normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT)
             {
                 //paranoid, should have been handled with a state machine
                 case TRANSACTIONRESULT.SUCCESS:
@@ -708,7 +708,7 @@ namespace AlvoNix
                 }
             }
 
-            return hidTransaction.m_result;
+            return normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT;
 
 
         }
@@ -754,7 +754,7 @@ namespace AlvoNix
                 hidTransaction.m_result = TRANSACTIONRESULT.TIMEOUT;
 
             }
-            switch (hidTransaction.m_result)
+            switch (normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT)
             {
                 //paranoid, should have been handled with a state machine
                 case TRANSACTIONRESULT.SUCCESS:
@@ -799,7 +799,7 @@ namespace AlvoNix
                 {
                 }
             }
-            return hidTransaction.m_result;
+            return normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT;
         }
          internal TRANSACTIONRESULT do_Eeprom_transaction(SimpleHID.HIDDevice hidDevice, string readOrWrite, uint blocknum, byte[] bytesToWrite, out USBPACKET outPacket)
         {
@@ -866,7 +866,7 @@ namespace AlvoNix
 
 
             //pass the packet that returned from the read buffer for interpretation
-            if (hidTransaction.m_result == TRANSACTIONRESULT.SUCCESS)
+            if (normalComplete && hidTransaction.m_result == TRANSACTIONRESULT.SUCCESS)
             {
                 // Callers get the raw reply to decode; on failure they get an empty packet
                 // instead.
@@ -889,7 +889,7 @@ namespace AlvoNix
                 }
             }
 
-            return hidTransaction.m_result;
+            return normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT;
         }
         internal TRANSACTIONRESULT do_Query_transaction(SimpleHID.HIDDevice hidDevice, byte byteQueryId, byte index, out uint dataOut, out USBPACKET replyPacket)
         {
@@ -945,7 +945,7 @@ namespace AlvoNix
                 else if (hidTransaction.m_incomingPacket._bparam2 == 2)
                     hidTransaction.m_result = TRANSACTIONRESULT.ERROR_VALUE_BOUNDS;
             }
-            switch (hidTransaction.m_result)
+            switch (normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT)
             {
                 //paranoid, should have been handled with a state machine
                 case TRANSACTIONRESULT.SUCCESS:
@@ -975,7 +975,7 @@ namespace AlvoNix
             // The reply packet is returned even on failure, in which case it is the empty packet
             // made by the HidTransaction constructor.
             replyPacket = hidTransaction.m_incomingPacket;
-            return hidTransaction.m_result;
+            return normalComplete ? hidTransaction.m_result : TRANSACTIONRESULT.TIMEOUT;
 
 
         }
@@ -986,9 +986,10 @@ namespace AlvoNix
             {
 
                 //this allows to find devices that went missing
-                IInstrumentIdentity[] retVal = new IInstrumentIdentity[m_instruments.Count];
+                IInstrumentIdentity[] retVal;
                 lock (m_instruments)
                 {
+                    retVal = new IInstrumentIdentity[m_instruments.Count];
                     for (int x = 0; x < m_instruments.Count; x++)
                     {
                         retVal[x] = m_instruments[x].InstrumentId;
@@ -1009,15 +1010,17 @@ namespace AlvoNix
         {
             
             IPulserReceiver retVal = null;
-            // Walks m_instruments without taking its lock.
-            foreach (UsbHidDevice pvid in m_instruments)
+            lock (m_instruments)
             {
-                if (pvid.InstrumentId == id.InstrumentId)
+                foreach (UsbHidDevice pvid in m_instruments)
                 {
-                    var found = (from pr in pvid.ListOfPulserReceivers where pr.Id.Equals(id) select pr).FirstOrDefault();
-                    if (found != null)
+                    if (pvid.InstrumentId == id.InstrumentId)
                     {
-                        retVal = found;
+                        var found = (from pr in pvid.ListOfPulserReceivers where pr.Id.Equals(id) select pr).FirstOrDefault();
+                        if (found != null)
+                        {
+                            retVal = found;
+                        }
                     }
                 }
             }
