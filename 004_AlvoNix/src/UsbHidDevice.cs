@@ -62,7 +62,7 @@ namespace AlvoNix
         internal HIDInfoSet HidInfoSet { get { return this.m_hidInfo; } }
 
         /// <summary>
-        /// open() replaces m_hidDevice without disposing the handle made in the constructor. If
+        /// open() disposes any existing m_hidDevice, such as the one made in the constructor, before replacing it. If
         /// Init fails, the state becomes ERROR and ExceptionZALRAVEXDotNET is thrown before any
         /// notify thread starts.
         /// </summary>
@@ -70,6 +70,10 @@ namespace AlvoNix
         {
             try
             {
+                if (m_hidDevice != null)
+                {
+                    m_hidDevice.Dispose();
+                }
                 m_hidDevice = new HIDDevice();
                 m_hidDevice.Init(m_hidInfo.DevicePath);
                 m_state = PulserReceiverState.READY;
