@@ -90,18 +90,18 @@ namespace GalleLio
         public DeviceConfigStorage(DeviceConfig copy)
             : base(copy)
         {
+            // When the copy has no pulser or receiver, the matching list stays empty.
+            Pulsers = new List<PulserConfig>();
+            Receivers = new List<ReceiverConfig>();
+
             if (Pulser != null)
             {
-                // When the copy has no pulser or receiver, the matching list is never created here
-                // and stays null.
-                Pulsers = new List<PulserConfig>();
                 Pulsers.Add(Pulser);
                 Pulser = null;
             }
 
             if (Receiver != null)
             {
-                Receivers = new List<ReceiverConfig>();
                 Receivers.Add(Receiver);
                 Receiver = null;
             }
