@@ -878,7 +878,7 @@ namespace GalleLio
 
             if(bOk)
             {
-                valOut = (val2 << 8) + val1;
+                valOut = (val1 << 8) + val2;
                 if (null != m_curPR)
                 {
                     m_curPR.SetPulserPropertyValue(CustomSettingName_Rcvr_FINEGAINVDACS, valOut);
