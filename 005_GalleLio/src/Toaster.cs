@@ -215,12 +215,13 @@ namespace GalleLio
 
         /// <summary>
         /// Runs on a thread-pool thread, so the callback must marshal any UI work itself. Only
-        /// flags are set under the lock; display and stop happen after it is released.
+        /// state is changed under the lock; display happens after it is released.
         /// </summary>
         protected void toastTimerTick(object sender)
         {
             bool activate = false;
             bool shutdown = false;
+            ToastMessage toShow = null;
 
             lock (m_toastQueue)
             {
@@ -257,17 +258,30 @@ namespace GalleLio
                             // Nothing is left to show, so the timer stops and the idle text
                             // returns.
                             shutdown = true;
+                            stopTimer();
                         }
+                    }
+                    if (activate
+                        && m_activeToast != null
+                        && !m_activeToast.IsActive
+                        && DisplayCallback != null)
+                    {
+                        m_activeToast.Activate();
+                        toShow = m_activeToast;
                     }
                 }
             }
             if (shutdown)
             {
-                stop();
+                showIdleText();
             }
-            else if (activate)
+            else if (toShow != null)
             {
-                activateToast();
+                Action<MessageType, string> callback = DisplayCallback;
+                if (callback != null)
+                {
+                    callback(toShow.Type, toShow.Text);
+                }
             }
         }
 
