@@ -207,13 +207,17 @@ namespace SolsaLix
         {
             bool result = true;
 
-            // Type U receivers have no case here, so RU models reach the default branch and throw.
+            // Type U receivers have no settings here, so RU models are reported as not configured.
             switch (m_modelString.ToUpper())
             {
                 case sMODEL_DPR300:
                     setModelDPR300();
                     break;
 
+                case sMODEL_RU1:
+                case sMODEL_RU2:
+                case sMODEL_RU3:
+                case sMODEL_RU4:
                 case sNO_RECEIVER:
                     result = false;
                     break;
