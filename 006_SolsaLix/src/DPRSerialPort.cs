@@ -133,9 +133,12 @@ namespace SolsaLix
             try
             {
                 base.Open();
-                // Reopening replaces the parser with a fresh one, so clients registered before
-                // Open are not carried over and must register again.
-                Parser = new DPRIOParser(this);
+                // A fresh parser is created only if Close dropped the previous one, so clients
+                // registered on the existing parser are kept.
+                if (Parser == null)
+                {
+                    Parser = new DPRIOParser(this);
+                }
             }
             catch (Exception ioe)
             {
