@@ -24,7 +24,7 @@ namespace GalleLio.Tests
             readonly List<string> m_sets = new List<string>();
             public readonly string Port, EmptyPort, PulserFile, HostPty;
 
-            public DprChain()
+            public DprChain(string receiverA = "RH02")
             {
                 string dir = TestSupport.NewTempDir();
                 int n = 100 + new Random().Next(800);
@@ -36,7 +36,7 @@ namespace GalleLio.Tests
                 Link(HostPty, Port);
                 Link(Shell($"readlink -f {dir}/empty.host"), EmptyPort);
                 PulserFile = $"{dir}/dpr.nopulser";
-                Process dev = Process.Start(new ProcessStartInfo("mono", $"{TestSupport.DevicesExe} Dpr {dir}/dpr.dev {PulserFile}")
+                Process dev = Process.Start(new ProcessStartInfo("mono", $"{TestSupport.DevicesExe} Dpr {dir}/dpr.dev {PulserFile} {receiverA}")
                 { UseShellExecute = false, RedirectStandardOutput = true });
                 dev.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_sets) m_sets.Add(e.Data); };
                 dev.BeginOutputReadLine();
@@ -70,7 +70,7 @@ namespace GalleLio.Tests
         }
 
         /// <summary>The manager as the program sets it up, scanning the two ports of the chain.</summary>
-        static ZALRAVEXDotNETManager Start(DprChain chain, List<EventArgsManagerNotify> notes)
+        static ZALRAVEXDotNETManager Start(DprChain chain, List<EventArgsManagerNotify> notes, int channels = 3)
         {
             Assert.Contains("ptyshim", Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "");
             ZALRAVEXDotNETManager mgr = TestSupport.NewManager(notes);
@@ -79,7 +79,7 @@ namespace GalleLio.Tests
             mgr.GetPluginOpenOptions(Plugin).AddPortToInclude(chain.Port);
             mgr.GetPluginOpenOptions(Plugin).AddPortToInclude(chain.EmptyPort);
             mgr.SetDiscoveryEnable(true);
-            Assert.True(TestSupport.WaitFor(() => mgr.GetPulserReceivers().Length == 3, 30000));
+            Assert.True(TestSupport.WaitFor(() => mgr.GetPulserReceivers().Length == channels, 30000));
             return mgr;
         }
 
@@ -116,6 +116,13 @@ namespace GalleLio.Tests
                     Assert.Equal(new[] { "DPR300 DS3001 " + chain.Port + ":1 0", "DPR500 D50012 " + chain.Port + ":2 0", "DPR500 D50012 " + chain.Port + ":2 1" },
                         ids.Select(id => $"{id.InstrumentId.ModelName} {id.InstrumentId.SerialNum} {id.InstrumentId.Port} {id.PulserReceiverIndex}").OrderBy(s => s));
                 }
+                finally { mgr.Shutdown(); }
+            }
+            // Channel A's receiver (type U) has no settings, so only channel B of the DPR500 is kept, and found by its index.
+            using (DprChain chain = new DprChain("RU01"))
+            {
+                ZALRAVEXDotNETManager mgr = Start(chain, null, 2);
+                try { Assert.Equal(PulserReceiverState.READY, Pr(mgr, "DPR500", 1).State); }
                 finally { mgr.Shutdown(); }
             }
         }

@@ -202,10 +202,13 @@ namespace SolsaLix
             get
             {
                 IInstrumentIdentity[] ret = null;
-                if ((m_instruments != null) && m_instruments.Count > 0)
+                lock (m_instruments)
                 {
-                    ret = new IInstrumentIdentity[m_instruments.Count];
-                    m_instruments.Keys.CopyTo(ret, 0);
+                    if ((m_instruments != null) && m_instruments.Count > 0)
+                    {
+                        ret = new IInstrumentIdentity[m_instruments.Count];
+                        m_instruments.Keys.CopyTo(ret, 0);
+                    }
                 }
                 // An empty array is returned instead of null when nothing is cached.
                 return ret != null ? ret : new IInstrumentIdentity[0];
@@ -218,11 +221,15 @@ namespace SolsaLix
             if (id != null)
             {
                 IPulserReceiver[] pulsers = GetPulserReceivers(id.InstrumentId);
-                // The index is checked against the channel count of the instrument. An unknown
-                // instrument yields an empty array and so a null result.
-                if (pulsers != null && pulsers.Length > id.PulserReceiverIndex)
+                // Channels that failed their refresh are not stored, so the channel is found by
+                // its own index, not by its position. An unknown instrument or channel yields a
+                // null result.
+                foreach (IPulserReceiver pulser in pulsers)
                 {
-                    ret = pulsers[id.PulserReceiverIndex];
+                    if (pulser.Id.PulserReceiverIndex == id.PulserReceiverIndex)
+                    {
+                        ret = pulser;
+                    }
                 }
             }
             return ret;
@@ -231,23 +238,26 @@ namespace SolsaLix
         public override IPulserReceiver[] GetPulserReceivers(IInstrumentIdentity instId = null)
         {
             IPulserReceiver[] ret = null;
-            if (m_pulserReceivers != null && m_pulserReceivers.Count > 0)
+            lock (m_instruments)
             {
-                // A null instId returns the channels of all instruments combined into one new
-                // array.
-                if (instId == null)
+                if (m_pulserReceivers != null && m_pulserReceivers.Count > 0)
                 {
-                    List<IPulserReceiver> all = new List<IPulserReceiver>();
-                    foreach (var arr in m_pulserReceivers.Values)
+                    // A null instId returns the channels of all instruments combined into one new
+                    // array.
+                    if (instId == null)
                     {
-                        all.AddRange(arr);
+                        List<IPulserReceiver> all = new List<IPulserReceiver>();
+                        foreach (var arr in m_pulserReceivers.Values)
+                        {
+                            all.AddRange(arr);
+                        }
+                        ret = all.ToArray();
                     }
-                    ret = all.ToArray();
-                }
-                else
-                if (m_pulserReceivers.ContainsKey(instId))
-                {
-                    ret = m_pulserReceivers[instId];
+                    else
+                    if (m_pulserReceivers.ContainsKey(instId))
+                    {
+                        ret = m_pulserReceivers[instId];
+                    }
                 }
             }
             // The result is never null; it is empty when nothing matches.
@@ -257,16 +267,19 @@ namespace SolsaLix
         public override IPulserReceiver[] GetPulserReceivers(String modelName, String serialNum)
         {
             IPulserReceiver[] ret = null;
-            if (m_pulserReceivers != null && m_pulserReceivers.Count > 0)
+            lock (m_instruments)
             {
-                foreach (IInstrumentIdentity id in m_pulserReceivers.Keys)
+                if (m_pulserReceivers != null && m_pulserReceivers.Count > 0)
                 {
-                    // Both model name and serial must match exactly. The first matching instrument
-                    // wins.
-                    if (id.ModelName == modelName && id.SerialNum == serialNum)
+                    foreach (IInstrumentIdentity id in m_pulserReceivers.Keys)
                     {
-                        ret = m_pulserReceivers[id];
-                        break;
+                        // Both model name and serial must match exactly. The first matching instrument
+                        // wins.
+                        if (id.ModelName == modelName && id.SerialNum == serialNum)
+                        {
+                            ret = m_pulserReceivers[id];
+                            break;
+                        }
                     }
                 }
             }
@@ -286,26 +299,29 @@ namespace SolsaLix
             // for each instrument that was detected, for each pulser detected on that instrument,
             // stop it's status polling/notification thread.
             //
-            while (m_pulserReceivers.Count > 0)
+            lock (m_instruments)
             {
-                // A fresh enumerator is taken on each pass because removing a key while
-                // enumerating would invalidate it. Each pass detaches one instrument's channels
-                // and removes that entry until the map is empty.
-                Dictionary<IInstrumentIdentity, PulserReceiver_DPR[]>.Enumerator e
-                    = m_pulserReceivers.GetEnumerator();
-
-                if (e.MoveNext())
+                while (m_pulserReceivers.Count > 0)
                 {
-                    KeyValuePair<IInstrumentIdentity, PulserReceiver_DPR[]> pair = e.Current;
-                    foreach (PulserReceiver_DPR dpr in pair.Value)
-                    {
-                        dpr.ForceDetach();
-                    }
-                    m_pulserReceivers.Remove(pair.Key);
-                }
-            }
+                    // A fresh enumerator is taken on each pass because removing a key while
+                    // enumerating would invalidate it. Each pass detaches one instrument's channels
+                    // and removes that entry until the map is empty.
+                    Dictionary<IInstrumentIdentity, PulserReceiver_DPR[]>.Enumerator e
+                        = m_pulserReceivers.GetEnumerator();
 
-            m_instruments.Clear();
+                    if (e.MoveNext())
+                    {
+                        KeyValuePair<IInstrumentIdentity, PulserReceiver_DPR[]> pair = e.Current;
+                        foreach (PulserReceiver_DPR dpr in pair.Value)
+                        {
+                            dpr.ForceDetach();
+                        }
+                        m_pulserReceivers.Remove(pair.Key);
+                    }
+                }
+
+                m_instruments.Clear();
+            }
         }
 
         public override bool Reset()
@@ -459,8 +475,11 @@ namespace SolsaLix
                                 // reported.
                                 if (lstPulserReceivers.Count > 0)
                                 {
-                                    m_instruments.Add(instId, dprInst);
-                                    m_pulserReceivers.Add(instId, lstPulserReceivers.ToArray());
+                                    lock (m_instruments)
+                                    {
+                                        m_instruments.Add(instId, dprInst);
+                                        m_pulserReceivers.Add(instId, lstPulserReceivers.ToArray());
+                                    }
                                     // The second argument is true while more devices from this
                                     // same port are still to be processed. For example, with 3
                                     // devices it is true, true, false.

@@ -3,8 +3,9 @@
 // writes: address-mode detection ('D', 'A', 'I', 'E'), the DPR300 and DPR500 set/query frames and
 // the model/serial/revision inquiries. Every set value is kept per unit, channel and command, and
 // each query is answered from it; each set is also printed as "set <addr> <ch> <cmd> <value>".
-// Usage: Devices Dpr <pty-path> [pulser-file]. While pulser-file (default <pty-path>.nopulser)
-// exists, the DPR500 channel A pulser is unplugged (hot-swap).
+// Usage: Devices Dpr <pty-path> [pulser-file] [receiver-model]. While pulser-file (default
+// <pty-path>.nopulser) exists, the DPR500 channel A pulser is unplugged (hot-swap); receiver-model
+// (default RH02) is the model that channel A's receiver reports.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,11 +27,13 @@ namespace Devices
         static Unit[] s_chain;
         static Unit s_current;
         static string s_pulserFile;
+        static string s_receiverA;
         static Stream s_port;
 
         public static void Run(string[] args)
         {
             s_pulserFile = args.Length > 2 ? args[2] : args[1] + ".nopulser";
+            s_receiverA = args.Length > 3 ? args[3] : "RH02";
             Unit dpr300 = new Unit { Model = "DPR300", Serial = "DS3001", Fw = (byte)'E', Hw = (byte)'P' };
             Unit dpr500 = new Unit { Model = "DPR500", Serial = "D50012", Fw = (byte)'C', Hw = (byte)'B' };
             // DPR300: PRF and voltage are table indices; DPR500: PRF divisor (12e6/div) and volts.
@@ -144,7 +147,7 @@ namespace Devices
         static byte[] Inquiry(Unit u, int type, char ch, char target)
         {
             if (target == 'R')
-                return Ascii(type == 0 ? "RH02" : type == 2 ? "B" : type == 1 ? "RS" + u.Serial : "RH" + u.Serial);
+                return Ascii(type == 0 ? (ch == 'A' ? s_receiverA : "RH02") : type == 2 ? "B" : type == 1 ? "RS" + u.Serial : "RH" + u.Serial);
             if (target == 'P')
                 return !PulserPresent(u, ch) ? null
                     : Ascii(type == 0 ? "PL01" : type == 2 ? "A" : type == 1 ? "PS" + u.Serial : "PH" + u.Serial);
