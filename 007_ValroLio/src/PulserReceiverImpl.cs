@@ -4044,6 +4044,7 @@ namespace ValroLio
             // The thread is only created here. eventThreadPost starts it on the first queued
             // event.
             m_eventThread = new Thread(new ThreadStart(eventThreadTaskLoop));
+            m_eventThread.IsBackground = true;
             // This stays false until the first post. The event loop checks it before every wait,
             // and eventThreadStop clears it to end the loop.
             m_eventThreadRunning = false;
@@ -4555,12 +4556,13 @@ namespace ValroLio
                 }
                 // A subscriber may have unsubscribed after the event was queued, so the handler is
                 // tested again just before delivery.
-                if ((args != null) && (m_StatusEventHandler != null))
+                EventHandler<EventArgsStatusChange> handler = m_StatusEventHandler;
+                if ((args != null) && (handler != null))
                 {
                     // Handlers always run on the event thread, never on the thread that changed
                     // the setting. A Windows Forms subscriber has to marshal back to its own UI
                     // thread.
-                    m_StatusEventHandler(this, args);
+                    handler(this, args);
                 }
             }
         }
