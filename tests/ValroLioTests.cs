@@ -61,6 +61,7 @@ namespace GalleLio.Tests
             Assert.Equal(PROPERTY_UNITS.UNIT_DB, settings["Gain"].Units);
             Assert.Equal(PROPERTY_UNITS.UNIT_HERTZ, settings["PulseRepetitionFrequency"].Units);
             Assert.Contains(PulserPropertyRole.INDEXVALUES, settings["LowPassFilter"].ListOfRoles);
+            Assert.Equal(1, settings["LowPassFilter"].GetNearestIndexValue(settings["LowPassFilter"].IndexValues[1]));
             Assert.Equal("GainIndexMax", PulserSettingInfo.MakePropertyName("Gain", PulserPropertyRole.INDEXMAX));
             mgr.Shutdown();
         }

@@ -570,9 +570,9 @@ namespace ValroLio {
             }
         }
         /// <summary>
-        /// Returns the first position whose listed value is greater than rawValue, which is one
-        /// past the last value that is less or equal. With values {1.0, 2.5, 5.0}: 2.5 gives 2, 0.5
-        /// gives 0, 6.0 gives 3.
+        /// Returns the first position whose listed value is greater than or equal to rawValue,
+        /// which is one past the last value that is less. With values {1.0, 2.5, 5.0}: 2.5 gives 1,
+        /// 0.5 gives 0, 6.0 gives 3.
         /// </summary>
         public int GetNearestIndexValue(Object rawValue) {
 
@@ -587,7 +587,7 @@ namespace ValroLio {
             // the casts throw InvalidCastException for any other boxed type.
             if (this.DataType == PulserPropertyDataType.DOUBLE) {
                 for (index = 0; index < values.Length; index++) {
-                    if ((double)rawValue < (double)values[index]) {
+                    if ((double)rawValue <= (double)values[index]) {
                         break;
                     }
                 }
@@ -596,7 +596,7 @@ namespace ValroLio {
                 this.DataType == PulserPropertyDataType.INTEGER
                 ) {
                 for (index = 0; index < values.Length; index++) {
-                    if ((int)rawValue < (int)values[index]) {
+                    if ((int)rawValue <= (int)values[index]) {
                         break;
                     }
                 }
