@@ -29,7 +29,7 @@ namespace ValroLio
 				public const int BOTH_SUPPORTED = 0x19;// /*!< Index and direct are supported */
 				
 				//These flags are to be logical ored with the above values.
-				public const int VOLATILE = 51; //set only when autonomously modified by pulser
+				public const int VOLATILE = 32; //set only when autonomously modified by pulser
 				/// <summary>
 				/// 64 is bit 0x40, which none of the values above use, so it can be ored in without
 				/// clashing.
