@@ -192,7 +192,7 @@ namespace ValroLio
                 foreach (var itr in m_plugins)
                 {
                     // No break, so if one instance matched several exports the last name wins.
-                    if (itr.Value == lib)
+                    if (itr.IsValueCreated && itr.Value == lib)
                         sPluginName = itr.Metadata.Name;
                 }
             }
