@@ -377,8 +377,9 @@ namespace ObdeFen
 
 
         /// <summary>
-        /// This method builds a second HIDDevice on the stored path and starts the notify thread. A
-        /// failure to open is turned into COULDNT_OPEN_INSTRUMENT with state ERROR.
+        /// This method disposes the HIDDevice made in the constructor, builds a new one on the
+        /// stored path and starts the notify thread. A failure to open is turned into
+        /// COULDNT_OPEN_INSTRUMENT with state ERROR.
         /// </summary>
         void
         open()
@@ -386,7 +387,10 @@ namespace ObdeFen
             try
             {
                 // open the device and creat filestream
-
+                if (m_hidDevice != null)
+                {
+                    m_hidDevice.Dispose();
+                }
                 m_hidDevice = new HIDDevice();
                 m_hidDevice.Init(m_hidInfo.DevicePath);
 
