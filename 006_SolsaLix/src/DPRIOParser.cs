@@ -1,402 +1,433 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using ValroLio;
 
 namespace SolsaLix
 {
-    #region ExceptionDPRIO
     /// <summary>
-    /// Corresponds to the error codes found in IO.h.  This exception class is thrown exclusively by the DPRIOPacket
-    /// class for handling communications with the DPR series instruments.
-    /// </summary>
-    public class ExceptionDPRIO : Exception
-    {
+	/// Parses the input queue from the serial port
+	/// Handles finding packets for commands and responses
+	/// </summary>
+	internal class DPRIOParser
+	{
+		#region ENUMS
+
+		public enum PARSERSTATE
+		{
+			CLOSED	= 0,
+			FIND	= 1,
+			NORMAL	= 2,
+		}
+		/// <summary>
+		/// A packet moves from SEARCHING to PAYLOAD to COMPLETE, and returns to SEARCHING once it
+		/// has been handed out.
+		/// </summary>
+		protected enum SEARCH_STATE
+		{
+			SEARCHING,
+			PAYLOAD,
+			COMPLETE
+		}
+
+		#endregion
+
+		#region EVENTARGS
+
+		/// <summary>
+		/// EventArgs class 
+		/// </summary>
+		public class EventArgsPacketArrived : EventArgs
+		{
+			protected DPRPacket m_packet;
+
+			public DPRPacket Packet { get { return m_packet; } }
+
+			public EventArgsPacketArrived(DPRPacket packet)
+			{
+				m_packet = packet;
+			}
+		}
+
+		#endregion
+
+        #region CONSTANTS
+
+        protected const int BUFSZ = 1024;
         /// <summary>
-        /// Members take implicit values starting at NONE = 0. Inserting or reordering members
-        /// changes the number of every member after it, which matters wherever these codes are
-        /// stored or compared as integers.
+        /// Address 0x00 means not yet assigned and is never handed out.
         /// </summary>
-        public enum DPRERROR
-        {
-            NONE,
-            DPR_OTHER_EXCEPTION,
-            DPR_SERIAL_PORT_NOT_FOUND,
-            DPR_SERIAL_PORT_OPEN_ERROR,
-            DPR_COMMUNICATION_FAILURE,
-            DPR_INTERNAL_SOFTWARE_ERROR,
-            DPR_BAD_ADDRESS_IN_DPR_PACKET,
-            DPR_BAD_COUNT_IN_DPR_PACKET,
-            DPR_PULSER_UNKNOWN,
-            DPR_INSTRUMENT_NOT_READY,
-            DPR_RECEIVER_UNKNOWN,
-            DPR_INTERNAL_CMD_NOT_SUPPORTED,
-            DPR_PROPERTY_NOT_SUPPORTED,
-            DPR_BAD_VALUE_FROM_DEVICE,
-            DPR_ADDRESSES_EXHAUSTED
-        }
+        public const byte DPR_UNINIT_ADDRESS = 0x00;
+        public const byte DPR_STARTING_ADDRESS = 0x01;
+        public const byte DPR_MAX_ADDRESS = 0xFF;
 
-        private DPRERROR m_errorCode;
-        public DPRERROR ErrorCode { get { return m_errorCode; } }
-        public string SerialPortName { get; protected set; }
-
-        /// <summary>
-        /// The port name defaults to empty when the failure is not tied to a specific serial port.
-        /// </summary>
-        public ExceptionDPRIO(DPRERROR errcode, string msg, string strSerialPort = "")
-            : base(msg)
-        {
-            m_errorCode = errcode;
-            this.SerialPortName = strSerialPort;
-        }
-
-        /// <summary>
-        /// The inner exception must not be null, because its Message is read while the base message
-        /// is built. When it has a message, it is joined after msg on a new line.
-        /// </summary>
-        public ExceptionDPRIO(DPRERROR errcode, string msg, Exception innerException, string strSerialPort = "")
-            : base(innerException.Message == null ? msg : msg + "\r\n" + innerException.Message, innerException)
-        {
-            m_errorCode = errcode;
-            this.SerialPortName = strSerialPort;
-        }
-    }
-    #endregion
-
-    #region DPRPacket
-    internal class DPRPacket
-    {
-        public enum PACKETTYPE
-        {
-            INFORESPONSE,
-            CMDRESPONSE
-        }
-
-        public enum READWRITE
-        {
-            WRITE,
-            READ
-        }
-
-        #region -- Constants --
-        /// <summary>
-        /// These are byte positions within a packet: address, then a count of the bytes that
-        /// follow, then the command, then up to two value bytes.
-        /// </summary>
-        public const int DPR_ADDRESS_OFST       = 0;
-        public const int DPR_LENGTH_OFST        = 1;
-        public const int DPR_COMMAND_OFST       = 2;
-        public const int DPR_VALUE1_OFST        = 3;
-        public const int DPR_VALUE2_OFST        = 4;
-        public const int DPR_DEFAULT_LENGTH     = 5;
-        public const int DPR_MSG_ADDRESS_CMD_OFFSET = 2;
-        public const int DPR_MSG_ADDRESS_ADDR_OFFSET = 3;
-        /// <summary>
-        /// MIN_PKT_SZ and MAX_PKT_SZ are not enforced by the constructor, which accepts any
-        /// non-empty array.
-        /// </summary>
-        public const int MIN_PKT_SZ             = 4;
-        public const int MAX_PKT_SZ             = 32;
-
-        /// <summary>
-        /// The low seven bits carry the command code, and the top bit marks a response.
-        /// </summary>
-        public const byte DPR_COMMAND_MASK      = 0x7F;
-        public const byte DPR_ADDR_RESPONSE_MASK = 0x40;
-        public const byte DPR_RESPONSE_MASK = 0x80;
-
-        #region ENUM for ADDRESS
-        public const byte ADDR_START_DETECT    = 0x0044;
-        public const byte ADDR_SET_ADDRESS     = 0x0041;
-        public const byte ADDR_END_DETECT      = 0x0045;
-        public const byte ADDR_INFO_QUERY      = 0x0049;
         #endregion
 
-        #region ENUM for the INTERNAL Commands
-        public const byte ICMD_TARGET_PULSER = 0x0050;
-        public const byte ICMD_TARGET_RECEIVER = 0x0052;
-        public const byte ICMD_TARGET_INSTRUMENT = 0x004F;
-        public const byte ICMD_QUERYVALUE_MODELNAME = 0x0000;
-        public const byte ICMD_QUERYVALUE_SERIALNUM = 0x0001;
-        public const byte ICMD_QUERYVALUE_REVISION = 0x0002;
-        public const byte ICMD_QUERYVALUE_HWSERIALNUM = 0x0003;
-        public const byte ICMD_QUERYVALUE_BANDWIDTH = 0x0004;
-        public const byte ICMD_QUERYVALUE_MAX_VOLTS = 0x0005;
-        public const byte ICMD_QUERYVALUE_HIGH_PASS = 0x0006;
-        public const byte ICMD_QUERYVALUE_LOW_PASS = 0x0007;
-        public const byte ICMD_QUERYVALUE_CAPACITORS = 0x0008;
-        public const byte ICMD_QUERYVALUE_FRONTPNL = 0x0009;
-        public const byte ICMD_QUERYVALUE_GAIN_RANGE = 0x000A;
+        #region MEMBERS
+
+		// parser mode good when connecting to existing port / changing operating mode
+		protected PARSERSTATE m_state;
+
+		// searching - looking for start of an attribute/property record
+		// payload - found the start of a record, accumulating bytes until we find all those we are expecting
+		// complete - we have found a complete record
+		protected SEARCH_STATE m_search;
+
+		// length of the packet being accumulated
+        protected int m_pktLen;
+        
         /// <summary>
-        /// These are the expected payload byte counts for each ICMD_QUERYVALUE reply.
+        /// The clients are keyed by their one-byte address, so each address can map to at most one
+        /// client.
         /// </summary>
-        public const int ICMD_RESP_LEN_MODELNAME        = 6;
-        public const int ICMD_RESP_LEN_SERIALNUM        = 6;
-        public const int ICMD_RESP_LEN_REVISION         = 2;
-        public const int ICMD_RESP_LEN_HWSERIALNUM      = 6;
-        public const int ICMD_RESP_LEN_BANDWIDTH        = 2;
-        public const int ICMD_RESP_LEN_MAX_VOLTS        = 3;
-        public const int ICMD_RESP_LEN_HIGH_PASS        = 16;
-        public const int ICMD_RESP_LEN_LOW_PASS         = 16;
-        public const int ICMD_RESP_LEN_CAPACITORS       = 17;
-        public const int ICMD_RESP_LEN_FRONTPNL         = 2;
-        public const int ICMD_RESP_LEN_GAIN             = 7;
+        protected SortedList<Byte, DPRIOParserClient> m_listClients;
+
         /// <summary>
-        /// These are the indices within the 2-byte revision reply: firmware first, then hardware.
+        /// The serial port we are reading from
         /// </summary>
-        public const int ICMD_RESP_REVISION_FW          = 0;
-        public const int ICMD_RESP_REVISION_HW          = 1;
-        public const byte ICMD_RESP_FRONTPNL_NONE       = 0x00FF;
-        public const byte ICHAN_QUERY_INSTRUMENT = 0x004D;
-        public const byte ICHAN_QUERY_CHANNEL_A = 0x0041;
-        public const byte ICHAN_QUERY_CHANNEL_B = 0x0042;
-        public const byte IPART_QUERY_INSTRUMENT = 0x004F;
-        public const byte IPART_QUERY_RECEIVER = 0x0052;
-        public const byte IPART_QUERY_PULSER = 0x0050;
+        protected DPRSerialPort m_port;
+
+        /// <summary>
+		/// Stream of all rx data is added to this buffer
+		/// </summary>
+		protected List<Byte> m_inputQueue;
+
+        /// <summary>
+		/// Bytes of the CURRENT packet being accumulated
+		/// </summary>
+		protected List<Byte> m_currPkt;
+
+        /// <summary>
+        /// Next address to assign to a client
+        /// </summary>
+        protected Byte m_nextPortAddress;
+        #endregion
+       
+        #region PROPERTIES
+
+        public PARSERSTATE Mode { get { return m_state; } }
+        public String PortName { get { return (m_port == null ? "NULL" : m_port.PortName); } }
+
         #endregion
 
-        #region DPR Query Values...
-        public const byte DPR_EXPECTED_BLINKRATE = 2;
-        public const byte DPR_EXPECTED_MODELNAME = 5;
-        public const byte DPR_EXPECTED_REVISION  = 2;
-        public const byte DPR_EXPECTED_HWSERNUM = 13;
-        public const byte DPR_EXPECTED_RECEIVER_SERNUM = 10;
-        public const byte DPR_EXPECTED_PULSER_SERNUM = 7;
-        #endregion
+        #region METHODS
 
-        // Query for DPR500
-        public const byte DPR500_PULSER_QUERY_PRESENT = 0x80;
-        public const byte DPR500_PULSER_QUERY_NAME    = 0x81;
-
-        // FOR DPR300
-        public const int DPR300_MASK_PULSER_VOLTAGE = 0x0F;
         /// <summary>
-        /// These are single-bit flags within a 16-bit word, so several can be OR-ed together to
-        /// enable front-panel controls.
+        /// Next available address index
         /// </summary>
-        public const UInt16 DPR300_FP_ENABLE_VOLTAGE   = 0x0200;   // if the "voltage" command is sent
-        public const UInt16 DPR300_FP_ENABLE_IMPEDANCE = 0x0100;   // if the "impedance" command is sent
-        public const UInt16 DPR300_FP_ENABLE_DAMPING   = 0x0080;   // if the "damping" command is sent
-        public const UInt16 DPR300_FP_ENABLE_GAIN      = 0x0040;   // if the "gain" command is sent
-        public const UInt16 DPR300_FP_ENABLE_HIGH_PASS = 0x0020;   // if the "high_pass" command is sent
-        public const UInt16 DPR300_FP_ENABLE_LOW_PASS  = 0x0010;   // if the "low_pass" command is sent
-        public const UInt16 DPR300_FP_ENABLE_ENERGY    = 0x0008;   // if the "energy" command is sent
-        public const UInt16 DPR300_FP_ENABLE_PRF       = 0x0004;   // if the "PRF" command is sent
-        public const UInt16 DPR300_FP_ENABLE_TRIG_SRC  = 0x0002;   // if the "triggerSource" command is sent
-        public const UInt16 DPR300_FP_ENABLE_RCVRMODE  = 0x0001;   // if the "recieverMode" command is sent
+        /// <returns></returns>
+        protected byte getNextAddress()
+        {
+            Byte newAddr;
 
-        //**************************************************************************************
-        //****************************** DPR 500 V1294 Only Commands
-        //**************************************************************************************
-        public const byte CMD_DPR_BLINKRATE        = 0x62;    //98
+            lock (m_listClients)
+            {
+                // 0x00 means no address has been assigned and 0xFF is never handed out, so
+                // addresses run from 0x01 to 0xFE.
+                if (m_nextPortAddress < DPR_MAX_ADDRESS)
+                {
+                    //Skip the addresses already in use
+                    for (newAddr = m_nextPortAddress++; (newAddr < DPR_MAX_ADDRESS) && m_listClients.ContainsKey(newAddr);)
+                        newAddr = m_nextPortAddress++;
+
+                    if (newAddr < DPR_MAX_ADDRESS)
+                        return newAddr;
+                }
+            }
+
+            throw new ExceptionZALRAVEXDotNET(ERROR_CODE.RESP_ADDRESS_MISMATCH, String.Format("{0}: Maximum instrument address reached", PortName));
+        }
+
         /// <summary>
-        /// Several codes are reused between models. 0x66 is both CMD_DPR300_FRAC_GAIN and
-        /// CMD_DPR500_PULSER_F, and 0x6D is both CMD_DPR300_MODE and CMD_DPR500_MASTER_SLAVE, so
-        /// the instrument model decides the meaning.
+        /// Find a connection based on its address if it is installed in our parser
         /// </summary>
-        public const byte CMD_DPR300_CONFIGURE     = 0x63;    //99
-        public const byte CMD_DPR300_DAMPING       = 0x64;    //100
-        public const byte CMD_DPR300_ENERGY        = 0x65;    //101
-        public const byte CMD_DPR300_FRAC_GAIN     = 0x66;    //102 n/a
-        public const byte CMD_DPR500_PULSER_F      = 0x66;    //102 - pulser frequency
-        public const byte CMD_DPR_RAW_GAIN         = 0x67;    //103
-        public const byte CMD_DPR_HIGH_PASS_FILTER = 0x68;    //104
-        public const byte CMD_DPR_INFO_QUERY       = 0x69;    //105
-        public const byte CMD_DPR_LOW_PASS_FILTER  = 0x6C;    //108 n/a
-        public const byte CMD_DPR300_MODE          = 0x6D;    //109 n/a
-        public const byte CMD_DPR500_MASTER_SLAVE  = 0x6D;    //109 - master/slave
-        public const byte CMD_DPR_PULSER_ENABLE    = 0x6F;    //111
-        public const byte CMD_DPR_RAW_PRF          = 0x70;    //112
-        public const byte CMD_DPR300_RECEIVERMODE  = 0x72;    //114 n/a
-        public const byte CMD_DPR_TRIGGER_SOURCE   = 0x74;    //116
-        public const byte CMD_DPR_PULSER_VOLTAGE   = 0x76;    //118
-        public const byte CMD_DPR300_PULSER_IMPEDANCE = 0x7A; //122 n/a
-        public const byte CMD_DPR300_TRIGGER_IMPEDANCE = 0x78; //120 n/a
-        #endregion
+        /// <param name="address"></param>
+        /// <returns></returns>
+        protected DPRIOParserClient findDPRConnection(Byte address)
+        {
+            DPRIOParserClient connection = null;
+
+            lock (m_listClients)
+            {
+                if (!m_listClients.TryGetValue(address, out connection))
+                {
+                    JSRDotNET_Logger.logException("{0}: Could not find connection @ {1:X2}", this, address);
+                }
+            }
+            return connection;
+        }
+        
         /// <summary>
-        /// Setting this bit on a command code turns it into a query. It is the same bit that
-        /// DPRCommand strips with DPR_COMMAND_MASK.
+        /// Reads the serial port byte by byte until a packet for the client is found
         /// </summary>
-        public const byte CMD_DPR_QUERY_MASK       = 0x80;    //128
+        /// <param name="client"></param>
+        /// <param name="command"></param>
+        /// <returns>DPR packet found or NULL on error</returns>
+        public DPRPacket SearchForPacket(DPRIOParserClient client, Byte command = 0)
+        {
+            DPRPacket packet = null;
 
+            try
+            {
+                // Each received byte triggers a full parse, and the loop ends when a packet is
+                // found or the parser is closed. The read blocks, so closing the parser takes
+                // effect only after the next byte arrives.
+                while (packet == null && m_state != PARSERSTATE.CLOSED)
+                {
+                    // blocking read on serial port
+                    Byte rxByte = (Byte)m_port.ReadByte();
+                   
+                    lock (m_inputQueue)
+                    {
+                        m_inputQueue.Add(rxByte);
+                        // The parse throws if the address has no registered client, and that throw
+                        // ends the search as described above.
+                        packet = parseInputQueue(client.Address, command);
+                    }
+                }
+            }
+            catch (InvalidOperationException ioe)
+            {
+                JSRDotNET_Logger.logException(ioe, "{0}: Exception waiting for packet", this);
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Exception waiting for packet", PortName), ioe);
+            }
+            catch (Exception) { packet = null; }
+            
+            return packet;
+        }
 
-        #region -- Member Variables --
-        protected DPRIOParserClient m_connection;
-        protected byte[] m_bytes;
-        #endregion
+        /// <summary>
+        /// Looks for a complete packet for the address (and command, if not 0) in the input queue
+        /// </summary>
+        /// <param name="address"></param>
+        /// <param name="command"></param>
+        /// <returns>Packet that matches conditions passed in when complete, 
+        /// otherwise NULL if not found</returns>
+        protected DPRPacket parseInputQueue(Byte address, Byte command)
+        {
+            if (m_state == PARSERSTATE.CLOSED)
+            {
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.COMMUNICATION_FAILURE, String.Format("{0}: Parser is closed", PortName));
+            }
 
+            DPRIOParserClient dprConnection = findDPRConnection(address);
 
-        #region -- Accessors --
-        public DPRIOParserClient Connection { get { return m_connection; } }
-        public byte[] Bytes { 
-            get 
-            { 
-                return m_bytes; 
+            if (dprConnection == null)
+            {
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, String.Format("{0}: Unknown DPR Parser Client @ address: {1:X2}", PortName, address));
+            }
+
+            lock(m_inputQueue)
+            {
+                // The loop stops as soon as a packet completes. Bytes after it stay queued for the
+                // next call, so one call returns at most one packet.
+                while (this.m_inputQueue.Count > 0 && m_search != SEARCH_STATE.COMPLETE)
+                {
+                    if (m_search == SEARCH_STATE.SEARCHING)
+                    {
+                        // At least four bytes must be queued before a header is judged, which is
+                        // one byte more than the three header bytes removed on a match.
+                        if (m_inputQueue.Count < 4)
+                            break; // To get out of loop and return NULL to caller if not enough rxBytes
+
+                        //HDR: address Size Type
+                        // find start of record
+                        Byte currAddr = m_inputQueue[0];
+                        Byte currSize = m_inputQueue[1];	//<-This is the size of DPR payload in packet and doesn't include the two header bytes
+                        Byte currCmd = m_inputQueue[2];
+                        
+						// Only sizes from 2 to 30 are accepted for this address; anything else is
+						// treated as noise, and one head byte is dropped before the next try.
+						if (currAddr == address && currSize >= 2 && currSize <= 30)
+                        {
+                            if (command == 0 || currCmd == command)
+	                        {
+	                        	// copy header
+	                            m_currPkt.Add(currAddr);
+	                            m_currPkt.Add(currSize);
+	                            m_currPkt.Add(currCmd);
+	                            //Remove the header from the input buffer and add to the packet data buffer
+	                            m_inputQueue.RemoveRange(0, 3);
+	                            m_search = SEARCH_STATE.PAYLOAD;
+							    // The full packet length is the size byte plus the address and
+							    // size header bytes, so a size of 5 means 7 bytes in total, and
+							    // the command byte counts as part of the payload size.
+							    m_pktLen = currSize + 2; // Size of full packet is Payload + the two header bytes
+							    continue;
+                            }
+						}
+                        //Assume we are out of sync and drop the head byte
+                        m_search = SEARCH_STATE.SEARCHING;
+                        // The parser drops only one byte at a time, so a valid header that starts
+                        // inside the discarded bytes is still found on a later pass.
+                        m_inputQueue.RemoveAt(0);
+                    }
+                    
+                    // start to fill out payload
+                    if (m_search == SEARCH_STATE.PAYLOAD && m_inputQueue.Count > 0)
+                    {
+                        m_currPkt.Add(m_inputQueue[0]);
+                        m_inputQueue.RemoveAt(0);
+                        
+                        // found everything? packet is complete
+                        if (m_currPkt.Count == m_pktLen)
+						{
+							// The length is cleared here and again after the packet is built, so a
+							// stale length is never compared with a fresh packet.
+							m_pktLen = 0; // reset the packet length
+							m_search = SEARCH_STATE.COMPLETE;
+						}
+                    }
+                }
+            }
+                
+            // return the DPR Packet back to the caller
+            DPRPacket packet = null;
+            if (m_search == SEARCH_STATE.COMPLETE)
+            {
+                // The packet is built from a copy of the accumulated bytes, and the buffer is then
+                // cleared and the search reset for the next header.
+                packet = new DPRPacket(dprConnection, m_currPkt.ToArray());
+                m_currPkt.Clear();
+                m_pktLen = 0;
+                m_search = SEARCH_STATE.SEARCHING;
+            }
+            
+            return packet;
+        }
+
+        /// <summary>
+        /// Stops the parser and stops processing any more byte
+        /// </summary>
+        public void Close()
+        {
+            // The input queue is cleared while its lock is held, so no parse runs partway through
+            // closing. The half-built packet and search state are not reset here.
+            lock (m_inputQueue)
+            {
+                Clear();
+                m_state = PARSERSTATE.CLOSED;
+                m_listClients.Clear();
             }
         }
+        
         /// <summary>
-        /// A null byte array counts as length 0. The constructor already rejects null and empty
-        /// arrays.
+        /// Clears all the bytes in the receive buffer, useful for removing 
+        /// unwanted junk while a DPR is starting
         /// </summary>
-        public int Length { get { return (m_bytes == null) ? 0 : m_bytes.Length; } }
-        #endregion
+        /// <param name="msecToWait"></param>
+        public void Clear(Int32 msecToWait = -1)
+        {
+            // A zero or negative wait clears the queue right away.
+            if (msecToWait > 0)
+            {
+                System.Threading.Thread.Sleep(msecToWait);
+            }
 
-        #region -- Public Functions --
+            lock (m_inputQueue)
+            {
+                m_inputQueue.Clear();
+            }
+        }
+
+		/// <summary>
+		/// These overloads do nothing, so bytes reach the queue only through SearchForPacket.
+		/// </summary>
+		public void AddBytesToQueueAndParse(Byte rxData)
+		{
+		}
+		public void AddBytesToQueueAndParse(Byte[] rxData)
+		{
+		}
+
+
+        /// <summary>
+        /// Registers a client to receive packets, assigning it the next available address if it has none
+        /// </summary>
+        /// <param name="dprConnection"></param>
+        public void AddParserClient(DPRIOParserClient dprConnection)
+        {
+            if (dprConnection == null)
+            {
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Connection cannot be NULL");
+            }
+
+            // A closed parser ignores new clients without reporting it.
+            if (m_state != PARSERSTATE.CLOSED)
+            {
+                lock (m_listClients)
+                {
+                    // Registering the same client object twice does nothing. A client that already
+                    // has an address is kept at that address, provided the address is free.
+                    if (!m_listClients.ContainsValue(dprConnection))
+                    {
+                        if (dprConnection.Address == DPR_UNINIT_ADDRESS)
+                        {
+                            //Assign it the next available address
+                            dprConnection.SetInstrumentAddress(getNextAddress());
+                        }
+                        else if (m_listClients.ContainsKey(dprConnection.Address))
+                        {
+                            throw new ExceptionDPRIO(ExceptionDPRIO.DPRERROR.DPR_INTERNAL_SOFTWARE_ERROR,
+                                String.Format("{0}: DPR Address already assigned: {1:X2}", PortName, dprConnection.Address), "");
+                        }
+
+                        //Add client
+                        m_listClients.Add(dprConnection.Address, dprConnection);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stops listening for packets for the client
+        /// </summary>
+        /// <param name="dprConnection"></param>
+        public void RemoveParserClient(DPRIOParserClient dprConnection)
+        {
+            if (dprConnection == null)
+            {
+                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Connection cannot be NULL");
+            }
+
+            // A client with no address was never added, so there is nothing to remove.
+            if (dprConnection.Address != DPR_UNINIT_ADDRESS && m_state != PARSERSTATE.CLOSED)
+            {
+                lock (m_listClients)
+                {
+                    if (m_listClients.ContainsKey(dprConnection.Address))
+                    {
+                        m_listClients.Remove(dprConnection.Address);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Creates a parser reading from the given serial port
+        /// </summary>
+        /// <param name="port"></param>
+		public DPRIOParser(DPRSerialPort port)
+		{
+			this.m_port = port;
+			// The capacity is only an initial size, and the list grows past 1024 if bytes are not
+			// consumed.
+			this.m_inputQueue = new List<Byte>(BUFSZ);
+            this.m_listClients = new SortedList<Byte, DPRIOParserClient>();
+			this.m_state = PARSERSTATE.FIND;
+            this.m_nextPortAddress = DPR_STARTING_ADDRESS;
+			this.m_search = SEARCH_STATE.SEARCHING;
+            // 32 bytes covers the largest accepted packet, a size of 30 plus the two header bytes.
+            this.m_currPkt = new List<Byte>(32);
+            this.m_pktLen = 0;
+        }
+
         public override string ToString()
         {
-            // Header bytes are printed in hex. For packets shorter than three bytes they show as
-            // 00.
-            return string.Format("{0} DPRPacket: {1} bytes: [{2:X2}][{3:X2}][{4:X2}]", this.m_connection, this.Length, this.Address, this.NumBytesAfterCount, this.DPRCommand);
+            return (PARSERSTATE.CLOSED == m_state)
+                ? String.Format("DPRIOParser[{0}] - CLOSED", PortName)
+                : String.Format("DPRIOParser[{0}] - {1} Connections - NextAddress: {2}", PortName, m_listClients.Count, m_nextPortAddress);
         }
-        #endregion
-
-        #region -- Public Accessors --
-
-        /// <summary>
-        /// Return the bytes of this packet as an array of integers instead of bytes
-        /// </summary>
-        public int[] BytesAsInts
-        {
-            // Each byte is widened to an int in the range 0 to 255. A zero-length packet returns
-            // an empty array.
-            get
-            {
-                int len = this.Length;
-                if (len > 0)
-                {
-                    int[] bytes_as_ints = new int[len];
-                    for (int i = 0; i < len; ++i)
-                    {
-                        bytes_as_ints[i] = Convert.ToInt32(m_bytes[i]);
-                    }
-                    return bytes_as_ints;
-                }
-                return new int[0];
-            }
-        }
-
-
-        /// <summary>
-        /// The DPR Receiver Address from the Received Register Contents
-        /// </summary>
-        public byte Address
-        {
-            // The address, count and command are read only when at least three bytes are present.
-            // Shorter packets report 0.
-            get { return (this.Length > DPR_MSG_ADDRESS_CMD_OFFSET) ? this.m_bytes[DPR_ADDRESS_OFST] : (byte)0; }
-        }
-
-        /// <summary>
-        /// The Numer of Bytes after Count from the Received Register Contents
-        /// </summary>
-        public byte NumBytesAfterCount
-        {
-            // Byte 1 holds the count of bytes that follow it. It is returned as received and is
-            // not checked against the actual array length.
-            get { return (this.Length > DPR_MSG_ADDRESS_CMD_OFFSET) ? this.m_bytes[DPR_LENGTH_OFST] : (byte)0; }
-        }
-        
-        /// <summary>
-        /// The DPR Command from the Received Register Contents
-        /// </summary>
-        public byte DPRCommand
-        {
-            // The high bit (DPR_RESPONSE_MASK, 0x80) is stripped, so a response and its request
-            // report the same command. For example, byte 0xE9 yields 0x69, which is
-            // CMD_DPR_INFO_QUERY.
-            get { return (this.Length > DPR_MSG_ADDRESS_CMD_OFFSET) ? (byte)(this.m_bytes[DPR_COMMAND_OFST] & DPR_COMMAND_MASK) : (byte)0; }
-        }
-        
-        /// <summary>
-        /// Value of the 3rd (1st Payload) Received Register Contents
-        /// </summary>
-        public int Value
-        {
-            // Returns 0 when byte 3 is absent. An empty-payload packet therefore cannot be told
-            // apart from a payload byte of zero.
-            get { return (this.Length > DPR_VALUE1_OFST) ? this.m_bytes[DPR_VALUE1_OFST] : 0; }
-        }
-
-        /// <summary>
-        /// returns the 2 byte value consisting of bytes 3 & 4 of the received payload
-        /// If the length of the payload is 3 bytes instead of 5 bytes, only bytes 3 is payload
-        /// </summary>
-        public int Value2Byte
-        {
-            // Packets shorter than DPR_DEFAULT_LENGTH use only byte 3. Otherwise byte 3 is the
-            // high byte and byte 4 the low byte, so [.., .., .., 0x01, 0x2C] gives 300.
-            get { return (this.Length < DPR_DEFAULT_LENGTH) ? this.m_bytes[DPR_VALUE1_OFST] : (this.m_bytes[DPR_VALUE1_OFST] << 8) + this.m_bytes[DPR_VALUE2_OFST]; }
-        }
-
-        /// <summary>
-        /// Payload of Received Register Contents
-        /// </summary>
-        public byte[] Payload
-        {
-            get
-            {
-                byte[] payload;
-                if (this.Length > DPR_VALUE1_OFST)
-                {
-                    // Everything from byte 3 onward is copied out. A 5-byte packet yields a 2-byte
-                    // payload, and a packet of 3 bytes or fewer yields an empty array.
-                    payload = new byte[this.Length - DPR_VALUE1_OFST];
-                    for (int i = 0; i < payload.Length; ++i)
-                    {
-                        payload[i] = m_bytes[i + DPR_VALUE1_OFST];
-                    }
-                }
-                else
-                {
-                    payload = new byte[0];
-                }
-                return payload;
-            }
-        }
-
-        /// <summary>
-        /// Payload asc of Received Register Contents converted to String (stringified),
-        /// with control characters shown as '.'
-        /// </summary>
-        public string PayloadString
-        {
-            get
-            {
-                byte[] payload = this.Payload;
-                char[] chars = new char[payload.Length];
-                for (int i = 0; i < payload.Length; ++i)
-                {
-                    // Each byte becomes the char with the same code (0 to 255). Control codes are
-                    // shown as '.' so the string is safe to log.
-                    char c = Convert.ToChar(payload[i]);
-                    chars[i] = char.IsControl(c) ? '.' : c;
-                }
-                return new string(chars);
-            }
-        }
-
-        #endregion
-
-        /// <summary>
-        /// Constructor
-        /// </summary>
-        /// <param name="connection"></param>
-        /// <param name="bytes"></param>
-        public DPRPacket(DPRIOParserClient connection, byte[] bytes)
-        {
-            // A missing connection is rejected here so that every packet can report which
-            // connection it came from.
-            if (connection == null)
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "DPR Connection cannot be NULL");
-
-            // Null or empty input is rejected. Shorter but non-empty arrays are still accepted,
-            // and the accessors fall back to 0 for them.
-            if ((bytes == null) || (bytes.Length == 0))
-                throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "Byte Array cannot be NULL or EMPTY");
-
-            m_connection = connection;
-            // The array is stored by reference, so later changes by the caller show through Bytes
-            // and every accessor.
-            m_bytes = bytes;
-        }
+		#endregion
     }
-    #endregion
 }
