@@ -18,7 +18,7 @@ pty_pair() {
 
 # PureView board (stubs/Devices/PureViewDevice.cs): 63-byte HID reports; its EEPROM holds the plugin's description
 pty_pair pureview
-$DEVICES PureView "$RUN/pureview.dev" --serial PV0001 --json "$HERE/../004_AlvoNix/src/PureView.json" >/dev/null 2>&1 &
+$DEVICES PureView "$RUN/pureview.dev" --serial PV0001 --json "$HERE/../AlvoNix/src/PureView.json" >/dev/null 2>&1 &
 PIDS="$PIDS $!"
 HID_LIST="${HID_LIST:+$HID_LIST;}$RUN/pureview.host|2301|0888|PV0001|PureView Float Board"
 echo "export SIMPLEHID_DEVICES='$HID_LIST'"

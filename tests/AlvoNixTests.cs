@@ -66,7 +66,7 @@ namespace GalleLio.Tests
 
         private static string ShippedDescription
         {
-            get { return Path.Combine(TestSupport.RepoRoot, "004_AlvoNix", "src", "PureView.json"); }
+            get { return Path.Combine(TestSupport.RepoRoot, "AlvoNix", "src", "PureView.json"); }
         }
 
         private static ZALRAVEXDotNETManager Start(List<EventArgsManagerNotify> notes, params string[] options)

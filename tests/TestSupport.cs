@@ -28,7 +28,7 @@ namespace GalleLio.Tests
         /// <summary>The plugins folder the build fills beside GalleLio.exe.</summary>
         public static string PluginsDir
         {
-            get { return Path.Combine(RepoRoot, "005_GalleLio", "bin", "Debug", "net48", "plugins"); }
+            get { return Path.Combine(RepoRoot, "GalleLio", "bin", "Debug", "net48", "plugins"); }
         }
 
         public static string NewTempDir()

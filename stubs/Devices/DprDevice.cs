@@ -1,4 +1,4 @@
-// Stand-in for a DPR300 + DPR500 daisy chain on a serial line (mode "Dpr"), for 006_SolsaLix: no
+// Stand-in for a DPR300 + DPR500 daisy chain on a serial line (mode "Dpr"), for SolsaLix: no
 // instrument is reached. It serves the device end of a pty pair and answers the frames the plugin
 // writes: address-mode detection ('D', 'A', 'I', 'E'), the DPR300 and DPR500 set/query frames and
 // the model/serial/revision inquiries. Every set value is kept per unit, channel and command, and

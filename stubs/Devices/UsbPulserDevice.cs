@@ -1,4 +1,4 @@
-// Stand-in for the USB pulser-receiver (002_UsbPrSimple, reached through stubs/CyUSB): serves 64-byte
+// Stand-in for the USB pulser-receiver (UsbPrSimple, reached through stubs/CyUSB): serves 64-byte
 // bulk packets on the given pty end. It answers GETINFO (firmware 1.4.17), TEMPERATURE, register
 // read/write (SPITEST: bParam = register, | 0x80 to read; wParam = value) and 32-byte EEPROM block
 // read/write, echoing command and sequence. Registers keep what is written, except the read-only
