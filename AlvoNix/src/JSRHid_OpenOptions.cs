@@ -30,7 +30,7 @@ namespace AlvoNix
             int dimension = (maxProductId - minProductId + 1);
             if ( dimension > 1024)
             {
-                throw new ExceptionZALRAVEXDotNET( (ERROR_CODE)(-988),"More than 1024 product IDS not allowed.");
+                throw new ExceptionZALRAVEXDotNET( ERROR_CODE.INTERNAL_SOFTWARE_FAULT,"More than 1024 product IDS not allowed.");
             }
 
             m_arrVendorIds = new int[] { DEFAULT_VENDOR_ID };

@@ -461,7 +461,7 @@ namespace GalleLio
             catch (ValroLio.ExceptionZALRAVEXDotNET edotNET)
             {
                 if (!piCurrent.NoPulserPresent)
-                    piCurrent.NoPulserPresent = bPulserDisconnected = ((int)edotNET.ErrorCode == -999);
+                    piCurrent.NoPulserPresent = bPulserDisconnected = (edotNET.ErrorCode == ERROR_CODE.DEVICE_NOT_FOUND);
 
                 bReturn = true;
                 piCurrent.ErrorReported = true;
@@ -1036,7 +1036,7 @@ namespace GalleLio
                 }
                 catch (Exception x)
                 {
-                    bNewStatusNoPulser = ((x is ExceptionZALRAVEXDotNET) && ((int)((x as ExceptionZALRAVEXDotNET).ErrorCode) == -990));
+                    bNewStatusNoPulser = ((x is ExceptionZALRAVEXDotNET) && ((x as ExceptionZALRAVEXDotNET).ErrorCode == ERROR_CODE.OPERATION_NOT_SUPPORTED));
                 }
             }
 

@@ -76,7 +76,7 @@ namespace ObdeFen
             {
                 unchecked
                 {
-                    throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-988), "writeRpEEPromRow requires Factory Mode");
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "writeRpEEPromRow requires Factory Mode");
                 }
             }
         }
@@ -531,7 +531,7 @@ namespace ObdeFen
             // is reported and the 0x41 command is sent once per fault, not on every update.
             if ((0 != rcvrStateCopy.rcvr_Error_Flags) && (0 == m_oldRcvrState.rcvr_Error_Flags))
             {
-                sendOperationalFault(unchecked((ERROR_CODE)(-979)), @"HV Supply Overloaded.  Automatically Disabled");
+                sendOperationalFault(ERROR_CODE.DEVICE_NOT_READY, @"HV Supply Overloaded.  Automatically Disabled");
                 m_parentUsbDevice.do_GetSetInt_transaction(this.m_prId.PulserReceiverIndex == (byte)0, (byte)0x41, false, 0, out returnValue);
             }
 

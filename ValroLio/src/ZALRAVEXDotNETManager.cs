@@ -371,7 +371,7 @@ namespace ValroLio {
 			bool bDetached;
 			lock (m_listDetachedPRs) { bDetached = m_listDetachedPRs.Contains(sPR); }
 			if (bDetached) {
-				throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-999), "Error: Could not read property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
+				throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "Error: Could not read property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
 			}
 			CheckSelected(strProp);
 			// lock until data is available and 'wait obj' is set
@@ -390,7 +390,7 @@ namespace ValroLio {
 				// check if detached before reporting time-out error
 				lock (m_listDetachedPRs) { bDetached = m_listDetachedPRs.Contains(sPR); }
 				if (bDetached) {
-					if (bDetached) throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-999), "Error: Could not read property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
+					if (bDetached) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "Error: Could not read property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
 				} else {
 					throw new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, "ZALRAVEXDotNETManager.requestPropertyRead timed out while trying to read prop: " + strProp);
 				}
@@ -401,7 +401,7 @@ namespace ValroLio {
 				bool bDetached2;
 				lock (m_listDetachedPRs) { bDetached2 = m_listDetachedPRs.Contains(sPR); }
 				if (bDetached2) {
-					throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-999), "Error: Could not read property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
+					throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "Error: Could not read property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
 				}
 				throw info.m_exception;
 			}
@@ -416,7 +416,7 @@ namespace ValroLio {
 			string sPR = MakeIdString(model, serial, idxPR);
 			bool bDetached;
 			lock (m_listDetachedPRs) { bDetached = m_listDetachedPRs.Contains(sPR); }
-			if (bDetached) throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-999), "Error: Could not write property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
+			if (bDetached) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "Error: Could not write property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
 			// write property triggers a notification - to the async manager to write it
 			CheckSelected(strProp);
 			PropReadWriteInfo info = (new PropReadWriteInfo(id, strProp, data));
@@ -426,7 +426,7 @@ namespace ValroLio {
 			if (!((info.m_evtDone).WaitOne(TIMEOUT))) {
 				lock (m_listDetachedPRs) { bDetached = m_listDetachedPRs.Contains(sPR); }
 				if (bDetached) {
-					if (bDetached) throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-999), "Error: Could not write property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
+					if (bDetached) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "Error: Could not write property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
 				} else {
 					throw new ExceptionZALRAVEXDotNET(ERROR_CODE.TIMEOUT, "ZALRAVEXDotNETManager.requestPropertyWrite timed out while trying to write prop: " + strProp);
 				}
@@ -435,7 +435,7 @@ namespace ValroLio {
 				// if pulser exists, get the details, else, use the pre-stored info
 				lock (m_listDetachedPRs) { bDetached = m_listDetachedPRs.Contains(sPR); }
 				if (bDetached) {
-					if (bDetached) throw new ExceptionZALRAVEXDotNET((ERROR_CODE)(-999), "Error: Could not write property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
+					if (bDetached) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_NOT_FOUND, "Error: Could not write property '" + strProp + "' from '" + id.ToString() + "' because device has detached.");
 				} else throw info.m_exception;
 			}
 		}
@@ -1029,7 +1029,7 @@ namespace ValroLio {
 				// It's up to the app to check the result...
 			} catch (Exception eee) {
 				LastExceptionOrNull = eee;
-				info.m_exception = new ExceptionZALRAVEXDotNET((ERROR_CODE)(-988), "Exception of type " + eee.GetType().ToString() + " occurred during " + info.m_readOrWrite.ToString() + " of prop: " + info.m_property.ToString(), eee);
+				info.m_exception = new ExceptionZALRAVEXDotNET(ERROR_CODE.INTERNAL_SOFTWARE_FAULT, "Exception of type " + eee.GetType().ToString() + " occurred during " + info.m_readOrWrite.ToString() + " of prop: " + info.m_property.ToString(), eee);
 				sLibraryName = "Lib: " + GetPluginNameFromLibraryInstance(m_curLib) + ", ";
 				switch (info.m_readOrWrite) {
 					case REQUEST_TYPE.PROPERTY_READ:
