@@ -1254,7 +1254,7 @@ namespace AlvoNix
             //
             string exceptionMessage = String.Format("{0} Exception occurred in JSRHidLibrary handle Attach/Detach", ee.GetType().Name);
             JSRDotNET_Logger.logstrSignificant(exceptionMessage);
-            fireExceptionDiscoveryEvent(new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_DISCOVERY_ERROR, exceptionMessage, (Exception)ee), true);
+            fireExceptionDiscoveryEvent(new ExceptionZALRAVEXDotNET(ERROR_CODE.DEVICE_DISCOVERY_ERROR, exceptionMessage, ee), true);
         }
 
 

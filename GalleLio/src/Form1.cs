@@ -678,12 +678,12 @@ namespace GalleLio
               {
                 JSRDotNET_Logger.logstrSignificant(string.Format("Supported Models: '{0}'", string.Join(",", md.SupportedModels)));
               }
-              Dictionary<string, List<string>> oops = m_jsrManager.GetPluginLibOpenOptions(pluginName);
-              if (oops != null)
+              Dictionary<string, List<string>> openOptions = m_jsrManager.GetPluginLibOpenOptions(pluginName);
+              if (openOptions != null)
               {
-                foreach (string oopsKey in oops.Keys)
+                foreach (string optionName in openOptions.Keys)
                 {
-                  JSRDotNET_Logger.logstrSignificant(string.Format("{0} : {1}", oopsKey, string.Join(",", oops[oopsKey].ToArray())));
+                  JSRDotNET_Logger.logstrSignificant(string.Format("{0} : {1}", optionName, string.Join(",", openOptions[optionName].ToArray())));
                 }
               }
               else
