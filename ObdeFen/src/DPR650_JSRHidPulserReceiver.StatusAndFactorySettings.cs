@@ -172,7 +172,7 @@ namespace ObdeFen
                 // device.
                 testNewValueForBooleanSetting(settingName, propVal);
 
-                JSRDotNET_Logger.logstrSignificant(((System.String)settingName) + " getting set to " + value);
+                JSRDotNET_Logger.logstrSignificant(settingName + " getting set to " + value);
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
@@ -207,7 +207,7 @@ namespace ObdeFen
                             throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSR_REMOTE_ERROR, "Error writing " + settingName + " failure: " + res.ToString());
                         }
 
-                        JSRDotNET_Logger.logstrSignificant(((System.String)(("set ") + (settingName))) + " succeeded. new val: " + propVal + "Old Value: " + oldPropVal);
+                        JSRDotNET_Logger.logstrSignificant("set " + settingName + " succeeded. new val: " + propVal + "Old Value: " + oldPropVal);
                     }
                 }
             }

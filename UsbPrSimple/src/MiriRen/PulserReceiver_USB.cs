@@ -467,117 +467,117 @@ namespace MiriRen
         /// property puts this instance's board in the selected state first; the local result is
         /// ignored and the answer is fixed for these models.
         /// </summary>
-        public override bool LEDBlinkModeIndexSupported { get { bool bRetVal = SelectMe(); return true; } }
-        public override bool ReceiverModeEchoSupported { get { bool bRetVal = SelectMe(); return true; } }
-        public override bool ReceiverModeBothSupported { get { bool bRetVal = SelectMe(); return false; } }
-        public override bool TriggerEdgePolaritySupported { get { bool bRetVal = SelectMe(); return false; } }
-        public override bool HVSupplySupported { get { bool bRetVal = SelectMe(); return true; } }
-        public override bool DampingIndexSupported { get { bool bRetVal = SelectMe(); return true; } }
-        public override bool PulseEnergyIndexSupported { get { bool bRetVal = SelectMe(); return true; } }
+        public override bool LEDBlinkModeIndexSupported { get { SelectMe(); return true; } }
+        public override bool ReceiverModeEchoSupported { get { SelectMe(); return true; } }
+        public override bool ReceiverModeBothSupported { get { SelectMe(); return false; } }
+        public override bool TriggerEdgePolaritySupported { get { SelectMe(); return false; } }
+        public override bool HVSupplySupported { get { SelectMe(); return true; } }
+        public override bool DampingIndexSupported { get { SelectMe(); return true; } }
+        public override bool PulseEnergyIndexSupported { get { SelectMe(); return true; } }
 
-        public override bool TriggerSourceExternalSupported { get { bool bRetVal = SelectMe(); return true; } }
-        public override bool TriggerSourceInternalSupported { get { bool bRetVal = SelectMe(); return true; } }
-        public override bool TriggerSourceSlaveSupported { get { bool bRetVal = SelectMe(); return false; } }
+        public override bool TriggerSourceExternalSupported { get { SelectMe(); return true; } }
+        public override bool TriggerSourceInternalSupported { get { SelectMe(); return true; } }
+        public override bool TriggerSourceSlaveSupported { get { SelectMe(); return false; } }
 
 
         /// <summary>
         /// Index 1 is the last valid index into m_LEDBlinkModeValues, which holds two entries.
         /// </summary>
-        public override int LEDBlinkModeIndexMax { get { bool bRetVal = SelectMe(); return 1; } }
+        public override int LEDBlinkModeIndexMax { get { SelectMe(); return 1; } }
         /// <summary>
         /// Unlike the other value arrays, this returns the shared field, so a caller writing into
         /// it changes what every later read returns.
         /// </summary>
-        public override string[] LEDBlinkModeValues { get { bool bRetVal = SelectMe(); return m_LEDBlinkModeValues; } }
-        public override bool HasManualControls { get { bool bRetVal = SelectMe(); return false; } }
-        public override int LowPassFilterIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
-        public override int HighPassFilterIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
+        public override string[] LEDBlinkModeValues { get { SelectMe(); return m_LEDBlinkModeValues; } }
+        public override bool HasManualControls { get { SelectMe(); return false; } }
+        public override int LowPassFilterIndexMax { get { SelectMe(); return 0; } }
+        public override int HighPassFilterIndexMax { get { SelectMe(); return 0; } }
 
         public override TRIGGER_POLARITY TriggerEdgePolarity
         {
-            get { bool bRetVal = SelectMe(); return TRIGGER_POLARITY.RISING; }
+            get { SelectMe(); return TRIGGER_POLARITY.RISING; }
             // RISING is the only accepted edge; any other value throws VALUE_OUT_RANGE before a
             // status change is sent, so a rejected set produces no notification.
-            set { bool bRetVal = SelectMe(); if (value != TRIGGER_POLARITY.RISING) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, "The only legal value for TriggerEdgePolarity is RISING"); sendStatusChange("TriggerEdgePolarity"); }
+            set { SelectMe(); if (value != TRIGGER_POLARITY.RISING) throw new ExceptionZALRAVEXDotNET(ERROR_CODE.VALUE_OUT_RANGE, "The only legal value for TriggerEdgePolarity is RISING"); sendStatusChange("TriggerEdgePolarity"); }
         }
 
-        public override bool PulseRepetitionFrequencyIndexSupported { get { bool bRetVal = SelectMe(); return false; } }
+        public override bool PulseRepetitionFrequencyIndexSupported { get { SelectMe(); return false; } }
         public override int PulseRepetitionFrequencyIndex
         {
-            get { bool bRetVal = SelectMe(); return 0; }
+            get { SelectMe(); return 0; }
             // The index is not stored and the getter always returns 0, but setters still raise a
             // status change so listeners see the write.
-            set { bool bRetVal = SelectMe(); sendStatusChange("PulseRepetitionFrequencyIndex"); }
+            set { SelectMe(); sendStatusChange("PulseRepetitionFrequencyIndex"); }
 
         }
-        public override int PulseRepetitionFrequencyIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
+        public override int PulseRepetitionFrequencyIndexMax { get { SelectMe(); return 0; } }
         /// <summary>
         /// A new single-element array is built on each read, so callers cannot alter the value seen
         /// by later reads.
         /// </summary>
-        public override double[] PulseRepetitionFrequencyValues { get { bool bRetVal = SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal; } }
+        public override double[] PulseRepetitionFrequencyValues { get { SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal; } }
 
 
         /// <summary>
         /// Unlike its neighbours this getter never calls SelectMe(), so reading
         /// HVSupplyIndexSupported does not select the board.
         /// </summary>
-        public override bool HVSupplyIndexSupported { get { bool bRetVal = false; return bRetVal; } }
+        public override bool HVSupplyIndexSupported { get { return false; } }
         public override int HVSupplyIndex
         {
-            get { bool bRetVal = SelectMe(); return 0; }
+            get { SelectMe(); return 0; }
             // Setting the HV supply by index always throws, matching HVSupplyIndexSupported
             // returning false; callers must set HVSupply directly.
-            set { bool bRetVal = SelectMe(); throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, "This model does not support setting the HV Supply via index."); }
+            set { SelectMe(); throw new ExceptionZALRAVEXDotNET(ERROR_CODE.OPERATION_NOT_SUPPORTED, "This model does not support setting the HV Supply via index."); }
         }
-        public override int HVSupplyIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
-        public override double[] HVSupplyValues { get { bool bRetVal = SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal;  } }
+        public override int HVSupplyIndexMax { get { SelectMe(); return 0; } }
+        public override double[] HVSupplyValues { get { SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal;  } }
 
-        public override int DampingIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
-        public override double[] DampingValues { get { bool bRetVal = SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal; } }
+        public override int DampingIndexMax { get { SelectMe(); return 0; } }
+        public override double[] DampingValues { get { SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal; } }
 
-        public override int PulseEnergyIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
-        public override string[] PulseEnergyValueNames { get { bool bRetVal = SelectMe(); string[] arrRetVal = { "normal" }; return arrRetVal; } }
+        public override int PulseEnergyIndexMax { get { SelectMe(); return 0; } }
+        public override string[] PulseEnergyValueNames { get { SelectMe(); string[] arrRetVal = { "normal" }; return arrRetVal; } }
 
-        public override bool GainIndexSupported { get { bool bRetVal = SelectMe(); return false; } }
+        public override bool GainIndexSupported { get { SelectMe(); return false; } }
         public override int GainIndex
         {
-            get { bool bRetVal = SelectMe(); return 0; }
+            get { SelectMe(); return 0; }
             // The value is discarded and no status change is sent, unlike the other no-op setters
             // in this region.
-            set { bool bRetVal = SelectMe(); }
+            set { SelectMe(); }
         }
-        public override int GainIndexMax { get { bool bRetVal = SelectMe(); return 0; } }
-        public override double[] GainValues { get { bool bRetVal = SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal; } }
+        public override int GainIndexMax { get { SelectMe(); return 0; } }
+        public override double[] GainValues { get { SelectMe(); double[] arrRetVal = { 0.0 }; return arrRetVal; } }
 
         /// <summary>
         /// Gain moves in steps of 0.5; for example, 10.0, 10.5, 11.0.
         /// </summary>
-        public override double GainStepSize { get { bool bRetVal = SelectMe(); return 0.5; } }
+        public override double GainStepSize { get { SelectMe(); return 0.5; } }
         public override bool GainStepSizeSupported { get { SelectMe(); return true; } }
 
         public override PULSER_IMPEDANCE PulserImpedance
         {
-            get { bool bRetVal = SelectMe(); return PULSER_IMPEDANCE.LOW_Z; }
+            get { SelectMe(); return PULSER_IMPEDANCE.LOW_Z; }
             // The value is not stored; the getter keeps returning LOW_Z while
             // PulserImpedanceSupported is false.
-            set { bool bRetVal = SelectMe(); sendStatusChange("PulserImpedance"); }
+            set { SelectMe(); sendStatusChange("PulserImpedance"); }
         }
-        public override bool PulserImpedanceSupported { get { bool bRetVal = SelectMe(); return false; } }
+        public override bool PulserImpedanceSupported { get { SelectMe(); return false; } }
 
-        public override bool TriggerImpedanceSupported { get { bool bRetVal = SelectMe(); return true; } }
+        public override bool TriggerImpedanceSupported { get { SelectMe(); return true; } }
 
         public override IS_PULSING PulserIsPulsing {
             // Reports INACTIVE when the trigger is disabled and ACTIVE in every enabled case;
             // internal triggering, when supported and selected, also gives ACTIVE, so internal
             // and external read the same.
-            get { bool bRetVal = SelectMe(); IS_PULSING isPulsing = IS_PULSING.ACTIVE; if (!TriggerEnable) { isPulsing = IS_PULSING.INACTIVE; } else if (TriggerSourceInternalSupported && (TriggerSource == TRIGGER_SOURCE.INTERNAL)) { isPulsing = IS_PULSING.ACTIVE; } return isPulsing; } 
+            get { SelectMe(); IS_PULSING isPulsing = IS_PULSING.ACTIVE; if (!TriggerEnable) { isPulsing = IS_PULSING.INACTIVE; } else if (TriggerSourceInternalSupported && (TriggerSource == TRIGGER_SOURCE.INTERNAL)) { isPulsing = IS_PULSING.ACTIVE; } return isPulsing; } 
         }
-        public override POWER_LIMIT PulserPowerLimitStatus { get { bool bRetVal = SelectMe(); return POWER_LIMIT.WITHIN_LIMIT; } }
-        public override int PulserTriggerCount { get { bool bRetVal = SelectMe(); return 0; } }
-        public override bool PulserTriggerCountSupported { get { bool bRetVal = SelectMe(); return false; } }
+        public override POWER_LIMIT PulserPowerLimitStatus { get { SelectMe(); return POWER_LIMIT.WITHIN_LIMIT; } }
+        public override int PulserTriggerCount { get { SelectMe(); return 0; } }
+        public override bool PulserTriggerCountSupported { get { SelectMe(); return false; } }
 
-        public override bool HVSupplyEnableSupported { get { bool bRetVal = SelectMe(); return true; } }
+        public override bool HVSupplyEnableSupported { get { SelectMe(); return true; } }
 
         public override PropertyChangeEventCriteria StatusChangePropertyCriteria
         {
@@ -600,7 +600,7 @@ namespace MiriRen
         {
             // Always true here. Caching the selected state in a static to skip board commands
             // would break the pulserCluster implementation.
-            get { bool bRetVal = true; return bRetVal; }
+            get { return true; }
         }
 
         protected internal virtual
