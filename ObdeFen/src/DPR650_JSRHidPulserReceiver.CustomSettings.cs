@@ -480,8 +480,8 @@ namespace ObdeFen
                 // The byte is duplicated into both halves (for example 0x40 becomes 0x4040) and
                 // then duplicated again, so both DACs are loaded with the same code. For 0x40 this
                 // gives 0x40400000 + 0x4040 = 0x40404040.
-                int iFAC = (int)(value << 8 | value);
-                Rcvr_FINEGAINVDACS = (int)(((iFAC) << 16) + (iFAC));
+                int iFAC = value << 8 | value;
+                Rcvr_FINEGAINVDACS = (iFAC << 16) + iFAC;
                 JSRDotNET_Logger.logstrSignificant(String.Format("Setting FineAttenuation to {0:0.00}.  iFAC: {1}", value, iFAC));
             }
         }
