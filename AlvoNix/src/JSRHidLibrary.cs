@@ -696,8 +696,8 @@ namespace AlvoNix
 
             // Waits up to twice the transaction timeout for the worker so it does not outlive the
             // call while holding m_transactionLock.
-            bool isAborted = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
-            if (!isAborted)
+            bool isFinished = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
+            if (!isFinished)
             {
                 try
                 {
@@ -788,8 +788,8 @@ namespace AlvoNix
             }
 
             //thread cleanup
-            bool isAborted = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
-            if (!isAborted)
+            bool isFinished = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
+            if (!isFinished)
             {
                 try
                 {
@@ -877,8 +877,8 @@ namespace AlvoNix
                 outPacket = new USBPACKET();
             }
 
-            bool isAborted = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
-            if (!isAborted)
+            bool isFinished = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
+            if (!isFinished)
             {
                 try
                 {
@@ -959,8 +959,8 @@ namespace AlvoNix
                 }
             }
 
-            bool isAborted = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
-            if (!isAborted)
+            bool isFinished = HidTransactionThread.Join(m_iTransactionTimeoutMsec * 2);
+            if (!isFinished)
             {
                 try
                 {

@@ -101,7 +101,7 @@ namespace ObdeFen
             byte[] outBytes = new byte[USBPACKET.NBYTES];
             byte[] inBytes = new byte[USBPACKET.NBYTES];
             int iStartTime = Environment.TickCount;
-            bool bTimedOut = false;
+            bool bFoundBoardType = false;
 
             int nLoopsInScope = 0;
 
@@ -144,13 +144,11 @@ namespace ObdeFen
                         JSRDotNET_Logger.logstrSignificant(String.Format("Found Recv Board type: {0} after {1} msec",
                                                                          nDualStatus.ToString(),
                                                                          iElapsedTime));
-                        // Despite its name, this flag is set only when a valid board type has been
-                        // found. A real timeout leaves through the throw above.
-                        bTimedOut = true; //Found it, break out of outer do-while
+                        bFoundBoardType = true; //Found it, break out of outer do-while
                     }
                 }
 
-            } while (!bTimedOut);
+            } while (!bFoundBoardType);
             // Status 3 means one pulser/receiver and 1 means two. This must run before the
             // constructor decides whether to create the secondary pulser.
             m_bIsSingle = nDualStatus == 3u;
@@ -484,7 +482,7 @@ namespace ObdeFen
         readHidPacket(ZALRAVEXDotNET_Dpr650.HidTransaction hidTransactionInfo)
         {
             byte[] bytesReply = null;
-            bool bTimedOut = false;
+            bool bReadFinished = false;
             string strMsg;
             bool bOldThreadIds = JSRDotNET_Logger.IncludeThreadIds;
             bool bOldTimestamps = JSRDotNET_Logger.IncludeTimestamps;
@@ -510,9 +508,9 @@ namespace ObdeFen
             }
             // WaitOne returns true when the read finished within 200 msec. In that case a null
             // result means the read timed out.
-            bTimedOut = asyncInfo.m_eventReadFinished.WaitOne(USB_READ_TIMEOUT);
+            bReadFinished = asyncInfo.m_eventReadFinished.WaitOne(USB_READ_TIMEOUT);
 
-            if (bTimedOut)
+            if (bReadFinished)
             {
                 if (asyncInfo.m_exception != null)
                 {
