@@ -167,22 +167,24 @@ namespace MiriRen
 
             IPulserReceiver pr = null;
 
-            foreach (Instrument instrument in m_instruments)
+            lock (m_instruments)
             {
-                // Matches by reference against the stored identity object, so an identity built
-                // elsewhere with equal fields will not match here. This loop also runs without the
-                // list lock.
-                if (instrument.m_id == id.InstrumentId)
+                foreach (Instrument instrument in m_instruments)
                 {
-                    foreach(IPulserReceiver prIt in instrument.m_listPulserReceivers)
+                    // InstrumentIdentity's == compares model name and serial number, so an
+                    // identity built elsewhere with equal fields matches here too.
+                    if (instrument.m_id == id.InstrumentId)
                     {
-                        if (prIt.Id.Equals(id))
+                        foreach(IPulserReceiver prIt in instrument.m_listPulserReceivers)
                         {
-                            pr = prIt;
-                            // Breaks only the inner loop; the outer loop keeps scanning, and a
-                            // later instrument with the same identity would replace the result.
-                            // Returns null when nothing matches.
-                            break;
+                            if (prIt.Id.Equals(id))
+                            {
+                                pr = prIt;
+                                // Breaks only the inner loop; the outer loop keeps scanning, and a
+                                // later instrument with the same identity would replace the result.
+                                // Returns null when nothing matches.
+                                break;
+                            }
                         }
                     }
                 }
@@ -196,13 +198,13 @@ namespace MiriRen
         {
             get
             {
-                // The array is sized before the lock is taken, so its length and the copy loop can
-                // disagree if the list changes between the two.
-                IInstrumentIdentity[] instrumentIds = new IInstrumentIdentity[m_instruments.Count];
+                // The array is sized inside the lock, so it matches the list being copied.
+                IInstrumentIdentity[] instrumentIds;
 
                 int index;
                 lock (m_instruments)
                 {
+                    instrumentIds = new IInstrumentIdentity[m_instruments.Count];
                     for (index = 0; index < m_instruments.Count; ++index)
                     {
                         instrumentIds[index] = m_instruments[index].m_id;
@@ -221,8 +223,8 @@ namespace MiriRen
             {
                 foreach (Instrument instrument in m_instruments)
                 {
-                    // Reference comparison, as in GetPulserReceiver; returns null, not an empty
-                    // array, when no instrument matches.
+                    // Compared by model name and serial number, as in GetPulserReceiver; returns
+                    // null, not an empty array, when no instrument matches.
                     if (instrument.m_id == instId)
                     {
                         prArray = instrument.m_listPulserReceivers.ToArray();
@@ -236,9 +238,9 @@ namespace MiriRen
 
         public override IPulserReceiver[] GetPulserReceivers(string modelName, string serialNum)
         {
-            // This identity is a new object, so the reference comparison below can only match if
-            // InstrumentIdentity overloads ==. An unmatched lookup yields an empty array, never
-            // null.
+            // This identity is a new object; InstrumentIdentity's == compares model name and
+            // serial number, so it matches a stored identity. An unmatched lookup yields an empty
+            // array, never null.
             IInstrumentIdentity instId = new InstrumentIdentity(modelName, serialNum, "", "");
 
             IPulserReceiver[] prArray = null;
