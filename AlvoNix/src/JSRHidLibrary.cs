@@ -627,7 +627,7 @@ namespace AlvoNix
             byte bReadWrite = bReadOnly ? (byte)0 : (byte)1;
             HidTransaction hidTransaction;
 
-            hidTransaction = new HidTransaction(hidDevice, new USBPACKET((byte)0X06, bReadWrite, bytePropId, (uint)dataIn));
+            hidTransaction = new HidTransaction(hidDevice, new USBPACKET(USBPACKET.PACKETTYPE_GETSET_INT_PROP, bReadWrite, bytePropId, dataIn));
 
             //-------
             //do the actual pipe transaction
@@ -724,7 +724,7 @@ namespace AlvoNix
             byte bReadWrite = bReadOnly ? (byte)0 : (byte)1;
 
             HidTransaction hidTransaction;
-            hidTransaction = new HidTransaction(hidDevice, new USBPACKET((byte)0X08,bReadWrite,(string) dataIn));
+            hidTransaction = new HidTransaction(hidDevice, new USBPACKET(USBPACKET.PACKETTYPE_GET_SERIALNUM,bReadWrite, dataIn));
             //-------
             //do the actual pipe transaction
             Thread HidTransactionThread = new Thread(() => doPacketTransaction(hidTransaction));
