@@ -284,7 +284,7 @@ namespace ObdeFen
                 {
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
                         (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
-                        55,
+                        USBPACKET.PROPID_RP_GET_DIE_TEMP,
                         true, //bGetValue
                         0, //uiSetValue
                         out rvalue, //o_puiValue

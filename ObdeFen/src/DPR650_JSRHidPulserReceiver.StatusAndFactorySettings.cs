@@ -176,7 +176,7 @@ namespace ObdeFen
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    17,         // JSR_CMD17_HV_ENABLE
+                    USBPACKET.PROPID_HVSUPPLYENABLE_VALUE,
                     false,
                     propVal,   //HVSupplyEnable: 0 or 1
                     out oldPropVal,
@@ -196,7 +196,7 @@ namespace ObdeFen
                         // The result of this second transaction is checked before logging.
                         res = m_parentUsbDevice.do_GetSetInt_transaction(
                             m_prId.PulserReceiverIndex == (int)0,
-                            43,  //0x2B PULSER CMD - HV Onoff  43
+                            USBPACKET.PROPID_RP_HV_NOTIFY,
                             false,//set
                             propVal,   //HVSupplyEnable: 0 or 1
                             out oldPropVal,
@@ -344,7 +344,7 @@ namespace ObdeFen
                 string settingName = CustomSettingName_BridgePulseWidth;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    26,
+                    USBPACKET.PROPID_BRIDGEPULSEWIDTH,
                     true,
                     (uint)0,    //no value to set
                     out propVal,
@@ -430,7 +430,7 @@ namespace ObdeFen
                 string settingName = CustomSettingName_GainBoost;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    28, // JSR_CMD_GAINBOOST
+                    USBPACKET.PROPID_GAINBOOST,
                     true,
                     (uint)0,    //no value to set
                     out propVal,
@@ -457,7 +457,7 @@ namespace ObdeFen
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    28, // JSR_CMD_GAINBOOST
+                    USBPACKET.PROPID_GAINBOOST,
                     false,
                     (uint)value,
                     out oldPropVal,
@@ -537,7 +537,7 @@ namespace ObdeFen
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    27,
+                    USBPACKET.PROPID_RECVSWITCHWIDTH,
                     false,
                     (uint)value,
                     out oldPropVal,
@@ -586,7 +586,7 @@ namespace ObdeFen
                 string settingName = CustomSettingName_CalModeEnable;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    29, // JSR_CMD29_CALMODE_ENABLE 
+                    USBPACKET.PROPID_CALMODEENABLE,
                     true,
                     0,  //no value to set
                     out propVal,
@@ -616,7 +616,7 @@ namespace ObdeFen
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    29,   // JSR_CMD29_CALMODE_ENABLE
+                    USBPACKET.PROPID_CALMODEENABLE,
                     false,
                     (uint)value,
                     out oldPropVal,
@@ -672,7 +672,7 @@ namespace ObdeFen
                     string settingName = CustomSettingName_PulserDiagMode;
                     ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                         m_prId.PulserReceiverIndex == (int)0,
-                        42, // JSR_CMD_PulserDiagMode
+                        USBPACKET.PROPID_RP_DIAG_MODE,
                         true,
                         0,    //no value to set
                         out propVal,
@@ -708,7 +708,7 @@ namespace ObdeFen
                     // here, so the 0..4 range is not enforced before sending.
                     ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                         m_prId.PulserReceiverIndex == (int)0,
-                        42,   // JSR_CMD_PulserDiagMode
+                        USBPACKET.PROPID_RP_DIAG_MODE,
                         false,
                         (uint)value,
                         out oldPropVal,
@@ -841,7 +841,7 @@ namespace ObdeFen
                 string settingName = CustomSettingName_RPGainCal;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    30, // JSR_CMD_RPGAINCAL
+                    USBPACKET.PROPID_GAINOFFSET,
                     true,
                     0,  //no value to set
                     out GainOffsetValue,
@@ -871,7 +871,7 @@ namespace ObdeFen
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    30,   //JSR_CMD_RPGAINCAL
+                    USBPACKET.PROPID_GAINOFFSET,
                     false,
                     (uint)value,
                     out oldPropVal,
@@ -977,7 +977,7 @@ namespace ObdeFen
                 string settingName = CustomSettingName_RcvrHVCutoff;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    61, // JSR_CMD_RCVR_RSET_HV_CUTOFF 
+                    USBPACKET.PROPID_RCVR_HV_CUTOFF,
                     true,
                     0,  //no value to set
                     out propVal,
@@ -1009,7 +1009,7 @@ namespace ObdeFen
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    61,   // JSR_CMD_RCVR_RSET_HV_CUTOFF
+                    USBPACKET.PROPID_RCVR_HV_CUTOFF,
                     false,
                     (uint)value,
                     out oldPropVal,
@@ -1061,7 +1061,7 @@ namespace ObdeFen
                 string settingName = CustomSettingName_RcvrHVAmpsCutoff;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    62, // JSR_CMD_RCVR_RSET_HV_AMP_CUTOFF 
+                    USBPACKET.PROPID_RCVR_HV_AMPS_CUTOFF,
                     true,
                     0,  //no value to set
                     out propVal,
@@ -1090,7 +1090,7 @@ namespace ObdeFen
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
                     m_prId.PulserReceiverIndex == (int)0,
-                    62,   // JSR_CMD_RCVR_RSET_HV_AMP_CUTOFF
+                    USBPACKET.PROPID_RCVR_HV_AMPS_CUTOFF,
                     false,
                     (uint)value,
                     out oldPropVal,
