@@ -83,7 +83,7 @@ namespace ObdeFen
 
                 string valueName = CustomSettingName_DiagnosticVoltages;
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetVoltages_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     o_pval);
 
                 if (result != TRANSACTIONRESULT.SUCCESS)
@@ -159,7 +159,7 @@ namespace ObdeFen
                     // side, true in RPXferStats for the pulser side. m_bAutoClearStats decides
                     // whether the device resets the counters after they are read.
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_xferstats_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         false,
                         m_bAutoClearStats,
                         xferStats);
@@ -192,7 +192,7 @@ namespace ObdeFen
                 {
                     XFERSTATS xferStats = new XFERSTATS();
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_xferstats_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         true,
                         m_bAutoClearStats,
                         xferStats);
@@ -226,7 +226,7 @@ namespace ObdeFen
                 // The same transaction both reads and writes. The second argument set to true
                 // requests a read into o_pval, while false, in the setter, sends the buffer.
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_SetRcvrAttens_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     true,
                     o_pval);
 
@@ -254,7 +254,7 @@ namespace ObdeFen
                 string valueName = CustomSettingName_RcvrAttenValues;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_SetRcvrAttens_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     false,
                     bvals);
 
@@ -283,7 +283,7 @@ namespace ObdeFen
                 if (IsPulserPresent)
                 {
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         USBPACKET.PROPID_RP_GET_DIE_TEMP,
                         true, //bGetValue
                         0, //uiSetValue
@@ -309,7 +309,7 @@ namespace ObdeFen
                 string valueName = CustomSettingName_RcvrDieTemp;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)REQUEST.GetSet_R56_1E_DieTempRP,
                     true, //bGetValue
                     0, //uiSetValue
@@ -340,7 +340,7 @@ namespace ObdeFen
                 // This uses the same request as DieTemp. The set-value argument of 1 selects the
                 // HV supply sensor, even though this is a get.
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)REQUEST.GetSet_R56_1E_DieTempRP,
                     true, //bGetValue
                     1, //uiSetValue
@@ -369,7 +369,7 @@ namespace ObdeFen
                 string valueName = CustomSettingName_PlsrConnDiag;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)REQUEST.GetSet_R57_1F_PlsrConnDiag,
                     true, //bGetValue
                     0, //uiSetValue
@@ -406,7 +406,7 @@ namespace ObdeFen
                     uint rvalue = 0;
 
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         (byte)REQUEST.GetSet_R57_1F_PlsrConnDiag,
                         false, //bGetValue
                         (uint)value, //uiSetValue
@@ -496,7 +496,7 @@ namespace ObdeFen
                 string valueName = CustomSettingName_Rcvr_FINEGAINVDACS;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)REQUEST.GetSet_R60_FINEGAINVDACS,
                     true, //bGetValue
                     0, //uiSetValue
@@ -515,7 +515,7 @@ namespace ObdeFen
                 string valueName = CustomSettingName_Rcvr_FINEGAINVDACS;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)REQUEST.GetSet_R60_FINEGAINVDACS,
                     false, //bGetValue
                     (uint)value, //uiSetValue
@@ -543,7 +543,7 @@ namespace ObdeFen
                 string valueName = CustomSettingName_Rcvr_N_PC_Captures;
 
                 TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                    (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)REQUEST.GetSet_R59_N_PC_Captures,
                     true, //bGetValue
                     0, //uiSetValue
@@ -565,7 +565,7 @@ namespace ObdeFen
                 if (FactoryModeEnabled)
                 {
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         (byte)REQUEST.GetSet_R59_N_PC_Captures,
                         false, //bGetValue
                         (uint)value, //uiSetValue
@@ -598,7 +598,7 @@ namespace ObdeFen
                     string valueName = CustomSettingName_RPSetAtten;
 
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         (byte)REQUEST.GetSet_R49_2D_RPSetAtten,
                         true, //bGetValue
                         0, //uiSetValue
@@ -630,7 +630,7 @@ namespace ObdeFen
                         uint rvalue = 0;
 
                         TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                            (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                            m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                             (byte)REQUEST.GetSet_R49_2D_RPSetAtten,
                             false, //bGetValue
                             (uint)value, //uiSetValue
@@ -671,7 +671,7 @@ namespace ObdeFen
                     string valueName = CustomSettingName_PulserLEDOverride;
 
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         (byte)REQUEST.GetSet_R47_2F_PulserLEDOverride,
                         true, //bGetValue
                         0, //uiSetValue
@@ -697,7 +697,7 @@ namespace ObdeFen
                     string valueName = CustomSettingName_PulserLEDOverride;
 
                     TRANSACTIONRESULT result = m_parentUsbDevice.do_GetSetInt_transaction(
-                        (m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST ? true : false),
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         (byte)REQUEST.GetSet_R47_2F_PulserLEDOverride,
                         false, //bGetValue
                         (uint)value, //uiSetValue

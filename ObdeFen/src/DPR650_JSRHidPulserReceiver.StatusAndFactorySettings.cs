@@ -140,7 +140,7 @@ namespace ObdeFen
                 // The first argument is true only for PulserReceiverIndex 0. It selects which unit
                 // the transaction targets.
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     (byte)17,   // JSR_CMD17_HV_ENABLE
                     true,
                     (uint)0,    //no value to set
@@ -175,7 +175,7 @@ namespace ObdeFen
                 JSRDotNET_Logger.logstrSignificant(settingName + " getting set to " + value);
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_HVSUPPLYENABLE_VALUE,
                     false,
                     propVal,   //HVSupplyEnable: 0 or 1
@@ -195,7 +195,7 @@ namespace ObdeFen
                     {
                         // The result of this second transaction is checked before logging.
                         res = m_parentUsbDevice.do_GetSetInt_transaction(
-                            m_prId.PulserReceiverIndex == (int)0,
+                            m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                             USBPACKET.PROPID_RP_HV_NOTIFY,
                             false,//set
                             propVal,   //HVSupplyEnable: 0 or 1
@@ -343,7 +343,7 @@ namespace ObdeFen
                 uint propVal;
                 string settingName = CustomSettingName_BridgePulseWidth;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_BRIDGEPULSEWIDTH,
                     true,
                     (uint)0,    //no value to set
@@ -377,7 +377,7 @@ namespace ObdeFen
 
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     26/*write*/,
                     false,
                     (uint)value,
@@ -429,7 +429,7 @@ namespace ObdeFen
                 uint propVal;
                 string settingName = CustomSettingName_GainBoost;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_GAINBOOST,
                     true,
                     (uint)0,    //no value to set
@@ -456,7 +456,7 @@ namespace ObdeFen
                 testNewValueForSetting(settingName, value);
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_GAINBOOST,
                     false,
                     (uint)value,
@@ -505,7 +505,7 @@ namespace ObdeFen
                 uint propVal;
                 string settingName = CustomSettingName_RecvSwitchWidth;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     27 /* read grd_RESWIDTH*/,
                     true,
                     (uint)0,    //no value to set
@@ -536,7 +536,7 @@ namespace ObdeFen
                 testNewValueForSetting(settingName, value);
 
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_RECVSWITCHWIDTH,
                     false,
                     (uint)value,
@@ -585,7 +585,7 @@ namespace ObdeFen
                 uint propVal;
                 string settingName = CustomSettingName_CalModeEnable;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_CALMODEENABLE,
                     true,
                     0,  //no value to set
@@ -615,7 +615,7 @@ namespace ObdeFen
 
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_CALMODEENABLE,
                     false,
                     (uint)value,
@@ -671,7 +671,7 @@ namespace ObdeFen
                 {
                     string settingName = CustomSettingName_PulserDiagMode;
                     ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                        m_prId.PulserReceiverIndex == (int)0,
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         USBPACKET.PROPID_RP_DIAG_MODE,
                         true,
                         0,    //no value to set
@@ -707,7 +707,7 @@ namespace ObdeFen
                     // Unlike the other factory setters, there is no testNewValueForSetting call
                     // here, so the 0..4 range is not enforced before sending.
                     ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                        m_prId.PulserReceiverIndex == (int)0,
+                        m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                         USBPACKET.PROPID_RP_DIAG_MODE,
                         false,
                         (uint)value,
@@ -840,7 +840,7 @@ namespace ObdeFen
                 uint GainOffsetValue;
                 string settingName = CustomSettingName_RPGainCal;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_GAINOFFSET,
                     true,
                     0,  //no value to set
@@ -870,7 +870,7 @@ namespace ObdeFen
 
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_GAINOFFSET,
                     false,
                     (uint)value,
@@ -976,7 +976,7 @@ namespace ObdeFen
                 uint propVal;
                 string settingName = CustomSettingName_RcvrHVCutoff;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_RCVR_HV_CUTOFF,
                     true,
                     0,  //no value to set
@@ -1008,7 +1008,7 @@ namespace ObdeFen
                 // uint could wrap them.
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_RCVR_HV_CUTOFF,
                     false,
                     (uint)value,
@@ -1060,7 +1060,7 @@ namespace ObdeFen
                 uint propVal;
                 string settingName = CustomSettingName_RcvrHVAmpsCutoff;
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_RCVR_HV_AMPS_CUTOFF,
                     true,
                     0,  //no value to set
@@ -1089,7 +1089,7 @@ namespace ObdeFen
 
                 testNewValueForSetting(settingName, value);
                 ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT res = m_parentUsbDevice.do_GetSetInt_transaction(
-                    m_prId.PulserReceiverIndex == (int)0,
+                    m_prId.PulserReceiverIndex == PulserReceiverBase.RECEIVER_INDEX_FIRST,
                     USBPACKET.PROPID_RCVR_HV_AMPS_CUTOFF,
                     false,
                     (uint)value,

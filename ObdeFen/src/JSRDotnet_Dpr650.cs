@@ -557,20 +557,20 @@ namespace ObdeFen
                 {
                     // The match is case-insensitive. Any non-blank value other than ENABLE turns
                     // the option off, and a blank or missing value keeps the current setting.
-                    m_bAllowHardwareIdMismatch = val.ToUpper() == "ENABLE" ? true : false;
+                    m_bAllowHardwareIdMismatch = val.ToUpper() == "ENABLE";
                     JSRDotNET_Logger.logstrDefault("PV Open Options: ALLOW_HWID_MISMATCH: {0}", m_bAllowHardwareIdMismatch ? "ENABLE" : "DISABLE");
                 }
 
                 val = ioc.GetOpenOption("ALLOW_HARDCODED_JSON");
                 if (!string.IsNullOrWhiteSpace(val))
                 {
-                    m_bAllowHardcodedJson = val.ToUpper() == "ENABLE" ? true : false;
+                    m_bAllowHardcodedJson = val.ToUpper() == "ENABLE";
                     JSRDotNET_Logger.logstrDefault("PV Open Options: ALLOW_HARDCODED_JSON: {0}", m_bAllowHardcodedJson ? "ENABLE" : "DISABLE");
                 }
                 val = ioc.GetOpenOption("ALLOW_CORRUPTED_EEPROM");
                 if (!string.IsNullOrWhiteSpace(val))
                 {
-                    m_bAllowCorruptedEEProm = val.ToUpper() == "ENABLE" ? true : false;
+                    m_bAllowCorruptedEEProm = val.ToUpper() == "ENABLE";
                     JSRDotNET_Logger.logstrDefault("PV Open Options: ALLOW_CORRUPTED_EEPROM: {0}", m_bAllowCorruptedEEProm ? "ENABLE" : "DISABLE");
                 }
             }

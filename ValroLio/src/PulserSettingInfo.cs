@@ -491,7 +491,7 @@ namespace ValroLio {
                 if (this.IsIndexedPresentAndSupported) {
                     int indexMax = this.IndexMax;
                     if (indexMax >= 0) {
-                        indexidx = idx <= indexMax ? true : false;
+                        indexidx = idx <= indexMax;
                     }
                 }
             }
