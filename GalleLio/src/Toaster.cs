@@ -261,13 +261,9 @@ namespace GalleLio
                             stopTimer();
                         }
                     }
-                    if (activate
-                        && m_activeToast != null
-                        && !m_activeToast.IsActive
-                        && DisplayCallback != null)
+                    if (activate)
                     {
-                        m_activeToast.Activate();
-                        toShow = m_activeToast;
+                        toShow = activateToast();
                     }
                 }
             }
@@ -316,15 +312,21 @@ namespace GalleLio
             return newMessage;
         }
 
-        protected void activateToast()
+        /// <summary>
+        /// Called under the lock; returns the message it activated, for the caller to display
+        /// after releasing the lock, or null.
+        /// </summary>
+        protected ToastMessage activateToast()
         {
+            ToastMessage activated = null;
             if (m_activeToast != null
                 && !m_activeToast.IsActive
                 && DisplayCallback != null)
             {
                 m_activeToast.Activate();
-                DisplayCallback(m_activeToast.Type, m_activeToast.Text);
+                activated = m_activeToast;
             }
+            return activated;
         }
         protected void showIdleText()
         {
