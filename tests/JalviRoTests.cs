@@ -109,6 +109,8 @@ namespace GalleLio.Tests
             Assert.Equal((20.0, 5000.0, 200.0), (mgr.Gain, mgr.PulseRepetitionFrequency, mgr.HVSupply));
             Assert.Equal((2, 3, 500.0), (mgr.LowPassFilterIndex, mgr.HighPassFilterIndex, mgr.LowPassFilterValues[mgr.LowPassFilterIndex]));
             Assert.Equal((TRIGGER_SOURCE.INTERNAL, RECEIVER_MODE.THRU), (mgr.TriggerSource, mgr.ReceiverMode));
+            IPulserReceiver pr = mgr.GetPulserReceiver(mgr.Id);
+            Assert.Equal(pr.PulserTriggerSourceValueNames.Length - 1, pr.PulserTriggerSourceIndexMax);
 
             // The manager wraps the setter's error; the simulator's own code is the base exception.
             Exception ex = Assert.Throws<ExceptionZALRAVEXDotNET>(() => mgr.PulseRepetitionFrequency = 50000);
@@ -165,7 +167,8 @@ namespace GalleLio.Tests
             string dir = TestSupport.NewTempDir(), saved = Path.Combine(dir, "saved.json"), model = Path.Combine(dir, "model.json");
             object pr = win.GetType().GetProperty("PulserReceiver", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(win);
             Assert.True((bool)Call(pr, "SaveDeviceConfig", saved, false));
-            File.WriteAllText(model, File.ReadAllText(saved).Replace("\"SIM\"", "\"MYDEV\"").Replace("\"HVSupply\": 150.0", "\"HVSupply\": 222.0"));
+            File.WriteAllText(model, File.ReadAllText(saved).Replace("\"SIM\"", "\"MYDEV\"").Replace("\"HVSupply\": 150.0", "\"HVSupply\": 222.0")
+                .Replace("\"PulserImpedanceSupported\": true", "\"PulserImpedanceSupported\": false"));
             // The selector is modal: a timer in its loop does what the user does there.
             var user = new System.Windows.Forms.Timer { Interval = 300 };
             user.Tick += (s, e) =>
@@ -188,6 +191,10 @@ namespace GalleLio.Tests
             Assert.Equal(222.0, mgr.HVSupply);
             mgr.Gain = 20;
             Assert.True(TestSupport.WaitFor(() => GridValue(win, "Gain") == "20.00"));
+            // Ended updates leave the window's list; one for a setting with no row is skipped.
+            var pending = (System.Collections.ICollection)win.GetType().GetField("invokeList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(win);
+            Assert.True(TestSupport.WaitFor(() => pending.Count == 0));
+            Call(win, "updateListViewItem", "PulserImpedance");
 
             // The saved file loads back as a device model.
             Assert.True((bool)Call(win, "LoadInstrument", saved));

@@ -253,7 +253,8 @@ namespace JalviRo
                 // Property changes arrive off the UI thread and are queued asynchronously. The
                 // handle is kept so reloadListView and timer1_Tick can EndInvoke the call before
                 // touching the grid.
-                invokeList.Add(this.BeginInvoke(new Action<string>(updateListViewItem), prPropertyName));
+                lock (invokeList)
+                    invokeList.Add(this.BeginInvoke(new Action<string>(updateListViewItem), prPropertyName));
                 return;
             }
 
@@ -269,7 +270,7 @@ namespace JalviRo
 
                 PulserSettingInfo.GetSettingNameAndRoleFromName(prPropertyName, out settingName, out role);
 
-                pi = m_propList[settingName];
+                m_propList.TryGetValue(settingName, out pi);
             }
 
             if (pi != null)
@@ -286,17 +287,23 @@ namespace JalviRo
         protected void waitForAsyncComplete()
         {
             // Under Mono, EndInvoke on the form's own thread waits for a call that only this thread
-            // can run, so a call still queued is left to run later.
-            foreach (IAsyncResult iar in invokeList)
-                if (iar.IsCompleted || InvokeRequired)
-                    EndInvoke(iar);
+            // can run, so a call still queued is left to run later. Ended calls leave the list.
+            lock (invokeList)
+                for (int i = invokeList.Count - 1; i >= 0; i--)
+                    if (invokeList[i].IsCompleted || InvokeRequired)
+                    {
+                        IAsyncResult iar = invokeList[i];
+                        invokeList.RemoveAt(i);
+                        EndInvoke(iar);
+                    }
         }
 
         protected void reloadListView()
         {
             if (this.InvokeRequired)
             {
-                invokeList.Add(BeginInvoke(new Action(reloadListView)));
+                lock (invokeList)
+                    invokeList.Add(BeginInvoke(new Action(reloadListView)));
                 return;
             }
 

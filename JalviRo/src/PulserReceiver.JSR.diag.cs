@@ -2219,14 +2219,13 @@ namespace JalviRo
         {
             get
             {
-                // The maximum grows when the slave source is supported. This value is kept
-                // together with the name list below, which grows from two names to three under the
-                // same test.
+                // The maximum is the last index of the name list below, which grows from two
+                // names to three when the slave source is supported.
                 if (this.simConfig.Pulser.TriggerSourceSlaveSupported)
                 {
-                    return 3;
+                    return 2;
                 }
-                return 2;
+                return 1;
             }
         }
 
