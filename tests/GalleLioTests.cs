@@ -187,6 +187,14 @@ namespace GalleLio.Tests
             pr.HVSupply = 123;
             pr.HVSupplyEnable = false;
             Assert.True(Pump(() => Get<ComboBox>(f, "cbBoxHVSupply").Text == "123.0" && !Get<CheckBox>(f, "ckBoxHVEnable").Checked));
+            // Each change of the gain value reaches its box, not only the first.
+            foreach (double gain in new[] { 17.0, 18.0 })
+            {
+                pr.Gain = gain;
+                Assert.True(Pump(() => Get<ComboBox>(f, "cbBoxGain").Text == gain.ToString("0.0")));
+            }
+            // The pulser's own clock triggers it: pulsing.
+            pr.TriggerSource = TRIGGER_SOURCE.INTERNAL;
             pr.TriggerEnable = true;
             Assert.True(Pump(() => LedColor(pulsing).R == 220));
             Exit(f);

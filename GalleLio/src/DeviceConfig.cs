@@ -269,9 +269,9 @@ namespace GalleLio
         {
             IS_PULSING nIsPulsing = IS_PULSING.UNKNOWN;
             bool bChanged = false;
-            // ACTIVE is reported only when triggering is enabled and the source is EXTERNAL;
-            // every other combination, including the INTERNAL source, yields INACTIVE.
-            if ((TriggerEnable) && (Pulser.TriggerSource == TRIGGER_SOURCE.EXTERNAL))
+            // ACTIVE is reported only when triggering is enabled and the source is INTERNAL;
+            // every other combination, including the EXTERNAL source, yields INACTIVE.
+            if ((TriggerEnable) && (Pulser.TriggerSource == TRIGGER_SOURCE.INTERNAL))
             {
                 nIsPulsing = IS_PULSING.ACTIVE;
             }

@@ -600,9 +600,9 @@ namespace GalleLio
                 }
                 if ((args.PropertyName == "Gain") || (args.PropertyName == "GainMin") || (args.PropertyName == "GainMax"))
                 {
-                    // Gain controls are rebuilt only when the range changes. A change to the gain
-                    // value alone leaves the controls and m_oldGain as they were.
-                    if ((m_jsrManager.GainMin != m_oldGainMin) ||
+                    // Gain controls are rebuilt only when the gain value or its range changes.
+                    if ((m_jsrManager.Gain != m_oldGain) ||
+                        (m_jsrManager.GainMin != m_oldGainMin) ||
                         (m_jsrManager.GainMax != m_oldGainMax))
                     {
                         PulserSettingInfo psi = m_jsrManager.GetPulserSettingInfo("Gain");

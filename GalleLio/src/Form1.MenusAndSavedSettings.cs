@@ -657,8 +657,8 @@ namespace GalleLio {
                     // update our local cached options.
                     List<string> newDisabledPlugins = new List<string>(frmOptions.DisabledPlugins);
                     // Both lists are sorted before comparing, so a change only in order does not
-                    // trigger a reload.
-                    List<string> existingDisabledPlugins = new List<string>(m_options.DisabledPlugins);
+                    // trigger a reload. A null stored list, as above, disables no plugin.
+                    List<string> existingDisabledPlugins = new List<string>(m_options.DisabledPlugins ?? new string[0]);
                     newDisabledPlugins.Sort();
                     existingDisabledPlugins.Sort();
                     if (existingDisabledPlugins.Count != newDisabledPlugins.Count ||
