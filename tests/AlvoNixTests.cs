@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using ValroLio;
 using Xunit;
 
@@ -101,6 +102,18 @@ namespace GalleLio.Tests
                     Assert.Equal("PureView Float Board", pr.Id.InstrumentId.ModelName);
                     Assert.True(TestSupport.WaitFor(() => notes.ToArray().Any(n => n.NotifyType == NOTIFY_TYPE.PULSER_RCVR_DISCOVERED && n.Serial == "PVD01" && n.PRIndex == 0)));
 
+                    // A subscriber that reads a setting on the pulser's event thread while the unplug detaches it holds the detach up no longer than a moment.
+                    var inHandler = new ManualResetEventSlim();
+                    pr.StatusChangePropertyCriteria = new PropertyChangeEventCriteria(new[] { "Gain" });
+                    pr.StatusChangeEventHandler += (s, e) =>
+                    {
+                        if (e.ChangeType != STATUS_CHANGE.PROPERTY_CHANGE || inHandler.IsSet) return;
+                        inHandler.Set();
+                        SpinWait.SpinUntil(() => pr.State == PulserReceiverState.DETACHED, 10000);
+                        try { double gain = pr.Gain; } catch (ExceptionZALRAVEXDotNET) { }
+                    };
+                    pr.Gain = 12;
+                    Assert.True(inHandler.Wait(5000));
                     board.Plug(false);
                     Assert.True(TestSupport.WaitFor(() => notes.ToArray().Any(n => n.NotifyType == NOTIFY_TYPE.PULSER_RCVR_DETACH && n.Serial == "PVD01")));
                     Assert.Equal(PulserReceiverState.DETACHED, pr.State);

@@ -31,6 +31,7 @@ namespace GalleLio.Tests
             mgr.LoadPlugins(null);
             Assert.Empty(mgr.GetPluginNames());
             Assert.Equal(ZALRAVEXDotNETManager.MANAGER_STATE.PLUGINS_LOADED, mgr.ManagerState);
+            Assert.Equal(ERROR_CODE.NO_PULSER_RCVR_SELECTED, Assert.Throws<ExceptionZALRAVEXDotNET>(() => mgr.Gain).ErrorCode);
             mgr.Shutdown();
 
             ZALRAVEXDotNETManager mgr2 = new ZALRAVEXDotNETManager(null);
@@ -46,13 +47,17 @@ namespace GalleLio.Tests
         {
             var notes = new List<EventArgsManagerNotify>();
             ZALRAVEXDotNETManager mgr = TestSupport.NewManager(notes);
-            mgr.LoadPlugins();
-            mgr.AddManagedPlugin("JalviRoLib");
-            mgr.AddPluginOpenOption("JalviRoLib", "SHOW_SIMULATOR_WINDOWS", "NO");
-            mgr.SetDiscoveryEnable(true);
-            Assert.True(TestSupport.WaitFor(() => { lock (notes) return notes.Any(n => n.NotifyType == NOTIFY_TYPE.DISCOVERY_COMPLETE); }));
-            mgr.SetCurrentPulserReceiver(mgr.GetPulserReceivers()[0]);
-            Assert.True(TestSupport.WaitFor(() => mgr.IsPulserReceiverSelected));
+            Action start = () =>
+            {
+                mgr.LoadPlugins();
+                mgr.AddManagedPlugin("JalviRoLib");
+                mgr.AddPluginOpenOption("JalviRoLib", "SHOW_SIMULATOR_WINDOWS", "NO");
+                mgr.SetDiscoveryEnable(true);
+                Assert.True(TestSupport.WaitFor(() => { lock (notes) return notes.Any(n => n.NotifyType == NOTIFY_TYPE.DISCOVERY_COMPLETE); }));
+                mgr.SetCurrentPulserReceiver(mgr.GetPulserReceivers()[0]);
+                Assert.True(TestSupport.WaitFor(() => mgr.IsPulserReceiverSelected));
+            };
+            start();
 
             // As the program asks: the current pulser's settings, described from its attributed properties.
             Dictionary<string, PulserSettingInfo> settings = mgr.PulserSettings.ToDictionary(p => p.SettingName);
@@ -63,6 +68,12 @@ namespace GalleLio.Tests
             Assert.Contains(PulserPropertyRole.INDEXVALUES, settings["LowPassFilter"].ListOfRoles);
             Assert.Equal(1, settings["LowPassFilter"].GetNearestIndexValue(settings["LowPassFilter"].IndexValues[1]));
             Assert.Equal("GainIndexMax", PulserSettingInfo.MakePropertyName("Gain", PulserPropertyRole.INDEXMAX));
+
+            // Shut down and loaded again, the same manager discovers and reads as before.
+            mgr.Shutdown();
+            lock (notes) notes.Clear();
+            start();
+            Assert.Equal(PROPERTY_UNITS.UNIT_DB, mgr.PulserSettings.First(p => p.SettingName == "Gain").Units);
             mgr.Shutdown();
         }
 

@@ -4456,8 +4456,10 @@ namespace ValroLio
                     m_statusEvents.Clear();
                     m_statusEvent.Set();
                     // Join waits for the loop to finish any handler call in progress. This happens
-                    // while m_statusEvents is held, and the loop needs that lock only to dequeue.
-                    m_eventThread.Join();
+                    // while m_statusEvents, and on a detach m_cacheLock, are held; a handler that
+                    // reads a property or posts an event waits for them, so the wait ends after
+                    // 2000 ms, as the manager's thread stops do, and that handler finishes later.
+                    m_eventThread.Join(2000);
                     // A null thread is what makes eventThreadPost reject all later events.
                     m_eventThread = null;
                 }

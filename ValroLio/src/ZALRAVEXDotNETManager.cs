@@ -363,6 +363,8 @@ namespace ValroLio {
 		// READ/WRITE:
 		// Property source: for GET/SET PROPERTIES,   Dummy notification handler sets value  /////////////////////////////////////////
 		private object requestPropertyRead(IPulserReceiverIdentity id, string strProp) {
+			// Before any pulser is selected the id is null: that is refused as not selected.
+			if (id == null) CheckSelected(strProp);
 			JSRDotNET_Logger.logMessage("******** requestPropertyRead name: " + strProp + " id: " + id.ToString());
 			string model = id.InstrumentId.ModelName;
 			string serial = id.InstrumentId.SerialNum;
@@ -408,6 +410,8 @@ namespace ValroLio {
 			return info.m_result;
 		}
 		private void requestPropertyWrite(IPulserReceiverIdentity id, string strProp, object data) {
+			// Before any pulser is selected the id is null: that is refused as not selected.
+			if (id == null) CheckSelected(strProp);
 			JSRDotNET_Logger.logstr(JSRDotNET_Logger.LOGLEVEL.MESSAGE, "strProp = " + strProp);
 			string model = id.InstrumentId.ModelName;
 			string serial = id.InstrumentId.SerialNum;
@@ -553,6 +557,9 @@ namespace ValroLio {
 		/// </summary>
 		/// 
 		public void LoadPlugins(string pluginPath = null) {
+			// After Shutdown the worker threads have ended: they start again, with the fields
+			// that Shutdown cleared, as at construction.
+			if (!m_threadRequest.IsAlive) createFieldsAndStartThreads();
 			// save this to load assemblies later
 			if (!String.IsNullOrWhiteSpace(pluginPath)) {
 				PluginPath = pluginPath;
