@@ -107,8 +107,17 @@ namespace SolsaLix {
 				m_initInProgress = true;
 			}
 
-			if (m_stateCallback != null)
-				m_stateCallback(PulserReceiverState.INITIALIZING);
+			// A callback exception is logged, as the one at the end is, so m_initInProgress is
+			// still cleared there.
+			try
+			{
+				if (m_stateCallback != null)
+					m_stateCallback(PulserReceiverState.INITIALIZING);
+			}
+			catch (Exception ex)
+			{
+				JSRDotNET_Logger.logException(ex, "{0}: Initialize - Exception during State Callback", this);
+			}
 			// All configs are dropped first, so IsPulserConnected and IsChannelConnected report
 			// false until each part succeeds again.
 			m_pulserReady = pulserConnected;
@@ -873,9 +882,17 @@ namespace SolsaLix {
 			{
 				m_pulserReady = false;
 
-				// tell the state machine to go back to NO_PULSER
-				if (m_stateCallback != null)
-					m_stateCallback(PulserReceiverState.NO_PULSER);
+				// tell the state machine to go back to NO_PULSER; a callback exception is logged so
+				// the initialize below is still queued and clears m_refreshInProgress
+				try
+				{
+					if (m_stateCallback != null)
+						m_stateCallback(PulserReceiverState.NO_PULSER);
+				}
+				catch (Exception ex)
+				{
+					JSRDotNET_Logger.logException(ex, "{0}: startRefresh - Exception during State Callback", this);
+				}
 			}
 
 			// The queued work always passes true, whatever the caller reported; the present

@@ -1816,8 +1816,8 @@ namespace SolsaLix
             int retrigVal = 0;
             
             // Only one channel may be subordinate. Only the first channel that differs from the
-            // argument is checked, then the loop breaks. m_channels entries may still be null if
-            // GetChannel was never called for them.
+            // argument is checked, then the loop breaks. A null entry, a channel GetChannel never
+            // made, is not subordinate.
             if(IsDPR500 && value == TRIGGER_SOURCE.SLAVE)
             {
                 bool foundSlave = false;
@@ -1825,7 +1825,7 @@ namespace SolsaLix
                 {
                     if(m_channels[i] != channel)
                     {
-                        foundSlave = (m_channels[i].m_lastKnownTriggerSource == TRIGGER_SOURCE.SLAVE);
+                        foundSlave = (m_channels[i] != null && m_channels[i].m_lastKnownTriggerSource == TRIGGER_SOURCE.SLAVE);
                         break;
                     }
                 }

@@ -130,10 +130,9 @@ namespace SolsaLix
                     }
                 }
 
-                // Open can be called again on an open connection. Only the first call, or the
-                // first after construction, starts a worker, because Close does not reset
-                // m_commandThread.
-                if (m_commandThread == null)
+                // Open can be called again on an open connection. A worker is started only when
+                // none is running: on the first call, or on the first after a Close.
+                if (m_commandThread == null || !m_commandThread.IsAlive)
                 {
                     JSRDotNET_Logger.logProtocol("{0} - Starting Command Thread", m_port.PortName);
 
@@ -153,8 +152,8 @@ namespace SolsaLix
             {
                 // The stop request and queue clear happen under the queue lock so no new command
                 // is enqueued between them. Cleared operations are never completed, so their
-                // waiters end by timeout.
-                if (m_commandThread.IsAlive)
+                // waiters end by timeout. A connection never opened has no worker to stop.
+                if (m_commandThread != null && m_commandThread.IsAlive)
                 {
                     JSRDotNET_Logger.logProtocol("{0} - Stopping Command Thread", m_port.PortName);
 
@@ -168,7 +167,10 @@ namespace SolsaLix
                 
             // Join runs outside the lock because the worker takes the same lock on every pass and
             // would otherwise never exit.
-            m_commandThread.Join();
+            if (m_commandThread != null)
+            {
+                m_commandThread.Join();
+            }
 
             lock (m_pollDevices)
             {
