@@ -218,9 +218,7 @@ namespace ObdeFen
             string strPropName = "HVSupply";
             ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT txRes;
 
-            // NUM_HV_CAL_VOLTAGES is passed where the other properties pass a BULK_GETSET_COMMAND
-            // code.
-            txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, NUM_HV_CAL_VOLTAGES,
+            txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, USBPACKET.PROPID_HVSUPPLY_VALUE,
                true, 0, out val, null);
             if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
@@ -240,7 +238,7 @@ namespace ObdeFen
 
             testNewValueForSetting(strPropName, value);
 
-            txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, NUM_HV_CAL_VOLTAGES,
+            txRes = m_parentUsbDevice.do_GetSetInt_transaction(m_prId.PulserReceiverIndex == 0, USBPACKET.PROPID_HVSUPPLY_VALUE,
                false, val, out resval, null);
             if (txRes != ZALRAVEXDotNET_Dpr650.TRANSACTIONRESULT.SUCCESS)
             {
