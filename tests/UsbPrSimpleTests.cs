@@ -191,6 +191,11 @@ namespace GalleLio.Tests
             Assert.ThrowsAny<Exception>(() => m_mgr.PulseRepetitionFrequency = 5);
             Assert.Equal(20.5, m_mgr.Gain);
             Assert.Equal(2500.0, m_mgr.PulseRepetitionFrequency);
+
+            // Settings that fail to load are refused, and the device's settings stay.
+            PR.SetPulserPropertyValue("GainOffsetI", 30);
+            Assert.Throws<ExceptionZALRAVEXDotNET>(() => PR.SetPulserPropertyValue("JSONSettings", "{ not json"));
+            Assert.Equal(30, m_mgr.GetPulserPropertyValue("GainOffsetI"));
         }
 
         [Fact]

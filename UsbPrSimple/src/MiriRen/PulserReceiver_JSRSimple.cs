@@ -1259,10 +1259,9 @@ IsFactoryProperty = false)]
             {
                 try
                 {
-                    // The device is reset to defaults before parsing, so a JSON string that fails
-                    // to parse still leaves the defaults in place. Exceptions are logged, not
-                    // rethrown.
-                    m_lib.JsrSimpleLib.resetToDefaultProperties();
+                    // The device is reset to defaults only once the JSON string has been parsed,
+                    // so one that fails to parse leaves the device's settings as they were.
+                    // Exceptions are logged and rethrown.
                     List<UsbPrSimple.APIProperty> APIProperties = UsbPrSimple.APIPropertySerializer.fromJsonStream(value);
                     Dictionary<Int32, UsbPrSimple.APIProperty> dict = new Dictionary<Int32, UsbPrSimple.APIProperty>();
                     foreach (APIProperty aprop in APIProperties)
@@ -1272,11 +1271,12 @@ IsFactoryProperty = false)]
                             Int32 i = aprop.Int32Values[0];
                         }
                         // A duplicate PropID makes Dictionary.Add throw, and so does a missing
-                        // 2001 key in the log line below. Either case aborts the load before
-                        // setPropDictionary is called.
+                        // 2001 key in the log line below. Either case aborts the load before the
+                        // reset and setPropDictionary.
                         dict.Add(aprop.PropID, aprop);
                     }
                     ValroLio.JSRDotNET_Logger.logstrSignificant("JSon Device Model Name: '" + dict[2001].StringValues[0]);
+                    m_lib.JsrSimpleLib.resetToDefaultProperties();
                     m_lib.JsrSimpleLib.setPropDictionary(dict);
                 }
                 catch (Exception exc)
@@ -1285,6 +1285,7 @@ IsFactoryProperty = false)]
                     if (null == strMsg)
                         strMsg = "(null)";
                     ValroLio.JSRDotNET_Logger.logstrSignificant("While trying to load JSon file, Got Exc. type '" + exc.GetType().ToString() + "'.  Message: " + strMsg);
+                    throw new ExceptionZALRAVEXDotNET(ERROR_CODE.JSONConfigurationError, "JSONSettings could not be loaded: " + strMsg, exc);
                 }
             }
         }
